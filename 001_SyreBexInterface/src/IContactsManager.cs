@@ -1,0 +1,10 @@
+namespace SyreBex.Interface
+{
+	/// <summary>
+	/// Entry point for exporting contacts.
+	/// </summary>
+	public interface IContactsManager
+	{
+		void ExportContacts();
+	}
+}

@@ -1,0 +1,10 @@
+namespace SyreBex.Interface
+{
+    /// <summary>
+    /// Starts video playback.
+    /// </summary>
+    public interface IVideoPlayManager
+    {
+        void Play();
+    }
+}

@@ -1,0 +1,10 @@
+namespace SyreBex.Interface
+{
+    /// <summary>
+    /// Gives the window focus.
+    /// </summary>
+    public interface IWindowOperation
+    {
+        void SetFocus();
+    }
+}

@@ -1,0 +1,79 @@
+using System.Windows;
+using SyreBex.Common;
+using SyreBex.Common.Enum;
+using SyreBex.Common.Mvvm;
+using SyreBex.Controls;
+using SyreBex.Global;
+using SyreBex.Interface;
+using SyreBex.Service.OperationLog;
+using SyreBex.Utils.Helpers;
+using SyreBex.ViewModel;
+
+namespace SyreBex
+{
+    using System;
+    using System.Linq;
+    using System.Windows;
+    using System.Windows.Controls;
+    using SyreBex.Controls;
+  /// <summary>
+	/// PurchaseSpaceWindow.xaml 的交互逻辑
+	/// </summary>
+    public partial class PurchaseSpaceWindow : BaseWindow, IPurchaseSpace
+    {
+        PurchaseSpaceViewModel viewModel;
+
+        public PurchaseSpaceWindow()
+        {
+            this.viewModel = new PurchaseSpaceViewModel();
+            this.InitializeComponent();
+            this.DataContext = this.viewModel;
+
+            AppManager.Instance.PurchaseSpace = this;
+        }
+
+        public void CloseUpPage(string param)
+        {
+            this.Close();
+        }
+
+        public void LoadedPage(string pageName)
+        {
+            // GetSourceAsync completes on another thread, so the title is written through the
+            // Dispatcher.
+            this.web.GetWebBrowser().GetBrowser().MainFrame.GetSourceAsync().ContinueWith(e =>
+            {
+                if (!e.IsFaulted)
+                {
+                    string html = e.Result;
+                    HtmlAgilityPack.HtmlDocument htmlDoc = new HtmlAgilityPack.HtmlDocument();
+                    htmlDoc.LoadHtml(html);
+                    this.Dispatcher.Invoke(() =>
+                    {
+                        // If the page has no <title> element, SelectSingleNode returns null and
+                        // this line throws.
+                        this.viewModel.Model.Title = htmlDoc.DocumentNode.SelectSingleNode("//title").InnerHtml;
+                    });
+                }
+            });
+        }
+        /// <summary>
+        /// The reset notification is sent before base.OnClosed, so listeners hear about it before
+        /// the Closed handler writes its operation log.
+        /// </summary>
+        protected override void OnClosed(EventArgs e)
+        {
+            Messenger.Instance().Notify("ResetPurchaseSpaceWindow");
+            base.OnClosed(e);
+            this.web.CloseBrowser();
+            AppManager.Instance.App.ShowMask(false);
+            LogHelper.WriteTraceLog(ModuleType.UserInterface,UpLogType.UiOpt, GetType().Name,"OnClosed", "Closed PurchaseSpaceWindow");
+        }
+
+        private void ThisWnd_Closed(object sender, EventArgs e)
+        {
+            //关闭购买容量界面操作记录
+            OperationLogManger.Instance.OperateBisicLog(OperateBisicEventType.BuySpaceWinClosed, OperateType.Single, 1);
+        }
+    }
+}

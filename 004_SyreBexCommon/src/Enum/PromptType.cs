@@ -1,0 +1,21 @@
+namespace SyreBex.Common.Enum
+{
+    /// <summary>
+    /// 提示类别
+    /// </summary>
+    public enum PromptType
+    {
+        /// <summary>
+        /// 登录内部
+        /// </summary>
+        Login,
+        /// <summary>
+        /// 登出内部
+        /// </summary>
+        Logout,
+        /// <summary>
+        /// 内部切换用户
+        /// </summary>
+        ChangeUser
+    }
+}

@@ -1,0 +1,49 @@
+namespace SyreBex.Common.Enum
+{
+    /// <summary>
+    /// 上传下载任务类型
+    /// </summary>
+    public enum TaskType
+    {
+        /// <summary>
+        /// 无
+        /// </summary>
+        None,
+        /// <summary>
+        /// 图库下载
+        /// </summary>
+        GalleryDownload,
+        /// <summary>
+        /// 录音下载
+        /// </summary>
+        RecorderDownload,
+        /// <summary>
+        /// 图库上传
+        /// </summary>
+        GalleryUpload,
+        /// <summary>
+        /// 云盘下载
+        /// </summary>
+        CloudDiskDownload,
+        /// <summary>
+        /// 云盘上传
+        /// </summary>
+        CloudDiskUpload,
+        /// <summary>
+        /// 上传
+        /// </summary>
+        Upload,
+        /// <summary>
+        /// 下载
+        /// </summary>
+        Download,
+        /// <summary>
+        /// 华为云盘上传
+        /// </summary>
+        UploadCloudDrive,
+        /// <summary>
+        /// 华为云盘下载
+        /// </summary>
+        DriveCloudDiskDownload
+    }
+}

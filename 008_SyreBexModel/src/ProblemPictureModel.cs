@@ -1,0 +1,12 @@
+using SyreBex.Common.Helpers;
+using SyreBex.Common.Mvvm;
+
+namespace SyreBex.Model
+{
+    /// <summary>
+    /// Bindable model with no members yet.
+    /// </summary>
+    public class ProblemPictureModel : BindableBase
+    { 
+    }
+}

@@ -1,0 +1,13 @@
+using SyreBex.Common.Helpers;
+using SyreBex.Model.TransferStruct;
+
+namespace SyreBex.Model
+{
+    /// <summary>
+    /// 传输云空间：任务
+    /// </summary>
+    public class TransferCloudTask : CloudTask
+    {
+
+    }
+}

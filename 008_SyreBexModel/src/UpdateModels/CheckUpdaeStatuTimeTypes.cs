@@ -1,0 +1,25 @@
+namespace SyreBex.Model.UpdateModels
+{
+    /// <summary>
+    /// æ£æ¥æ´æ°æ¶æºç±»å
+    /// </summary>
+    public enum CheckUpdaeStatuTimeTypes
+    {
+        /// <summary>
+        /// ç»å½åæ£æ¥
+        /// </summary>
+        BeforeLogin,
+        /// <summary>
+        /// å®æ¶æ£æ¥
+        /// </summary>
+        Clocking,
+        /// <summary>
+        /// ç»å½åæ£æ¥
+        /// </summary>
+        AfterLogin,
+        /// <summary>
+        /// æå¨æ£æ¥
+        /// </summary>
+        Manual,
+    }
+}

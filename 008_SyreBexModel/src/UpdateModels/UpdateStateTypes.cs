@@ -1,0 +1,37 @@
+namespace SyreBex.Model.UpdateModels
+{
+    /// <summary>
+    /// æ´æ°ç¶æä¿¡æ¯
+    /// </summary>
+    public enum UpdateStateTypes
+    {
+        /// <summary>
+        /// ç½ç»ä¸é
+        /// </summary>
+        NoNetork = 1,
+        /// <summary>
+        /// è½¯ä»¶å¼ºå¶æ´æ°
+        /// </summary>
+        Forced = 2,
+        /// <summary>
+        /// è½¯ä»¶éå¼ºå¶æ´æ°
+        /// </summary>
+        NoForced = 3,
+        /// <summary>
+        /// å·²ç»æ¯æ°ç¿æ¬
+        /// </summary>
+        Newest = 4,
+        /// <summary>
+        /// æ¯æè¯·æ±
+        /// </summary>
+        UnPositive = 5,
+        /// <summary>
+        /// åæ°é 
+        /// </summary>
+        ErrorParamete = 6,
+        /// <summary>
+        /// æä½å¼å¸¸
+        /// </summary>
+        OperateException = 7
+    }
+}

@@ -1,0 +1,32 @@
+using SyreBex.Common.Attributes;
+using SyreBex.Common.Enum;
+
+namespace SyreBex.Service
+{
+    /// <summary>
+    /// 备份接口类型
+    /// </summary>
+    public enum CBSType
+    {
+        /// <summary>
+        /// 自动保存计划，获取Dongle Device Id
+        /// </summary>
+        [BaseUplogType(UpLogType = UpLogType.GetSpace)]
+        [InterfaceDescriptionType(InterfaceAddress = "/CloudBackup/ClientServlet")]
+        GetCloudBackUpDeviceId = 0,
+
+        /// <summary>
+        /// 自动保存计划，获取CloudBackup短信数据
+        /// </summary>
+        [BaseUplogType(UpLogType = UpLogType.GetSpace)]
+        [InterfaceDescriptionType(InterfaceAddress = "/CloudBackup/ClientServlet")]
+        GetCloudBackUpSMS = 1,
+
+        /// <summary>
+        /// 自动保存计划，获取CloudBackup CallLog数据
+        /// </summary>
+        [BaseUplogType(UpLogType = UpLogType.GetSpace)]
+        [InterfaceDescriptionType(InterfaceAddress = "/CloudBackup/ClientServlet")]
+        GetCloudBackUpCallLog = 2
+    }
+}

@@ -1,0 +1,9 @@
+using SyreBex.Common.EventParameter;
+
+namespace SyreBex.WebBrowser
+{
+    /// <summary>
+    /// Handler for the web filter event, carrying WebFilterEventArgs.
+    /// </summary>
+    public delegate void WebFilterEventHandler(object sender, WebFilterEventArgs e);
+}
