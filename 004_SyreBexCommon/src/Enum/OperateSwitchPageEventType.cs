@@ -240,7 +240,101 @@ namespace SyreBex.Common.Enum
         /// 空间不足弹框
         /// </summary>
         [OperateEvent("空间不足弹框", BaseType = BaseCmd.Other)]
-        Other_ShortOfSpace
+        Other_ShortOfSpace,
+        #endregion
+
+        #region 调用方使用的取值
+        [OperateEvent("SwitchDownLoadList", BaseType = BaseCmd.PCOperate)]
+        SwitchDownLoadList,
+        [OperateEvent("SwitchCompleteList", BaseType = BaseCmd.PCOperate)]
+        SwitchCompleteList,
+        [OperateEvent("GoGuideWindow", BaseType = BaseCmd.PCOperate)]
+        GoGuideWindow,
+        [OperateEvent("USER_CENTER", BaseType = BaseCmd.PCOperate)]
+        USER_CENTER,
+        [OperateEvent("HM_SERVICE", BaseType = BaseCmd.PCOperate)]
+        HM_SERVICE,
+        [OperateEvent("OUTER_LINK", BaseType = BaseCmd.PCOperate)]
+        OUTER_LINK,
+        [OperateEvent("VIEWSETTINGSNOMALTAB", BaseType = BaseCmd.PCOperate)]
+        VIEWSETTINGSNOMALTAB,
+        [OperateEvent("VIEWSETTINGSWEBTAB", BaseType = BaseCmd.PCOperate)]
+        VIEWSETTINGSWEBTAB,
+        [OperateEvent("VIEWSETTINGSABOUT", BaseType = BaseCmd.PCOperate)]
+        VIEWSETTINGSABOUT,
+        [OperateEvent("VIEWSETTINGSENCLOUDTAB", BaseType = BaseCmd.PCOperate)]
+        VIEWSETTINGSENCLOUDTAB,
+        [OperateEvent("Contact", BaseType = BaseCmd.PCOperate)]
+        Contact,
+        [OperateEvent("DeviceClub", BaseType = BaseCmd.PCOperate)]
+        DeviceClub,
+        [OperateEvent("Sg", BaseType = BaseCmd.PCOperate)]
+        Sg,
+        [OperateEvent("Agreement", BaseType = BaseCmd.PCOperate)]
+        Agreement,
+        [OperateEvent("PrivacyStatement", BaseType = BaseCmd.PCOperate)]
+        PrivacyStatement,
+        [OperateEvent("CLOSE_PHOTO_ON_MP_PG", BaseType = BaseCmd.Gallery)]
+        CLOSE_PHOTO_ON_MP_PG,
+        [OperateEvent("GALLERY_INIT", BaseType = BaseCmd.Gallery)]
+        GALLERY_INIT,
+        [OperateEvent("相册详情", BaseType = BaseCmd.Gallery)]
+        相册详情,
+        [OperateEvent("相簿管理", BaseType = BaseCmd.Gallery)]
+        相簿管理,
+        [OperateEvent("全屏", BaseType = BaseCmd.Gallery)]
+        全屏,
+        [OperateEvent("GALLERY_ALBUM_LOAD_CAMERA_CONTINUOUS", BaseType = BaseCmd.Gallery)]
+        GALLERY_ALBUM_LOAD_CAMERA_CONTINUOUS,
+        [OperateEvent("GALLERY_ALBUM_CAMERA_BACK_PICTURE", BaseType = BaseCmd.Gallery)]
+        GALLERY_ALBUM_CAMERA_BACK_PICTURE,
+        [OperateEvent("PICTURE_DETAIL", BaseType = BaseCmd.Gallery)]
+        PICTURE_DETAIL,
+        GALLERY_DETAIL = Gallery_Detail,
+        [OperateEvent("BasicAllPictures", BaseType = BaseCmd.Gallery)]
+        BasicAllPictures,
+        [OperateEvent("BasicRecentlyUpload", BaseType = BaseCmd.Gallery)]
+        BasicRecentlyUpload,
+        [OperateEvent("BasicHideAlbum", BaseType = BaseCmd.Gallery)]
+        BasicHideAlbum,
+        [OperateEvent("BasicHidePicture", BaseType = BaseCmd.Gallery)]
+        BasicHidePicture,
+        [OperateEvent("EventTypeNotify", BaseType = BaseCmd.PCOperate)]
+        EventTypeNotify,
+        [OperateEvent("UploadMgmt", BaseType = BaseCmd.PCOperate)]
+        UploadMgmt,
+        [OperateEvent("Cloudhomeblank", BaseType = BaseCmd.PCOperate)]
+        Cloudhomeblank,
+        [OperateEvent("BrowserData", BaseType = BaseCmd.PCOperate)]
+        BrowserData,
+        [OperateEvent("CalendarData", BaseType = BaseCmd.PCOperate)]
+        CalendarData,
+        [OperateEvent("Backup", BaseType = BaseCmd.PCOperate)]
+        Backup,
+        [OperateEvent("YunBan", BaseType = BaseCmd.PCOperate)]
+        YunBan,
+        [OperateEvent("Contacts", BaseType = BaseCmd.PCOperate)]
+        Contacts,
+        [OperateEvent("Gallery", BaseType = BaseCmd.PCOperate)]
+        Gallery,
+        [OperateEvent("HomeOperation", BaseType = BaseCmd.PCOperate)]
+        HomeOperation,
+        [OperateEvent("InformationData", BaseType = BaseCmd.PCOperate)]
+        InformationData,
+        [OperateEvent("Notepad", BaseType = BaseCmd.PCOperate)]
+        Notepad,
+        [OperateEvent("PhoneData", BaseType = BaseCmd.PCOperate)]
+        PhoneData,
+        [OperateEvent("Recorder", BaseType = BaseCmd.PCOperate)]
+        Recorder,
+        [OperateEvent("Wlan", BaseType = BaseCmd.PCOperate)]
+        Wlan,
+        [OperateEvent("SwitchMainWindow2CloudWindow", BaseType = BaseCmd.PCOperate)]
+        SwitchMainWindow2CloudWindow,
+        [OperateEvent("StorageDiskLessThan100MB", BaseType = BaseCmd.PCOperate)]
+        StorageDiskLessThan100MB,
+        [OperateEvent("选择同步盘不足", BaseType = BaseCmd.PCOperate)]
+        选择同步盘不足,
         #endregion
     }
 }

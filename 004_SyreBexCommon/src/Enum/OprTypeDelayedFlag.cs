@@ -25,5 +25,28 @@ namespace SyreBex.Common.Enum
         /// 设置HOT_OBS_SYNC_TIME，并写入实时文件
         /// </summary>
         SetSyncType,
+
+        #region 调用方使用的取值
+        NoUploadOPLogATOnce,
+        NeedUploadOPLogATOnce,
+        UploadOPLogATOnce,
+        Sync,
+        Delayed,
+        OPR_TYPE_DEALED_NOT_THREAD,
+        PRECEDING_DEL,
+        NOT_DELAY,
+        DELAY,
+        NotImportant,
+        Important,
+        NoDelayed,
+        Immediate,
+        BothRealTimeReport,
+        SaveOnly,
+        Normal,
+        close,
+        open,
+        DELAYED = Delayed,
+        none = None,
+        #endregion
     }
 }

@@ -20,6 +20,31 @@ namespace SyreBex.Common.Enum
         recordView,
         mobile,
         loading,
-        upgradeSpace
+        upgradeSpace,
+
+        #region 调用方使用的取值
+        Classification,
+        DetailPage,
+        LoginView,
+        IndexView,
+        Welcome,
+        ChangePassword,
+        NOTEBOOK,
+        COLLECTION,
+        RADIO,
+        PurchaseSpace,
+        PCPORTAL,
+        UpLoad,
+        UpLoadandDown,
+        UploadTendence,
+        DiskPage,
+        CloudView,
+        Gallery,
+        CustomStatement,
+        AlbumPage,
+        WelcomePage,
+        CONTACT = contact,
+        GALLERY = Gallery,
+        #endregion
     }
 }

@@ -16,6 +16,13 @@ namespace SyreBex.Common.Enum
         /// <summary>
         /// 内部切换用户
         /// </summary>
-        ChangeUser
+        ChangeUser,
+
+        #region 调用方使用的取值
+        ContinueTask,
+        CaneleLoginTask,
+        ConformCanele,
+        LogOut = Logout,
+        #endregion
     }
 }

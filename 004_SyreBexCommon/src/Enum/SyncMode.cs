@@ -28,7 +28,19 @@ namespace SyreBex.Common.Enum
         /// <summary>
         /// 简报同步
         /// </summary>
-        Briefring
+        Briefring,
+
+        #region 调用方使用的取值
+        Init,
+        Offline,
+        OnlineAlbum,
+        OnlineQueueAlbum,
+        Sync,
+        UploadDownloadGalleryAlbum,
+        NotifyQueryData,
+        SyncGalleryAlbum,
+        DownloadGalleryAlbum,
+        #endregion
 
     }
 }

@@ -38,7 +38,21 @@ namespace SyreBex.Common.Enum
         /// Cancel is last and has value 6. No member is explicit, so adding one above it changes
         /// that number.
         /// </summary>
-        Cancel
+        Cancel,
+
+        #region 调用方使用的取值
+        Synced,
+        Uploading,
+        UpdateAlbums,
+        PendingSync,
+        NotSupport,
+        SyncFaild,
+        Syncing,
+        SyncReady,
+        SyncSuccess,
+        downloading,
+        uploading = Uploading,
+        #endregion
 
     }
 }

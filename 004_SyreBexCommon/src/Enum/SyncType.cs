@@ -69,6 +69,27 @@ namespace SyreBex.Common.Enum
         /// <summary>
         /// 简报同步结束
         /// </summary>
-        BriefingEnd
+        BriefingEnd,
+
+        #region 调用方使用的取值
+        CheckServer,
+        Open,
+        AlbumListVersion,
+        FileInfoVersion,
+        ClearVersion,
+        CreateAlbum,
+        BriefingFinishSync,
+        GalleryHome,
+        DeviceFilesUpload,
+        Gallery,
+        Gallery_Delete,
+        AllImageChange,
+        Clear,
+        Download,
+        Upload,
+        EditAlbum,
+        UploadDownloadGalleryAlbum,
+        AlbumUpdated,
+        #endregion
     }
 }

@@ -28,6 +28,30 @@ namespace SyreBex.Common.Enum
         /// <summary>
         /// 错误
         /// </summary>
-        Error
+        Error,
+
+        #region 调用方使用的取值
+        WaitNetwork,
+        Started,
+        Stoptask,
+        Stop,
+        Execute,
+        CanWaiting,
+        Prepare,
+        TagaingOnPauseTasks,
+        QUEUE,
+        STOPED,
+        Ready,
+        Running = Progressing,
+        Paused = Pause,
+        Complete = Successed,
+        Faulted = Error,
+        Success = Successed,
+        Wait = Waiting,
+        Completed = Successed,
+        WAITING = Waiting,
+        ERROR = Error,
+        PAUSE = Pause,
+        #endregion
     }
 }

@@ -44,6 +44,25 @@ namespace SyreBex.Common.Enum
         /// <summary>
         /// 华为云盘下载
         /// </summary>
-        DriveCloudDiskDownload
+        DriveCloudDiskDownload,
+
+        #region 调用方使用的取值
+        OrignDownload,
+        DownloadCloudDisk,
+        DriveCloudDiskUpload,
+        FamilyAlbumDownload,
+        FamilyAlbumUpload,
+        下载文件,
+        下载云相册文件,
+        下载云盘文件,
+        云盘文件外链,
+        Album,
+        CollectionUpload,
+        FilesUpload,
+        FILE,
+        DriverUpload,
+        AckUpload,
+        GalleryOrDriverUpload,
+        #endregion
     }
 }

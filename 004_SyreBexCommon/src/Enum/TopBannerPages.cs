@@ -5,6 +5,10 @@ namespace SyreBex.Common.Enum
         /// <summary>
         /// This is the only member, so it is 0 and also default(TopBannerPages).
         /// </summary>
-        hicloud_entrance
+        hicloud_entrance,
+
+        #region 调用方使用的取值
+        Main,
+        #endregion
     }
 }

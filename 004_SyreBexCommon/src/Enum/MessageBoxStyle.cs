@@ -1,0 +1,13 @@
+namespace SyreBex.Common.Enum
+{
+    /// <summary>
+    /// 消息框样式
+    /// </summary>
+    public enum MessageBoxStyle
+    {
+        OkCancel,
+        Normal,
+        Default,
+        NoClose
+    }
+}

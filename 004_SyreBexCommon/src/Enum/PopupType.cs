@@ -1,0 +1,28 @@
+namespace SyreBex.Common.Enum
+{
+    /// <summary>
+    /// 弹窗
+    /// </summary>
+    public class PopupType
+    {
+        /// <summary>
+        /// 弹窗类型
+        /// </summary>
+        public enum PopupEnum
+        {
+            Loading,
+            Complete,
+            Error,
+            RecycleSizeTooBig,
+            GetLatestVersionFailed,
+            LoadError,
+            WaitBox,
+            TipsSucess,
+            TipsFailed,
+            ReLogin,
+            OpenRecycleBin,
+            OpenPurchaseSpaceWindow,
+            AccountErrorPopup
+        }
+    }
+}

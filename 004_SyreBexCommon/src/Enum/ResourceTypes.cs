@@ -1,0 +1,11 @@
+namespace SyreBex.Common.Enum
+{
+    /// <summary>
+    /// 同步资源类型
+    /// </summary>
+    public enum ResourceTypes
+    {
+        DESKTOP,
+        DOCUMENT
+    }
+}
