@@ -1,5 +1,4 @@
 using System.Data.SQLite;
-using RalvaNia.Common;
 
 namespace SyreBex.Utils
 {

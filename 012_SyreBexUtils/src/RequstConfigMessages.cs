@@ -1,5 +1,3 @@
-using RalvaNia.Common;
-
 namespace SyreBex.Utils
 {
     /// <summary>
@@ -14,7 +12,17 @@ namespace SyreBex.Utils
         AppSecondKey = 4,
         CacheInfo = 5,
         GRSInfo = 6,
-        pcClientInfo = 7
+        pcClientInfo = 7,
+        AutoLogin = 8,
+        MainPort = 9,
+        /// <summary>
+        /// Same entry as DBKey: the per-user database keys.
+        /// </summary>
+        PcUserSecretKey = DBKey,
+        /// <summary>
+        /// Same entry as GRSInfo: the cached GRS answer.
+        /// </summary>
+        GRS = GRSInfo
     };
 
     /// <summary>

@@ -1,3 +1,5 @@
+using Org.BouncyCastle.Asn1;
+
 namespace SyreBex.Utils.Encrypt
 {
     /// <summary>

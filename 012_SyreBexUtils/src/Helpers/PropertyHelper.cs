@@ -6,7 +6,7 @@ using System.Reflection;
 
 namespace SyreBex.Utils.Helpers
 {
-    public class PropertyHelper
+    public static class PropertyHelper
     {
         /// <summary>
         /// Returns the member name for x =&gt; x.Name, or the type name for x =&gt; x itself; any
@@ -32,9 +32,10 @@ namespace SyreBex.Utils.Helpers
             return name;
         }
         /// <summary>
-        /// Shallow copy: reference-typed properties share the same objects as the source.
+        /// Shallow copy: reference-typed properties share the same objects as the source. Also
+        /// called as an extension, model.CloneModel&lt;T&gt;().
         /// </summary>
-        public static T CloneModel<T>(T oldmodel)
+        public static T CloneModel<T>(this T oldmodel)
         {
             T newmodel = default(T);
             Type type = typeof(T);

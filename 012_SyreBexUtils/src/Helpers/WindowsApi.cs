@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Web;
-using System.Windows.Forms;
 using System.Runtime.ConstrainedExecution;
 using System.Security.Cryptography.X509Certificates;
 using Microsoft.Win32.SafeHandles;
@@ -30,6 +29,19 @@ namespace SyreBex.Utils.Helpers
         ParentDC = 0x80,
         SaveBits = 0x800,
         VerticalRedraw = 1
+    }
+
+    /// <summary>
+    /// 窗口过程（WNDCLASS.lpfnWndProc）
+    /// </summary>
+    public delegate IntPtr WndProc(IntPtr hWnd, uint msg, IntPtr wParam, IntPtr lParam);
+
+    /// <summary>
+    /// gdi32 GetStockObject 的对象编号
+    /// </summary>
+    public enum StockObjects
+    {
+        WHITE_BRUSH = 0
     }
 
     /// <summary>
