@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using SyreBex.Common;
 using SyreBex.Common.Enum;
 using SyreBex.Model.ServiceModel;
 using SyreBex.Model.SqlTable.Gallery;

@@ -42,7 +42,11 @@ namespace SyreBex.Interface
 
         bool HasDeleteAlbum();
 
-        void ShowDownloadAll(bool isShowGalleryStatus, bool isEnable);
+        /// <summary>
+        /// isDownload shows the "download all" entry (Pictures album only); visibility enables it.
+        /// The names are the ones the callers pass as named arguments.
+        /// </summary>
+        void ShowDownloadAll(bool isDownload, bool visibility);
 
         /// <summary>
         /// Albums keyed by album id.
@@ -70,7 +74,7 @@ namespace SyreBex.Interface
         /// <summary>
         /// The stopwatch supplies the elapsed time of the operation being logged.
         /// </summary>
-        void OperateAlbumChangeLog(OperateType operateType, System.Diagnostics.Stopwatch stopwatch,
+        void OperateAlbumChangeLog(OperateType operateType, System.Diagnostics.Stopwatch stopwatch = null,
             OprTypeDelayedFlag oprTypeDelayedFlag = OprTypeDelayedFlag.none);
 
         /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using SyreBex.Model;
-using System.Windows.Media.Imaging;
 using SyreBex.Common.Enum;
 using System.Threading;
 using System.Collections;
@@ -434,7 +433,6 @@ namespace SyreBex.Global
 
         public static Policies NoticeConfig;
         public static NoticeTriggerType TriggerType;
-        public static BitmapImage HeadBitMapImage;
 
         public static string GetAppFilePath()
         {
@@ -518,7 +516,16 @@ namespace SyreBex.Global
 
         public static double ScrollViewerScrollableHeight { get; set; } = 0.0;
 
-        public static ScrollBarVisibility ScrollViewerVerticalScrollBarVisibility { get; set; } = ScrollBarVisibility.Visible;
+        /// <summary>
+        /// Kept in an int field: a static field of a WPF type would stop ShareData from loading
+        /// where WPF is absent (the services run under Mono in the tests).
+        /// </summary>
+        public static ScrollBarVisibility ScrollViewerVerticalScrollBarVisibility
+        {
+            get { return (ScrollBarVisibility)_scrollViewerVerticalScrollBarVisibility; }
+            set { _scrollViewerVerticalScrollBarVisibility = (int)value; }
+        }
+        private static int _scrollViewerVerticalScrollBarVisibility = (int)ScrollBarVisibility.Visible;
 
         #endregion
 

@@ -1,4 +1,3 @@
-using SyreBex.Common.Helpers;
 using SyreBex.Common.Mvvm;
 using System.Windows;
 using System.Windows.Media;

@@ -1,56 +1,20 @@
+using SyreBex.Common.Mvvm;
+using System;
+
 namespace SyreBex.Model
 {
     /// <summary>
-    /// Lower-case member names match the serialized field names.
+    /// Reply to a feedback upload; the lowercase names follow the reply fields it is filled from.
     /// </summary>
-    public class FileSimpleInfo
-    {
-        public string fileName { get; set; }
-        public string filePath { get; set; }
-    }
-
-    //problemAnnexFeedback结构
-    public class ProblemAnnexFeedbackModel
+    public  class ProblemFeedbackModel:BindableBase
     {
         /// <summary>
-        /// responseData is null when the body has no such object.
+        /// 返回的状态
         /// </summary>
-        public AttachId          responseData{ get; set; }
-        public string            responseDesc{ get; set; }
-        public string            responseCode{ get; set; }
-    }
-
-    /// <summary>
-    /// Holds only the attachment id from the response data.
-    /// </summary>
-    public class AttachId
-    {
-        
-        public string                 attachId { get; set; }
-    }
-    //ProblemNewFeedback结构
-    public class ProblemNewFeedbackModel
-    {
+        public int status { get; set; }
         /// <summary>
-        /// Same shape as ProblemAnnexFeedbackModel, carrying a problem id instead.
+        /// 上传完成后，返回的工单记录编号
         /// </summary>
-        public ProblemId          responseData { get; set; }
-        public string            responseDesc { get; set; }
-        public string            responseCode { get; set; }
-    }
-
-    public class ProblemId
-    {
-
-        public string          problemId { get; set; }
-    }
-    //日志压缩响应
-    public class LogZipBean
-    {
-        /// <summary>
-        /// Lower-case names match the serialized fields.
-        /// </summary>
-        public string filename { get; set; }
-        public string url { get; set; }
+        public String id { get; set; }
     }
 }

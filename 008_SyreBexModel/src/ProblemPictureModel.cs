@@ -1,4 +1,3 @@
-using SyreBex.Common.Helpers;
 using SyreBex.Common.Mvvm;
 
 namespace SyreBex.Model

@@ -1,4 +1,3 @@
-using SyreBex.Common.Helpers;
 using SyreBex.Common.Mvvm;
 using System;
 using System.Collections.Generic;

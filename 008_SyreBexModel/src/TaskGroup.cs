@@ -1,4 +1,3 @@
-using SyreBex.Common.Helpers;
 using System;
 
 namespace SyreBex.Model

@@ -1,5 +1,3 @@
-using SyreBex.Common.Helpers;
-using SyreBex.Model.TransferStruct;
 
 namespace SyreBex.Model
 {

@@ -1,4 +1,3 @@
-using SyreBex.Common.Models;
 using SyreBex.Common.Mvvm;
 using System.Windows;
 

@@ -8,6 +8,18 @@ namespace SyreBex.Common.EventParameter
     /// </summary>
     public class PromptModel : BindableBase
     {
+        public PromptModel()
+        {
+        }
+
+        public PromptModel(string caption, string text, string btnOkContent, string btnCancelContent)
+        {
+            this.caption = caption;
+            this.text = text;
+            this.btnOkContent = btnOkContent;
+            this.btnCancelContent = btnCancelContent;
+        }
+
         private string caption;
         public string Caption { get { return caption; } set { SetProperty(ref caption, value); } }
 

@@ -1,4 +1,3 @@
-using RalvaNia.Model;
 
 
 namespace SyreBex.Model.Basic

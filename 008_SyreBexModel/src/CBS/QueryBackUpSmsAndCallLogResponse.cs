@@ -1,4 +1,3 @@
-using RalvaNia.Model;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 

@@ -1,5 +1,3 @@
-using SyreBex.Common.Helpers;
-using SyreBex.Model.Interface;
 using SyreBex.Model.ServiceModel;
 using System;
 using System.Collections.Generic;

@@ -1,9 +1,5 @@
-using SyreBex.Common.Helpers;
-using SyreBex.Common.Models;
 using SyreBex.Common.Mvvm;
 using SyreBex.Model.CloudPhoto;
-using SyreBex.Model.Enum;
-using SyreBex.Model.Interface;
 using System;
 using System.Runtime.CompilerServices;
 using System.Timers;

@@ -21,5 +21,13 @@ namespace SyreBex.Model.UpdateModels
         /// æå¨æ£æ¥
         /// </summary>
         Manual,
+        /// <summary>
+        /// Client start, before the login window
+        /// </summary>
+        ClientInitToCheckUpdate,
+        /// <summary>
+        /// Forced check requested from the settings
+        /// </summary>
+        Force,
     }
 }

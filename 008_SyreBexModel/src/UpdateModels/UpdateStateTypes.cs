@@ -32,6 +32,18 @@ namespace SyreBex.Model.UpdateModels
         /// <summary>
         /// æä½å¼å¸¸
         /// </summary>
-        OperateException = 7
+        OperateException = 7,
+        /// <summary>
+        /// States the update check reports (values used by the callers).
+        /// </summary>
+        Pass = 8,
+        FORCEUPGRADE = 9,
+        NetClosed = 10,
+        NetworkDisconnected = 11,
+        UpdateLow = 12,
+        UpdateHigh = 13,
+        UpdateRequestOutOfTimesFail = 14,
+        UpdateServerException = 15,
+        ScanOrConnUpdateDownloadLink500when1003 = 16
     }
 }

@@ -92,6 +92,16 @@ namespace SyreBex.Model.SqlTable.Gallery
         private int dateText = 0;
 
         /// <summary>
+        /// 日期分组键：即 DateText（DateGroupCountDictionary 的键）。Settable because
+        /// PropertyHelper.CloneModel copies every property.
+        /// </summary>
+        public int GroupTimeKey
+        {
+            get { return DateText; }
+            set { DateText = value; }
+        }
+
+        /// <summary>
         /// The list starts null, not empty, so readers must check for null.
         /// </summary>
         public List<GalleryFile> ContinuousItemList
