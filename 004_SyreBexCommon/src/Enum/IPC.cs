@@ -10,7 +10,7 @@ namespace SyreBex.Common.Enum
         /// </summary>
         public enum IPCMessageType
         {
-            HasTranferTask
+            HasTranferTask = 2
         }
     }
 }

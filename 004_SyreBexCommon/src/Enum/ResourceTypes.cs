@@ -5,7 +5,7 @@ namespace SyreBex.Common.Enum
     /// </summary>
     public enum ResourceTypes
     {
-        DESKTOP,
+        DESKTOP = 6,
         DOCUMENT
     }
 }

@@ -5,6 +5,6 @@ namespace SyreBex.Common.Enum
     /// </summary>
     public enum SyncFolderOperateType
     {
-        ResolverConflict
+        ResolverConflict = 5
     }
 }

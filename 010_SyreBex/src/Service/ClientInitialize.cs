@@ -22,7 +22,6 @@ using Newtonsoft.Json.Linq;
 using System.Text.RegularExpressions;
 using SyreBex.Common;
 using System.IO;
-using SyreBex.Common.Http;
 
 namespace SyreBex.Service
 {

@@ -13,7 +13,6 @@ using SyreBex.Service.UpDownLoad.Drive;
 using System.Web;
 using System.Resources;
 using SyreBex.Service.OperationLog;
-using SyreBex.Common.Const;
 
 namespace SyreBex.Service
 {

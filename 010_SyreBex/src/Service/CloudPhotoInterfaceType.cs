@@ -1,4 +1,3 @@
-using SyreBex.Common.Attributes;
 using SyreBex.Common.Enum;
 
 namespace SyreBex.Service

@@ -1,5 +1,4 @@
 using SyreBex.Common.Enum;
-using SyreBex.Common.Attributes;
 namespace SyreBex.Service
 {
     /// <summary>

@@ -1,16 +1,12 @@
 using System;
-using SyreBex.Common.Interface;
 using SyreBex.Common.Enum;
-using SyreBex.Common.Model;
 using System.Runtime.Serialization.Json;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json.Converters;
-using SyreBex.Common.Model.UplogObj;
 using ICSharpCode.SharpZipLib.GZip;
 using ICSharpCode.SharpZipLib.Core;
 using Newtonsoft.Json.Serialization;
-using SyreBex.Common.DataConvert;
 using System.Collections.Concurrent;
 using ICSharpCode.SharpZipLib.BZip2;
 using ICSharpCode.SharpZipLib.Tar;

@@ -8,14 +8,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Threading;
-using SyreBex.Model.ServiceModel.Product;
-using SyreBex.Common.Result;
-using SyreBex.Utils.RSA;
-using SyreBex.IService.BasicInfo;
-using SyreBex.Utils.Extentions;
-using SyreBex.IService.Product;
-using SyreBex.Model.Request;
-using SyreBex.Model.Response;
 
 namespace SyreBex.Service.Others
 {

@@ -5,7 +5,6 @@ using SyreBex.Model.ServiceModel;
 using SyreBex.Model.ServiceModel.CloudPhoto;
 using SyreBex.Model.SqlTable.Gallery;
 using SyreBex.Service.Briefing;
-using SyreBex.Service.Local;
 using SyreBex.Service.Static;
 using SyreBex.Service.UpDownLoad;
 using SyreBex.Utils.Helpers;

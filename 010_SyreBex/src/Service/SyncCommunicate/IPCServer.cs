@@ -10,18 +10,13 @@ using SyreBex.Service.Static;
 using SyreBex.Utils;
 using SyreBex.Utils.Helpers;
 using SyreBex.Global;
-using FileOpration;
-using SyreBex.Model.PushProxyModel;
-using SyreBex.Service.ConstNew;
 using SyreBex.Utils.SyncDriver;
-using SyreBex.Global.ConstNew;
 using Thrift;
 using Thrift.Protocol;
 using Thrift.Server;
 using SyreBex.Common.Enum;
 using Thrift.Transport;
 using System.Diagnostics;
-using SyreBex.Model.DBModel;
 using System.Windows;
 
 namespace SyreBex.Service.SyncCommunicate

@@ -1,5 +1,4 @@
 using SyreBex.Common.Enum;
-using SyreBex.Common.Utils;
 using SyreBex.Global;
 using SyreBex.Model.ServiceModel.CloudPhoto;
 using SyreBex.Model.SqlTable.Gallery;
