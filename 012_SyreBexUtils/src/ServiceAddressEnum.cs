@@ -6,6 +6,18 @@ namespace SyreBex.Utils
     public enum ServiceAddressEnum
     {
         checkNetWork,
-        PUSH
+        PUSH,
+        /// <summary>
+        /// 路由服务（GRS）主地址
+        /// </summary>
+        GRS,
+        /// <summary>
+        /// 路由服务（GRS）备用地址
+        /// </summary>
+        GRSBak,
+        /// <summary>
+        /// 路由服务（GRS）第二备用地址
+        /// </summary>
+        GRSBak1
     }
 }

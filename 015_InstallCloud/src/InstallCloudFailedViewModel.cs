@@ -1,3 +1,5 @@
+using InstallCloud.Utils;
+using SyreBex.Common.Enum;
 using SyreBex.Common.Mvvm;
 using System;
 
@@ -53,6 +55,111 @@ namespace InstallCloud
 
             BtnInstallCancelCommand = new RelayCommand(BtnInstallClose);
             BtnInstallFinishedCommand = new RelayCommand(BtnInstallClose);
+        }
+
+        /// <summary>
+        /// 设置错误信息
+        /// </summary>
+        /// <param name="errorType"></param>
+        /// <param name="errorCode"></param>
+        /// <param name="findResource">the dialog's language dictionary lookup</param>
+        public void SetErrorMsg(InstallErrorType errorType, int errorCode, Func<string, string> findResource)
+        {
+            // Defaults give a generic failure with only the OK button; only MajorGrade and Repair
+            // switch to the cover button.
+            string errorMsg = "Install_Failed_Error";
+            string errorTitle = "Install_Failed_Warning";
+            CoverInstallBtnVisibility = false;
+            OnlyFinishedInstallBtnVisibility = true;
+            switch (errorType)
+            {
+                case InstallErrorType.PathInvalid:
+                    errorMsg = "Install_Path_Error";
+                    errorTitle = "Prompt_Title";
+                    break;
+                case InstallErrorType.SpaceNotEnough:
+                    errorMsg = "Install_Space_Error";
+                    errorTitle = "Prompt_Title";
+                    break;
+                case InstallErrorType.DownGrade:
+                    errorMsg = "Install_Msg_Downgrade";
+                    errorTitle = "Install_Error_Downgrade";
+                    break;
+                case InstallErrorType.LowVerison:
+                    errorMsg = "Install_Msg_LowVersion";
+                    errorTitle = "Prompt_Title";
+                    break;
+                case InstallErrorType.UnKnownUninstall:
+                    errorMsg = "Uninstall_Failed_Error";
+                    errorTitle = "Uninstall_Failed_Warning";
+                    break;
+                case InstallErrorType.MajorGrade:
+                    errorMsg = "Install_Msg_CoverInstall";
+                    errorTitle = "Prompt_Title";
+                    CoverInstallBtnVisibility = true;
+                    ShowCoverInstallCancelBtnVisibility = true;
+                    OnlyFinishedInstallBtnVisibility = false;
+                    break;
+                case InstallErrorType.Repair:
+                    errorMsg = "Install_Repair";
+                    errorTitle = "Prompt_Title";
+                    CoverInstallBtnVisibility = true;
+                    ShowCoverInstallCancelBtnVisibility = false;
+                    OnlyFinishedInstallBtnVisibility = false;
+                    break;
+                case InstallErrorType.PlatformError:
+                    errorMsg = "Install_PlatformError";
+                    errorTitle = "Prompt_Title";
+                    break;
+                case InstallErrorType.NoSomePlatformError:
+                    errorMsg = "Install_NoSomePlatformError";
+                    errorTitle = "Prompt_Title";
+                    break;
+                case InstallErrorType.PathDisable:
+                    errorMsg = "Install_Path_Disable";
+                    errorTitle = "Prompt_Title";
+                    break;
+            }
+
+            // These codes map to a restart-required message; errorCode is zeroed so no hex
+            // Windows error line is added.
+            switch (errorCode)
+            {
+                case 656:
+                case 1303:
+                case 1641:
+                case 3010:
+                case 350:
+                    errorMsg = "Install_RestartOS_Error";
+                    if(errorType ==  InstallErrorType.UnKnownUninstall)
+                    {
+                        errorMsg = "UnInstall_RestartOS_Error";
+                    }
+                    errorCode = 0;
+                    break;
+                default:
+                    break;
+            }
+            Install_Tip_Warning = findResource(errorTitle);
+            Install_Tip_Msg = findResource(errorMsg);
+            // PlatformError and NoSomePlatformError put the code into the main message
+            // instead; their format strings must take the numeric code as argument 0.
+            if (errorType == InstallErrorType.PlatformError)
+            {
+                Install_Tip_Msg = string.Format(findResource(errorMsg), errorCode, errorCode);
+            }
+            else if (errorType == InstallErrorType.NoSomePlatformError)
+            {
+                Install_Tip_Msg = string.Format(findResource(errorMsg), errorCode);
+            }
+            else if (errorCode != 0)
+            {
+                // Other nonzero codes are shown in hex, e.g. 1603 becomes "643", and also sent
+                // to the BI log.
+                string msg = string.Format(findResource("Install_Windows_ErrorMsg"), errorCode.ToString("X"));
+                Install_Windows_ErrorMsg = msg;
+                LogUtils.WriteBiLog( UpLogType.LogOfErrorMessage, msg);
+            }
         }
 
         /// <summary>

@@ -3,11 +3,7 @@ using System.Windows;
 using System.ComponentModel;
 using System.Threading;
 using System.IO;
-using static WixBA.Model;
-using static InstallCloud.InstallationViewModel;
-using SyreBex.Common.Enum;
 using SyreBex.Utils.Helpers;
-using SyreBex.Utils.DSUC;
 
 namespace InstallCloud
 {
@@ -26,7 +22,7 @@ namespace InstallCloud
             // blank gap between the two.
             this.Loaded += (sender, e) =>
             {
-                Engine.CloseSplashScreen();
+                WixBA.Model.Engine.CloseSplashScreen();
             };
             // Closing this window ends its dispatcher loop, so the UI thread's message pump does
             // not outlive the window.

@@ -10,6 +10,11 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
+using Org.BouncyCastle.Asn1.X9;
+using Org.BouncyCastle.Crypto;
+using Org.BouncyCastle.Crypto.Generators;
+using Org.BouncyCastle.Crypto.Parameters;
+using Org.BouncyCastle.Security;
 
 namespace CloudServer
 {
@@ -18,7 +23,41 @@ namespace CloudServer
         /// <summary>Slice size uploadStart hands out (bytes of plain file per slice).</summary>
         public long DriveSliceSize = 4 * 1024 * 1024;
 
-        private static readonly string DrivePublicKey = Convert.ToBase64String(new byte[] { 4 }.Concat(RandomBytes(64)).ToArray());
+        /// <summary>
+        /// The P-256 key pair of the temporary-key exchange: the client wraps its random AES key
+        /// for this public key (TempAesKey's GetTempAesKey), and the user keys go back AES-GCM
+        /// encrypted with that random key.
+        /// </summary>
+        private static readonly AsymmetricCipherKeyPair DriveKeyPair = NewDriveKeyPair();
+
+        private static readonly string DrivePublicKey = Convert.ToBase64String(((ECPublicKeyParameters)DriveKeyPair.Public).Q.GetEncoded(false));
+
+        private static AsymmetricCipherKeyPair NewDriveKeyPair()
+        {
+            X9ECParameters curve = ECNamedCurveTable.GetByName("secp256r1");
+            var generator = new ECKeyPairGenerator();
+            generator.Init(new ECKeyGenerationParameters(new ECDomainParameters(curve.Curve, curve.G, curve.N, curve.H), new SecureRandom()));
+            return generator.GenerateKeyPair();
+        }
+
+        /// <summary>
+        /// The client's random AES key from tempKey = hex(ephemeral point (65) || IV || wrapped key
+        /// || tag), or null when it does not open.
+        /// </summary>
+        private static byte[] OpenTempKey(string tempKey)
+        {
+            try
+            {
+                byte[] data = Enumerable.Range(0, tempKey.Length / 2).Select(i => Convert.ToByte(tempKey.Substring(i * 2, 2), 16)).ToArray();
+                var priv = (ECPrivateKeyParameters)DriveKeyPair.Private;
+                var ephemeral = new ECPublicKeyParameters(priv.Parameters.Curve.DecodePoint(data.Take(65).ToArray()), priv.Parameters);
+                return NativeStubs.TempAesKey.Decrypt(NativeStubs.TempAesKey.DeriveKek(priv, ephemeral), data.Skip(65).ToArray());
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
 
         /// <summary>While set, createComplete answers 403 DATA_MIGRATING and about reports V1.0.</summary>
         public void SetDataMigrating(string uid, bool migrating)
@@ -53,7 +92,8 @@ namespace CloudServer
             if (p == "/common/v1/keys/publicKey") { r.Json(new JObject { ["publicKey"] = DrivePublicKey, ["version"] = "1" }); return; }
             if (p == "/common/v1/keys")
             {
-                if (string.IsNullOrEmpty(r.Param("tempKey"))) { DriveError(r, 400, "PARAM_INVALID"); return; }
+                byte[] tempKey = OpenTempKey(r.Param("tempKey") ?? "");
+                if (tempKey == null) { DriveError(r, 400, "PARAM_INVALID"); return; }
                 if (u.SyncKey1 == null)
                 {
                     u.SyncKey1 = RandomBytes(16);
@@ -61,8 +101,8 @@ namespace CloudServer
                     u.SyncKey1Uuid = Guid.NewGuid().ToString();
                     u.SyncKey3Uuid = Guid.NewGuid().ToString();
                 }
-                // the keys travel as Base64 of their hex text; the TempAesKey stand-in's decrypt hands that text back
-                Func<byte[], string> wrap = k => Convert.ToBase64String(Encoding.ASCII.GetBytes(Hex(k)));
+                // the keys travel as their hex text, AES-GCM encrypted with the client's random key
+                Func<byte[], string> wrap = k => Convert.ToBase64String(NativeStubs.TempAesKey.Encrypt(tempKey, Encoding.ASCII.GetBytes(Hex(k))));
                 r.Json(new JObject
                 {
                     ["keys"] = new JArray(

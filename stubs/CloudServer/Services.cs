@@ -464,7 +464,7 @@ namespace CloudServer
                 else if (svc.IndexOf("mkdir", StringComparison.OrdinalIgnoreCase) >= 0 || svc.IndexOf("createdir", StringComparison.OrdinalIgnoreCase) >= 0)
                 {
                     State.NspFiles[dir] = null;
-                    ok.Add(new JObject { ["path"] = path, ["type"] = "Directory" });
+                    ok.Add(new JObject { ["path"] = path, ["name"] = path, ["type"] = "Directory" });
                 }
                 else if (State.NspFiles.TryGetValue(path, out data) && data != null)
                 {
@@ -474,9 +474,10 @@ namespace CloudServer
                 {
                     var children = State.NspFiles.Where(kv => kv.Key.StartsWith(dir) && kv.Value != null).Select(kv => NspEntry(kv.Key, kv.Value)).ToList();
                     children.ForEach(files.Add);
-                    ok.Add(new JObject { ["path"] = path, ["name"] = Path.GetFileName(path.TrimEnd('/')), ["type"] = "Directory", ["size"] = children.Sum(c => (long)c["size"]), ["childList"] = new JArray(children) });
+                    long space = children.Sum(c => (long)c["size"]);
+                    ok.Add(new JObject { ["path"] = path, ["name"] = path, ["type"] = "Directory", ["size"] = space, ["space"] = space, ["fileCount"] = children.Count, ["childList"] = new JArray(children) });
                 }
-                else fail.Add(new JObject { ["path"] = path, ["errCode"] = "404", ["errMsg"] = "not found" });
+                else fail.Add(new JObject { ["path"] = path, ["name"] = path, ["errCode"] = "404", ["errMsg"] = "not found" });
             }
             r.Json(new JObject { ["successList"] = ok, ["failList"] = fail, ["fileList"] = files });
         }
@@ -485,7 +486,7 @@ namespace CloudServer
         {
             return new JObject
             {
-                ["path"] = path, ["name"] = Path.GetFileName(path), ["type"] = "File", ["size"] = data.Length, ["md5"] = Md5Hex(data),
+                ["path"] = path, ["name"] = path, ["type"] = "File", ["size"] = data.Length, ["md5"] = Md5Hex(data),
                 ["sslUrl"] = BaseUrl + "/nsp/file?path=" + Uri.EscapeDataString(path), ["url"] = BaseUrl + "/nsp/file?path=" + Uri.EscapeDataString(path),
             };
         }

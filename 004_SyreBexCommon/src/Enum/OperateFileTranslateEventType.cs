@@ -8,6 +8,8 @@ namespace SyreBex.Common.Enum
         [OperateEvent("DOWNLOAD", BaseType = BaseCmd.PCOperate)]
         DOWNLOAD,
         [OperateEvent("DownLoadOriFileSuccess", BaseType = BaseCmd.PCOperate)]
-        DownLoadOriFileSuccess
+        DownLoadOriFileSuccess,
+        [OperateEvent("UPLOAD", BaseType = BaseCmd.PCOperate)]
+        UPLOAD
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Net;
 using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
@@ -41,6 +42,34 @@ namespace SyreBex.Service
         private static bool CheckValidationResult(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors errors)
         {
             return SSLHelper.GetInstance().CheckValidationResult(sender, certificate, chain, errors);
+        }
+
+        /// <summary>
+        /// 设置一个请求头。Content-Type, Content-Length, Host and User-Agent are restricted on
+        /// WebHeaderCollection and go through the request's properties; the rest are added as is.
+        /// </summary>
+        protected static void SetHeader(HttpWebRequest request, string name, string value)
+        {
+            if (string.Equals(name, "Content-Type", StringComparison.OrdinalIgnoreCase))
+            {
+                request.ContentType = value;
+            }
+            else if (string.Equals(name, "Content-Length", StringComparison.OrdinalIgnoreCase))
+            {
+                request.ContentLength = long.Parse(value);
+            }
+            else if (string.Equals(name, "Host", StringComparison.OrdinalIgnoreCase))
+            {
+                request.Host = value;
+            }
+            else if (string.Equals(name, "User-Agent", StringComparison.OrdinalIgnoreCase))
+            {
+                request.UserAgent = value;
+            }
+            else
+            {
+                request.Headers[name] = value;
+            }
         }
 
         /// <summary>

@@ -61,6 +61,24 @@ namespace SyreBex.Service
         /// </summary>
         [BaseUplogType(UpLogType = UpLogType.PostDeviceSwitch)]
         [InterfaceDescriptionType(InterfaceAddress = "/postDeviceSwitch")]
-        PostDeviceSwitch = 10211
+        PostDeviceSwitch = 10211,
+
+        #region 调用方使用的名称（与上面的成员同值、同地址）
+
+        /// <summary>
+        /// 同 GetLastOperation
+        /// </summary>
+        [BaseUplogType(UpLogType = UpLogType.GetLastOperation)]
+        [InterfaceDescriptionType(InterfaceAddress = "/getLastOperationRecord")]
+        Basic_device_getLastOperation = GetLastOperation,
+
+        /// <summary>
+        /// 同 PostDeviceSwitch（同步盘开关上报）
+        /// </summary>
+        [BaseUplogType(UpLogType = UpLogType.PostDeviceSwitch)]
+        [InterfaceDescriptionType(InterfaceAddress = "/postDeviceSwitch")]
+        Setting_syncswitch = PostDeviceSwitch,
+
+        #endregion
     }
 }

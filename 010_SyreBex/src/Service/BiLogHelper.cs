@@ -219,7 +219,7 @@ namespace SyreBex.Service
         private void UpBiLogs(List<Dictionary<string,object>> listlog, int startid, int endid)
         {
             string responseStr;
-            string postData = PushLogRequest.GetPostData(listlog, "hmshimaintqrt", out responseStr);
+            byte[] postData = PushLogRequest.GetPostData(listlog, "hmshimaintqrt", out responseStr);
             // Deletion and the PushTime update happen only on success. A failed batch stays stored
             // and is read again on a later tick, while the following batches in this tick are
             // still tried.

@@ -26,6 +26,20 @@ namespace SyreBex.Service
         /// </summary>
         [BaseUplogType(UpLogType = UpLogType.GetSpace)]
         [InterfaceDescriptionType(InterfaceAddress = "/CloudBackup/ClientServlet")]
-        GetCloudBackUpCallLog = 2
+        GetCloudBackUpCallLog = 2,
+
+        /// <summary>
+        /// 通用请求（删除短信通话记录、删除备份等，命令在请求体中）
+        /// </summary>
+        [BaseUplogType(UpLogType = UpLogType.GetSpace)]
+        [InterfaceDescriptionType(InterfaceAddress = "/CloudBackup/ClientServlet")]
+        COMMON_REQUEST = 3,
+
+        /// <summary>
+        /// 查询所有设备的备份记录
+        /// </summary>
+        [BaseUplogType(UpLogType = UpLogType.GetSpace)]
+        [InterfaceDescriptionType(InterfaceAddress = "/CloudBackup/ClientServlet")]
+        QUERY_ALL_DEVICE_BACKUP_RECORD = 4
     }
 }

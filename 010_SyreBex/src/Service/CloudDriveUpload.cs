@@ -13,6 +13,7 @@ using SyreBex.Service.UpDownLoad.Drive;
 using System.Web;
 using System.Resources;
 using SyreBex.Service.OperationLog;
+using FileInfo = System.IO.FileInfo;
 
 namespace SyreBex.Service
 {
@@ -294,7 +295,7 @@ namespace SyreBex.Service
                                 //source
                                 byte[] originalByteHash = buff;
                                 //encrypt hash
-                                byte[] encryptKeyHash = AESCBCUtils.EncryptNoHead(originalByteHash, fekHex, ivHex);
+                                byte[] encryptKeyHash = AESCBCUtils.EncryptNoHead(originalByteHash, backUpFek, ivHex);
                                 double progressRatio = ((double)encryptKeyHash.Length / (double)originalByteHash.Length);
 
                                 //Release memory,del byte
@@ -382,7 +383,7 @@ namespace SyreBex.Service
                                 }
                             }
 
-                            if (UploadComplete(fekHex, ivHex, upLoadPostUploadStartInfo, info.Name,
+                            if (UploadComplete(backUpFek, ivHex, upLoadPostUploadStartInfo, info.Name,
                                 info.Length, uploadFileSha256, mimeType, parentFolder, currentObjectBucketId, upLoadPostUploadStartInfo.recordCursor, out string uploadCompleteFileId))
                             {
                                 fileId = uploadCompleteFileId;
@@ -400,7 +401,7 @@ namespace SyreBex.Service
                 else if (string.Compare(upLoadPostUploadStartInfo.uploadType, "exist") == 0)
                 {
                     //Set upload progress condition
-                    if (UploadComplete(fekHex, ivHex, upLoadPostUploadStartInfo, info.Name,
+                    if (UploadComplete(backUpFek, ivHex, upLoadPostUploadStartInfo, info.Name,
                                 info.Length, uploadFileSha256, mimeType, parentFolder, currentObjectBucketId, upLoadPostUploadStartInfo.recordCursor, out string uploadCompleteFileId))
                     {
                         Position = info.Length;

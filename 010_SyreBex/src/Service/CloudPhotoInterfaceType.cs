@@ -208,6 +208,122 @@ namespace SyreBex.Service
         /// </summary>
         [BaseUplogType(UpLogType = UpLogType.GetBriefingDetail)]
         [InterfaceDescriptionType(InterfaceAddress = "/JPJX/CloudPhoto")]
-        GetBriefingDetail = 28
+        GetBriefingDetail = 28,
+
+        #region 调用方使用的名称（与上面的成员同值、同地址）
+
+        /// <summary>
+        /// 同 GetDownLoadUrl
+        /// </summary>
+        [BaseUplogType(UpLogType = UpLogType.GetDownLoadUrl)]
+        [InterfaceDescriptionType(InterfaceAddress = "/JPJX/CloudPhoto")]
+        GetUrl = GetDownLoadUrl,
+
+        /// <summary>
+        /// 同 GetDownLoadUrl
+        /// </summary>
+        [BaseUplogType(UpLogType = UpLogType.GetDownLoadUrl)]
+        [InterfaceDescriptionType(InterfaceAddress = "/JPJX/CloudPhoto")]
+        getUrl = GetDownLoadUrl,
+
+        /// <summary>
+        /// 同 GetDownLoadUrl
+        /// </summary>
+        [BaseUplogType(UpLogType = UpLogType.GetDownLoadUrl)]
+        [InterfaceDescriptionType(InterfaceAddress = "/JPJX/CloudPhoto")]
+        DownLoadUrl = GetDownLoadUrl,
+
+        /// <summary>
+        /// 同 GetDownLoadUrl
+        /// </summary>
+        [BaseUplogType(UpLogType = UpLogType.GetDownLoadUrl)]
+        [InterfaceDescriptionType(InterfaceAddress = "/JPJX/CloudPhoto")]
+        GalleryImgUrl = GetDownLoadUrl,
+
+        /// <summary>
+        /// 同 GetAlbums
+        /// </summary>
+        [BaseUplogType(UpLogType = UpLogType.GetAlbumFileList)]
+        [InterfaceDescriptionType(InterfaceAddress = "/JPJX/CloudPhoto")]
+        QueryAlbum = GetAlbums,
+
+        /// <summary>
+        /// 同 QueryAlbumFiles
+        /// </summary>
+        [BaseUplogType(UpLogType = UpLogType.GetAlbumFileList)]
+        [InterfaceDescriptionType(InterfaceAddress = "/JPJX/CloudPhoto")]
+        QueryAlbumFile = QueryAlbumFiles,
+
+        /// <summary>
+        /// 同 QueryAlbumFiles
+        /// </summary>
+        [BaseUplogType(UpLogType = UpLogType.GetAlbumFileList)]
+        [InterfaceDescriptionType(InterfaceAddress = "/JPJX/CloudPhoto")]
+        queryPhotosByAlbumId = QueryAlbumFiles,
+
+        /// <summary>
+        /// 同 GetServerTime
+        /// </summary>
+        [BaseUplogType(UpLogType = UpLogType.GetServerTime)]
+        [InterfaceDescriptionType(InterfaceAddress = "/JPJX/CloudPhotoRecycle")]
+        GALLERY_GETSERVERTIME = GetServerTime,
+
+        /// <summary>
+        /// 同 QueryVersion
+        /// </summary>
+        [BaseUplogType(UpLogType = UpLogType.GetAlbumFileList)]
+        [InterfaceDescriptionType(InterfaceAddress = "/JPJX/CloudPhoto")]
+        QUERYVERSION = QueryVersion,
+
+        /// <summary>
+        /// 同 GetCloudBriefing
+        /// </summary>
+        [BaseUplogType(UpLogType = UpLogType.GetStreamFlow)]
+        [InterfaceDescriptionType(InterfaceAddress = "/JPJX/CloudPhoto/querymodifyinfos")]
+        GetAllbumGroup = GetCloudBriefing,
+
+        /// <summary>
+        /// 同 CycleGetCloudBriefing
+        /// </summary>
+        [BaseUplogType(UpLogType = UpLogType.GetStreamFlow)]
+        [InterfaceDescriptionType(InterfaceAddress = "/JPJX/CloudPhoto/cycle/querymodifyinfos")]
+        GetAllbumGroupV2 = CycleGetCloudBriefing,
+
+        /// <summary>
+        /// 同 QueryUserSpace
+        /// </summary>
+        [BaseUplogType(UpLogType = UpLogType.GetSpace)]
+        [InterfaceDescriptionType(InterfaceAddress = "/JPJX/BaseAPI")]
+        GET_NEW_USER_SPACE = QueryUserSpace,
+
+        #endregion
+
+        /// <summary>
+        /// 批量修改相册（cloudphoto.album.batchcreate/batchupdate/batchdelete）
+        /// </summary>
+        [BaseUplogType(UpLogType = UpLogType.CreateAlbum)]
+        [InterfaceDescriptionType(InterfaceAddress = "/JPJX/CloudPhoto")]
+        AlbumChange = 29,
+
+        /// <summary>
+        /// 批量修改文件（cloudphoto.file.batchupdate）
+        /// </summary>
+        [BaseUplogType(UpLogType = UpLogType.FileGetUploadAddr)]
+        [InterfaceDescriptionType(InterfaceAddress = "/JPJX/CloudPhoto")]
+        FileChange = 30,
+
+        /// <summary>
+        /// 批量删除文件（cloudphoto.file.batchdelete）
+        /// </summary>
+        [BaseUplogType(UpLogType = UpLogType.DeleteAlbum)]
+        [InterfaceDescriptionType(InterfaceAddress = "/JPJX/CloudPhoto")]
+        FileDelete = 31,
+
+        /// <summary>
+        /// 批量查询文件（cloudphoto.file.batchquery）
+        /// </summary>
+        [BaseUplogType(UpLogType = UpLogType.GetAlbumFileList)]
+        [InterfaceDescriptionType(InterfaceAddress = "/JPJX/CloudPhoto")]
+        BatchQueryFiles = 32
     }
 }

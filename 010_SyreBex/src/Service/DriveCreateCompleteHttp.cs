@@ -110,5 +110,42 @@ namespace SyreBex.Service
             }
             return "";
         }
+
+        /// <summary>
+        /// 发送已编码的报文，返回应答报文；失败时返回""
+        /// </summary>
+        /// <param name="traceId">traceId</param>
+        /// <param name="postdatabytes">报文</param>
+        /// <param name="timeOut">超时</param>
+        /// <param name="progressRatio">未使用</param>
+        /// <returns>应答报文</returns>
+        public override string GetResponse(string traceId, byte[] postdatabytes = null, int timeOut = 100 * 1000, double progressRatio = 1)
+        {
+            try
+            {
+                if (!DataTimingCheck.CheckAllowHttpRequest())
+                {
+                    return "";
+                }
+                HttpRequest.Timeout = timeOut;
+                HttpRequest.Headers["traceId"] = traceId;
+                HttpRequest.Headers["Authorization"] = "Bearer " + ShareData.UserInfo.AT;
+                byte[] body = postdatabytes ?? new byte[0];
+                using (Stream rs = HttpRequest.GetRequestStream())
+                {
+                    rs.Write(body, 0, body.Length);
+                }
+                using (HttpWebResponse response = (HttpWebResponse)HttpRequest.GetResponse())
+                using (StreamReader rdr = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
+                {
+                    return rdr.ReadToEnd();
+                }
+            }
+            catch (Exception ex)
+            {
+                LogHelper.WriteErrorLog(ex.Message);
+            }
+            return "";
+        }
     }
 }

@@ -33,6 +33,32 @@ namespace SyreBex.Service
         public string recordCursor;
     }
 
+    /// <summary>
+    /// 文件的分片信息：objectKeys and synckeys run in file order, one per slice of sliceSize
+    /// plain bytes.
+    /// </summary>
+    public class DriveDownloadAddressObjectInfo
+    {
+        public List<Attributes> attributes;
+
+        public string objectBucketId;
+
+        public List<string> objectKeys;
+
+        public List<string> synckeys;
+
+        public long sliceSize;
+
+        public string timeStamp;
+    }
+
+    /// <summary>
+    /// Item type of objectInfoList; read as DriveDownloadAddressObjectInfo.
+    /// </summary>
+    public class ObjectInfoList : DriveDownloadAddressObjectInfo
+    {
+    }
+
     public class EncFekList
     {
         public string encFek;

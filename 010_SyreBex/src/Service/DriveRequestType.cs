@@ -89,6 +89,52 @@ namespace SyreBex.Service
         /// </summary>
         [BaseUplogType(UpLogType = UpLogType.DriveGetAbout)]
         [InterfaceDescriptionType(InterfaceAddress = "/drive/v1/about?fields=*")]
-        GetDataMigratingVersion = 11
+        GetDataMigratingVersion = 11,
+
+        #region 调用方使用的名称（与上面的成员同值、同地址）
+
+        /// <summary>
+        /// 同 GetFilesList
+        /// </summary>
+        [BaseUplogType(UpLogType = UpLogType.GetDriveFilesList)]
+        [InterfaceDescriptionType(InterfaceAddress = "")]
+        GetFileList = GetFilesList,
+
+        /// <summary>
+        /// 同 GetFileInfo
+        /// </summary>
+        [BaseUplogType(UpLogType = UpLogType.GetDriveFileInfo)]
+        [InterfaceDescriptionType(InterfaceAddress = "")]
+        GetDownloadFile = GetFileInfo,
+
+        /// <summary>
+        /// 同 GetDownloadAddress
+        /// </summary>
+        [BaseUplogType(UpLogType = UpLogType.GetDriveFileDownload)]
+        [InterfaceDescriptionType(InterfaceAddress = "")]
+        文件内文件下载地址 = GetDownloadAddress,
+
+        /// <summary>
+        /// 同 GetSliceAddress
+        /// </summary>
+        [BaseUplogType(UpLogType = UpLogType.GetDriveSliceAddress)]
+        [InterfaceDescriptionType(InterfaceAddress = "")]
+        获取分片下载地址 = GetSliceAddress,
+
+        /// <summary>
+        /// 同 CreateDictionary
+        /// </summary>
+        [BaseUplogType(UpLogType = UpLogType.DriveCreateDir)]
+        [InterfaceDescriptionType(InterfaceAddress = "/drive/v1/files")]
+        CreateFolder = CreateDictionary,
+
+        /// <summary>
+        /// 同 GetDataMigratingVersion
+        /// </summary>
+        [BaseUplogType(UpLogType = UpLogType.DriveGetAbout)]
+        [InterfaceDescriptionType(InterfaceAddress = "/drive/v1/about?fields=*")]
+        DataMigrating = GetDataMigratingVersion,
+
+        #endregion
     }
 }

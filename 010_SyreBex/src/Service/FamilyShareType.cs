@@ -19,6 +19,13 @@ namespace SyreBex.Service
         /// </summary>
         [BaseUplogType(UpLogType = UpLogType.GetSpace)]
         [InterfaceDescriptionType(InterfaceAddress =  "/user/v1/quota/drive")]
-        QueryDrive = 1
+        QueryDrive = 1,
+
+        /// <summary>
+        /// 同 QueryDrive
+        /// </summary>
+        [BaseUplogType(UpLogType = UpLogType.GetSpace)]
+        [InterfaceDescriptionType(InterfaceAddress = "/user/v1/quota/drive")]
+        GET_SPACE = QueryDrive
     }
 }

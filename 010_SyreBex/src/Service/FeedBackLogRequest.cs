@@ -454,7 +454,13 @@ namespace SyreBex.Service
                 //获取域名
                 GetServerDomain,
                 GetUploadInfo,
-                NotifyUploadSucc
+                NotifyUploadSucc,
+
+                #region 调用方使用的名称
+                FeedBackLogGetServerDomain = GetServerDomain,
+                FeedBackLogGetFileUpload = GetUploadInfo,
+                FeedBackLogJudgeUploadSuccess = NotifyUploadSucc
+                #endregion
             }
         }
     }

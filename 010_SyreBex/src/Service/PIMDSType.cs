@@ -51,6 +51,45 @@ namespace SyreBex.Service
         /// </summary>
         [BaseUplogType(UpLogType = UpLogType.QUERYCONTACTCOUNT)]
         [InterfaceDescriptionType(InterfaceAddress = "/recyclebin/query")]
-        QueryRecyContact
+        QueryRecyContact,
+
+        #region 调用方使用的名称（与上面的成员同值、同地址）
+
+        /// <summary>
+        /// 同 QueryBrowserCount
+        /// </summary>
+        [BaseUplogType(UpLogType = UpLogType.QUERYCONTACTCOUNT)]
+        [InterfaceDescriptionType(InterfaceAddress = "/Statistic/Browser")]
+        PIMBROWSER = QueryBrowserCount,
+
+        /// <summary>
+        /// 同 QueryContactCount
+        /// </summary>
+        [BaseUplogType(UpLogType = UpLogType.QUERYCONTACTCOUNT)]
+        [InterfaceDescriptionType(InterfaceAddress = "/Statistic/Contact")]
+        PIMCONTACTS = QueryContactCount,
+
+        /// <summary>
+        /// 同 QueryNotepadCount
+        /// </summary>
+        [BaseUplogType(UpLogType = UpLogType.QUERYCONTACTCOUNT)]
+        [InterfaceDescriptionType(InterfaceAddress = "/Statistic/Notepad")]
+        NOTEPAD = QueryNotepadCount,
+
+        #endregion
+
+        /// <summary>
+        /// 查询录音总计数
+        /// </summary>
+        [BaseUplogType(UpLogType = UpLogType.QUERYCONTACTCOUNT)]
+        [InterfaceDescriptionType(InterfaceAddress = "/Statistic/Recorder")]
+        RECORDER = 6,
+
+        /// <summary>
+        /// 查询密码保险箱总计数
+        /// </summary>
+        [BaseUplogType(UpLogType = UpLogType.QUERYCONTACTCOUNT)]
+        [InterfaceDescriptionType(InterfaceAddress = "/Statistic/HiKeyLock")]
+        HIKEY_LOCK = 7
     }
 }

@@ -48,7 +48,31 @@ namespace SyreBex.Service
         /// </summary>
         [BaseUplogType(UpLogType = UpLogType.ACTION_GETATBYOUTHCODE)]
         [InterfaceDescriptionType(InterfaceAddress = "/pcclient/getAccessTokenByCode")]
-        PortalGetATByOuthCode
+        PortalGetATByOuthCode,
 
+        #region 调用方使用的名称（与上面的成员同值、同地址）
+
+        /// <summary>
+        /// 同 LogOut
+        /// </summary>
+        [BaseUplogType(UpLogType = UpLogType.ACTION_EXITPROGRAM)]
+        [InterfaceDescriptionType(InterfaceAddress = "/pcclient/logout")]
+        Logout = LogOut,
+
+        /// <summary>
+        /// 同 ExportContacts
+        /// </summary>
+        [BaseUplogType(UpLogType = UpLogType.ACTION_CONTANTSEXPORT)]
+        [InterfaceDescriptionType(InterfaceAddress = "/contact/exportContacts")]
+        InterfaceType_ExportContacts = ExportContacts,
+
+        /// <summary>
+        /// 同 QueryTask
+        /// </summary>
+        [BaseUplogType(UpLogType = UpLogType.ACTION_UNKNOWN)]
+        [InterfaceDescriptionType(InterfaceAddress = "/pcclient/querytask")]
+        GetTaskInfo = QueryTask,
+
+        #endregion
     }
 }

@@ -14,16 +14,58 @@ namespace SyreBex.Service
     public class SyncUserKeyService
     {
         [DllImport("TempAesKey.dll", EntryPoint = "GetTempAesKey", CallingConvention = CallingConvention.Cdecl)]
-        public static extern IntPtr GetTempAesKey(byte[] data, byte[] randomByte);
+        private static extern IntPtr NativeGetTempAesKey(byte[] data, byte[] randomByte);
 
         [DllImport("TempAesKey.dll", EntryPoint = "AES_GCM_Encrypt", CallingConvention = CallingConvention.Cdecl)]
-        public static extern IntPtr AES_GCM_Encrypt(byte[] data, byte[] randomByte,
+        private static extern IntPtr NativeAES_GCM_Encrypt(byte[] data, byte[] randomByte,
                                    int dataLength, int keyLength);
 
 
         [DllImport("TempAesKey.dll", EntryPoint = "AES_GCM_Decrypt", CallingConvention = CallingConvention.Cdecl)]
-        public static extern IntPtr AES_GCM_Decrypt(byte[] data, byte[] randomByte,
+        private static extern IntPtr NativeAES_GCM_Decrypt(byte[] data, byte[] randomByte,
                                    int dataLength, int keyLength);
+
+        /// <summary>
+        /// Set once TempAesKey.dll turns out to be absent; its managed stand-in is used from then on.
+        /// </summary>
+        private static bool nativeMissing = false;
+
+        public static IntPtr GetTempAesKey(byte[] data, byte[] randomByte)
+        {
+            return CallNative(() => NativeGetTempAesKey(data, randomByte), () => NativeStubs.TempAesKey.GetTempAesKey(data, randomByte));
+        }
+
+        public static IntPtr AES_GCM_Encrypt(byte[] data, byte[] randomByte, int dataLength, int keyLength)
+        {
+            return CallNative(() => NativeAES_GCM_Encrypt(data, randomByte, dataLength, keyLength),
+                () => NativeStubs.TempAesKey.AES_GCM_Encrypt(data, randomByte, dataLength, keyLength));
+        }
+
+        public static IntPtr AES_GCM_Decrypt(byte[] data, byte[] randomByte, int dataLength, int keyLength)
+        {
+            return CallNative(() => NativeAES_GCM_Decrypt(data, randomByte, dataLength, keyLength),
+                () => NativeStubs.TempAesKey.AES_GCM_Decrypt(data, randomByte, dataLength, keyLength));
+        }
+
+        private static IntPtr CallNative(Func<IntPtr> native, Func<IntPtr> managed)
+        {
+            if (!nativeMissing)
+            {
+                try
+                {
+                    return native();
+                }
+                catch (DllNotFoundException)
+                {
+                    nativeMissing = true;
+                }
+                catch (EntryPointNotFoundException)
+                {
+                    nativeMissing = true;
+                }
+            }
+            return managed();
+        }
 
         [HandleProcessCorruptedStateExceptions]
         public static void InitSyncUserKey()
@@ -73,6 +115,9 @@ namespace SyreBex.Service
                         var plainText = AES_GCM_Decrypt(Convert.FromBase64String(item.encryptedKey), r, Convert.FromBase64String(item.encryptedKey).Length, r.Length);
                         var data = Marshal.PtrToStringAnsi(plainText);
                         ShareData.UserInfo.G_SyncUserKey = AESCBCUtils.strToToHexByte(data);
+                        // The user key's hex text is also the HMAC key the drive upload derives
+                        // each file's key and IV from.
+                        ShareData.UserInfo.G_HMAC_MK1_KEY = data;
                     }
                     if (item.keyType == 3)
                     {

@@ -1,4 +1,5 @@
 using System;
+using System.Data.SQLite;
 using SyreBex.Common.Enum;
 using SyreBex.Model;
 using SyreBex.Utils;
@@ -19,7 +20,10 @@ namespace SyreBex.Service
             {
                 case UpLogType.SERVICE_CLOUD_TASK_OBSERVE_INSERT:
                 case UpLogType.SERVICE_CLOUD_TASK_OBSERVE_UPDATE:
-                    SQLiteDBHelper.Instance.ExecuteNonQueryAsync(
+                case UpLogType.PAUSE:
+                case UpLogType.START:
+                    // Only the row of this task (its type and transfer id) is written.
+                    SQLiteDBHelper.Instance.ExecuteUpdateAsync(
                         string.Format(@"UPDATE {0}
                                            SET FileName = '{1}',
                                                RelativePath = '{2}',
@@ -39,18 +43,25 @@ namespace SyreBex.Service
                                                RealTime = {16},
                                                IsFastUpload = {17},
                                                TransferId = '{18}',
-                                               IsLocalFileDownload = {19};", data.GetType().Name, Escape(data.FileName),
+                                               IsLocalFileDownload = {19}
+                                         WHERE TaskType = @TaskType AND TransferId = @TransferId;", data.GetType().Name, Escape(data.FileName),
                             Escape(data.RelativePath), Escape(data.AlbumId), Escape(data.FileId), Escape(data.UniqueId), data.TotalLength, data.Speed,
                             data.OldPosition, data.Position, Escape(data.LocalPath), Escape(data.OriginalFileLocalPath),
-                            (int)data.TaskStatus, (int)data.TaskType, data.StartTime.ToString("yyyy-MM-dd hh:mm:ss.ffff"),
-                            data.EndTime.ToString("yyyy-MM-dd hh:mm:ss.ffff"), data.RealTime, data.IsFastUpload,
-                            Escape(data.TransferId), data.IsLocalFileDownload));
+                            (int)data.TaskStatus, (int)data.TaskType, data.StartTime.ToString("yyyy-MM-dd HH:mm:ss.ffff"),
+                            data.EndTime.ToString("yyyy-MM-dd HH:mm:ss.ffff"), data.RealTime, data.IsFastUpload,
+                            Escape(data.TransferId), data.IsLocalFileDownload ? 1 : 0),
+                        new[]
+                        {
+                            new SQLiteParameter("@TaskType", (int)data.TaskType),
+                            new SQLiteParameter("@TransferId", data.TransferId)
+                        });
                     BiLogManager.Instance.OperateLog(
                         e._status,
                         null,
                         null);
                     break;
                 case UpLogType.SERVICE_CLOUD_TASK_OBSERVE_DELETE:
+                case UpLogType.DELETE:
                     SQLiteDBHelper.Instance.ExecuteNonQueryAsync(
                         string.Format(
                             @"DELETE FROM {0} WHERE TaskType={1} AND TransferId= '{2}'", data.GetType().Name,

@@ -20,7 +20,7 @@ namespace SyreBex.WebBrowser.Handlers
         public bool OnDragEnter(IWebBrowser browserControl, IBrowser browser, IDragData dragData, DragOperationsMask mask)
         {
             // On upload pages a drag that carries no files returns false, which lets the page
-            // handle it.
+            // handle it; dragged files go to the client for upload and the page does not get them.
             if(PageType.UpLoad.Equals(ShareData.CurrentPageType)|| PageType.UpLoadandDown.Equals(ShareData.CurrentPageType))
             {
                 if (dragData.FileNames.Count == 0)
@@ -28,6 +28,7 @@ namespace SyreBex.WebBrowser.Handlers
 
                     return false;
                 }
+                WebDragOver?.Invoke(dragData.FileNames);
             }
 
             else if(PageType.UploadTendence.Equals(ShareData.CurrentPageType))

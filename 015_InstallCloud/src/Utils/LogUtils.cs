@@ -38,7 +38,7 @@ namespace InstallCloud.Utils
                 DateTime dt = DateTime.Now;
                 Dictionary<string, object> keyValuePairs = new Dictionary<string, object>
                 {
-                    {"Time", dt.ToString("yyyy-MM-dd hh:mm:ss.fff", DateTimeFormatInfo.InvariantInfo)},
+                    {"Time", dt.ToString("yyyy-MM-dd HH:mm:ss.fff", DateTimeFormatInfo.InvariantInfo)},
                     {"Action",  upLogType.ToString()},
                     {"Actiontype",  null},
                     {"Appversion",  null},
@@ -138,7 +138,7 @@ namespace InstallCloud.Utils
                 DateTime dt = DateTime.Now;
                 Dictionary<string, object> keyValuePairs = new Dictionary<string, object>
                 {
-                    {"Time", dt.ToString("yyyy-MM-dd hh:mm:ss.fff", DateTimeFormatInfo.InvariantInfo)},
+                    {"Time", dt.ToString("yyyy-MM-dd HH:mm:ss.fff", DateTimeFormatInfo.InvariantInfo)},
                     {"Action",  upAction},
                     {"Actiontype",  upactionType},
                     {"Appversion",  null},

@@ -36,7 +36,35 @@ namespace SyreBex.Service.OperationLog
             public string AesdEncrypt;
         }
         [DllImport("EncryptDll.dll", EntryPoint = "RefreshKey", CallingConvention = CallingConvention.Cdecl)]
-        public static extern IntPtr RefreshKey(byte[] data, int length);
+        private static extern IntPtr NativeRefreshKey(byte[] data, int length);
+
+        /// <summary>
+        /// Set once EncryptDll.dll turns out to be absent; its managed stand-in is used from then on.
+        /// </summary>
+        private static bool encryptDllMissing = false;
+
+        /// <summary>
+        /// Encrypts a log upload; the result points to an EncryptStr.
+        /// </summary>
+        public static IntPtr RefreshKey(byte[] data, int length)
+        {
+            if (!encryptDllMissing)
+            {
+                try
+                {
+                    return NativeRefreshKey(data, length);
+                }
+                catch (DllNotFoundException)
+                {
+                    encryptDllMissing = true;
+                }
+                catch (EntryPointNotFoundException)
+                {
+                    encryptDllMissing = true;
+                }
+            }
+            return NativeStubs.EncryptDll.RefreshKey(data, length);
+        }
         private static OperationLogService oprLogService;
         public static OperationLogService Instance
         {

@@ -281,7 +281,8 @@ namespace SyreBex.Service.Others
                                     break;
                                 case "cbs"://CBS
                                     Uri cbsuri = new Uri(value);
-                                    InterfaceDescription.CBSUrl = cbsuri.AbsoluteUri.Replace(cbsuri.AbsolutePath, "");
+                                    // scheme and host only (the request paths carry the servlet)
+                                    InterfaceDescription.CBSUrl = cbsuri.GetLeftPart(UriPartial.Authority);
                                     break;
                                 case "pim"://PIMDS
                                     InterfaceDescription.PIMDSUrl = value;
@@ -321,6 +322,7 @@ namespace SyreBex.Service.Others
                             }
                         }
                     }
+                    WriteSyncServiceUrls();
                 }
                 else
                 {
@@ -333,6 +335,31 @@ namespace SyreBex.Service.Others
                 hasGrsInfo = false;
                 LogHelper.WriteErrorLog("[GRSInterface]Initialization of GRS information failed," + ex.Message);
 
+            }
+        }
+
+        /// <summary>
+        /// The drive process reads its service addresses from [SyncSetting]; they are written
+        /// again after every lookup so it never starts with the empty or stale values the start-up
+        /// defaults held.
+        /// </summary>
+        private static void WriteSyncServiceUrls()
+        {
+            try
+            {
+                IniFileHelper iniFileHelper = new IniFileHelper(FileHelper.SettingSyncPath);
+                if (!string.IsNullOrEmpty(InterfaceDescription.SyncServerUrl))
+                {
+                    iniFileHelper.IniWriteValue("SyncSetting", "ServerUrl", InterfaceDescription.SyncServerUrl);
+                }
+                if (!string.IsNullOrEmpty(InterfaceDescription.FamilyShareUrl))
+                {
+                    iniFileHelper.IniWriteValue("SyncSetting", "FamilyShareUrl", InterfaceDescription.FamilyShareUrl);
+                }
+            }
+            catch (Exception ex)
+            {
+                LogHelper.WriteErrorLog("[GRSInterface]Writing the sync service addresses failed," + ex.Message);
             }
         }
 

@@ -74,7 +74,7 @@ namespace SyreBex.Service.Static
 						LogHelper.WriteTraceLog(ModuleType.Common, UpLogType.NetworkDisconected, "DataTimingCheck", "IsOffLine", "offine=>online，Begin Sync and Upload");
 						// Coming back online starts a sync right away, so work queued while
 						// offline gets uploaded.
-						SyncHelper.Sync();
+						SyncHelper.Sync(SyncType.CheckServer);
 					}
 					//E-next and PC client status linkage
 					IPCClient.GetInstance().PushStatusCommand((int)LinkageParm.NetworkStatus, _isOffLine);

@@ -254,6 +254,14 @@ namespace SyreBex.Service.Static
         }
 
         /// <summary>
+        /// Release PCManager
+        /// </summary>
+        public void UninitSDK()
+        {
+            UninitSDK(null);
+        }
+
+        /// <summary>
         /// InitPCManager
         /// </summary>
         /// <param name="callBack"></param>
@@ -280,6 +288,15 @@ namespace SyreBex.Service.Static
             
             // Returns ERR_UNKNOW when Init throws.
             return isHasPCManager;
+        }
+
+        /// <summary>
+        /// InitPCManager without a login callback (auto login only asks whether the SDK answers)
+        /// </summary>
+        /// <returns></returns>
+        public OauthErrorType InitSDK()
+        {
+            return InitSDK(null);
         }
 
         /// <summary>

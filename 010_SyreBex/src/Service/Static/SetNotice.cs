@@ -45,7 +45,7 @@ namespace SyreBex.Service.Static
                 {
                     return;
                 }
-                GetUserRegisterResponse status = PCInterfaceFactory.Instance.HttpRequest<GetUserRegisterResponse>(BasicType.GetUserRegister, "{\"params\": [\"userStatus\"]}", App.RequestMethod.POST.ToString());
+                GetUserRegisterResponse status = PCInterfaceFactory.Instance.HttpRequest<GetUserRegisterResponse>(BasicType.GetUserRegister, "{\"params\": [\"userStatus\"]}", "POST");
                 // Requires a non-empty resultMap; if the map lacks the "userStatus" key the
                 // indexer throws on this thread and nothing catches it.
                 if (status != null && status.result == 0 && status.resultMap.Count > 0)

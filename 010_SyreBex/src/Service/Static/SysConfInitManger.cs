@@ -27,7 +27,7 @@ namespace SyreBex.Service.Static
             {
                 try
                 {
-                    SysInitResponse sysInit = PCInterfaceFactory.Instance.HttpRequest<SysInitResponse>(BasicType.SysConfInit, postdata, nameof(App.RequestMethod.POST));
+                    SysInitResponse sysInit = PCInterfaceFactory.Instance.HttpRequest<SysInitResponse>(BasicType.SysConfInit, postdata, "POST");
                     if (sysInit != null && sysInit.Result == 0)
                     {
                         ShareData.UserStatus = sysInit.UserStatus;
@@ -58,7 +58,7 @@ namespace SyreBex.Service.Static
                     // together.
                     Random r = new Random();
                     Thread.Sleep(TimeSpan.FromHours(23 + r.Next(0, 2)));
-                    SysRefreshResponse sysRefresh = PCInterfaceFactory.Instance.HttpRequest<SysRefreshResponse>(BasicType.SysConfRefresh, postdata, nameof(App.RequestMethod.POST));
+                    SysRefreshResponse sysRefresh = PCInterfaceFactory.Instance.HttpRequest<SysRefreshResponse>(BasicType.SysConfRefresh, postdata, "POST");
                     if (sysRefresh != null && sysRefresh.Result == 0)
                     {
                         ShareData.UserStatus = sysRefresh.UserStatus;

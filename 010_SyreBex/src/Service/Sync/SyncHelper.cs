@@ -212,7 +212,7 @@ namespace SyreBex.Service.Sync
 
             // Waits at most 100 seconds (1000 * 100 ms) for a running task, then releases the lock
             // whether or not it has finished.
-            while (_syncTask != null && _syncTask.Status == TaskStatus.Running)
+            while (_syncTask != null && _syncTask.Status == System.Threading.Tasks.TaskStatus.Running)
             {
                 if ((DateTime.Now - startTime).TotalMilliseconds > 1000 * 100)
                 {

@@ -23,7 +23,11 @@ namespace SyreBex.Service.SyncCommunicate
 {
     public class IPCServer : Iface,ISync
     {
-        private const string PushProxyAppID = "<push-proxy-app-id>";
+        /// <summary>
+        /// App id hashed into this device's drive push channel id (the same value the push proxy
+        /// registers with).
+        /// </summary>
+        internal const string PushProxyAppID = "YOUR_APP_ID";
         private static TServerTransport transport;
         private static TThreadPoolServer server;
         private static IPCServer instance = null;
@@ -185,7 +189,10 @@ namespace SyreBex.Service.SyncCommunicate
             return res;
         }
 
-        string GetSyncSubChannel()
+        /// <summary>
+        /// This device's drive push channel id: SHA-256 of BIOS serial, user id, app id and "Drive".
+        /// </summary>
+        internal static string GetSyncSubChannel()
         {
             try
             {

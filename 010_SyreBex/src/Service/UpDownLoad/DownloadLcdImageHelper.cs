@@ -13,6 +13,7 @@ using System.IO;
 using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
+using FileInfo = System.IO.FileInfo;
 
 namespace SyreBex.Service.UpDownLoad
 {

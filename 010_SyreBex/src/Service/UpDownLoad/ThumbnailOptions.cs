@@ -18,6 +18,11 @@ namespace SyreBex.Service.UpDownLoad
         Win8CropToSquare = 0x20,
         Win8WideThumbnails = 0x40,
         Win8IconBackground = 0x80,
-        Win8ScaleUp = 0x100
+        Win8ScaleUp = 0x100,
+
+        /// <summary>
+        /// The name callers use for Win8ScaleUp.
+        /// </summary>
+        ScaleUp = Win8ScaleUp
     }
 }

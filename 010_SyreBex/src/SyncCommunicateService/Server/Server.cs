@@ -1,5 +1,4 @@
 using SyreBex.Service.SyncCommunicate;
-using SyreBex.Utils;
 using SyreBex.Utils.Helpers;
 using System;
 using System.Threading.Tasks;
@@ -11,10 +10,10 @@ namespace SyncCommunicateService.Server
     public class Server
     {
         /// <summary>
-        /// Read once when the type initializes; it is overwritten below if the configured port is
-        /// busy.
+        /// The port this older engine service listens on; chosen when it starts, never the main
+        /// port IPCServer listens on.
         /// </summary>
-        private static int ServerPort = SyreBex.Global.ShareData.MainPort;
+        public static int ServerPort { get; private set; }
         private static TServerTransport serverTransport;
 
         public static void ServerStart()
@@ -25,19 +24,14 @@ namespace SyncCommunicateService.Server
                 // caller returns at once.
                 Task.Run(() =>
                 {
-                    //如果配置文件指定的端口可用则使用，否则使用第一个可用的端口 
-                    if (GetAvailablePortHelper.PortIsAvailable(ServerPort))
+                    // MainPort ([SyncSetting], ConfigEntityType.MainPort) is IPCServer's: this service
+                    // takes the first other free port and leaves the recorded main port alone.
+                    ServerPort = GetAvailablePortHelper.GetFirstAvailablePort();
+                    while (ServerPort == SyreBex.Global.ShareData.MainPort)
                     {
-                        serverTransport = new TServerSocket(ServerPort);
+                        ServerPort = GetAvailablePortHelper.GetNextAvailablePort();
                     }
-                    else
-                    {
-                        ServerPort = GetAvailablePortHelper.GetFirstAvailablePort();
-                        serverTransport = new TServerSocket(ServerPort);
-                        // The chosen port is written back to the configuration so that the
-                        // recorded main port matches the port actually listening.
-                        ConfigEntityManager.GetInstance().UpdateConfigContent(ConfigEntityType.MainPort, ServerPort);   //C#主动修改配置文件中的端口
-                    }
+                    serverTransport = new TServerSocket(ServerPort);
 
                     // The processor dispatches each incoming engine call to ServerImpl on worker
                     // threads from the pool.

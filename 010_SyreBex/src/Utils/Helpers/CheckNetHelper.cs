@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
+using System.Net.NetworkInformation;
 using System.Runtime.InteropServices;
 using SyreBex.Common.Enum;
 using SyreBex.Global;
@@ -25,6 +26,11 @@ namespace SyreBex.Utils.Helpers
         //获取本地 网卡数据
         [DllImport("winInet.dll")]
         private static extern bool InternetGetConnectedState(ref int dwFlag, int dwReserved);
+
+        /// <summary>
+        /// Set once winInet.dll turns out to be absent (Mono on Linux or macOS).
+        /// </summary>
+        private static bool winInetMissing = false;
 
         //线程安全
         private static readonly object locker = new object();
@@ -85,7 +91,7 @@ namespace SyreBex.Utils.Helpers
             int dwFlag = 0;
             // The offline trace is written only on the transition from online. Repeated offline
             // polls don't add a log line each time.
-            if (!InternetGetConnectedState(ref dwFlag, 0))
+            if (!GetConnectedState(ref dwFlag))
             {
                 if (onlineStatus)
                 {
@@ -106,6 +112,46 @@ namespace SyreBex.Utils.Helpers
             }
             return false;
         }
+        /// <summary>
+        /// 网卡连接状态：winInet的InternetGetConnectedState；没有winInet时，有非回环网卡在用即视为局域网连接，
+        /// 检测地址（CheckNetUrl）指向本机时也视为连接
+        /// </summary>
+        private static bool GetConnectedState(ref int dwFlag)
+        {
+            if (!winInetMissing)
+            {
+                try
+                {
+                    return InternetGetConnectedState(ref dwFlag, 0);
+                }
+                catch (DllNotFoundException)
+                {
+                    winInetMissing = true;
+                }
+                catch (EntryPointNotFoundException)
+                {
+                    winInetMissing = true;
+                }
+            }
+            bool connected = false;
+            try
+            {
+                connected = NetworkInterface.GetIsNetworkAvailable();
+            }
+            catch (NetworkInformationException)
+            {
+                connected = false;
+            }
+            if (!connected)
+            {
+                Uri checkUri;
+                string checkUrl = ShareData.PcclientProperties?.CheckNetUrl;
+                connected = !string.IsNullOrEmpty(checkUrl) && Uri.TryCreate(checkUrl, UriKind.Absolute, out checkUri) && checkUri.IsLoopback;
+            }
+            dwFlag = connected ? INTERNET_CONNECTION_LAN : 0;
+            return connected;
+        }
+
         /// <summary>
         /// 检测Http通信状态
         /// 上传日志
