@@ -850,6 +850,10 @@ namespace SyreBex.Model.ServiceModel
         public string mobile = "mobile";
         //扩容
         public string upgradeSpace = "upgradeSpaceHome";
+        //购买空间页（PageType.PurchaseSpace）
+        public string PurchaseSpace = "upgradeSpaceHome";
+        //主窗口门户页（PageType.PCPORTAL）
+        public string PCPORTAL = "pcHome";
 
         #endregion
         #region 家庭共享
