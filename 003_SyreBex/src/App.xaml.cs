@@ -19,9 +19,7 @@ using SyreBex.Controls;
 using SyreBex.Global;
 using SyreBex.Interface;
 using SyreBex.Model.UpdateModels;
-using SyreBex.PCManagerBridge;
 using SyreBex.Service;
-using SyreBex.Service._020_OperationLog;
 using SyreBex.Service.ModelOperationHelper.OperationLog;
 using SyreBex.Service.OperationLog;
 using SyreBex.Service.Others;
@@ -67,15 +65,11 @@ namespace SyreBex
 
         protected override void OnStartup(StartupEventArgs e)
         {
-            string args = string.Empty;
-            if (e.Args.Length > 0)
-            {
-                args = e.Args[0];
-            }
-            // Only the first argument is inspected. Any first argument containing "Restart"
-            // bypasses the single-instance check, so a restarted client can start before the old
-            // process has exited. Every other second launch leaves through Environment.Exit below.
-            if (SingleInstance<App>.InitializeAsFirstInstance(AppId) || args.Contains("Restart"))
+            StartupArguments args = StartupArguments.Parse(e.Args);
+            // Any first argument containing "Restart" bypasses the single-instance check, so a
+            // restarted client can start before the old process has exited. Every other second
+            // launch leaves through Environment.Exit below.
+            if (SingleInstance<App>.InitializeAsFirstInstance(AppId) || args.IsRestart)
             {
                 Type declaringType = MethodBase.GetCurrentMethod().DeclaringType;
                 var @namespace = declaringType.Namespace;
@@ -90,30 +84,25 @@ namespace SyreBex
                 // The login factory is registered before any window exists, so ActiveWindow can
                 // start a login through AppManager later.
                 AppManager.Instance.LoginFactory = this;
+                AppManager.Instance.SoundPlayManager = new SoundPlayManager();
+                // Portal tasks handed over by "Restart <TaskType> <AcceptId> <haveRecycle> <taskId…>"
+                // are resumed once the same user has signed in again.
+                args.ApplyRestartTask();
 
                 Start(delegate
                 {
                     base.OnStartup(e);
                 });
 
-                bool isBackground = false;
-                if (e.Args.Length > 0)
+                // "/background" starts with only the tray window and tries an auto-login.
+                // "UpgradeInitData" ends the process once startup has run.
+                if (args.IsUpgradeInitData)
                 {
-                    string arg0 = e.Args[0];
-                    // "/background" starts with only the tray window and tries an auto-login.
-                    // "UpgradeInitData" ends the process once startup has run.
-                    if ("/background".Equals(arg0, StringComparison.CurrentCultureIgnoreCase))
-                    {
-                        isBackground = true;
-                    }
-                    else if ("UpgradeInitData".Equals(arg0, StringComparison.CurrentCultureIgnoreCase))
-                    {
-                        Process.GetCurrentProcess().Kill();
-                        return;
-                    }
+                    Process.GetCurrentProcess().Kill();
+                    return;
                 }
 
-                if (isBackground)
+                if (args.IsBackground)
                 {
                     if (notificationWindow == null)
                     {
@@ -224,7 +213,7 @@ namespace SyreBex
             {
                 Dispatcher.Invoke(delegate
                 {
-                    MessageBoxHelper.MessageError(Application.Current.MainWindow, FindResource("Error_ImportantFileMissing").ToString(), FindResource("ErrorPrompt_Title").ToString(), FindResource("Button_Confirm").ToString());
+                    MessageBoxHelper.MessageError(Application.Current.MainWindow, FindResource("Error_ImportantFileMissing").ToString(), FindResource("ErrorPrompt_Title").ToString(), FindResource("Button_Confirm").ToString(), string.Empty);
                 });
                 return false;
             }
@@ -346,9 +335,6 @@ namespace SyreBex
                         LogHelper.WriteErrorLog(ex);
                     }
                 });
-                // This returns true as soon as the copy has been queued. It does not wait for the
-                // copy to finish and does not report its result.
-                return true;
             });
             #endregion
 
@@ -442,8 +428,9 @@ namespace SyreBex
 
         public void LoginSelection([CallerMemberName]string memberName = "")
         {
-            // The lock and the static flag make only the first call start a login. Nothing in this
-            // class resets LoginWindowSelected, so later calls return at once.
+            // The lock and the static flag let one selection run at a time. The flag is cleared once
+            // the selection has its window (LoginWithWeb) or its SDK answer (PCManagerLoginCallBack);
+            // from then on loginWindow and splashWindow stand for the running login.
             lock (lock_object)
             {
                 try
@@ -501,7 +488,9 @@ namespace SyreBex
             // UI thread whichever thread the SDK calls from.
             this.Dispatcher.BeginInvoke(new Action(() =>
             {
-                if (code == LoginErrorCode.ToWebLogin)
+                LoginWindowSelected = false;
+                // Without the PC manager ("not installed") the sign-in goes through the web.
+                if (code == LoginErrorCode.ToWebLogin || code == LoginErrorCode.EN_ERR_NOT_INSTALLED)
                 {
                     LogHelper.WriteTraceLog("Login By Web");
                     LoginWithWeb();
@@ -628,7 +617,7 @@ namespace SyreBex
                 notificationWindow = new NotifyIconWindow();
                 notificationWindow.LoadExitApplication(Close);
             }
-            ((PCManagerLoginWaitViewModel)loginWindow.DataContext).SetLoginCode(code);
+            ((PCManagerLoginWaitViewModel)loginWindow.DataContext).SetLoginCode(code, null);
             loginWindow.Show();
             loginWindow.Activate();
         }
@@ -650,6 +639,24 @@ namespace SyreBex
                 loginWindow.Show();
                 loginWindow.Activate();
             }
+            LoginWindowSelected = false;
+        }
+
+        /// <summary>
+        /// 云盘首次使用引导：居中于主窗口模态显示，由它进入同步盘开启（OpenSyncDisk）或提示（CloudDiskNotifyWindow）
+        /// </summary>
+        public static void ActiveCloudDiskGuideWindow()
+        {
+            if (_cloudDiskGuideWindow != null && _cloudDiskGuideWindow.IsVisible)
+            {
+                _cloudDiskGuideWindow.Activate();
+                return;
+            }
+            _cloudDiskGuideWindow = new CloudDiskGuideWindow();
+            CloudDiskGuideWindow._cloudDiskGuideWindow = _cloudDiskGuideWindow;
+            ActiveWindow();
+            _cloudDiskGuideWindow.Owner = Application.Current.MainWindow;
+            _cloudDiskGuideWindow.ShowDialog();
         }
 
         public static void ActiveOpenSyncDiskWindow()

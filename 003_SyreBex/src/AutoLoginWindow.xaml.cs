@@ -1,5 +1,5 @@
-using SyreBex.Common.ConstKey;
 using SyreBex.Common.Enum;
+using SyreBex.Common.Mvvm;
 using SyreBex.Global;
 using SyreBex.Interface;
 using SyreBex.Model;
@@ -29,6 +29,22 @@ namespace SyreBex
             InitializeComponent();
             this.DataContext = _viewModel;
             autoLogin.WebBrowserInitialized += AutoLogin_WebBrowserInitialized;
+            // The browser's events go to the view model's commands; its requests come back here.
+            autoLogin.Navigated += (sender, e) => _viewModel.NavigatedCommand.Execute(e);
+            autoLogin.Error += (sender, e) => _viewModel.NavigateErrorCommand.Execute(e);
+            autoLogin.GetAuthCode += (sender, e) => _viewModel.GetAuthCodeCommand.Execute(e);
+            _viewModel.AutoLoginRequest.Raised += (sender, e) => autoLogin.AutoLogin();
+            _viewModel.AutoLoginOperationRequest.Raised += ViewModel_AutoLoginOperationRequest;
+            _viewModel.CloseRequest.Raised += (sender, e) => LoginClose();
+        }
+
+        private void ViewModel_AutoLoginOperationRequest(object sender, InteractionRequestedEventArgs e)
+        {
+            if (e.Context.Method == nameof(ShowErrorMessage))
+            {
+                object[] parameter = (object[])e.Context.Parameter;
+                ShowErrorMessage(parameter[0] as string, parameter[1] as string);
+            }
         }
 
         private void AutoLogin_WebBrowserInitialized()

@@ -1,5 +1,8 @@
 using System.Windows;
 using System.Windows.Input;
+using SyreBex.Common.Enum;
+using SyreBex.Global;
+using SyreBex.Interface;
 using SyreBex.Service.Static;
 using SyreBex.ViewModel;
 
@@ -8,7 +11,7 @@ namespace SyreBex
     /// <summary>
     /// CloudCapacity.xaml 的交互逻辑
     /// </summary>
-    public partial class CloudCapacity : Window
+    public partial class CloudCapacity : Window, IPanCapacity
     {
         private CloudSpaceViewModel viewModel { get; set; }
 
@@ -29,6 +32,23 @@ namespace SyreBex
             cloud.DataContext = mainWindowViewModel.MainWindowIndexControlViewModel.CapacityUsageModel;
             this.titleBar.MouseDown += TitleBar_MouseDown;
             this.Loaded += CloudCapacity_Load;
+            // A forced space query (DataTimingCheck.QuerySpace) ends this window's loading state.
+            AppManager.Instance.PanCapacity = this;
+        }
+
+        public void LoadingCapacityCompleted()
+        {
+            Dispatcher.Invoke(() => cloud.LoadingCapacityCompleted());
+        }
+
+        /// <summary>
+        /// Opens the per-kind space management over the owner (the main window).
+        /// </summary>
+        private void SpaceManagement_Click(object sender, RoutedEventArgs e)
+        {
+            IPopupOperate popupOperate = Owner as IPopupOperate;
+            Close();
+            popupOperate?.CreatePopup(PopupType.PopupEnum.OpenRecycleBin);
         }
 
         /// <summary>

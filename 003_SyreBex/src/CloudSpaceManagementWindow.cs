@@ -1,4 +1,5 @@
 using SyreBex.Common.Enum;
+using SyreBex.Common.Mvvm;
 using SyreBex.Controls;
 using SyreBex.Interface;
 using SyreBex.Model;
@@ -38,6 +39,31 @@ namespace SyreBex
             this.viewModel.ItemErrorModel = new CloudSpaceManagementViewModel(this.viewModel);
             this.viewModel.ItemErrorModel.Model.RefreshLoading = Visibility.Collapsed;
             this.itemErrorMode.DataContext = this.viewModel.ItemErrorModel;
+            this.Loaded += (sender, e) => this.viewModel.LoadedCommand.Execute(null);
+            this.viewModel.ViewModelToViewRequest.Raised += this.ViewModelToViewRequest_Raised;
+        }
+
+        /// <summary>
+        /// The view model's requests: confirm a delete, delete a device backup, open an item, close.
+        /// </summary>
+        private void ViewModelToViewRequest_Raised(object sender, InteractionRequestedEventArgs e)
+        {
+            object[] parameter = e.Context.Parameter as object[];
+            switch (e.Context.Method)
+            {
+                case "DeleteWarn":
+                    this.ShowDeleteWarn((CloudSpaceType)parameter[0]);
+                    break;
+                case "DeleteBackup":
+                    this.DeletedBackup(parameter[0]);
+                    break;
+                case "ItemOperation":
+                    this.ListBoxItemOperation(parameter[0]);
+                    break;
+                case "Close":
+                    this.CloseWindow();
+                    break;
+            }
         }
 
         /// <summary>

@@ -104,6 +104,7 @@ namespace SyreBex
 			AppManager.Instance.Upgrade = this;
             _viewModel = new MainWindowViewModel();
             DataContext = _viewModel;
+            WirePortal();
             _viewModel.ConfirmLogOut += MainConfirmLogout;
             _viewModel.LogOut += MainLogOut;
             _viewModel.ActiveOpenSyncDiskWindowAction += _viewModel_ActiveOpenSyncDiskWindowAction;
@@ -168,6 +169,82 @@ namespace SyreBex
             // Other windows take Application.Current.MainWindow as their owner, so this must point
             // at this window before any dialog opens.
             Application.Current.MainWindow = this;
+        }
+
+        /// <summary>
+        /// The portal's events go to the view models' commands; their requests come back here.
+        /// </summary>
+        private void WirePortal()
+        {
+            PortalControlViewModel portalViewModel = _viewModel.PortalViewModel;
+            portal.PortalCallPC += (sender, e) => portalViewModel.PortalCallPCCommand.Execute(e);
+            portal.Navigating += (sender, e) => _viewModel.NavigatingCommand.Execute(e);
+            portal.Navigated += (sender, e) => _viewModel.NavigatedCommand.Execute(e);
+            portal.Error += (sender, e) => _viewModel.NavigateErrorCommand.Execute(e);
+            portal.Logout += (sender, e) => _viewModel.LogoutCommand.Execute(e);
+            portal.DownloadBegin += (sender, e) => _viewModel.WebDownLoadBeginCommand.Execute(e);
+            portal.DownLoaded += (sender, e) => _viewModel.WebDownLoadCompletedCommand.Execute(e);
+            portal.DownloadError += (sender, e) => _viewModel.WebDownLoadErrorCommand.Execute(e);
+            portalViewModel.PCCallPortalRequest.Raised += (sender, e) =>
+                portal.ExecuteScriptAsync(e.Context.ModuleType.ToString(), e.Context.Method, e.Context.Parameter as object[]);
+            portalViewModel.BrowserRequest.Raised += (sender, e) =>
+            {
+                if (e.Context.Method == "RefreshUrl")
+                {
+                    portal.RefreshUrl(((object[])e.Context.Parameter)[0] as string);
+                }
+                else if (e.Context.Method == "ReLogin")
+                {
+                    portal.ReLogin(null);
+                }
+            };
+            _viewModel.RefreshRequest.Raised += (sender, e) =>
+            {
+                string parameter = ((object[])e.Context.Parameter)[0] as string;
+                if (e.Context.Method == "Refresh")
+                {
+                    portal.Refresh(parameter);
+                }
+                else if (e.Context.Method == "InitLanguage")
+                {
+                    portal.InitLanguage(parameter);
+                }
+            };
+            _viewModel.PopupRequest.Raised += ViewModel_PopupRequest;
+        }
+
+        /// <summary>
+        /// The main view model's popups: the sign-in-again prompt (MessageBox, with the message key),
+        /// the load error (PopupWindow), and the portal download's progress and result
+        /// (Loading, Close, then Completed or Error).
+        /// </summary>
+        private void ViewModel_PopupRequest(object sender, InteractionRequestedEventArgs e)
+        {
+            object[] parameter = e.Context.Parameter as object[];
+            switch (e.Context.Method)
+            {
+                case "MessageBox":
+                    CreatePopup(PopupType.PopupEnum.ReLogin, parameter);
+                    break;
+                case "PopupWindow":
+                    CreatePopup(PopupType.PopupEnum.LoadError);
+                    break;
+                case "Loading":
+                    ClosePopup();
+                    CreatePopup(PopupType.PopupEnum.WaitBox).Show();
+                    break;
+                case "Close":
+                    ClosePopup();
+                    _popup = null;
+                    e.Callback();
+                    break;
+                case "Completed":
+                    CreatePopup(PopupType.PopupEnum.TipsSucess, parameter).ShowDialog();
+                    break;
+                case "Error":
+                    CreatePopup(PopupType.PopupEnum.TipsFailed).ShowDialog();
+                    break;
+            }
         }
 
         private void OpenCloudDiskGuideFromCollection()
@@ -281,7 +358,8 @@ namespace SyreBex
 			Dispatcher.BeginInvoke(new Action(() =>
 			{
 				ShareData.CurrentPageType = PageType.CloudView;
-				App.ActiveOpenSyncDiskWindow();
+				// The cloud drive guide leads on to the sync disk window (OpenSyncDisk).
+				App.ActiveCloudDiskGuideWindow();
 				_viewModel.MainWindowIndexControlViewModel.HideModuleItemloading();
 			}));
 		}
@@ -2365,7 +2443,7 @@ this.GetType().Name, "RefreshSystemDiskSpace");
                     (_popup.DataContext as TipsViewModel).LinkString = Application.Current.FindResource("Export_Sucess_End").ToString();
                     (_popup.DataContext as TipsViewModel).FilePath = param[0].ToString();
                     BiLogManager.Instance
-                            .OperateLog(UpLogType.EXPORT_CONTACT, new Dictionary<string, object>() { { "size", new FileInfo(param[0].ToString()).Length.ToString() } }
+                            .OperateLog(UpLogType.EXPORT_CONTACT, new Dictionary<string, object>() { { "size", new System.IO.FileInfo(param[0].ToString()).Length.ToString() } }
                             );
                     break;
                 case PopupType.PopupEnum.TipsFailed:

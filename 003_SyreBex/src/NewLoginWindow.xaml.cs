@@ -15,6 +15,7 @@ using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using SyreBex.Common.EventParameter;
 using SyreBex.Common.Mvvm;
 using SyreBex.Utils.Helpers;
 using XamlAnimatedGif;
@@ -45,7 +46,35 @@ namespace SyreBex
             Closed += NewLoginWindow_Closed;
             Loaded += NewLoginWindow_Loaded;
             login.WebBrowserInitialized += Login_BrowserInitialized;
+            // The browser's events go to the view model's commands; its requests come back here.
+            login.Navigating += (sender, e) => _viewModel.NavigatingCommand.Execute(e);
+            login.Navigated += (sender, e) => _viewModel.NavigatedCommand.Execute(e);
+            login.Error += (sender, e) => _viewModel.NavigateErrorCommand.Execute(e);
+            login.GetAuthCode += (sender, e) => _viewModel.GetAuthCodeCommand.Execute(e);
+            login.NavigateToWindow += Login_NavigateToWindow;
+            _viewModel.RefreshRequest.Raised += (sender, e) => login.Refresh(((object[])e.Context.Parameter)[0] as string);
+            _viewModel.CloseRequest.Raised += (sender, e) => LoginClose();
             AppManager.Instance.Upgrade = this;
+        }
+
+        /// <summary>
+        /// A third-party sign-in opens in its own window; when it signs in, this window finishes the
+        /// login.
+        /// </summary>
+        private void Login_NavigateToWindow(object sender, NavigateToWindowEventArgs e)
+        {
+            if (CreateThirdPartLoiginWindow(e.Url).ShowDialog() == true)
+            {
+                LoginClose();
+            }
+        }
+
+        /// <summary>
+        /// Retry after an error: the view model shows the wait panel, the page loads again.
+        /// </summary>
+        private void BtnRefresh_Click(object sender, RoutedEventArgs e)
+        {
+            login.ReloadUrl();
         }
 
         /// <summary>
@@ -74,6 +103,7 @@ namespace SyreBex
         private void NewLoginWindow_Closed(object sender, EventArgs e)
         {
             login.Dispose();
+            ClosedWindow();
         }
 
         /// <summary>

@@ -31,8 +31,11 @@ namespace SyreBex
             InitializeComponent();
             _viewModel = new PCManagerLoginWaitViewModel();
             DataContext = _viewModel;
+            Loaded += (sender, e) => _viewModel.LoadedCommand.Execute(null);
+            _viewModel.CloseRequest.Raised += (sender, e) => LoginClose();
+            _viewModel.ClosedRequest.Raised += (sender, e) => Close();
+            Closed += (sender, e) => ClosedWindow();
 
-            Application.Current.MainWindow = this;
             Application.Current.MainWindow = this;
         }
         /// <summary>

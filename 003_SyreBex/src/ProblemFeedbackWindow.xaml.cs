@@ -13,7 +13,6 @@ using SyreBex.Common.Enum;
 using SyreBex.Common.Mvvm;
 using SyreBex.Controls;
 using SyreBex.Global;
-using SyreBex.I18n;
 using SyreBex.Model;
 using SyreBex.Service.OperationLog;
 using SyreBex.Service.SyncCommunicate;

@@ -28,6 +28,25 @@ namespace SyreBex
             this.viewModel = new PurchaseSpaceViewModel();
             this.InitializeComponent();
             this.DataContext = this.viewModel;
+            // The page's events go to the view model's commands; its requests come back here.
+            web.WebInit += (sender, e) => viewModel.WebInitCommand.Execute(e);
+            web.PortalCallPC += (sender, e) => viewModel.PortalCallPCCommand.Execute(e);
+            web.Navigating += (sender, e) => viewModel.NavigatingCommand.Execute(e);
+            web.Navigated += (sender, e) => viewModel.NavigatedCommand.Execute(e);
+            web.Error += (sender, e) => viewModel.NavigateErrorCommand.Execute(e);
+            web.Logout += (sender, e) => viewModel.LogoutCommand.Execute(e);
+            viewModel.BrowserRequest.Raised += (sender, e) =>
+            {
+                if (e.Context.Method == "RefreshUrl")
+                {
+                    web.RefreshUrl(((object[])e.Context.Parameter)[0] as string);
+                }
+                else if (e.Context.Method == "ReLogin")
+                {
+                    web.ReLogin(null);
+                }
+            };
+            viewModel.RefreshRequest.Raised += (sender, e) => web.Refresh(((object[])e.Context.Parameter)[0] as string);
 
             AppManager.Instance.PurchaseSpace = this;
         }

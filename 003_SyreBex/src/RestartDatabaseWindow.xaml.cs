@@ -1,5 +1,4 @@
 using SyreBex.Common;
-using SyreBex.Common.Sipf;
 using SyreBex.Controls;
 using SyreBex.ViewModel;
 

@@ -2,7 +2,6 @@ using SyreBex.Common;
 using SyreBex.Common.Enum;
 using SyreBex.Controls;
 using SyreBex.Global;
-using SyreBex.Service.Config;
 using SyreBex.Service.OperationLog;
 using SyreBex.Utils;
 using SyreBex.Utils.Helpers;

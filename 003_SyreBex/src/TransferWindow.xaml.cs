@@ -32,6 +32,7 @@ using KeyEventArgs = System.Windows.Input.KeyEventArgs;
 using MessageBox = System.Windows.MessageBox;
 using ModuleType = SyreBex.Common.Enum.ModuleType;
 using TaskStatus = SyreBex.Common.Enum.TaskStatus;
+using FileInfo = System.IO.FileInfo;
 using Timer = System.Threading.Timer;
 
 namespace SyreBex
@@ -149,7 +150,7 @@ namespace SyreBex
                         dlg.Title = this.FindResource("OpenDialog") as string;
                         dlg.Multiselect = true;
                         dlg.Filter = this.FindResource("Upload_Notice_SelectFiles") + "|*.*";
-                        if (dlg.ShowDialog() == DialogResult.OK)
+                        if (dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                         {
                             // All selected files go to the single server folder serverpath as one
                             // dictionary entry.
@@ -177,7 +178,7 @@ namespace SyreBex
                     {
                         Description = this.FindResource("Upload_Notice_SelectDirtory") as string
                     };
-                    if (openDirDialog.ShowDialog() == DialogResult.OK)
+                    if (openDirDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                     {
                         // The chosen folder itself is created on the drive under serverpath first;
                         // its id becomes the parent key for the whole recursive walk.
@@ -658,11 +659,10 @@ namespace SyreBex
                 }
                 else if ("0".Equals(ShareData.TaskType))
                 {
-                    // The request object built here is not passed to the call below, which sends
-                    // null.
+                    // The task is queried the way type "1" queries its tasks.
                     TaskInfoRequest request = new TaskInfoRequest() { taskID = ShareData.TaskId[0], type = 1 };
                     TaskInfoResponse response = PCInterfaceFactory.Instance.HttpRequest<TaskInfoResponse>(
-                        PortalInferfaceType.GetTaskInfo, null, "Get", null, null, null);
+                        PortalInferfaceType.GetTaskInfo, request, "POST", null, null, null);
                 }
             }
             catch (Exception ex)
@@ -1118,7 +1118,7 @@ namespace SyreBex
                         dlg.Title = this.FindResource("OpenDialog") as string;
                         dlg.Multiselect = true;
                         dlg.Filter = this.FindResource("Upload_Notice_SelectFiles") + "|*.*";
-                        if (dlg.ShowDialog() == DialogResult.OK)
+                        if (dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                         {
                             directories.Add(serverpath, dlg.FileNames);
                             UploadDiskOrGallery(TaskType.GalleryOrDriverUpload, directories);
@@ -1143,7 +1143,7 @@ namespace SyreBex
                 {
                     FolderBrowserDialog openDirDialog = new FolderBrowserDialog
                     { Description = this.FindResource("Upload_Notice_SelectDirtory") as string };
-                    if (openDirDialog.ShowDialog() == DialogResult.OK)
+                    if (openDirDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                     {
                         var counter = 0;  //计数器
                         var folderName = Path.GetFileName(openDirDialog.SelectedPath);  // 取文件夹名称
@@ -1448,7 +1448,7 @@ namespace SyreBex
                 dlg.DefaultExt = "jpg";
                 dlg.Filter = this.FindResource("Upload_Notice_SelectPicture") + "|*.jpg;*.jpeg;";
                 dlg.Multiselect = true;
-                if (dlg.ShowDialog() == DialogResult.OK)
+                if (dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
                     if (dlg.FileNames.Length > ShareData.PcclientProperties.UploadMaxCount)
                     {

@@ -167,8 +167,8 @@ namespace SyreBex.Common
         {
       DefaultSystemAlbumType.Pictures.ToString(),
       DefaultSystemAlbumType.RecentlyUpload.ToString(),
-      DefaultSystemAlbumType.AllPictures.ToString(),
-      DefaultSystemAlbumType.AllVideos.ToString(),
+      DefaultSystemAlbumType.Image.ToString(),
+      DefaultSystemAlbumType.Video.ToString(),
       "default-album-1",
       "default-album-2",
       "default-album-virtual-favorite",
@@ -224,8 +224,8 @@ namespace SyreBex.Common
         {
       DefaultSystemAlbumType.Pictures.ToString(),
       DefaultSystemAlbumType.RecentlyUpload.ToString(),
-      DefaultSystemAlbumType.AllPictures.ToString(),
-      DefaultSystemAlbumType.AllVideos.ToString(),
+      DefaultSystemAlbumType.Image.ToString(),
+      DefaultSystemAlbumType.Video.ToString(),
       "default-album-3",
       DefaultSystemAlbumType.Favorite.ToString()
         };
@@ -235,8 +235,8 @@ namespace SyreBex.Common
         /// </summary>
         public static string[] CANNOTMOVESYSTEMALBUMIDS = new string[4]
         {
-      DefaultSystemAlbumType.AllPictures.ToString(),
-      DefaultSystemAlbumType.AllVideos.ToString(),
+      DefaultSystemAlbumType.Image.ToString(),
+      DefaultSystemAlbumType.Video.ToString(),
       "default-album-3",
       DefaultSystemAlbumType.Favorite.ToString()
         };

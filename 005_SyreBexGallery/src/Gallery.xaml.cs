@@ -110,9 +110,8 @@ namespace SyreBex.Gallery
             this.DataContext = this._viewModel;
             this._syncMode = syncMode;
             this.InitAlbums();
-            // The "all" album is selected by default. If the list is not filled yet, the selection
-            // is null.
-            this._viewModel.SelectedAlbum = this._viewModel.AlbumInfoList.FirstOrDefault(t => t.AlbumId.Equals(DefaultSystemAlbumType.AllAlbum.ToString()));
+            // The "all photos" album (Pictures) is selected by default, as InitAlbums does.
+            this._viewModel.SelectedAlbum = this._viewModel.AlbumInfoList.FirstOrDefault(t => t.AlbumId.Equals(DefaultSystemAlbumType.Pictures.ToString()));
             Messenger.Instance().Register("InitializeButtonStatusCommand", InitializeButtonStatus);
         }
 
@@ -938,7 +937,7 @@ namespace SyreBex.Gallery
             e.Effects = DragDropEffects.None;
             if (this.dropGalleryAlbum != null)
             {
-                if (this.dropGalleryAlbum.ItemType == GalleryAlbumItemType.AllDeviceFiles || this.dropGalleryAlbum.ItemType == GalleryAlbumItemType.AllCloudFiles)
+                if (this.dropGalleryAlbum.ItemType == (int)GalleryAlbumItemType.AllDeviceFiles || this.dropGalleryAlbum.ItemType == (int)GalleryAlbumItemType.AllCloudFiles)
                 {
                     this.dropGalleryAlbum.IsDragMoveActiveSelect = false;
                     this.dropGalleryAlbum.IsCanMove = false;
@@ -961,7 +960,7 @@ namespace SyreBex.Gallery
                 if (this.dropGalleryAlbum != null && !string.IsNullOrEmpty(this.dropGalleryAlbum.AlbumId))
                 {
                     // System albums take no drops, except the "all device files" entry.
-                    if (!SyreBex.Common.GlobalConstDescription.CANNOTUPLOADSYSTEMALBUMIDS.Contains(this.dropGalleryAlbum.AlbumId) || this.dropGalleryAlbum.ItemType == GalleryAlbumItemType.AllDeviceFiles)
+                    if (!SyreBex.Common.GlobalConstDescription.CANNOTUPLOADSYSTEMALBUMIDS.Contains(this.dropGalleryAlbum.AlbumId) || this.dropGalleryAlbum.ItemType == (int)GalleryAlbumItemType.AllDeviceFiles)
                     {
                         this.dropGalleryAlbum.IsDragMoveActiveSelect = true;
                         Point curPoint = e.GetPosition(e.OriginalSource as UIElement);
@@ -1118,7 +1117,16 @@ namespace SyreBex.Gallery
                                     // The target album is copied to a local before the await,
                                     // because later drag events can change dropGalleryAlbum.
                                     var needUploadAlbum = this.dropGalleryAlbum; // 最终需要的目标相册
-                                    await this.AddToLocal(dragCorrectUploadFiles, needUploadAlbum.AlbumId);
+                                    // A system album takes no files itself: the user picks an album,
+                                    // as for a drop on the photo grid.
+                                    if (SyreBex.Common.GlobalConstDescription.CANNOTUPLOADSYSTEMALBUMIDS.Contains(needUploadAlbum.AlbumId))
+                                    {
+                                        this.SelectAlbumsWindowUpload(dragCorrectUploadFiles);
+                                    }
+                                    else
+                                    {
+                                        await this.AddToLocal(dragCorrectUploadFiles, needUploadAlbum.AlbumId);
+                                    }
                                 }
                             }
                         }
@@ -1272,11 +1280,11 @@ namespace SyreBex.Gallery
 
                     // The preview shows a 100 px thumbnail of the first dragged file, in a 104 x
                     // 104 adorner with the file count.
-                    Bitmap firstIcon = SyreBex.Gallery.Common.WindowsThumbnailProvider.GetThumbnail(
+                    Bitmap firstIcon = SyreBex.Service.UpDownLoad.WindowsThumbnailProvider.GetThumbnail(
                             this.dragFilesTemple[0],
                             100,
                             100,
-                            SyreBex.Gallery.Common.ThumbnailOptions.None);
+                            SyreBex.Service.UpDownLoad.ThumbnailOptions.None);
 
                     BitmapSource source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(firstIcon.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
 
@@ -1352,7 +1360,7 @@ namespace SyreBex.Gallery
                 {
                     if (album != null)
                     {
-                        if (album.ItemType != GalleryAlbumItemType.AllDeviceFiles && album.ItemType != GalleryAlbumItemType.CreateAlbum)
+                        if (album.ItemType != (int)GalleryAlbumItemType.AllDeviceFiles && album.ItemType != (int)GalleryAlbumItemType.CreateAlbum)
                         {
                             this.lstBoxAlbum.ContextMenu.IsOpen = true;
                         }
@@ -1498,6 +1506,30 @@ namespace SyreBex.Gallery
         {
             // Any mouse move turns dropping back on, undoing a block set during an earlier drag.
             this._viewModel.GalleryAllowDrop = true;
+        }
+
+        /// <summary>
+        /// 选中相册：加载其照片（视图模型在 MouseLeftButtonDownCommand 中处理标题行和恢复上次选中）
+        /// </summary>
+        private void lstBoxAlbum_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            this._viewModel.MouseLeftButtonDownCommand.Execute(this._viewModel.SelectedAlbum?.AlbumTitle);
+        }
+
+        /// <summary>
+        /// 新建或重命名相册的编辑框失去焦点时提交
+        /// </summary>
+        private void AlbumTitleEdit_LostFocus(object sender, RoutedEventArgs e)
+        {
+            this._viewModel.LostFocusCommand.Execute((sender as FrameworkElement)?.DataContext);
+        }
+
+        /// <summary>
+        /// 在移动弹出框中选中目标相册：移动所选照片
+        /// </summary>
+        private void movePhotoListBoxAlbum_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            this._viewModel.MoveAlbumList_SelectionChangedCommand.Execute(this._viewModel.SelectedMoveAlbum);
         }
         #endregion private
     }

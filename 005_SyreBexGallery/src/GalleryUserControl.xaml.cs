@@ -20,8 +20,6 @@ using SyreBex.Utils.Helpers;
 using SyreBex.Service.OperationLog;
 using SyreBex.Gallery.Common;
 using SyreBex.Common.Enum;
-using SyreBex.Model.Enum;
-using SyreBex.Service.Setting;
 using SyreBex.Gallery.Model;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
@@ -34,7 +32,6 @@ namespace SyreBex.Gallery
 
         private AlbumDetailDisplay _detailDisplay;
 
-        private Window _popup;
         private AdornerLayer _AdornerLayer;
         private bool bIsDraging = false;
         private List<GalleryFile> _dragAlbumItemModels;
@@ -461,13 +458,12 @@ namespace SyreBex.Gallery
             {
                 PopupDialogHelper.MessageError(Application.Current.MainWindow, FindResource("GetVersionFaild") as string);
             }
-            // Both popup types show a message box and return the _popup field, which this method
-            // never assigns.
-            return _popup;
+            // Both popup types show a modal message box, which is closed by the time it returns, so
+            // no window stays open for ClosePopup.
+            return null;
         }
         public void ClosePopup()
         {
-            _popup.Close();
         }
         #region 拖拽功能
         

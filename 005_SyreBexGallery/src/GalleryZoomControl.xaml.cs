@@ -68,6 +68,19 @@ namespace SyreBex.Gallery
             button.Focus();
         }
 
+        /// <summary>
+        /// 用户拖动滑块或点两端按钮时按新值调整每行个数；NeedSaveValue 为 true 时保存
+        /// </summary>
+        private void SliderPosition_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
+        {
+            // The view model moves the slider too (the detail page's zoom); only a change made here
+            // with the pointer on the control is applied.
+            if (_viewModel != null && IsMouseOver)
+            {
+                _viewModel.ChangeSliderValueCommand.Execute(NeedSaveValue);
+            }
+        }
+
     }
 
 }

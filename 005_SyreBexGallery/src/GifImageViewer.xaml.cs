@@ -7,6 +7,7 @@ using SyreBex.Controls;
 using SyreBex.Global;
 using SyreBex.Utils.Helpers;
 using SyreBex.Common.Mvvm;
+using XamlAnimatedGif;
 
 namespace SyreBex.Gallery
 {

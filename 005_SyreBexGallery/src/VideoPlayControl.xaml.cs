@@ -58,7 +58,11 @@ namespace SyreBex.Gallery
 
         private BufferLoading bufferLoading;
 
-        public VideoPlayControl(string url, System.Windows.Controls.Image image)
+        /// <summary>
+        /// The full-screen viewer passes no image: it binds the player to its own image later
+        /// (ChangeBindingElement).
+        /// </summary>
+        public VideoPlayControl(string url, System.Windows.Controls.Image image = null)
         {
             BindingElement = image;
             _viewModel = new VideoPlayControlViewModel();

@@ -1,14 +1,11 @@
 using SyreBex.Common.Enum;
-using SyreBex.Common.LogEntity;
 using SyreBex.Common.Mvvm;
 using SyreBex.Global;
 using SyreBex.Gallery.ViewModel;
 using SyreBex.Interface;
-using SyreBex.Model.BILog;
 using SyreBex.Model.SqlTable.Gallery;
 using SyreBex.Service;
 using SyreBex.Service.UpDownLoad;
-using SyreBex.Utils.Extension;
 using SyreBex.Utils.Helpers;
 using SyreBex.Utils.STP;
 using System;
@@ -306,7 +303,7 @@ namespace SyreBex.Gallery
                     if (grid != null)
                     {
                         GalleryFile model = grid.DataContext as GalleryFile;
-                        if (model != null && model.UniqueId != null && model.GalleryItemType == GalleryItemType.Picture)
+                        if (model != null && model.UniqueId != null && model.GalleryItemType == GalleryItemType.Image)
                         {
                             if (Equals(uniqueId, model.UniqueId) || Equals(uniqueId, model.Guid))
                             {
@@ -567,7 +564,7 @@ namespace SyreBex.Gallery
                         if (grid != null)
                         {
                             GalleryFile model = grid.DataContext as GalleryFile;
-                            if (model != null && model.UniqueId != null && model.GalleryItemType == GalleryItemType.Picture && Equals(uniqueId, model.UniqueId))
+                            if (model != null && model.UniqueId != null && model.GalleryItemType == GalleryItemType.Image && Equals(uniqueId, model.UniqueId))
                             {
                                 var filePath = ShareData.CacheThumbNailFolder + uniqueId;
                                 if (ExistIntactFile(filePath))
@@ -705,7 +702,7 @@ namespace SyreBex.Gallery
                     if (grid != null)
                     {
                         GalleryFile model = grid.DataContext as GalleryFile;
-                        if (model != null && model.GalleryItemType == GalleryItemType.Picture)
+                        if (model != null && model.GalleryItemType == GalleryItemType.Image)
                         {
                             if (!string.IsNullOrEmpty(IsExistFile(model)))
                             {

@@ -2,7 +2,6 @@ using SyreBex.Common.Mvvm;
 using SyreBex.Global;
 using SyreBex.Gallery.Model;
 using SyreBex.Interface;
-using SyreBex.Service.Language;
 using System.Collections.Generic;
 
 namespace SyreBex.Gallery.ViewModel

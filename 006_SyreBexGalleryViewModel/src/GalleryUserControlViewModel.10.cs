@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Concurrent;
 using System.Windows;
-using SyreBex.Common.Base;
 using SyreBex.Interface;
 using SyreBex.Common;
 using System.Collections.Generic;
@@ -9,7 +8,6 @@ using SyreBex.Gallery.Model;
 using SyreBex.Model.SqlTable.Gallery;
 using SyreBex.Common.Enum;
 using SyreBex.Service.Sync;
-using SyreBex.Service.Common;
 using SyreBex.Common.Mvvm;
 using SyreBex.Utils.Helpers;
 using SyreBex.Utils;
@@ -22,11 +20,8 @@ using System.Linq;
 using System.Collections.Specialized;
 using SyreBex.Model.ServiceModel;
 using SyreBex.Global;
+using SyreBex.Global.Enums;
 using Microsoft.Win32;
-using SyreBex.Service.Login;
-using SyreBex.Utils.ProcessMutex;
-using SyreBex.Utils.UserHelpers;
-using WinForms = System.Windows.Forms;
 using System.Windows.Threading;
 using System.Runtime.ExceptionServices;
 
@@ -106,7 +101,7 @@ namespace SyreBex.Gallery.ViewModel
                         LogHelper.WriteTraceLog(ModuleType.GalleryApp, UpLogType.Gallery_Common_LoadSettings, GetType().Name, "BriefingResult", briefingResult.ToString());
                         // Only success finishes the full download, and only an explicit failure
                         // arms the version polling. Any other result does neither.
-                        if (briefingResult == BriefingResult.BriefingSucceed)
+                        if (briefingResult == BriefingResult.BriefingSuccess)
                         {
                             AllDownCompleted();
                         }
@@ -144,17 +139,17 @@ namespace SyreBex.Gallery.ViewModel
                 var samegallery = originalSource.FirstOrDefault(x => object.Equals(x.UniqueId, firstfile.UniqueId));
                 if (samegallery != null)
                 {
-                    // originalSource is changed on the window's dispatcher thread. The call is
+                    // originalSource is changed on the application's dispatcher thread. The call is
                     // made inline when already on that thread, and through a synchronous Invoke
                     // otherwise.
-                    if (Wnd.Dispatcher.Thread == Thread.CurrentThread)
+                    if (Application.Current.Dispatcher.Thread == Thread.CurrentThread)
                     {
                         this.originalSource.Remove(samegallery);
                         CallToRefreshAlbumCover(samegallery, NotifyCollectionChangedAction.Remove);
                     }
                     else
                     {
-                        Wnd.Dispatcher.Invoke(() =>
+                        Application.Current.Dispatcher.Invoke(() =>
                         {
                             this.originalSource.Remove(samegallery);
                             CallToRefreshAlbumCover(samegallery, NotifyCollectionChangedAction.Remove);
@@ -163,6 +158,14 @@ namespace SyreBex.Gallery.ViewModel
 
                 }
             }
+        }
+
+        /// <summary>
+        /// 选中列表去掉已不在显示列表中的项
+        /// </summary>
+        private void FilterSelectedItems()
+        {
+            SelectDisplayAlbumItemModelList?.RemoveAll(x => !displaySource.Contains(x));
         }
 
         /// <summary>
@@ -186,7 +189,7 @@ namespace SyreBex.Gallery.ViewModel
                     // Outside the recycle-bin view the file is taken out of the display. Inside
                     // the recycle-bin view it is inserted back at its index in originalSource
                     // instead.
-                    if (!object.Equals(currentShowAblumId, DefaultAlbumId.Deleted))
+                    if (!object.Equals(currentShowAblumId, GlobalConstDescription.DEFAULEALBUM_RECENTLYDELETED))
                     {
                         if (object.Equals(currentShowAblumId, galleryFile.AlbumId))
                         {
@@ -215,8 +218,8 @@ namespace SyreBex.Gallery.ViewModel
                     }
                     else
                     {
-                        // Bottom items of a continuous shot are not reinserted.
-                        if (!Equals(galleryFile.ContinuousType, ContinuousShootingType.Bottom))
+                        // Members of a burst group are not reinserted; they show through their cover.
+                        if (!Equals(galleryFile.ContinuousType, ContinuousShootingType.Item))
                         {
                             InsertDs(galleryFile, originalSource.IndexOf(galleryFile), displaySource, false, true);
                         }
@@ -226,9 +229,9 @@ namespace SyreBex.Gallery.ViewModel
                         //相册日期需要处理
                         FilterSelectedItems();
 
-                        // Once the item is gone, any DateNOHead entry with the same date text is
+                        // Once the item is gone, any date header with the same date text is
                         // removed from the display.
-                        var deletehead = displaySource.FirstOrDefault(x => x.GalleryItemType == GalleryItemType.DateNOHead && x.DateText == galleryFile.DateText);
+                        var deletehead = displaySource.FirstOrDefault(x => x.GalleryItemType == GalleryItemType.Picture && x.DateText == galleryFile.DateText);
 
                         if (deletehead != null)
                         {
@@ -278,7 +281,7 @@ namespace SyreBex.Gallery.ViewModel
                     //相册日期需要处理
                     FilterSelectedItems();
 
-                    var deletehead = displaySource.FirstOrDefault(x => x.GalleryItemType == GalleryItemType.DateNOHead && x.DateText == galleryFile.DateText);
+                    var deletehead = displaySource.FirstOrDefault(x => x.GalleryItemType == GalleryItemType.Picture && x.DateText == galleryFile.DateText);
 
                     if (deletehead != null)
                     {

@@ -1,10 +1,9 @@
-using SyreBex.Common.Constant;
+using SyreBex.Common;
 using SyreBex.Common.Enum;
-using SyreBex.Common.Interface;
 using SyreBex.Common.Mvvm;
 using SyreBex.Gallery.Model;
 using SyreBex.Global;
-using SyreBex.GlobalLanguage;
+using SyreBex.Global.Enums;
 using SyreBex.Interface;
 using SyreBex.Model.SqlTable.Gallery;
 using SyreBex.Service;
@@ -19,18 +18,13 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using SyreBex.Common.Tool;
 using SyreBex.Model.ServiceModel;
 using SyreBex.Model;
 using System.Threading.Tasks;
 using System.Windows.Controls.Primitives;
 using System.Windows;
 using SyreBex.Service.Static;
-using SyreBex.Common.Util;
 using System.Threading;
-using SyreBex.Common.Event;
-using SyreBex.Model.LinkService.Helper;
-using SystemConfig = SyreBex.Common.Enum.SystemConfig;
 
 namespace SyreBex.Gallery.ViewModel
 {
@@ -43,7 +37,7 @@ namespace SyreBex.Gallery.ViewModel
 
         private ObservableCollection<GalleryFile> displaySource = new ObservableCollection<GalleryFile>();
 
-        public string currentShowAblumId = DefaultSystemAlbumType.dateAlbum.ToString();
+        public string currentShowAblumId = DefaultSystemAlbumType.Pictures.ToString();
 
         private bool isPositionAtBeginning = true;
 
@@ -489,7 +483,7 @@ namespace SyreBex.Gallery.ViewModel
                 RowItemCount = (ShareData.OtherUserProperties.GalleryRowCount * (-2)) + 12;
                 SetRecycleTextNewLine();
             }
-            currentShowAblumId = DefaultSystemAlbumType.dateAlbum.ToString();
+            currentShowAblumId = DefaultSystemAlbumType.Pictures.ToString();
             // The handler is attached only after RowItemCount has been set, so that first
             // assignment never reaches DisplaySource_CollectionChanged; the class comment asks for
             // initial settings to stay ahead of event registration.
@@ -725,9 +719,9 @@ namespace SyreBex.Gallery.ViewModel
         private void AlbumDisplay()
         {
             LogHelper.WriteBeginTraceLog(ModuleType.Gallery, UpLogType.GalleryDisplayAlbum, GetType().Name, nameof(AlbumDisplay), Pairing.PairedWith("currentShowAblumId", currentShowAblumId));
-            // Date grouping is used only for the date album. Every other album id, including the
+            // Date grouping is used only for the Pictures album. Every other album id, including the
             // recycle album, takes one of the flat branches below.
-            IsDateGroupType = DefaultSystemAlbumType.dateAlbum.ToString().Equals(currentShowAblumId);
+            IsDateGroupType = DefaultSystemAlbumType.Pictures.ToString().Equals(currentShowAblumId);
             if (IsDateGroupType)
             {
                 //如果没有这个参数的话展示时间可能会遇到标记待删除导致seek时出现索引超出的错误
@@ -744,7 +738,7 @@ namespace SyreBex.Gallery.ViewModel
                 // branches add items one at a time with AddItem.
                 ItemSourceOccupy(displaySourceTemp);
             }
-            else if ("default-album-3".Equals(currentShowAblumId))
+            else if (GlobalConstDescription.DEFAULEALBUM_RECENTLYDELETED.Equals(currentShowAblumId))
             {
                 bool hasCloudDelete = false;
                 // GetServerTime can fail. In that case isTimeConvert is false and nothing is
@@ -773,7 +767,7 @@ namespace SyreBex.Gallery.ViewModel
                     }
                     else
                     {
-                        AddItem(GalleryItemType.ContentItem, item, displaySourceTemp, 0);
+                        AddItem(GalleryItemType.Image, item, displaySourceTemp, 0);
                     }
                 }
                 // The UPDATE applies the same cutoff as the loop. It covers every row past the
@@ -784,39 +778,37 @@ namespace SyreBex.Gallery.ViewModel
                     SQLiteDBHelper.Instance.ExecuteNonQueryAsync(string.Format("UPDATE GalleryFile SET IsDeleted=1,OperateTime={0} where RecycleTime>0 and RecycleTime<{1};", TimeHelper.ConvertDateTimeToLong(DateTime.Now), clearTime));
                 }
             }
-            else if (DefaultSystemAlbumType.videoAlbum.ToString().Equals(currentShowAblumId) || DefaultSystemAlbumType.photoAlbum.ToString().Equals(currentShowAblumId))
+            else if (DefaultSystemAlbumType.Video.ToString().Equals(currentShowAblumId) || DefaultSystemAlbumType.Image.ToString().Equals(currentShowAblumId))
             {
                 IOrderedEnumerable<GalleryFile> items;
-                // Media type 2 is treated as video and 1 as photo. An item with any other value
-                // appears in neither album.
-                if (DefaultSystemAlbumType.videoAlbum.ToString().Equals(currentShowAblumId))
+                if (DefaultSystemAlbumType.Video.ToString().Equals(currentShowAblumId))
                 {
                     //视频
-                    items = originalSource.Where(x => !x.IsRecycle && x.MediaType == 2).OrderByDescending(x => x.SortTime);
+                    items = originalSource.Where(x => !x.IsRecycle && FileType.Video.Equals(x.FileType)).OrderByDescending(x => x.CreateTime);
                 }
                 else
                 {
                     //图像
-                    items = originalSource.Where(x => !x.IsRecycle && x.MediaType == 1).OrderByDescending(x => x.SortTime);
+                    items = originalSource.Where(x => !x.IsRecycle && !FileType.Video.Equals(x.FileType)).OrderByDescending(x => x.CreateTime);
                 }
                 foreach (var item in items)
                 {
                     item.IsSelected = false;
                     item.IsTotalSelected = false;
-                    AddItem(GalleryItemType.ContentItem, item, displaySourceTemp, 0);
+                    AddItem(GalleryItemType.Image, item, displaySourceTemp, 0);
                 }
             }
-            else if (DefaultSystemAlbumType.capturesAlbum.ToString().Equals(currentShowAblumId))
+            else if (DefaultSystemAlbumType.RecentlyUpload.ToString().Equals(currentShowAblumId))
             {
-                //近三个月
+                //近三个月上传
 
                 var datetime = DateTime.Now.AddDays(-90);
                 var time = TimeHelper.ConvertDateTimeToLong(datetime);
-                foreach (var item in originalSource.Where(x => !x.IsRecycle && x.SortTime >= time).OrderByDescending(x => x.SortTime))
+                foreach (var item in originalSource.Where(x => !x.IsRecycle && x.FirstUpdateTime >= time).OrderByDescending(x => x.FirstUpdateTime))
                 {
                     item.IsSelected = false;
                     item.IsTotalSelected = false;
-                    AddItem(GalleryItemType.ContentItem, item, displaySourceTemp, 0);
+                    AddItem(GalleryItemType.Image, item, displaySourceTemp, 0);
                 }
             }
             else
@@ -827,11 +819,11 @@ namespace SyreBex.Gallery.ViewModel
                 {
                     item.IsSelected = false;
                     item.IsTotalSelected = false;
-                    if (DefaultSystemAlbumType.favoriteAlbum.ToString().Equals(currentShowAblumId))
+                    if (DefaultSystemAlbumType.Favorite.ToString().Equals(currentShowAblumId))
                     {
                         if (!item.IsRecycle && item.IsFavorite)
                         {
-                            AddItem(GalleryItemType.ContentItem, item, displaySourceTemp, 0);
+                            AddItem(GalleryItemType.Image, item, displaySourceTemp, 0);
                         }
                     }
                     else
@@ -840,7 +832,7 @@ namespace SyreBex.Gallery.ViewModel
                         // bin. An unknown id produces an empty list, not an error.
                         if (!item.IsRecycle && Equals(item.AlbumId, currentShowAblumId))
                         {
-                            AddItem(GalleryItemType.ContentItem, item, displaySourceTemp, 0);
+                            AddItem(GalleryItemType.Image, item, displaySourceTemp, 0);
                         }
                     }
                 }

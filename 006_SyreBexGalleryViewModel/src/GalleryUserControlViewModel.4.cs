@@ -8,30 +8,22 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using SyreBex.Common.Common;
+using SyreBex.Common;
 using SyreBex.Common.Enum;
 using SyreBex.Common.Mvvm;
 using SyreBex.Global;
+using SyreBex.Global.Enums;
 using SyreBex.Interface;
 using SyreBex.Model;
-using SyreBex.Model.Common;
 using SyreBex.Model.ServiceModel;
 using SyreBex.Model.SqlTable.Gallery;
-using SyreBex.Module.Gallery.ViewModel.Method;
-using SyreBex.Module.Gallery.ViewModel.WebService;
-using SyreBex.PushProxy.Model;
 using SyreBex.Service;
 using SyreBex.Service.Briefing;
-using SyreBex.Service.Locator;
-using SyreBex.Service.NetOperation;
 using SyreBex.Service.OperationLog;
-using SyreBex.Service.Speditor;
 using SyreBex.Service.Static;
 using SyreBex.Service.Sync;
 using SyreBex.Service.UpDownLoad;
-using SyreBex.Service.ViewManager;
 using SyreBex.Utils;
-using SyreBex.Utils.Common;
 using SyreBex.Utils.Helpers;
 using SyreBex.Model.SqlTable;
 using Newtonsoft.Json;
@@ -269,7 +261,7 @@ namespace SyreBex.Gallery.ViewModel
                     LastBriefingTime = TimeHelper.ConvertDateTimeToInt(DateTime.Now);
                     Thread briefThread = new Thread(new ThreadStart(() =>
                     {
-                        if (BriefingHelper.Instance.BeginBriefing(BriefingType.RefreshUI) == BriefingResult.Success)
+                        if (BriefingHelper.Instance.BeginBriefing(BriefingType.RefreshUI) == BriefingResult.BriefingSuccess)
                         {
                             long briefingTime = TimeHelper.ConvertDateTimeToLong(DateTime.Now);
                             LastBriefingTime = briefingTime;
@@ -592,10 +584,10 @@ namespace SyreBex.Gallery.ViewModel
                         {
                             dicContinuous[onlyGalleryFile.Guid].UniqueId = onlyGalleryFile.UniqueId;
                             dicContinuous[onlyGalleryFile.Guid].ServerAlbumId = onlyGalleryFile.AlbumId;
-                            // For ToN and T0N groups the uploaded file is the cover. Every member
+                            // For a burst cover (grouped or not) the uploaded file is the cover. Every member
                             // whose CoverUniqueId still holds the old Guid is repointed to the new
                             // UniqueId, and those rows are updated together.
-                            if (ContinuousShootingType.ToN.Equals(dicContinuous[onlyGalleryFile.Guid].ContinuousType) || ContinuousShootingType.T0N.Equals(dicContinuous[onlyGalleryFile.Guid].ContinuousType))
+                            if (ContinuousShootingType.Parent.Equals(dicContinuous[onlyGalleryFile.Guid].ContinuousType) || ContinuousShootingType.BURST_COVER.Equals(dicContinuous[onlyGalleryFile.Guid].ContinuousType))
                             {
                                 dicContinuous[onlyGalleryFile.Guid].CoverUniqueId = onlyGalleryFile.UniqueId;
                                 var dic = dicContinuous.Where(x => onlyGalleryFile.Guid.Equals(x.Value.CoverUniqueId)).ToDictionary(k => k.Key, value => value.Value);
@@ -616,7 +608,7 @@ namespace SyreBex.Gallery.ViewModel
                                 {
                                     dicContinuous[onlyGalleryFile.Guid].SyncState = false;//把封面文件的状态改了
                                 }
-                                SQLiteDBHelper.Instance.ExecuteNonQueryAsync(string.Format(@"UPDATE GalleryFile SET CoverUniqueId=@CoverUniqueId where UniqueId=@UniqueId;", onlyGalleryFile.UniqueId, onlyGalleryFile.UniqueId));
+                                SQLiteDBHelper.Instance.ExecuteUpdateListAsync(@"UPDATE GalleryFile SET CoverUniqueId=@CoverUniqueId where UniqueId=@UniqueId;", SaveManager.Instance.GalleryFileTrans.UpdateContinuousParameter(new Dictionary<string, GalleryFile> { { onlyGalleryFile.UniqueId, dicContinuous[onlyGalleryFile.Guid] } }));
                             }
                             else
                             {
@@ -656,7 +648,7 @@ namespace SyreBex.Gallery.ViewModel
             else
             {
                 dicContinuous[coverid].SyncState = false;
-                dicContinuous[coverid].GalleryState = GalleryState.Normal;
+                dicContinuous[coverid].GalleryState = GalleryState.Sync;
             }
         }
         /// <summary>
@@ -678,7 +670,7 @@ namespace SyreBex.Gallery.ViewModel
                             x.FileId = onlyGalleryFile.FileId;
                             if (x.GalleryState == GalleryState.Downloading)
                             {
-                                x.GalleryState = GalleryState.Normal;
+                                x.GalleryState = GalleryState.Sync;
                             }
                         });
                     }
@@ -696,14 +688,14 @@ namespace SyreBex.Gallery.ViewModel
             // album.
             if (currentShowAblumId != null && currentShowAblumId.Equals("default-album-3"))
             {
-                DeleteOrRestoreGalleryFiles(GalleryOperateType.CompleteDelete);
+                DeleteOrRestoreGalleryFiles(GalleryOperateType.DeleteDirect);
                 return;
             }
-            DeleteOrRestoreGalleryFiles(GalleryOperateType.RecycleAndDelete);
+            DeleteOrRestoreGalleryFiles(GalleryOperateType.Delete);
         }
         private void Recover()
         {
-            DeleteOrRestoreGalleryFiles(GalleryOperateType.FileRestore);
+            DeleteOrRestoreGalleryFiles(GalleryOperateType.Recover);
         }
         private void AlbumMove()
         {

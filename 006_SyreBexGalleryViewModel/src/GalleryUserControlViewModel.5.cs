@@ -3,6 +3,7 @@ using SyreBex.Common.Enum;
 using SyreBex.Common.Mvvm;
 using SyreBex.Gallery.Model;
 using SyreBex.Global;
+using SyreBex.Global.Enums;
 using SyreBex.Interface;
 using SyreBex.Model.ServiceModel;
 using SyreBex.Model.SqlTable.Gallery;
@@ -25,27 +26,6 @@ namespace SyreBex.Gallery.ViewModel
 {
     public partial class GalleryUserControlViewModel : BindableBase, IGallery
     {
-        private string tempDateText;
-        private bool _isRuning = false;
-        private bool _isDrag = false;
-
-        private bool allDownRequestFailed = false;
-
-        public ObservableCollection<GalleryFile> DisplaySource { get; set; }
-        public ObservableCollectionWithLock<GalleryFile> originalSource;//记录传给UI的source数据
-
-        private long UpdataTime { get; set; }
-        public string FirstShowDate { get; set; }
-        public bool IsPositionAtBeginning { get; set; }
-        public bool MultipleSelectedMode { get; set; }
-
-        public Action CancelAllListBoxItem;
-        public List<GalleryFile> SelectDisplayAlbumItemModelList { get; set; }
-        //<date, count>
-        public static Dictionary<int, int> DateGroupCountDictionary;
-
-        public long LastBriefingTime { get; set; }
-
         #region 私有方法
 
         /// <summary>
@@ -55,8 +35,6 @@ namespace SyreBex.Gallery.ViewModel
         {
             BiLogManager.Instance.OperateLog(UpLog.GalleryDatePicker);
             LogHelper.WriteBeginTraceLog(ModuleType.Gallery, UpLog.GallerySelectAll, GetType().Name, "ShowDatePicker");
-            // The dictionary is static and shared by every instance; while it is null the picker
-            // is not shown at all.
             if (DateGroupCountDictionary != null)
             {
                 // Keys are day numbers such as 20240315; integer division by 100 groups them by
@@ -117,7 +95,7 @@ namespace SyreBex.Gallery.ViewModel
                     {
                         // Once an item in a date is cleared, the date header can no longer be
                         // fully selected, so its IsTotalSelected is turned off.
-                        dateFile = DisplaySource.FirstOrDefault(x => x.GalleryItemType == GalleryItemType.PhotoSetFile && x.DateText == i.DateText);
+                        dateFile = DisplaySource.FirstOrDefault(x => x.GalleryItemType == GalleryItemType.Picture && x.DateText == i.DateText);
                     }
                     if (dateFile != null)
                     {
@@ -136,11 +114,11 @@ namespace SyreBex.Gallery.ViewModel
         {
             // The date header is marked fully selected only when no plain item of that date is
             // left unselected.
-            if (DisplaySource.Any(x => !x.IsSelected && x.DateText == date && x.GalleryItemType == GalleryItemType.Item))
+            if (DisplaySource.Any(x => !x.IsSelected && x.DateText == date && x.GalleryItemType == GalleryItemType.Image))
             {
                 return;
             }
-            GalleryFile dateFile = DisplaySource.FirstOrDefault(x => x.GalleryItemType == GalleryItemType.PhotoSetFile && x.DateText == date);
+            GalleryFile dateFile = DisplaySource.FirstOrDefault(x => x.GalleryItemType == GalleryItemType.Picture && x.DateText == date);
             if (dateFile != null)
             {
                 dateFile.IsTotalSelected = true;
@@ -174,7 +152,7 @@ namespace SyreBex.Gallery.ViewModel
                         if (SelectDisplayAlbumItemModelList.Count > 0)
                         {
                             // The cancel is logged only when something was actually selected.
-                            OperationLogManger.Instance.OperateBisicLog(OperateBisicEventType.GalleryCancelAllSelect, OperateType.FrontEndOperate, 1, OperationLogManger.GetExtend(Pairing.PairedWith("total", AppManager.Instance.Gallery.GetOriginalSource().Count)), 0, OprTypeDelayedFlag.NotImportant);
+                            OperationLogManger.Instance.OperateBisicLog(OperateBisicEventType.GalleryCancelAllSelect, OperateType.FrontEndOperate, 1, OperationLogManger.GetExtend(Pairing.PairedWith("total", AppManager.Instance.Gallery.GetOriginalSource().Count)), 0, OprTypeDelayedFlag.Delayed);
                         }
                         SelectDisplayAlbumItemModelList.Clear();
                     }
@@ -205,7 +183,7 @@ namespace SyreBex.Gallery.ViewModel
                 if (selectItem[0].IsTotalSelected)
                 {
                     //全不选
-                    OperationLogManger.Instance.OperateBisicLog(OperateBisicEventType.GalleryCancelGroupPressImage, OperateType.FrontEndOperate, 1, OperationLogManger.GetExtend(Pairing.PairedWith("date", date), Pairing.PairedWith("total", AppManager.Instance.Gallery.GetOriginalSource().Count)), 0, OprTypeDelayedFlag.Important);
+                    OperationLogManger.Instance.OperateBisicLog(OperateBisicEventType.GalleryCancelGroupPressImage, OperateType.FrontEndOperate, 1, OperationLogManger.GetExtend(Pairing.PairedWith("date", date), Pairing.PairedWith("total", AppManager.Instance.Gallery.GetOriginalSource().Count)), 0, OprTypeDelayedFlag.NoDelayed);
                     BiLogManager.Instance.OperateLog(UpLog.GalleryBatchRemoveSelect, new Dictionary<string, object>() { ["date"] = date });
 
                     foreach (GalleryFile i in DisplaySource.Where(x => x.DateText == date).ToList())
@@ -227,7 +205,7 @@ namespace SyreBex.Gallery.ViewModel
                 else
                 {
                     //全选
-                    OperationLogManger.Instance.OperateBisicLog(OperateBisicEventType.GalleryPressGroupImage, OperateType.FrontEndOperate, 1, OperationLogManger.GetExtend(Pairing.PairedWith("date", date), Pairing.PairedWith("total", AppManager.Instance.Gallery.GetOriginalSource().Count)), 0, OprTypeDelayedFlag.Important);
+                    OperationLogManger.Instance.OperateBisicLog(OperateBisicEventType.GalleryPressGroupImage, OperateType.FrontEndOperate, 1, OperationLogManger.GetExtend(Pairing.PairedWith("date", date), Pairing.PairedWith("total", AppManager.Instance.Gallery.GetOriginalSource().Count)), 0, OprTypeDelayedFlag.NoDelayed);
                     BiLogManager.Instance.OperateLog(UpLog.GallerySelectAll, new Dictionary<string, object>() { ["date"] = date });
                     var DateItem = DisplaySource.Where(x => x.DateText == date).ToList();
 
@@ -240,7 +218,7 @@ namespace SyreBex.Gallery.ViewModel
                         foreach (GalleryFile i in DateItem)
                         {
                             i.IsSelected = true;
-                            if (Equals(i.GalleryItemType, GalleryItemType.Item))
+                            if (Equals(i.GalleryItemType, GalleryItemType.Image))
                             {
                                 SelectDisplayAlbumItemModelList.Add(i);
                             }
@@ -257,7 +235,7 @@ namespace SyreBex.Gallery.ViewModel
                                 i.IsSelected = true;
                                 // Contains check keeps an item from being listed twice when the
                                 // date is selected again in multi-select mode.
-                                if (Equals(i.GalleryItemType, GalleryItemType.Item) && !SelectDisplayAlbumItemModelList.Contains(i))
+                                if (Equals(i.GalleryItemType, GalleryItemType.Image) && !SelectDisplayAlbumItemModelList.Contains(i))
                                 {
                                     SelectDisplayAlbumItemModelList.Add(i);
                                 }
@@ -520,14 +498,14 @@ namespace SyreBex.Gallery.ViewModel
                         GetType().Name,
                         "BriefingResult", result.ToString());
 
-                    // Only a None result marks the full download as complete; any other result
-                    // except RequestFailed leaves the local state as it was, so the next run
-                    // repeats the full download.
-                    if (BriefingResult.None == result)
+                    // Only a successful briefing marks the full download as complete; any other
+                    // result except a failed briefing leaves the local state as it was, so the
+                    // next run repeats the full download.
+                    if (BriefingResult.BriefingSuccess == result)
                     {
                         AllDownCompleted();
                     }
-                    else if (BriefingResult.RequestFailed == result)
+                    else if (BriefingResult.BriefingFailed == result)
                     {
                         allDownRequestFailed = true;
                     }

@@ -9,7 +9,6 @@ using SyreBex.Service;
 using SyreBex.Service.OperationLog;
 using SyreBex.Utils;
 using SyreBex.Utils.Helpers;
-using Dao.DataAccess.ReturnModels;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Concurrent;
@@ -20,7 +19,6 @@ using System.Media;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using SyreBex.Service.Managers.Push;
 using SyreBex.Gallery.Model;
 
 namespace SyreBex.Gallery.ViewModel
@@ -107,7 +105,7 @@ namespace SyreBex.Gallery.ViewModel
                                 SavedFileType = object.Equals(filetype, FileType.Unknown) ? FileType.Normal : filetype,
                                 Size = f.size,
                                 Expand = f.expand == null ? null : JsonConvert.SerializeObject(f.expand),
-                                FirstUpdateTime = f.expand.GetFirstUpdateTime(f.createTime),//增量查询返回特化拍照时间，全局拉取也暂时不用返回时间字段没有对应本地值
+                                FirstUpdateTime = ConvertHelper.GetFirstUpdateTime(f.expand, f.createTime),//增量查询返回特化拍照时间，全局拉取也暂时不用返回时间字段没有对应本地值
                             };
                             serverData.Add(model.UniqueId);
                             DateTime dsmtime;
@@ -582,7 +580,7 @@ namespace SyreBex.Gallery.ViewModel
                 Dictionary<int, int> ts = null;
                 // Per-date counts are kept only in the all photos view, where date headers are
                 // shown.
-                if (DefaultSystemAlbumType.AllAlbum.ToString().Equals(currentShowAblumId))
+                if (DefaultSystemAlbumType.Pictures.ToString().Equals(currentShowAblumId))
                 {
                     ts = new Dictionary<int, int>();
                 }
@@ -599,7 +597,7 @@ namespace SyreBex.Gallery.ViewModel
                     //先选首个对象
                     GalleryFile model1 = listbox.SelectedItems[0] as GalleryFile;
                     // Date headers are never added to the selection list, only album items are.
-                    if (model1.GalleryItemType == GalleryItemType.AlbumItem)
+                    if (model1.GalleryItemType == GalleryItemType.Image)
                     {
                         SelectDisplayAlbumItemModelList.Add(model1);
                     }
@@ -608,14 +606,14 @@ namespace SyreBex.Gallery.ViewModel
                 {
                     LogHelper.WriteTraceLog("SelectChanged:Count == 1  MultipleSelectedMode == true");
                     var model1 = listbox.SelectedItems[0] as GalleryFile;
-                    if (model1.GalleryItemType == GalleryItemType.AlbumItem)
+                    if (model1.GalleryItemType == GalleryItemType.Image)
                     {
                         SelectItem(model1, false, true);
                     }
 
                     // In multiple selection mode the list is rebuilt from every album item flagged
                     // IsSelected, not only from the list box.
-                    var modelList = DisplaySource.Where(item => item.IsSelected && item.GalleryItemType == GalleryItemType.AlbumItem)
+                    var modelList = DisplaySource.Where(item => item.IsSelected && item.GalleryItemType == GalleryItemType.Image)
                         .ToList();
 
                     for (int i = 0; i < modelList.Count; i++)
@@ -647,25 +645,25 @@ namespace SyreBex.Gallery.ViewModel
                     {
                         GalleryFile model = listbox.SelectedItems[i] as GalleryFile;
 
-                        if (model.GalleryItemType == GalleryItemType.AlbumItem)
+                        if (model.GalleryItemType == GalleryItemType.Image)
                         {
                             // Only the first selected item's date header is looked up, because a
                             // range can begin partway through a date.
                             if (i == 0)
                             {
-                                var wmodel = DisplaySource.FirstOrDefault(x => x.GalleryItemType == GalleryItemType.DateHead && x.DateText == model.DateText);
+                                var wmodel = DisplaySource.FirstOrDefault(x => x.GalleryItemType == GalleryItemType.Picture && x.DateText == model.DateText);
                                 if (wmodel != null)
                                 {
                                     dateHeadFiles.Add(wmodel);
 
                                 }
                             }
-                            SelectItem(model, true);
+                            SelectItem(model, true, false);
                             SelectDisplayAlbumItemModelList.Add(model);
 
 
                         }
-                        else if (model.GalleryItemType == GalleryItemType.DateHead)
+                        else if (model.GalleryItemType == GalleryItemType.Picture)
                         {
                             dateHeadFiles.Add(model);
                         }
@@ -679,7 +677,7 @@ namespace SyreBex.Gallery.ViewModel
                         if (i == 0 || i == dateHeadFiles.Count - 1)
                         {
 
-                            if (DisplaySource.Any(x => !x.IsSelected && x.DateText == dateHeadFiles[i].DateText && x.GalleryItemType == GalleryItemType.AlbumItem))
+                            if (DisplaySource.Any(x => !x.IsSelected && x.DateText == dateHeadFiles[i].DateText && x.GalleryItemType == GalleryItemType.Image))
                             {
                                 dateHeadFiles[i].IsTotalSelected = false;
                             }
@@ -735,9 +733,7 @@ namespace SyreBex.Gallery.ViewModel
                     int selectCount = 0;
                     if (SelectDisplayAlbumItemModelList != null)
                     {
-                        // Continuous shooting container heads are not counted, so a burst shows as
-                        // its member files.
-                        selectCount = SelectDisplayAlbumItemModelList.Count(item => object.Equals(item.ContinuousType, ContinuousShootingType.ContainerHead) == false);
+                        selectCount = SelectDisplayAlbumItemModelList.Count;
                     }
                     // More than one counted item always shows a count; an empty selection leaves
                     // multiple selection mode, and a single item shows a count only in that mode.

@@ -4,46 +4,19 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Xml.Serialization;
-using SyreBex.Common.Helpers;
 using SyreBex.Common.Enum;
-using SyreBex.Model.Config.Gallery;
 using SyreBex.Model.SqlTable.Gallery;
-using SyreBex.Model.Config;
-using SyreBex.Model.Enum;
-using SyreBex.Utils.Singleton;
 using SyreBex.Utils.Helpers;
-using SyreBex.Utils.Managers;
-using SyreBex.Utils.Native;
-using MenuSort = SyreBex.Model.SqlTable.Gallery.MenuSort;
 using SyreBex.Common.Mvvm;
-using SyreBex.Gallery.ViewModel.Messenger;
-using SyreBex.Gallery.ViewModel.ViewModels;
-using SyreBex.Gallery.ViewModel.Managers;
-using SyreBex.Gallery.ViewModel.Singleton;
-using SyreBex.Common.DataManager;
 using SyreBex.Interface;
 using SyreBex.Service;
-using SyreBex.Common.Helpers.Media;
-using SyreBex.Gallery.ViewModel.Helpers;
 
-using SyreBex.Common.Resources;
-using SyreBex.Common.FModels;
-using SyreBex.Common.Mvvm.Command;
-using SyreBex.Gallery.ViewModel.Services;
 using System.Collections.Concurrent;
-using SyreBex.Gallery.ViewModel.Tool;
 using System.Windows;
 
 using System.Windows.Controls;
-using BMI;
-using SyreBex.Model.Services;
-using SyreBex.Gallery.Model.SqlTable;
 using SyreBex.Model.ServiceModel;
-using PropertyReference = SyreBex.Model.SqlTable.Gallery.PropertyReference;
-using ChannelEventArgsReceive = SyreBex.Common.FModels.ChannelEventArgsReceive;
-using XmlConfigManager = SyreBex.Common.Managers.XmlConfigManager;
 using SyreBex.Service.UpDownLoad;
-using SyreBex.Common.Helpers.Lisenters;
 using Newtonsoft.Json;
 using FileInfo = SyreBex.Model.ServiceModel.FileInfo;
 
@@ -115,11 +88,11 @@ namespace SyreBex.Gallery.ViewModel
                 // Only online, non-recycled local copies are affected. Ids that are unknown or
                 // already recycled are skipped without logging.
                 var files = originalSource.Where(x => tempFiles.Any(y => y.uniqueId == x.UniqueId) && !x.IsRecycle
-                                                          && x.GalleryState == GalleryState.Online).ToList();
+                                                          && x.GalleryState == GalleryState.Sync).ToList();
                 if (files.Count > 0)
                 {
-                    LogHelper.WriteTraceLog("SyncDeleteItem:GalleryDelete " + files.Count.ToString());
-                    DealDeleteOrRecover(GalleryOperateType.GalleryDelete, files);
+                    LogHelper.WriteTraceLog("SyncDeleteItem:Delete " + files.Count.ToString());
+                    DealDeleteOrRecover(GalleryOperateType.Delete, files);
                 }
                 LogHelper.WriteEndTraceLog(ModuleType.Gallery, UpLogType.Gallery_Web, GetType().Name, "SyncDeleteItem");
             }
@@ -261,7 +234,7 @@ namespace SyreBex.Gallery.ViewModel
                 List<GalleryFile> galleryFiles = originalSource.Where(
                                 x => tempFiles.Any((y => y.uniqueId == x.UniqueId))
                                         && x.IsRecycle
-                                        && x.GalleryState == GalleryState.Online).ToList();
+                                        && x.GalleryState == GalleryState.Sync).ToList();
                 // The Where/ToList result is never null. This check only returns early when
                 // nothing matched, before any trace is logged.
                 if (null == galleryFiles || galleryFiles.Count() < 1)
@@ -307,7 +280,7 @@ namespace SyreBex.Gallery.ViewModel
                 CreateTime = item.createTime,
                 SavedFileType = fileType,
                 IsFavorite = item.favorite,
-                GalleryState = GalleryState.Online,
+                GalleryState = GalleryState.Sync,
                 RecycleAlbumId = item.recycleAlbumId,
                 AlbumId = item.albumId,
                 ServerAlbumId = item.albumId,
@@ -357,51 +330,20 @@ namespace SyreBex.Gallery.ViewModel
 
                 // galleryFile is dereferenced here without a null check, even though the log above
                 // uses ?. A null file throws, gets logged, and returns false.
-                if (!string.IsNullOrEmpty(galleryFile.FileName))
+                if (ContinuousShootingHelper.Classify(galleryFile))
                 {
-                    if (Regex.IsMatch(galleryFile.FileName, REGEX_BURST) || Regex.IsMatch(galleryFile.FileName, REGEX_BURST_COVER))
+                    LogHelper.WriteDebugLog("ClassifyContinuous:" + galleryFile?.FileName);
+                    isContinuous = true;
+                    // With saveForDataBase set, the file is only tagged and never enters
+                    // dicContinuous, so AddOrDeleteContinuous and MovedContinuous will not find it
+                    // when they rebuild groups.
+                    if (!saveForDataBase)
                     {
-                        LogHelper.WriteDebugLog("ClassifyContinuous:" + galleryFile?.FileName);
-                        // Regex.Split with a capturing pattern keeps the "_BURST" and the digit
-                        // groups, so element 0 is the text before the first "_BURSTnnn". For
-                        // "IMG_001_BURST003_COVER.jpg" the group name is "IMG_001". Split always
-                        // returns at least one element, so the count check always passes.
-                        string[] sArray = Regex.Split(galleryFile.FileName, "(_BURST)(\\d{3})");
-                        if (sArray.Count() > 0)
+                        lock (_continuouslock)
                         {
-                            galleryFile.ContinuousName = sArray[0];
-                        }
-                        // Any name containing "_COVER" becomes the group cover, even if it matched
-                        // only REGEX_BURST. The cover records its own UniqueId as CoverUniqueId.
-                        if (galleryFile.FileName.Contains("_COVER"))
-                        {
-                            galleryFile.CoverUniqueId = galleryFile.UniqueId;
-                            galleryFile.ContinuousType = ContinuousShootingType.BURST_COVER;
-                            isContinuous = true;
-                        }
-                        else
-                        {
-                            galleryFile.ContinuousType = ContinuousShootingType.BURST;
-                            isContinuous = true;
-                        }
-                        // With saveForDataBase set, the file is only tagged and never enters
-                        // dicContinuous, so AddOrDeleteContinuous and MovedContinuous will not
-                        // find it when they rebuild groups.
-                        if (!saveForDataBase)
-                        {
-                            lock (_continuouslock)
-                            {
-                                // Keyed by UniqueId, so a repeated add replaces the earlier entry
-                                // instead of throwing on a duplicate key.
-                                if (!dicContinuous.ContainsKey(galleryFile.UniqueId))
-                                {
-                                    dicContinuous.Add(galleryFile.UniqueId, galleryFile);
-                                }
-                                else
-                                {
-                                    dicContinuous[galleryFile.UniqueId] = galleryFile;
-                                }
-                            }
+                            // Keyed by UniqueId, so a repeated add replaces the earlier entry
+                            // instead of throwing on a duplicate key.
+                            dicContinuous[galleryFile.UniqueId] = galleryFile;
                         }
                     }
                 }

@@ -1,15 +1,12 @@
 using SyreBex.Common.Enum;
 using SyreBex.Common.Mvvm;
 using SyreBex.Interface;
-using SyreBex.Model.SqlTable.Amkit;
 using SyreBex.Model.SqlTable.Gallery;
 using SyreBex.Service;
 using SyreBex.Service.OperationLog;
 using SyreBex.Service.Sync;
-using SyreBex.Transfer;
 using SyreBex.Utils;
 using SyreBex.Utils.Helpers;
-using SyreBex.Utils.Log;
 using SyreBex.Global;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -115,9 +112,9 @@ namespace SyreBex.Gallery.ViewModel
                     // IsExistLocalFile is refreshed from disk each time, because the file may have
                     // been moved or deleted since it was loaded.
                     item.IsExistLocalFile = !string.IsNullOrEmpty(item.LocalPath) && File.Exists(item.LocalPath);
-                    // A Single-type entry is expanded into its burst children unless
+                    // A burst cover is expanded into its burst children unless
                     // singledownload is set, in which case only the entry itself is taken.
-                    if (FileType.Single.Equals(item.FileType) && !singledownload)
+                    if (ContinuousShootingType.Parent.Equals(item.ContinuousType) && !singledownload)
                     {
                         var childs = GetContinuousList(item.UniqueId, true);
                         foreach (var child in childs)
@@ -174,17 +171,17 @@ namespace SyreBex.Gallery.ViewModel
                         LogHelper.WriteTraceLog(ModuleType.GALLERY, UpLogType.DeleteGalleryFiles, this.GetType().Name, $"DeleteOrRestoreGalleryFiles", "User DeleteOrRestoreGalleryFiles: " + tipLoading + " Count " + _selectDisplayAlbumItemModelList.Count);
 
                         string extend = OperationLogManger.GetExtend(Pairing.PairedWith("num", _selectDisplayAlbumItemModelList.Count), Pairing.PairedWith("total", AppManager.Instance.Gallery.GetOriginalSource().Count));
-                        if (operateType == GalleryOperateType.DELETE)
+                        if (operateType == GalleryOperateType.Delete)
                         {
                             //删除
                             OperationLogManger.Instance.OperateBisicLog(OperateBisicEventType.GalleryDeleteFileAction, OperateType.AlbumDeleteMode, 1, extend);
                         }
-                        else if (operateType == GalleryOperateType.DEL_ALL_ALBUMS)
+                        else if (operateType == GalleryOperateType.DeleteDirect)
                         {
                             //彻底删除
                             OperationLogManger.Instance.OperateBisicLog(OperateBisicEventType.GalleryDeleteFileCompleteAction, OperateType.AlbumDeleteMode, 1, extend);
                         }
-                        else if (operateType == GalleryOperateType.RESTORE_ALBUMS)
+                        else if (operateType == GalleryOperateType.Recover)
                         {
                             //恢复
                             OperationLogManger.Instance.OperateBisicLog(OperateBisicEventType.GalleryRestoreAction, OperateType.AlbumDeleteMode, 1, extend);
@@ -217,12 +214,12 @@ namespace SyreBex.Gallery.ViewModel
                 var extend = OperationLogManger.GetExtend(Pairing.PairedWith("num", _selectDisplayAlbumItemModelList.Count), Pairing.PairedWith("total", AppManager.Instance.Gallery.GetOriginalSource().Count));
                 // Restore has no cancel log; only the two delete kinds record a cancelled action
                 // with status 0.
-                if (operateType == GalleryOperateType.DELETE)
+                if (operateType == GalleryOperateType.Delete)
                 {
                     //取消删除
                     OperationLogManger.Instance.OperateBisicLog(OperateBisicEventType.GalleryDeleteFileAction, OperateType.AlbumDeleteMode, 0, extend);
                 }
-                else if (operateType == GalleryOperateType.DEL_ALL_ALBUMS)
+                else if (operateType == GalleryOperateType.DeleteDirect)
                 {
                     //取消彻底删除
                     OperationLogManger.Instance.OperateBisicLog(OperateBisicEventType.GalleryDeleteFileCompleteAction, OperateType.AlbumDeleteMode, 0, extend);
@@ -271,14 +268,14 @@ namespace SyreBex.Gallery.ViewModel
                         continuousCoverUpdateList.Add(deleteOrRecoverItem);
                     }
                     GalleryFile currentGallery = null;
-                    bool isContinuousCover = deleteOrRecoverItem.ContinuousType == ContinuousShootingType.FirstCover;
+                    bool isContinuousCover = deleteOrRecoverItem.ContinuousType == ContinuousShootingType.Parent;
                     DeleteOrRestoreDisplayChange(deleteOrRecoverItem, operateType, writeDB, updateGalleryFiles, out currentGallery, isContinuousCover);
                     // 如果是连拍的封面,过滤封面的item
                     if (currentGallery != null)
                     {
                         continuousCoverUpdateList.Add(currentGallery);
                     }
-                    if (GalleryOperateType.DELETE.Equals(operateType))
+                    if (GalleryOperateType.Delete.Equals(operateType))
                     {
                         delUniqueIds.Add(deleteOrRecoverItem.UniqueId);
                     }
@@ -365,19 +362,19 @@ namespace SyreBex.Gallery.ViewModel
                     updateGalleryFiles.Clear();
                 }
                 // 删除连拍组的时候需要考虑封面的问题
-                if (GalleryOperateType.DELETE.Equals(operateType))
+                if (GalleryOperateType.Delete.Equals(operateType))
                 {
                     AddOrDeleteContinuous(continuousCoverUpdateList, true, true);
                     RemoveDetail(delUniqueIds);
                 }
-                else if (GalleryOperateType.RESTORE_ALBUMS.Equals(operateType))
+                else if (GalleryOperateType.Recover.Equals(operateType))
                 {
                     AddOrDeleteContinuous(continuousCoverUpdateList, false, true);
 
                 }
                 foreach (var galleryFile in galleryDic.Values)
                 {
-                    if (Equals(operateType, GalleryOperateType.DELETE))
+                    if (Equals(operateType, GalleryOperateType.Delete))
                     {
                         //刷新封面
                         CallToRefreshAlbumCover(galleryFile, NotifyCollectionChangedAction.Remove);
@@ -391,7 +388,7 @@ namespace SyreBex.Gallery.ViewModel
                             }));
                         }
                     }
-                    else if (Equals(operateType, GalleryOperateType.RESTORE_ALBUMS))
+                    else if (Equals(operateType, GalleryOperateType.Recover))
                     {
                         CallToRefreshAlbumCover(galleryFile, NotifyCollectionChangedAction.Add, AlbumOperateType.Restore);
                     }

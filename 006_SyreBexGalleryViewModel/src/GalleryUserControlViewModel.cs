@@ -24,7 +24,7 @@ namespace SyreBex.Gallery.ViewModel
     {
         #region private property
 
-        public Action<double> PostionPerChange;
+        public System.Action<double> PostionPerChange;
 
         //年的位置初始化
         private double startYearPosPer;
@@ -288,7 +288,7 @@ namespace SyreBex.Gallery.ViewModel
                 {
                     isFavoriteShow = false;
                 }
-                AppManager.Instance.GalleryAlbums.RefreshVirtualSystemAlbumList(DefaultSystemAlbumType.Favourites, isFavoriteShow);
+                AppManager.Instance.GalleryAlbums.RefreshVirtualSystemAlbumList(DefaultSystemAlbumType.Favorite, isFavoriteShow);
 
                 //视频数量大于0，则相册中显示
                 int videoCount = originalSource.Count(x => x.FileType == FileType.Video && !x.IsRecycle);
@@ -331,7 +331,7 @@ namespace SyreBex.Gallery.ViewModel
                     isFavoriteShow = false;
                 }
 
-                AppManager.Instance.GalleryAlbums.RefreshVirtualSystemAlbumList(DefaultSystemAlbumType.Favourites, isFavoriteShow);
+                AppManager.Instance.GalleryAlbums.RefreshVirtualSystemAlbumList(DefaultSystemAlbumType.Favorite, isFavoriteShow);
                 // On add, only the album matching the new item's type is switched on; nothing is
                 // switched off.
                 if (isAdd)
@@ -606,7 +606,7 @@ namespace SyreBex.Gallery.ViewModel
                             // The current album decides which items reach the list: media takes
                             // non-recycled items, "default-album-3" takes recycled ones, video and
                             // image filter by type, and favourites by flag.
-                            if (DefaultSystemAlbumType.Media.ToString().Equals(currentShowAblumId))
+                            if (DefaultSystemAlbumType.Pictures.ToString().Equals(currentShowAblumId))
                             {
                                 if (!model.IsRecycle)
                                 {
@@ -636,7 +636,7 @@ namespace SyreBex.Gallery.ViewModel
                                     ActionJugde(model, action, originIndex, source, true);
                                 }
                             }
-                            else if (DefaultSystemAlbumType.Favourites.ToString().Equals(currentShowAblumId))
+                            else if (DefaultSystemAlbumType.Favorite.ToString().Equals(currentShowAblumId))
                             {
                                 if (!model.IsRecycle && model.IsFavorite)
                                 {
@@ -685,7 +685,7 @@ namespace SyreBex.Gallery.ViewModel
                 case NotifyCollectionChangedAction.Add:
                     // Only the media view is kept in date groups; every other album is handled as
                     // a flat list.
-                    if (DefaultSystemAlbumType.Media.ToString().Equals(currentShowAblumId))
+                    if (DefaultSystemAlbumType.Pictures.ToString().Equals(currentShowAblumId))
                     {
                         InsertDsDateGroup(model, originIndex, source);
                     }
@@ -696,7 +696,7 @@ namespace SyreBex.Gallery.ViewModel
                     break;
 
                 case NotifyCollectionChangedAction.Remove:
-                    if (DefaultSystemAlbumType.Media.ToString().Equals(currentShowAblumId))
+                    if (DefaultSystemAlbumType.Pictures.ToString().Equals(currentShowAblumId))
                     {
                         RemoveDsDateGroup(model, source);
                     }
@@ -727,17 +727,17 @@ namespace SyreBex.Gallery.ViewModel
         /// <summary>
         /// 移除结果集中列表项
         /// </summary>
-        public Action<List<string>> RemoveDetailItem;
+        public System.Action<List<string>> RemoveDetailItem;
 
-        public Action<GalleryFile> ChangeAlbumRefreshAlbumCoverImageAction;
+        public System.Action<GalleryFile> ChangeAlbumRefreshAlbumCoverImageAction;
 
         /// <summary>
         /// 鼠标滚轮事件
         /// </summary>
         public Action MouseWheelAction;
 
-        public Action<int> ItemSelectedAction;
-        public Action<bool> TimeLineVisbleChange;
+        public System.Action<int> ItemSelectedAction;
+        public System.Action<bool> TimeLineVisbleChange;
 
         /// <summary>
         /// 当前动态时间
@@ -755,7 +755,7 @@ namespace SyreBex.Gallery.ViewModel
 
         private bool _isDrag;
 
-        public Action<string> ShowSameNameDailog;
+        public System.Action<string> ShowSameNameDailog;
 
         public bool doSameOperate;
 

@@ -21,10 +21,10 @@ using SyreBex.Model;
 using SyreBex.Model.SqlTable.Gallery;
 using SyreBex.Service;
 using SyreBex.Service.Briefing;
-using SyreBex.Service.DataPush;
 using SyreBex.Service.OperationLog;
 using SyreBex.Service.Sync;
 using SyreBex.Global;
+using SyreBex.Global.Enums;
 using SyreBex.Utils;
 using SyreBex.Utils.STP;
 
@@ -156,7 +156,7 @@ namespace SyreBex.Gallery.ViewModel
                 {
                     // Covers and normal items are converted first, so each cover is in
                     // dicContinuous before its children are converted.
-                    var commonItems = galleryFiles.Where(x => x.ContinuousType != ContinuousShootingType.ContinuousShootingChild);
+                    var commonItems = galleryFiles.Where(x => x.ContinuousType != ContinuousShootingType.Item);
                     // For each album, the first non-recycled item is passed on as that album's
                     // local cover. Given the query's descending CreateTime order, that is the
                     // newest item.
@@ -179,7 +179,7 @@ namespace SyreBex.Gallery.ViewModel
                     // Children are converted only to register them in dicContinuous. With
                     // isLoadFromDB false the filename check can attach a child to its cover and
                     // return null, so the result is discarded.
-                    foreach (GalleryFile item in galleryFiles.Where(x => x.ContinuousType == ContinuousShootingType.ContinuousShootingChild))
+                    foreach (GalleryFile item in galleryFiles.Where(x => x.ContinuousType == ContinuousShootingType.Item))
                     {
                         ModelConvert(item);
                     }
@@ -256,7 +256,7 @@ namespace SyreBex.Gallery.ViewModel
                         dicContinuous.Add(item.UniqueId, item);
                     }
 
-                    if (ContinuousShootingType.ContinuousShootingCover.Equals(item.ContinuousType))
+                    if (ContinuousShootingType.Parent.Equals(item.ContinuousType))
                     {
                         RefreshUIByTemplateChange(item);
                         // Setting a cover's FileType to Unknown lets the view pick the burst
@@ -278,13 +278,13 @@ namespace SyreBex.Gallery.ViewModel
                             // on the incoming item, which may be a fresh copy with the same
                             // UniqueId.
                             if (Equals(dicContinuous[item.UniqueId].ContinuousType,
-                                ContinuousShootingType.ContinuousShootingCover))
+                                ContinuousShootingType.Parent))
                             {
                                 RefreshUIByTemplateChange(item);
                                 item.FileType = FileType.Unknown;
                                 IEnumerable<GalleryFile> listContinuousChild = dicContinuous.Values.Where(continuousitem =>
                                     item.UniqueId.Equals(continuousitem.CoverUniqueId) &&
-                                    ContinuousShootingType.ContinuousShootingChild.Equals(continuousitem.ContinuousType));
+                                    ContinuousShootingType.Item.Equals(continuousitem.ContinuousType));
                                 // Where never yields null, so this branch always runs for a cover,
                                 // even when it has no children.
                                 if (listContinuousChild != null)
@@ -305,7 +305,7 @@ namespace SyreBex.Gallery.ViewModel
                                 }
                             }
                             else if (Equals(dicContinuous[item.UniqueId].ContinuousType,
-                                ContinuousShootingType.ContinuousShootingChild) &&
+                                ContinuousShootingType.Item) &&
                                      !string.IsNullOrEmpty(dicContinuous[item.UniqueId].CoverUniqueId) &&
                                      dicContinuous.ContainsKey(
                                          dicContinuous[item.UniqueId].CoverUniqueId))
@@ -360,7 +360,10 @@ namespace SyreBex.Gallery.ViewModel
                 RefreshToolbarStatus();
                 ShareData.IsFirstDown = true;
 
-                if (syncMode == SyncMode.UploadDownloadGalleryAlbum)
+                // The modes MainPlugin.CacheAlbumData picks: OnlineQueueAlbum = local rows reset,
+                // full download; Sync = local rows kept, briefing; OnlineAlbum = first download not
+                // finished, continue it; Init = all downloaded, sync only.
+                if (syncMode == SyncMode.OnlineQueueAlbum)
                 {
                     // In this mode the list is not loaded from the database, so the handler is
                     // attached and the loaded flag is set straight away. Later changes then raise
@@ -378,7 +381,7 @@ namespace SyreBex.Gallery.ViewModel
                         SyncHelper.Sync(SyncType.UploadDownloadGalleryAlbum);
                     }
                 }
-                else if (syncMode == SyncMode.NotifyQueryData)
+                else if (syncMode == SyncMode.Sync)
                 {
                     localData = await SQLiteDBHelper.Instance.ExecuteReaderListAsync(
                         "SELECT * FROM GalleryFile order by CreateTime desc", SaveManager.Instance.GalleryFileTrans);
@@ -400,11 +403,11 @@ namespace SyreBex.Gallery.ViewModel
                     BriefingResult briefingResult = BriefingHelper.Instance.BeginBriefing(BriefingType.OPENPHOTO);
                     LogHelper.WriteTraceLog(ModuleType.GALLERY, UpLogType.OperateStep, GetType().Name,
                         nameof(BriefingResult), briefingResult.ToString());
-                    if (briefingResult == BriefingResult.AllDataSynced)
+                    if (briefingResult == BriefingResult.BriefingSuccess)
                     {
                         AllDownCompleted();
                     }
-                    else if (briefingResult == BriefingResult.RequestFailed)
+                    else if (briefingResult == BriefingResult.BriefingFailed)
                     {
                         // This is recorded so that a later step can tell that the initial briefing
                         // request failed.
@@ -426,11 +429,11 @@ namespace SyreBex.Gallery.ViewModel
                         isLocalDataLoaded = true;
                     }
 
-                    if (syncMode == SyncMode.SyncGalleryAlbum)
+                    if (syncMode == SyncMode.OnlineAlbum)
                     {
                         await UpdataLocalFiles();
                     }
-                    else if (syncMode == SyncMode.DownloadGalleryAlbum)
+                    else if (syncMode == SyncMode.Init)
                     {
                         ShareData.IsFirstDown = false;
                         SyncHelper.Sync(SyncType.UploadDownloadGalleryAlbum);
@@ -534,16 +537,16 @@ namespace SyreBex.Gallery.ViewModel
         {
             if (item != null)
             {
-                if (type == GalleryItemType.Item)
+                if (type == GalleryItemType.Image)
                 {
                     item.GalleryItemType = type;
                     source.Add(item);
                 }
-                else if (type == GalleryItemType.Date)
+                else if (type == GalleryItemType.Picture)
                 {
                     source.Add(new GalleryFile()
                     {
-                        GalleryItemType = GalleryItemType.Date,
+                        GalleryItemType = GalleryItemType.Picture,
                         DateText = item.DateText
                     });
                 }
@@ -556,7 +559,7 @@ namespace SyreBex.Gallery.ViewModel
         /// </summary>
         public void SetFirstRow(GalleryFile item, ObservableCollection<GalleryFile> source)
         {
-            AddItem(GalleryItemType.Date, item, source);
+            AddItem(GalleryItemType.Picture, item, source);
         }
 
         /// <summary>
@@ -663,7 +666,7 @@ namespace SyreBex.Gallery.ViewModel
             OperationLogManger.Instance.operateEventBegin(out stopwatch);
             currentShowAblumId = albumId;
             // Date grouping applies only to the "all" virtual album.
-            IsDateGroupTypeForVirtual = DefaultSystemAlbumType.all.ToString().Equals(currentShowAblumId);
+            IsDateGroupTypeForVirtual = DefaultSystemAlbumType.Pictures.ToString().Equals(currentShowAblumId);
 
             // Before the local load completes, only the album id is recorded.
             // LoadGalleryFilesFromDB fills that album once loading ends.

@@ -1,7 +1,6 @@
 using SyreBex.Common.Mvvm;
 using SyreBex.Global;
 using SyreBex.Interface;
-using SyreBex.Service.Language;
 using SyreBex.Service.OperationLog;
 using System;
 using System.Collections.Generic;

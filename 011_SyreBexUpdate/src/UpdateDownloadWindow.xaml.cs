@@ -161,6 +161,8 @@ namespace SyreBex.Update
             // of letting the user continue.
             if (isForcedUpdate)
             {
+                // The main window, when there is one, ends the transfers and the browser first.
+                Messenger.Instance().Notify("ForcedUpdateExitCommand");
                 Environment.Exit(0);
             }
             else

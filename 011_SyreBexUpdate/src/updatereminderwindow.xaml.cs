@@ -74,6 +74,8 @@ namespace SyreBex.Update
 			{
 				if (forceUpgrade)
 				{
+					// The main window, when there is one, ends the transfers and the browser first.
+					Messenger.Instance().Notify("ForcedUpdateExitCommand");
 					Environment.Exit(0);
 				}
 				else

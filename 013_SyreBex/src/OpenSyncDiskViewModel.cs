@@ -1,6 +1,5 @@
 using SyreBex.Common;
 using SyreBex.Common.Enum;
-using SyreBex.Common.GlobalConst;
 using SyreBex.Common.Mvvm;
 using SyreBex.Global;
 using SyreBex.Model;

@@ -1,4 +1,6 @@
 using System.Windows.Controls;
+using System.Windows.Input;
+using SyreBex.Common.Mvvm;
 
 namespace SyreBex.Controls
 {
@@ -26,6 +28,14 @@ namespace SyreBex.Controls
         public void LoadingCapacityCompleted()
         {
             capacity.LoadingCapacityCompleted();
+        }
+
+        /// <summary>
+        /// 点击用量条打开云空间窗口（主界面注册的 OpenCloudStorageCommand）
+        /// </summary>
+        private void Capacity_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            Messenger.Instance().Notify("OpenCloudStorageCommand");
         }
     }
 }

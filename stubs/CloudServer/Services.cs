@@ -120,8 +120,9 @@ namespace CloudServer
                     r.Json(new JObject { ["code"] = "0", ["desc"] = "success" });
                     return;
                 case "/pcclient/logout":
-                    // the session ends: every access and refresh token of the user goes
-                    foreach (var k in State.AccessTokens.Where(kv => kv.Value.UserId == u.Id).Select(kv => kv.Key).ToList()) State.AccessTokens.Remove(k);
+                    // the session ends: every refresh token of the user goes; the access tokens run
+                    // out by themselves (the client still unregisters its device with its AT after
+                    // this call)
                     foreach (var k in State.RefreshTokens.Where(kv => kv.Value.UserId == u.Id).Select(kv => kv.Key).ToList()) State.RefreshTokens.Remove(k);
                     r.Json(new JObject { ["code"] = "0", ["desc"] = "success" });
                     return;
@@ -309,7 +310,9 @@ namespace CloudServer
             var u = Who(r, out bad);
             if (bad) { r.Json(new JObject { ["result"] = new JObject { ["code"] = 401, ["info"] = "access token invalid" } }); return; }
             int n = r.Path == "/Statistic/Contact" ? u.Contacts.Count : 0;
-            r.Json(new JObject { ["result"] = new JObject { ["code"] = 0, ["info"] = "success" }, ["data"] = new JArray(new JObject { ["source"] = "cloud", ["sumNum"] = n }) });
+            // the contact count comes under the source "contact" (the client's space management reads it so)
+            string source = r.Path == "/Statistic/Contact" ? "contact" : "cloud";
+            r.Json(new JObject { ["result"] = new JObject { ["code"] = 0, ["info"] = "success" }, ["data"] = new JArray(new JObject { ["source"] = source, ["sumNum"] = n }) });
         }
 
         #endregion
@@ -459,7 +462,8 @@ namespace CloudServer
                 {
                     var keys = State.NspFiles.Keys.Where(k => k == path || k.StartsWith(dir)).ToList();
                     keys.ForEach(k => State.NspFiles.Remove(k));
-                    (keys.Count > 0 ? ok : fail).Add(new JObject { ["path"] = path, ["errCode"] = keys.Count > 0 ? null : "404" });
+                    if (keys.Count > 0) ok.Add(new JObject { ["path"] = path, ["name"] = path });
+                    else fail.Add(new JObject { ["path"] = path, ["name"] = path, ["errCode"] = "404" });
                 }
                 else if (svc.IndexOf("mkdir", StringComparison.OrdinalIgnoreCase) >= 0 || svc.IndexOf("createdir", StringComparison.OrdinalIgnoreCase) >= 0)
                 {
@@ -469,6 +473,16 @@ namespace CloudServer
                 else if (State.NspFiles.TryGetValue(path, out data) && data != null)
                 {
                     ok.Add(NspEntry(path, data));
+                }
+                else if (State.NspFiles.Keys.Any(k => k.StartsWith(dir)) && svc.IndexOf("lsdir", StringComparison.OrdinalIgnoreCase) >= 0 && r.Param("type") == "Directory")
+                {
+                    // listing the folders (type Directory): the ones directly under the path
+                    foreach (string sub in State.NspFiles.Keys.Where(k => k.StartsWith(dir) && k.IndexOf('/', dir.Length) > 0)
+                        .Select(k => k.Substring(0, k.IndexOf('/', dir.Length))).Distinct())
+                    {
+                        files.Add(new JObject { ["path"] = sub, ["name"] = sub, ["type"] = "Directory" });
+                    }
+                    ok.Add(new JObject { ["path"] = path, ["name"] = path, ["type"] = "Directory" });
                 }
                 else if (State.NspFiles.Keys.Any(k => k.StartsWith(dir)))
                 {

@@ -11,6 +11,9 @@ using SyreBex.Common.Virtualization.Pageing;
 using SyreBex.Common.VirtualizingCollection.Interfaces;
 using Xunit;
 
+// The jobs share the per-user settings, database and push singletons: test classes run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace RalvaNia.Tests
 {
     /// <summary>

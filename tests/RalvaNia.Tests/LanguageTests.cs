@@ -39,6 +39,8 @@ namespace RalvaNia.Tests
             new Regex(@"""(Svg_[^""]*[^""_])"""),
             // GalleryUserControlViewModel: TryFindResource(currentShowAblumId) for that album id
             new Regex(@"""([^""]+)""\.Equals\(currentShowAblumId\)"),
+            // MainWindow.CreatePopup(ReLogin): FindResource(param[0]), the key MainWindowViewModel's PopupRequest carries
+            new Regex(@"""(ErrorMessage_[^""]+)"""),
         };
 
         /// <summary>Lookups by a literal key in XAML.</summary>

@@ -1,5 +1,4 @@
 using SyreBex.Common;
-using SyreBex.Properties;
 using SyreBex.Service.OperationLog;
 using SyreBex.Service.Others;
 using SyreBex.Utils.Helpers;

@@ -18,6 +18,12 @@ namespace SyreBex.Controls
             InitializeComponent();
             _viewModel = new ThirdPartLoginViewModel();
             DataContext = _viewModel;
+            // The browser's events go to the view model's commands; a sign-in closes this window.
+            ThirdLogin.Navigating += (sender, e) => _viewModel.NavigatingCommand.Execute(e);
+            ThirdLogin.Navigated += (sender, e) => _viewModel.NavigatedCommand.Execute(e);
+            ThirdLogin.Error += (sender, e) => _viewModel.NavigateErrorCommand.Execute(e);
+            ThirdLogin.GetAuthCode += (sender, e) => _viewModel.GetAuthCodeCommand.Execute(e);
+            _viewModel.CloseRequest.Raised += (sender, e) => LoginClose();
 
             this.Closed += ThirdPartLoginWindow_Closed;
             this.Loaded += ThirdPartLoginWindow_Loaded;

@@ -1,13 +1,14 @@
 namespace SyreBex.Common.Enum
 {
     /// <summary>
-    /// 云相册服务错误码
+    /// 云相册服务错误码 (应答的 code; 相册状态 status 0 为正常): 0 成功, 1 全部失败, 31 部分失败,
+    /// 失败项在 failList 中
     /// </summary>
     public enum CloudErrorCode
     {
-        INVALID_PARAM,
-        CANNOT_CREATE_ALBUM_WITH_UNKNOWN_TYPE,
-        SUCCESS,
-        CANNOT_UPLOAD_FILE_TO_UNKNOWN_TYPE_ALBUM
+        SUCCESS = 0,
+        INVALID_PARAM = 1,
+        CANNOT_CREATE_ALBUM_WITH_UNKNOWN_TYPE = 31,
+        CANNOT_UPLOAD_FILE_TO_UNKNOWN_TYPE_ALBUM = 31
     }
 }

@@ -1,7 +1,7 @@
 namespace SyreBex.Common.Enum
 {
     /// <summary>
-    /// 系统默认相册类型
+    /// 系统默认相册类型 (ToString() 即相册id, 所以每个值只有一个名字)
     /// </summary>
     public enum DefaultSystemAlbumType
     {
@@ -22,14 +22,11 @@ namespace SyreBex.Common.Enum
         RecentlyUpload,
         All,
         Photo,
-        all = All,
         AllPictures,
         AllVideos,
         ScreenShots,
         RecentlyDeleted,
         Bluetooth,
-        GalvorioShare,
-        Favourites = Favorite,
-        Favorites = Favorite
+        GalvorioShare
     }
 }

@@ -1,7 +1,7 @@
 namespace SyreBex.Common.Enum
 {
     /// <summary>
-    /// 图库操作类型
+    /// 图库操作类型 (同义的名字取同一个值: 移入回收站 Delete, 彻底删除 DeleteDirect, 恢复 Recover)
     /// </summary>
     public enum GalleryOperateType
     {
@@ -9,20 +9,23 @@ namespace SyreBex.Common.Enum
         Recover,
         Delete,
         SyncDelete,
-        DELETE = Delete,
-        DEL_ALL_ALBUMS,
-        RESTORE_ALBUMS,
-        CompleteDelete,
-        RecycleAndDelete,
-        FileRestore,
+        DeleteDirect,
         Clear,
         Upload,
         Download,
         DownloadAll,
-        DeleteEntity,
-        RestoreRecycle,
-        DeleteDirect,
         Move,
-        Share
+        Share,
+
+        #region 同义的取值
+        DELETE = Delete,
+        RecycleAndDelete = Delete,
+        DEL_ALL_ALBUMS = DeleteDirect,
+        CompleteDelete = DeleteDirect,
+        DeleteEntity = DeleteDirect,
+        RESTORE_ALBUMS = Recover,
+        FileRestore = Recover,
+        RestoreRecycle = Recover,
+        #endregion
     }
 }

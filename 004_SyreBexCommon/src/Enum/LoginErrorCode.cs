@@ -5,9 +5,6 @@ namespace SyreBex.Common.Enum
     /// </summary>
     public enum LoginErrorCode
     {
-        EN_ERR_NOT_LOGIN,
-        EN_ERR_NEED_UPDATE,
-        EN_ERR_NOT_INSTALLED,
         Success = 0,
         GetATFail,
         GetUIDFail,
@@ -15,6 +12,9 @@ namespace SyreBex.Common.Enum
         CheckCountryCodeFail,
         GetPushTokenFail,
         UserRegisterFail,
+        EN_ERR_NOT_LOGIN,
+        EN_ERR_NEED_UPDATE,
+        EN_ERR_NOT_INSTALLED,
         SERVICE_NOSUPPORT = 909,
         PC_ERROR_PAGE = 908,
         WebAuthenF = 906,

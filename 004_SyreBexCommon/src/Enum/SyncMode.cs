@@ -30,16 +30,28 @@ namespace SyreBex.Common.Enum
         /// </summary>
         Briefring,
 
-        #region 调用方使用的取值
+        #region 进入图库时选定的方式 (MainPlugin)
+        /// <summary>
+        /// 已全部下载，只同步
+        /// </summary>
         Init,
         Offline,
+        /// <summary>
+        /// 首次下载未完成，继续下载
+        /// </summary>
         OnlineAlbum,
+        /// <summary>
+        /// 本地数据已重置，全量下载
+        /// </summary>
         OnlineQueueAlbum,
+        /// <summary>
+        /// 保留本地数据，简报同步
+        /// </summary>
         Sync,
-        UploadDownloadGalleryAlbum,
-        NotifyQueryData,
-        SyncGalleryAlbum,
-        DownloadGalleryAlbum,
+        UploadDownloadGalleryAlbum = OnlineQueueAlbum,
+        NotifyQueryData = Sync,
+        SyncGalleryAlbum = OnlineAlbum,
+        DownloadGalleryAlbum = Init,
         #endregion
 
     }

@@ -33,7 +33,7 @@ namespace SyreBex.Common.EventParameter
     /// </summary>
     public class PCCallPortalEventArgs : EventArgs
     {
-        public PCCallPortalEventArgs(ModuleType moduleType, string methodName, object[] arrParams)
+        public PCCallPortalEventArgs(ModuleType moduleType, string methodName, params object[] arrParams)
         {
             ModuleType = moduleType;
             MethodName = methodName;

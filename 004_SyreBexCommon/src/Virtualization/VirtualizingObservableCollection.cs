@@ -29,6 +29,8 @@ namespace SyreBex.Common.Virtualization
             _provider = provider;
             _pageSize = pageSize;
             _maxPages = maxPages;
+            // read now: a later Add follows the provider's own add and counts from the count before it
+            _count = provider.Count;
         }
 
         public event NotifyCollectionChangedEventHandler CollectionChanged;
@@ -87,7 +89,9 @@ namespace SyreBex.Common.Virtualization
         {
             lock (_lock)
             {
-                _count = delta == int.MinValue ? 0 : Count + delta;
+                // a reset (Clear) takes the provider's count: empty after the source was emptied,
+                // or what was loaded into it meanwhile
+                _count = delta == int.MinValue ? _provider.Count : Count + delta;
                 _pages.Clear();
                 _touched.Clear();
             }

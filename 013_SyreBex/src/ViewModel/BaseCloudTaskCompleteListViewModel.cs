@@ -3,7 +3,6 @@ using SyreBex.Common.Mvvm;
 using SyreBex.Global;
 using SyreBex.Interface;
 using SyreBex.Model;
-using SyreBex.ViewModel.PopWindow;
 using SyreBex.Service.OperationLog;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
- using SyreBex.Common.Config;
 using SyreBex.Common.Enum;
 using SyreBex.Common.Mvvm;
 using SyreBex.Global;
@@ -151,7 +150,7 @@ namespace SyreBex.ViewModel
                             action.IsSuccessed = true;
                         }
                     }
-                    else if (task.TaskStatus == Common.Enum.TaskStatus.Stoptask)
+                    else if (task.TaskStatus == Common.Enum.TaskStatus.STOPED)
                     {
                         this.RemoveTask(action);
                     }

@@ -377,9 +377,9 @@ namespace SyreBex.ViewModel
         }
 
         /// <summary>
-        /// 获取每一项对应的数据
+        /// 获取每一项对应的数据；给出 lstItems 时结果也加入其中
         /// </summary>
-        public CloudSpaceItem GetItemSpace(CloudSpaceType st, List<CloudSpaceItem> lstItems)
+        public CloudSpaceItem GetItemSpace(CloudSpaceType st, List<CloudSpaceItem> lstItems = null)
         {
             CloudSpaceItem retItemSpace = null;
             NSPFolders notesFolder = null;
@@ -719,7 +719,7 @@ namespace SyreBex.ViewModel
                     break;
             }
 
-            if (retItemSpace != null)
+            if (retItemSpace != null && lstItems != null)
             {
                 lock (SyncObj)
                 {

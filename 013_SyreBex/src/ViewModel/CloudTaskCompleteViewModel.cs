@@ -28,6 +28,18 @@ namespace SyreBex.ViewModel
         public SyreBex.Common.Mvvm.RelayCommand OpenCommand { get; set; }
 
         /// <summary>
+        /// 已完成的任务不再执行
+        /// </summary>
+        protected override Common.Enum.TaskStatus StartTask()
+        {
+            return Task.TaskStatus;
+        }
+
+        protected override void DisposeHelper()
+        {
+        }
+
+        /// <summary>
         /// async void, so exceptions thrown from Process.Start are not returned to the command
         /// caller.
         /// </summary>

@@ -21,6 +21,7 @@ using Newtonsoft.Json;
 using SyreBex.Service.UpDownLoad.CloudPhoto;
 using SyreBex.Model.ServiceModel.CloudPhoto;
 using SyreBex.Service.UpDownLoad.NSP;
+using TaskStatus = SyreBex.Common.Enum.TaskStatus;
 
 namespace SyreBex.ViewModel
 {
@@ -252,7 +253,7 @@ namespace SyreBex.ViewModel
                             }
                             else
                             {
-                                return helper.IsPauseToWait ? TaskStatus.Wait : TaskStatus.Stop;
+                                return helper.IsPauseToWait ? TaskStatus.Wait : TaskStatus.Paused;
                             }
                         }
 
@@ -367,7 +368,7 @@ namespace SyreBex.ViewModel
                     }
                     else
                     {
-                        return helper.IsPauseToWait ? TaskStatus.Wait : TaskStatus.Stop;
+                        return helper.IsPauseToWait ? TaskStatus.Wait : TaskStatus.Paused;
                     }
                 }
             }
@@ -648,7 +649,7 @@ namespace SyreBex.ViewModel
                                     // A paused or stopped drive task clears TaskException so that
                                     // a pause or stop is not shown as an error.
                                     this.TaskException = TaskException.None;
-                                    return helper.IsPauseToWait ? TaskStatus.Wait : TaskStatus.Stop;
+                                    return helper.IsPauseToWait ? TaskStatus.Wait : TaskStatus.Paused;
                                 }
                             }
                             // Breaking here, when the loop did not complete, leaves the method
@@ -694,7 +695,7 @@ namespace SyreBex.ViewModel
                                     }
                                     else
                                     {
-                                        return helper.IsPauseToWait ? TaskStatus.Wait : TaskStatus.Stop;
+                                        return helper.IsPauseToWait ? TaskStatus.Wait : TaskStatus.Paused;
                                     }
                                 }
                             }

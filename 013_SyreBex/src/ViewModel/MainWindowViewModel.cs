@@ -583,6 +583,8 @@ namespace SyreBex.ViewModel
             Messenger.Instance().Register("MainWindowChangeLanguageCommand", ChangeLanguage);
             Messenger.Instance().Register("RefreshButtonText", RefreshText);
             Messenger.Instance().Register("MyDevicesDisplay", MyDevicesLanguageChange);
+            // the gallery (RalvaNia.Gallery.ViewModel) asks for another module
+            Messenger.Instance().Register<PageType>("ChangeModulesCommand", SkipToPage);
 
             ShowTransferWindowCommand = new RelayCommand(ShowTransferWindow);
             ShowSetupWindowCommand = new RelayCommand(ShowSetupWindow);
@@ -1299,7 +1301,7 @@ namespace SyreBex.ViewModel
             // after the delegate has finished.
             asyncDl = new AsyncDelegate(() =>
              {
-                 ExportLoadingAction?.Invoke(PopupType.PopupEnum.Loading, folderPath);
+                 ExportLoadingAction?.Invoke(PopupType.PopupEnum.WaitBox, folderPath);
                  // The session cookies in DicCookies are passed along, so the export request
                  // carries the portal login.
                  downloadResult = contactsHelper.Download(InterfaceDescription.PortalUrl + "/contact/exportContacts?traceId=" + InterfaceTraceID.CreateTraceID(PortalInferfaceType.InterfaceType_ExportContacts),
@@ -1310,14 +1312,14 @@ namespace SyreBex.ViewModel
             {
                 if (downloadResult)
                 {
-                    ExportLoadingAction?.Invoke(PopupType.PopupEnum.Complete, folderPath);
+                    ExportLoadingAction?.Invoke(PopupType.PopupEnum.TipsSucess, folderPath);
                     OperationLogManger.Instance.OperateBisicLog(OperateBisicEventType.ExportContacts,
                            OperateType.Success,
                            extend: OperationLogManger.GetExtend(Pairing.PairedWith("num", ExportContactsHelper.GetContactNumFormVcfFile(folderPath))));
                 }
                 else
                 {
-                    ExportLoadingAction?.Invoke(PopupType.PopupEnum.Error, folderPath);
+                    ExportLoadingAction?.Invoke(PopupType.PopupEnum.TipsFailed, folderPath);
                 }
             });
             asyncDl.BeginInvoke(callback, null);

@@ -15,7 +15,6 @@ using System.Windows;
 using SyreBex.Common.Enum;
 using SyreBex.Model.ServiceModel.Portal;
 using System.Xml;
-using SyreBex.Service.DatabaseAccessor;
 
 namespace SyreBex.ViewModel
 {

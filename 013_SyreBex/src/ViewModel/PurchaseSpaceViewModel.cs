@@ -1,12 +1,8 @@
 using SyreBex.Common.EventParameter;
 using SyreBex.Common.Mvvm;
-using SyreBex.Common.Static;
 using SyreBex.Global;
 using SyreBex.Model;
-using SyreBex.Model.ServiceModel.Login;
 using SyreBex.Service;
-using SyreBex.Service.DatabaseAccessor;
-using SyreBex.Service.DataEvent;
 using SyreBex.Service.OperationLog;
 using SyreBex.Service.Static;
 using SyreBex.Utils.Helpers;

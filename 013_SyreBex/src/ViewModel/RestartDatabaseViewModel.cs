@@ -2,7 +2,6 @@ using SyreBex.Common.Enum;
 using SyreBex.Common.Mvvm;
 using SyreBex.Global;
 using SyreBex.Service;
-using SyreBex.Service.DataEvent;
 using SyreBex.Service.OperationLog;
 using SyreBex.Utils.Helpers;
 using System;

@@ -685,7 +685,7 @@ namespace SyreBex.ViewModel
                 if (isSave != null && (bool)isSave)
                 {
                     ConfirmSaveSetUpInfo();
-                    OperationLogManger.Instance.OperateSwitchModuleLog(OperateSwitchModuleEventType.SWITCHACCOUNT, OperateType.UNSELECT, 1);
+                    OperationLogManger.Instance.OperateSwitchModuleLog(OperateSwitchModuleEventType.SWITCHACCOUNT, OperateType.UNSELECT, null, 1);
                 }
             }
             catch (Exception ex)

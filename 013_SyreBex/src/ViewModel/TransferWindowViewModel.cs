@@ -24,6 +24,7 @@ using SyreBex.Common;
 using SyreBex.Service.UpDownLoad.Drive;
 using SyreBex.Utils.Helpers;
 using SyreBex.Model.SqlTable.Gallery;
+using FileInfo = System.IO.FileInfo;
 
 namespace SyreBex.ViewModel
 {
@@ -2371,7 +2372,7 @@ namespace SyreBex.ViewModel
             while (result == 403 & flag)
             {
                 string responseData = new SyreBex.Service.DriveCreateCompleteHttp(SyreBex.Service.InterfaceDescription.SyncServerUrl + "/drive/v1/files")
-                            .GetCreateCompleteResponse(DriveRequestType.CreateFolder, JsonConvert.SerializeObject(requestBody), ref result, ref errorData);
+                            .GetCreateCompleteResponse(DriveRequestType.CreateFolder, JsonConvert.SerializeObject(requestBody), out result, out errorData);
 
                 LogHelper.WriteNetLog("[DriveCreateComplete]:" + "RequestBody:" + JsonConvert.SerializeObject(requestBody) + "ResponseData:" + result + responseData);
 

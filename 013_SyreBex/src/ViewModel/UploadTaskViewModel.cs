@@ -7,7 +7,6 @@ using SyreBex.Model;
 using SyreBex.Model.ServiceModel;
 using SyreBex.Model.SQLiteTableTrans;
 using SyreBex.Model.SqlTable.Main;
-using SyreBex.Model.Upload;
 using SyreBex.Service;
 using SyreBex.Service.OperationLog;
 using SyreBex.Utils;
@@ -22,6 +21,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Threading;
+using FileInfo = System.IO.FileInfo;
 
 namespace SyreBex.ViewModel
 {
@@ -157,7 +157,7 @@ namespace SyreBex.ViewModel
             // the success count and passes on to TaskComplete.
             SuccessedCount++;
             TransferWindowTitleSuccessedCount = SuccessedCount;
-            TaskComplete(action);
+            TaskComplete(action, true);
         }
 
         /// <summary>

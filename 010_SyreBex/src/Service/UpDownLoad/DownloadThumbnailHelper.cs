@@ -37,6 +37,10 @@ namespace SyreBex.Service.UpDownLoad
         public static event HasCreated HasCreatedEvent;
         public static Action<string> HasThumbRotated;
         public static Action<string> HasLcdRotated;
+        /// <summary>
+        /// A thumbnail whose download failed after all retries
+        /// </summary>
+        public static event Action<GalleryFile> DownLoadFailEvent;
         private readonly List<GalleryFile> _modelQueue = new List<GalleryFile>();
         public DownloadThumbnailHelper()
         {
@@ -256,6 +260,7 @@ namespace SyreBex.Service.UpDownLoad
                     if (string.IsNullOrEmpty(url))
                     {
                         x.ThumbnailUrl = null; 
+                        DownLoadFailEvent?.Invoke(x);
                     }
                 });
             }

@@ -3,7 +3,6 @@ using SyreBex.Common;
 using SyreBex.Common.Enum;
 using SyreBex.Common.EventParameter;
 using SyreBex.Common.Mvvm;
-using SyreBex.Common.ServiceInterface;
 using SyreBex.Global;
 using SyreBex.Model.ServiceModel;
 using SyreBex.Utils.Helpers;

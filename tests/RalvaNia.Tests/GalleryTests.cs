@@ -1,0 +1,774 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using SyreBex.Common;
+using SyreBex.Common.Enum;
+using SyreBex.Gallery.Model;
+using SyreBex.Gallery.ViewModel;
+using SyreBex.Gallery.ViewModel.Sync;
+using SyreBex.Global;
+using SyreBex.Global.Enums;
+using SyreBex.Interface;
+using SyreBex.Model;
+using SyreBex.Model.ServiceModel;
+using SyreBex.Model.ServiceModel.CloudPhoto;
+using SyreBex.Model.SqlTable.Gallery;
+using SyreBex.Service;
+using SyreBex.Service.Briefing;
+using SyreBex.Service.Static;
+using SyreBex.Service.Sync;
+using SyreBex.Service.UpDownLoad;
+using SyreBex.Service.UpDownLoad.CloudPhoto;
+using SyreBex.Utils;
+using SyreBex.Utils.Helpers;
+using Xunit;
+using CloudFileInfo = SyreBex.Model.ServiceModel.FileInfo;
+
+namespace RalvaNia.Tests
+{
+    /// <summary>
+    /// Part 006, the gallery's cloud jobs (G1, G3-G7), against stubs/CloudServer in-process, through
+    /// the classes the gallery view models call: SyncHelper joined with 006's SyncLocalOperation and
+    /// SyncServiceOperation as 013's MainWindowViewModel joins them, BriefingHelper, 006's
+    /// ContinuousShootingHelper and the photo download path. The view models themselves
+    /// (GalleryUserControlViewModel, GalleryViewModel) hold WPF-typed fields that Mono cannot load,
+    /// so GalleryView and AlbumList below stand in their IGallery/IGalleryAlbums places: they hold
+    /// what the view models hold (the GalleryFile and Album rows, loaded the way the view models
+    /// load them) and answer the calls of the sync as the view models do. Each user action writes
+    /// the rows that the view model method named at that step writes.
+    /// </summary>
+    [Collection("SQLiteDBHelper")]
+    public class GalleryTests : IDisposable
+    {
+        private const string Recycle = "default-album-3";
+
+        private readonly CloudServer.Server _server = new CloudServer.Server();
+
+        private readonly string _uid = "gallery-" + Guid.NewGuid().ToString("N").Substring(0, 12);
+
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "GalleryTests_" + Guid.NewGuid().ToString("N"));
+
+        private readonly GalleryView _gallery = new GalleryView();
+
+        private readonly AlbumList _albums = new AlbumList();
+
+        private readonly IGallery _savedGallery = AppManager.Instance.Gallery;
+
+        private readonly IGalleryAlbums _savedAlbums = AppManager.Instance.GalleryAlbums;
+
+        private readonly IApp _savedApp = AppManager.Instance.App;
+
+        /// <summary>
+        /// The statement the gallery view models write a GalleryFile row with (given SQL).
+        /// </summary>
+        private const string GalleryFileInsert = "INSERT OR REPLACE INTO GalleryFile (UniqueId, FileId, VideoThumbId, Hash, CreateTime, FirstUpdateTime, ThumbFileId, LcdFileId, Size, RecycleAlbumId, RecycleTime, Guid, Expand, GalleryState, IsLocalUpload, LocalUploadTime, OriginalAlbumId, ServerAlbumId, Offset, LocalPath, OperateTime, CoverUniqueId, ContinuousType, ContinuousName, IsDeleted, FileName, AlbumId, IsFavorite, SavedFileType, CheckSumn, Sdsmtime, VideoDownloadLocalPath) VALUES (@UniqueId, @FileId, @VideoThumbId, @Hash, @CreateTime, @FirstUpdateTime, @ThumbFileId, @LcdFileId, @Size, @RecycleAlbumId, @RecycleTime, @Guid, @Expand, @GalleryState, @IsLocalUpload, @LocalUploadTime, @OriginalAlbumId, @ServerAlbumId, @Offset, @LocalPath, @OperateTime, @CoverUniqueId, @ContinuousType, @ContinuousName, @IsDeleted, @FileName, @AlbumId, @IsFavorite, @SavedFileType, @CheckSumn, @Sdsmtime, @VideoDownloadLocalPath);";
+
+        private const string AlbumInsert = "INSERT OR REPLACE INTO Album (AlbumId, AlbumName, CreateTime, Lpath, AlbumType, Operation, IsDelete, Expand) VALUES (@AlbumId, @AlbumName, @CreateTime, @Lpath, @AlbumType, @Operation, @IsDelete, @Expand);";
+
+        #region stand-ins for the view models and the app
+
+        private class BiLog : IBiLog
+        {
+            public void OperateLog(UpLogType logType, Dictionary<string, object> dicextend) { }
+            public void OperateLog(UpLogType logType, string code, string info, Dictionary<string, object> dicextend) { }
+            public void OperateLog(UpLogType logType, string msg, string serialnumber = null) { }
+            public void OperateLog(UpLogType logType, string code, string info, string msg, string serialnumber = null) { }
+        }
+
+        /// <summary>
+        /// The photo grid (GalleryUserControlViewModel) as the sync and the briefing see it: its
+        /// original source, loaded as DownloadAllAction loads it (burst members hang under their
+        /// cover), and the IGallery calls the sync makes, answered the way that view model answers
+        /// them (burst tagging through ContinuousShootingHelper, as its ClassifyContinuous does).
+        /// </summary>
+        private class GalleryView : IGallery
+        {
+            public readonly ObservableCollectionWithLock<GalleryFile> Source = new ObservableCollectionWithLock<GalleryFile>();
+
+            public void Load()
+            {
+                List<GalleryFile> rows = SQLiteDBHelper.Instance.ExecuteReaderList("SELECT * FROM GalleryFile order by CreateTime desc", SaveManager.Instance.GalleryFileTrans);
+                Source.Clear();
+                foreach (GalleryFile row in rows.Where(x => x.ContinuousType != ContinuousShootingType.Item))
+                {
+                    Source.Add(row);
+                }
+                foreach (GalleryFile child in rows.Where(x => x.ContinuousType == ContinuousShootingType.Item))
+                {
+                    GalleryFile cover = Source.FirstOrDefault(x => x.UniqueId == child.CoverUniqueId);
+                    if (cover != null)
+                    {
+                        (cover.ContinuousItemList ?? (cover.ContinuousItemList = new List<GalleryFile>())).Add(child);
+                    }
+                }
+            }
+
+            public GalleryFile this[string uniqueId] => Source.First(x => x.UniqueId == uniqueId);
+
+            public ObservableCollectionWithLock<GalleryFile> GetOriginalSource() => Source;
+            public bool IsLocalDataLoaded() => true;
+            public bool ClassifyContinuous(GalleryFile galleryFile, bool saveForDataBase = false) => ContinuousShootingHelper.Classify(galleryFile);
+            public GalleryFile GetContinuous(string uniqueId) => null;
+
+            public void SetSdsmTime(List<CloudFileInfo> modifyFile)
+            {
+                foreach (CloudFileInfo item in modifyFile)
+                {
+                    GalleryFile x = Source.FirstOrDefault(y => y.UniqueId == item.uniqueId);
+                    if (x != null)
+                    {
+                        x.Sdsmtime = Convert.ToDateTime(item.sdsmtime);
+                    }
+                }
+            }
+
+            /// <summary>
+            /// Files deleted for good: out of the list and out of the table.
+            /// </summary>
+            public void RemoveGalleryFile(List<string> uniqueId)
+            {
+                Source.RemoveAllResult(x => uniqueId.Contains(x.UniqueId)).ToList();
+                SQLiteDBHelper.Instance.DeleteList("DELETE FROM GalleryFile WHERE UniqueId = '{0}'", uniqueId);
+            }
+
+            public void MoveFiles(string oldAlbum, string newAlbum)
+            {
+                foreach (GalleryFile x in Source.Where(x => x.AlbumId == oldAlbum))
+                {
+                    x.AlbumId = newAlbum;
+                }
+            }
+
+            public void SetOriginalSource(string uniqueid, GalleryFile albumItemModel) { }
+            public void SyncUpdatedRefresh(List<CloudFileInfo> fileInfos) { }
+            public void DisplayAblumImage(string defaultId) { }
+            public void ChangeAlbum(string albumId, bool highLight = false, GalleryFile centerFile = null) { }
+            public void ChangePerRowNumber(double count, bool isDetailPage) { }
+            public void RefreshGallery(List<GalleryFile> addFiles) { }
+            public void DownloadSelectPhotos(bool isDownloadAll = false) { }
+            public void DeleteOrRestoreGalleryFiles(GalleryOperateType operateType) { }
+            public void MoveGalleryFiles(string albumId, bool isDragMove, bool writeDB = true) { }
+            public void SetFavorite(string uniqueId, bool favorite, bool writeDB = true) { }
+            public void ChangeSelectGalleryItem(GalleryFile albumItemModel, CurrentGalleryStatus currentGalleryStatus) { }
+            public void DeleteAlbumGalleryFiles(string albumId, bool isLocalDelete = true) { }
+            public void CancelGallerySelect() { }
+            public bool ExistSameName(string albumid, string filename, string uniqueid, out GalleryFile samemodel) { samemodel = null; return false; }
+            public void RemoveContinuous(string uniqueId) { }
+            public void RefreshExtendHeight(double height, double position, double change = 0, bool isBottom = false) { }
+            public void MouseWheelMove() { }
+            public void UpdateVideoPath(string uniqueId, string path) { }
+            public void HighLightGallerySelected(GalleryFile galleryFile) { }
+            public void TimeLineVisible(bool isVisible) { }
+            public void TimeLineTopYearChange(double percent) { }
+        }
+
+        /// <summary>
+        /// The album list (GalleryViewModel) as the sync sees it: its albums by id (ListDBAlbums),
+        /// loaded from the Album table as LoadLocalAlbums loads them.
+        /// </summary>
+        private class AlbumList : IGalleryAlbums
+        {
+            public Dictionary<string, Album> Albums = new Dictionary<string, Album>();
+
+            public void Load()
+            {
+                Albums = SQLiteDBHelper.Instance.ExecuteReaderList("SELECT * FROM Album order by CreateTime desc", SaveManager.Instance.AlbumTrans).ToDictionary(x => x.AlbumId);
+            }
+
+            public Dictionary<string, Album> GetAlbums() => Albums;
+            public void SetAlbum(string oldAlbumId, Album newAlbum) { Albums.Remove(oldAlbumId); Albums[newAlbum.AlbumId] = newAlbum; }
+            public string GetAlbumName(string albumid) => Albums.TryGetValue(albumid, out Album a) ? a.AlbumName : null;
+            public void DeleteDisplayAlbum(string albumId, bool isLocalDelete = true) => Albums.Remove(albumId);
+            public bool HasDeleteAlbum() => true;
+            public string VertifyAlbumNameIllegal(string albumName) => albumName;
+            public GalleryAlbum AddAlbum(string albumName, bool isUpload = false) => null;
+            public bool AddSrcAlbum(Album album) => false;
+            public void ShowSelectAlbumsWindow(bool isNeedSelectFile = true) { }
+            public void CanDownloadMoveGallery(bool canDownloadMove) { }
+            public void MenuMoveGallery() { }
+            public void GalleryGoToNextOrBackStep(CurrentGalleryStatus currentGalleryStatus, bool isBack) { }
+            public void RefreshAlbumList(AlbumOperateType operateType, System.Collections.Specialized.NotifyCollectionChangedAction action, GalleryFile albumItemModel, string albumId) { }
+            public void RefreshVirtualSystemAlbumList(DefaultSystemAlbumType defaultSystemAlbums, bool isShow) { }
+            public void RefreshDefaultVisibilitySystemAlbumList(string albumId) { }
+            public void HasOrNoPicturesStatus(bool hasPictures) { }
+            public void ShowDownloadAll(bool isDownload, bool visibility) { }
+            public void OperateAlbumChangeLog(OperateType operateType, System.Diagnostics.Stopwatch stopwatch = null, OprTypeDelayedFlag oprTypeDelayedFlag = OprTypeDelayedFlag.none) { }
+            public void OperateScrollPageLog(string direct, int num) { }
+            public void ListBoxFocus() { }
+        }
+
+        /// <summary>
+        /// The application window: enough cloud space, no windows.
+        /// </summary>
+        private class App : IApp
+        {
+            public System.Threading.Tasks.Task<bool> HasEnoughSpace(bool isShowMessage = true, bool querySpace = true) => System.Threading.Tasks.Task.FromResult(true);
+            public void LoadLanguage(string language) { }
+            public void OpenWaitingWindow(string title = null) { }
+            public void OpenWaitingWindow(int count, string title) { }
+            public void SetRemainingCount() { }
+            public void CloseWaitingWindow() { }
+            public void OpenDataMigratingWindow() { }
+            public void CloseDataMigratingWindow() { }
+            public void Init() { }
+            public void Logout() { }
+            public void Exit() { }
+            public void DirectoryNotExist() { }
+            public void ShowPortal() { }
+            public void HidePortal() { }
+            public void ShowMask(bool isShowMask) { }
+            public bool CertifyOwnedWindow() => true;
+            public bool? ShowDownloadWindow() => true;
+            public void ChangeModules(PageType pageType) { }
+            public void ShowPurchaseSpaceWindow() { }
+            public void ShowPurchaseSpaceMessage() { }
+            public void ShowTopBanner() { }
+            public bool ShowNotice() => false;
+            public void ShowNoticeDetail() { }
+            public void HideAllNotice(NoticeTriggerType triggerType) { }
+            public void ShowUpSpaceWindow() { }
+        }
+
+        #endregion
+
+        public GalleryTests()
+        {
+            Directory.CreateDirectory(_folder);
+            _server.Start(0, 0);
+            if (AppManager.Instance.Bilog == null)
+            {
+                AppManager.Instance.Bilog = new BiLog();
+            }
+            ShareData.UserPropertiesShow.Version = "12.0.0.300";
+            ShareData.UserPropertiesShow.Language = "zh-CN";
+            ShareData.PcclientProperties = new PcclientProperties { CheckNetUrl = _server.BaseUrl + "/checkNetWork" };
+            string url = _server.BaseUrl;
+            InterfaceDescription.BasicUrl = InterfaceDescription.BusinessUrl = InterfaceDescription.CBSUrl = url;
+            InterfaceDescription.FamilyShareUrl = InterfaceDescription.SyncServerUrl = InterfaceDescription.CloudPhotoUrl = url;
+            typeof(DataTimingCheck).GetField("atIsLost", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+            string[] tokens = _server.IssueTokens(_uid);
+            ShareData.UserInfo = new UserInfoModel { AT = tokens[0], RT = tokens[1], UserId = _uid, CountryCode = "CN" };
+            typeof(SaveManager).GetField("_saveManager", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            ShareData.Sqlite3DBPwd = null;
+            ShareData.IsSqliteInitSuccess = false;
+            Assert.True(ClientInitialize.Instance.UserInitialize());
+            ShareData.UserPropertiesShow.CacheFileRealFolder = _folder;
+            ShareData.LockToken = null;
+            ShareData.LimitedTime = DateTime.MinValue;
+            ShareData.AlbumsStatus = 0;
+
+            AppManager.Instance.Gallery = _gallery;
+            AppManager.Instance.GalleryAlbums = _albums;
+            AppManager.Instance.App = new App();
+            SyncHelper.Init(new SyncLocalOperation(), new SyncServiceOperation());
+
+            // The first full download is done and nothing is known yet (versions 0), as
+            // MainPlugin.CacheAlbumData leaves it for a cloud with nothing in it.
+            SQLiteDBHelper.Instance.FastExecuteListSync("INSERT OR REPLACE INTO AlbumLocalVersion (AlbumVersion, AlbumListVersion, LatestVersion, ClearVersion, UpdateTime, HasDownAll, TempVersion) VALUES (@AlbumVersion, @AlbumListVersion, @LatestVersion, @ClearVersion, @UpdateTime, @HasDownAll, @TempVersion);",
+                new[] { new AlbumLocalVersion { AlbumVersion = "0", AlbumListVersion = "0", LatestVersion = 0, ClearVersion = "0", HasDownAll = 1, TempVersion = -1 } }, SaveManager.Instance.AlbumLocalVersionTrans);
+        }
+
+        public void Dispose()
+        {
+            _server.Stop();
+            AppManager.Instance.Gallery = _savedGallery;
+            AppManager.Instance.GalleryAlbums = _savedAlbums;
+            AppManager.Instance.App = _savedApp;
+            ShareData.LockToken = null;
+            ShareData.LimitedTime = DateTime.MinValue;
+            try { Directory.Delete(FileHelper.UserRoamingPath + EncryptHelper.MD5Encrypt(_uid), true); } catch (IOException) { }
+            try { Directory.Delete(_folder, true); } catch (IOException) { }
+        }
+
+        #region helpers
+
+        private CloudServer.UserData Cloud => _server.State.User(_uid);
+
+        /// <summary>
+        /// A photo another device put in the cloud.
+        /// </summary>
+        private CloudServer.PhotoFile CloudPhoto(string albumId, string name, byte[] content, long createTime, bool inRecycle = false)
+        {
+            lock (_server.State.Sync)
+            {
+                CloudServer.UserData u = Cloud;
+                string fileId = _server.State.NewId("obj");
+                _server.State.Objects[fileId] = content;
+                long now = CloudServer.Server.NowMs();
+                var f = new CloudServer.PhotoFile
+                {
+                    UniqueId = _server.State.NewId("p"), FileId = fileId, FileName = name, AlbumId = albumId, Hash = EncryptHelper.MD5Encrypt(name),
+                    Size = content.Length, CreateTime = createTime, FileType = "1", Source = "p7", Sdsctime = now, Sdsmtime = now,
+                    Oversion = ++u.LatestVersion, DeviceId = "another-device", InRecycle = inRecycle, WasInRecycle = inRecycle, RecycleTime = inRecycle ? now : 0,
+                };
+                f.CreatedVersion = f.Oversion;
+                u.Files[f.UniqueId] = f;
+                return f;
+            }
+        }
+
+        private void CloudAlbum(string id, string name)
+        {
+            lock (_server.State.Sync)
+            {
+                CloudServer.UserData u = Cloud;
+                u.Albums[id] = new CloudServer.Album { Id = id, Name = name, Lpath = "/Pictures/" + name, Type = "3", CreateTime = CloudServer.Server.NowMs(), Version = ++u.AlbumListVersion };
+            }
+        }
+
+        private T CloudRead<T>(Func<CloudServer.UserData, T> read)
+        {
+            lock (_server.State.Sync)
+            {
+                return read(Cloud);
+            }
+        }
+
+        private static byte[] Bytes(int length, int seed)
+        {
+            byte[] data = new byte[length];
+            new Random(seed).NextBytes(data);
+            return data;
+        }
+
+        private static void WriteRows(params GalleryFile[] files)
+        {
+            SQLiteDBHelper.Instance.FastExecuteListSync(GalleryFileInsert, files, SaveManager.Instance.GalleryFileTrans);
+        }
+
+        private static List<GalleryFile> Rows(string where)
+        {
+            return SQLiteDBHelper.Instance.ExecuteReaderList("SELECT * FROM GalleryFile WHERE " + where, SaveManager.Instance.GalleryFileTrans);
+        }
+
+        private static GalleryFile Row(string uniqueId)
+        {
+            return Rows("UniqueId = '" + uniqueId + "'").SingleOrDefault();
+        }
+
+        private static Album AlbumRow(string albumId)
+        {
+            return SQLiteDBHelper.Instance.ExecuteReaderList("SELECT * FROM Album WHERE AlbumId = '" + albumId + "'", SaveManager.Instance.AlbumTrans).SingleOrDefault();
+        }
+
+        private static AlbumLocalVersion LocalVersion()
+        {
+            return SQLiteDBHelper.Instance.ExecuteReaderList("SELECT * FROM AlbumLocalVersion", SaveManager.Instance.AlbumLocalVersionTrans).Single();
+        }
+
+        /// <summary>
+        /// The view models' database writes run on the thread pool without being awaited.
+        /// </summary>
+        private static void Eventually(Func<bool> condition, string what)
+        {
+            DateTime end = DateTime.Now.AddSeconds(15);
+            while (!condition())
+            {
+                Assert.True(DateTime.Now < end, "timed out waiting for: " + what);
+                Thread.Sleep(20);
+            }
+        }
+
+        /// <summary>
+        /// One sync pass as the gallery starts it (SyncHelper.Sync) until it ends; returns the
+        /// statuses it went through.
+        /// </summary>
+        private static List<SyncStatus> RunSync()
+        {
+            var statuses = new List<SyncStatus>();
+            Action<SyncStatus> record = s => { lock (statuses) { statuses.Add(s); } };
+            SyncHelper.StatusUpdate += record;
+            try
+            {
+                SyncHelper.Sync(SyncType.Open);
+                Eventually(() => { lock (statuses) { return statuses.Contains(SyncStatus.PendingSync) || statuses.Contains(SyncStatus.NotSupport); } }, "the sync to start");
+                Eventually(() => !SyncHelper.IsSyncing, "the sync to end");
+            }
+            finally
+            {
+                SyncHelper.StatusUpdate -= record;
+            }
+            Assert.DoesNotContain(SyncStatus.SyncFaild, statuses);
+            Assert.DoesNotContain(SyncStatus.NotSupport, statuses);
+            return statuses;
+        }
+
+        /// <summary>
+        /// Cloud albums and files brought down, the rows loaded into the grid and the album list.
+        /// </summary>
+        private void SyncDownAndLoad(int expectedRows)
+        {
+            RunSync();
+            Eventually(() => Rows("1 = 1").Count == expectedRows, expectedRows + " GalleryFile rows");
+            _gallery.Load();
+            _albums.Load();
+        }
+
+        /// <summary>
+        /// GalleryUserControlViewModel.DeleteOrRestoreDisplayChange(Delete) on an uploaded file.
+        /// </summary>
+        private static void MoveToRecycle(GalleryFile file)
+        {
+            long now = TimeHelper.ConvertDateTimeToLong(DateTime.Now);
+            file.RecycleTime = now;
+            file.IsFavorite = false;
+            file.RecycleAlbumId = Recycle;
+            file.OperateTime = now;
+            file.OriginalAlbumId = Recycle;
+            file.GalleryState = GalleryState.Modfiy;
+            file.Sdsmtime = DateTime.Now;
+            WriteRows(file);
+        }
+
+        #endregion
+
+        [Fact]
+        public void G1_Sync_BringsCloudAlbumsAndFilesIntoGalleryFile_AndPushesLocalChangesBackUnderALock()
+        {
+            CloudAlbum("album-trip", "Trip");
+            CloudServer.PhotoFile beach = CloudPhoto("default-album-1", "beach.jpg", Bytes(100, 1), 1600000000000);
+            CloudServer.PhotoFile hill = CloudPhoto("album-trip", "hill.jpg", Bytes(100, 2), 1600000100000);
+            CloudServer.PhotoFile old = CloudPhoto("default-album-1", "old.jpg", Bytes(100, 3), 1500000000000, inRecycle: true);
+
+            SyncDownAndLoad(3);
+
+            Album trip = AlbumRow("album-trip");
+            Assert.Equal("Trip", trip.AlbumName);
+            Assert.Equal("3", trip.AlbumType);
+            Assert.True(string.IsNullOrEmpty(trip.Operation));
+            Assert.Equal("4", AlbumRow(Recycle).AlbumType);
+            Assert.Equal("0", AlbumRow("default-album-1").AlbumType);
+
+            GalleryFile beachRow = Row(beach.UniqueId);
+            Assert.Equal("default-album-1", beachRow.AlbumId);
+            Assert.Equal(beach.FileId, beachRow.FileId);
+            Assert.Equal(GalleryState.Sync, beachRow.GalleryState);
+            Assert.False(beachRow.IsRecycle);
+            Assert.Equal("album-trip", Row(hill.UniqueId).AlbumId);
+            GalleryFile oldRow = Row(old.UniqueId);
+            Assert.Equal(Recycle, oldRow.RecycleAlbumId);
+            Assert.Equal("default-album-1", oldRow.AlbumId);
+
+            Eventually(() => LocalVersion().LatestVersion == CloudRead(u => u.LatestVersion), "the local file version");
+            Assert.Equal(CloudRead(u => u.AlbumListVersion.ToString()), LocalVersion().AlbumListVersion);
+
+            // GalleryUserControlViewModel.SetFavorite: the row changes locally and waits for the sync
+            GalleryFile favourite = _gallery[beach.UniqueId];
+            favourite.IsFavorite = true;
+            favourite.OperateTime = TimeHelper.ConvertDateTimeToLong(DateTime.Now);
+            favourite.GalleryState = GalleryState.Modfiy;
+            favourite.Sdsmtime = DateTime.Now;
+            WriteRows(favourite);
+
+            List<SyncStatus> statuses = RunSync();
+            Assert.Contains(SyncStatus.Uploading, statuses);
+            Assert.True(CloudRead(u => u.Files[beach.UniqueId].Favorite));
+            // the change went through under the sync lock (file.batchupdate refuses without it),
+            // which was released at the end
+            Assert.Null(CloudRead(u => u.LockToken));
+            Assert.Null(ShareData.LockToken);
+            Eventually(() => Row(beach.UniqueId).GalleryState == GalleryState.Sync, "the favourite marked synced");
+            Assert.True(Row(beach.UniqueId).IsFavorite);
+            Eventually(() => LocalVersion().LatestVersion == CloudRead(u => u.LatestVersion), "the local file version after the upload");
+        }
+
+        [Fact]
+        public void G3_APhotoAddedLocally_IsUploadedByTheSync_AndItsRowTakesTheCloudIds()
+        {
+            SyncDownAndLoad(0);
+            byte[] photo = Bytes(50 * 1000, 7);
+            string path = Path.Combine(_folder, "sunset.jpg");
+            File.WriteAllBytes(path, photo);
+            string guid = Guid.NewGuid().ToString();
+            // Gallery.AddToLocal: a pending upload row (GalleryState.Thumbnail) with its thumbnail
+            WriteRows(new GalleryFile
+            {
+                UniqueId = guid, Guid = guid, AlbumId = "default-album-1", ServerAlbumId = "default-album-1", FileName = "sunset.jpg", LocalPath = path,
+                Hash = FileHelper.GetFileMd5(path, out long size), Size = size, CreateTime = 1600000000000, IsLocalUpload = true,
+                LocalUploadTime = TimeHelper.ConvertDateTimeToLong(DateTime.Now), SavedFileType = FileType.Image, FileType = FileType.Image,
+                GalleryState = GalleryState.Thumbnail, Expand = "{\"rotate\":\"1\"}",
+            });
+            File.WriteAllBytes(ShareData.CacheThumbNailFolder + guid, new byte[] { 1, 2, 3 });
+            // the rows GalleryUserControlViewModelBase.DownloadAllAction reads as waiting for upload
+            Assert.Single(SQLiteDBHelper.Instance.ExecuteReaderList("SELECT * FROM GalleryFile where GalleryState = 1 order by CreateTime desc", SaveManager.Instance.GalleryFileTrans));
+            _gallery.Load();
+
+            RunSync();
+
+            CloudServer.PhotoFile cloud = CloudRead(u => u.Files.Values.Single());
+            Assert.Equal("sunset.jpg", cloud.FileName);
+            Assert.Equal("default-album-1", cloud.AlbumId);
+            Assert.Equal(photo, _server.State.Objects[cloud.FileId]);
+            Eventually(() => Rows("Guid = '" + guid + "'").Single().FileId == cloud.FileId, "the row to take the cloud file id");
+            GalleryFile row = Rows("Guid = '" + guid + "'").Single();
+            Assert.Equal(cloud.UniqueId, row.UniqueId);
+            Assert.Equal(GalleryState.Sync, row.GalleryState);
+            Assert.Empty(SQLiteDBHelper.Instance.ExecuteReaderList("SELECT * FROM GalleryFile where GalleryState = 1", SaveManager.Instance.GalleryFileTrans));
+            Assert.Null(CloudRead(u => u.LockToken));
+        }
+
+        [Fact]
+        public void G4_SelectedFiles_AreDownloadedFromTheCloudToTheDownloadFolder()
+        {
+            byte[] first = Bytes(40 * 1000, 11);
+            byte[] second = Bytes(1000, 12);
+            CloudPhoto("default-album-1", "one.jpg", first, 1600000000000);
+            CloudPhoto("default-album-1", "two.jpg", second, 1600000100000);
+            SyncDownAndLoad(2);
+            string downloadFolder = Path.Combine(_folder, "Downloads");
+            Directory.CreateDirectory(downloadFolder);
+
+            // the selection (GetSelectedGallery), then the address and the download as the transfer
+            // list's download task asks them (013 DownloadViewModel: getUrl, DownloadFromWeb)
+            List<GalleryFile> selected = _gallery.Source.ToList();
+            var query = new GetUrl { srcInfoList = selected.Select(f => new UrlSourceInfo { uniqueId = f.UniqueId, albumId = f.AlbumId, fileIdType = 0, fileId = f.FileId, fileName = f.FileName }).ToList() };
+            var request = PCInterfaceFactory.Instance.CreateHttpRequest<GetUrlResponse>(CloudPhotoInterfaceType.getUrl) as CloudPhotoPCRequest<GetUrlResponse>;
+            GetUrlResponse urls = request.HttpRequest(CloudPhotoInterfaceType.getUrl, query, new ErrorModel());
+            Assert.NotNull(urls);
+            Assert.Equal(0, urls.code);
+            foreach (GalleryFile file in selected)
+            {
+                DownLoadHelper helper = new DownloadFromWeb();
+                long start = helper.GetStartPosition(ShareData.LocalFileLocker, Path.Combine(downloadFolder, file.FileName), true, ".download",
+                    out TaskException taskException, out bool isUniqueId, out string localPath, false);
+                Assert.Equal(TaskException.None, taskException);
+                using (Stream stream = helper.GetStream(urls.urlList[file.FileId], out int statusCode, out long length, start, 100000, ""))
+                {
+                    Assert.Equal(200, statusCode);
+                    Assert.True(helper.Download(file.UniqueId, urls.urlList[file.FileId], file.Size, localPath, false, ".download", stream, isUniqueId, start, out taskException), taskException.ToString());
+                }
+                helper.Dispose();
+            }
+            Assert.Equal(first, File.ReadAllBytes(Path.Combine(downloadFolder, "one.jpg")));
+            Assert.Equal(second, File.ReadAllBytes(Path.Combine(downloadFolder, "two.jpg")));
+        }
+
+        [Fact]
+        public void G5_DeleteToTheRecycleBin_Restore_DeleteForGood_AndEmptyTheBin()
+        {
+            CloudServer.PhotoFile x = CloudPhoto("default-album-1", "x.jpg", Bytes(100, 21), 1600000000000);
+            CloudServer.PhotoFile y = CloudPhoto("default-album-1", "y.jpg", Bytes(100, 22), 1600000100000);
+            CloudServer.PhotoFile z = CloudPhoto("default-album-1", "z.jpg", Bytes(100, 23), 1600000200000);
+            SyncDownAndLoad(3);
+
+            // delete: to the recycle bin
+            MoveToRecycle(_gallery[x.UniqueId]);
+            _gallery.Load();
+            RunSync();
+            Assert.True(CloudRead(u => u.Files[x.UniqueId].InRecycle));
+            Eventually(() => Row(x.UniqueId).GalleryState == GalleryState.Sync, "x synced into the bin");
+
+            // restore (DeleteOrRestoreDisplayChange(Recover))
+            _gallery.Load();
+            GalleryFile restored = _gallery[x.UniqueId];
+            restored.RecycleTime = 0;
+            restored.RecycleAlbumId = string.Empty;
+            restored.OperateTime = TimeHelper.ConvertDateTimeToLong(DateTime.Now);
+            restored.OriginalAlbumId = Recycle;
+            restored.GalleryState = GalleryState.Modfiy;
+            restored.Sdsmtime = DateTime.Now;
+            WriteRows(restored);
+            RunSync();
+            Assert.False(CloudRead(u => u.Files[x.UniqueId].InRecycle));
+            Assert.Equal("default-album-1", CloudRead(u => u.Files[x.UniqueId].AlbumId));
+            Eventually(() => Row(x.UniqueId).GalleryState == GalleryState.Sync, "x synced out of the bin");
+
+            // delete for good from the bin (DeleteOrRestoreDisplayChange(DeleteDirect))
+            _gallery.Load();
+            MoveToRecycle(_gallery[x.UniqueId]);
+            _gallery.Load();
+            GalleryFile gone = _gallery[x.UniqueId];
+            gone.IsDeleted = true;
+            gone.GalleryState = GalleryState.Modfiy;
+            gone.Sdsmtime = DateTime.Now;
+            WriteRows(gone);
+            RunSync();
+            Assert.True(CloudRead(u => u.Files[x.UniqueId].Deleted));
+            Assert.DoesNotContain(_gallery.Source, f => f.UniqueId == x.UniqueId);
+
+            // empty the bin (GalleryUserControlViewModel.ClearAllRecycle, its SQL as given)
+            _gallery.Load();
+            MoveToRecycle(_gallery[y.UniqueId]);
+            MoveToRecycle(_gallery[z.UniqueId]);
+            _gallery.Load();
+            RunSync();
+            Assert.True(CloudRead(u => u.Files[y.UniqueId].InRecycle && u.Files[z.UniqueId].InRecycle));
+            Eventually(() => Rows("RecycleAlbumId = 'default-album-3' AND GalleryState = 0 AND IsDeleted = 0").Count == 2, "y and z synced into the bin");
+            SQLiteDBHelper.Instance.ExecuteNonQuery(string.Format(@"Update GalleryFile Set IsDeleted=1 where RecycleAlbumId='{0}';", Recycle));
+            _gallery.Load();
+            RunSync();
+            Assert.True(CloudRead(u => u.Files[y.UniqueId].Deleted && u.Files[z.UniqueId].Deleted));
+            Assert.Equal(0, CloudRead(u => u.Files.Values.Count(f => !f.Deleted)));
+            Assert.Empty(_gallery.Source);
+        }
+
+        [Fact]
+        public void G6_CreateRenameAndDeleteAnAlbum_AndMoveAPhotoIntoIt()
+        {
+            CloudServer.PhotoFile p = CloudPhoto("default-album-1", "p.jpg", Bytes(100, 31), 1600000000000);
+            SyncDownAndLoad(1);
+
+            // GalleryViewModel.SubmitAlbumInfo(Add)
+            long ms = (long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalMilliseconds;
+            string lpath = "/Pictures/PC/Holiday" + ms;
+            string albumId = "default-album-300-" + lpath.ToLower().GetHashCode() + "-" + ms;
+            var album = new Album
+            {
+                AlbumId = albumId, AlbumName = "Holiday", Lpath = lpath, CreateTime = TimeHelper.ConvertDateTimeToLong(DateTime.Now),
+                AlbumType = "0", Operation = "0", Expand = "{\"emptyShow\":\"1\"}",
+            };
+            SQLiteDBHelper.Instance.FastExecuteListSync(AlbumInsert, new[] { album }, SaveManager.Instance.AlbumTrans);
+            _albums.Load();
+            RunSync();
+            Assert.Equal("Holiday", CloudRead(u => u.Albums[albumId].Name));
+            Assert.Equal(lpath, CloudRead(u => u.Albums[albumId].Lpath));
+            Eventually(() => string.IsNullOrEmpty(AlbumRow(albumId).Operation), "the created album marked synced");
+
+            // GalleryUserControlViewModel.MoveGalleryFiles into the new album
+            GalleryFile moved = _gallery[p.UniqueId];
+            moved.OriginalAlbumId = moved.AlbumId;
+            moved.AlbumId = albumId;
+            moved.OperateTime = TimeHelper.ConvertDateTimeToLong(DateTime.Now);
+            moved.GalleryState = GalleryState.Modfiy;
+            moved.Sdsmtime = DateTime.Now;
+            WriteRows(moved);
+            _gallery.Load();
+            RunSync();
+            Assert.Equal(albumId, CloudRead(u => u.Files[p.UniqueId].AlbumId));
+            Eventually(() => Row(p.UniqueId).GalleryState == GalleryState.Sync, "the moved photo synced");
+
+            // GalleryViewModel.SubmitAlbumInfo(Rename)
+            _albums.Load();
+            Album renamed = _albums.Albums[albumId];
+            renamed.AlbumName = "Holiday 2024";
+            renamed.Operation = "1";
+            SQLiteDBHelper.Instance.UpdateObject(renamed, SaveManager.Instance.AlbumTrans);
+            RunSync();
+            Assert.Equal("Holiday 2024", CloudRead(u => u.Albums[albumId].Name));
+            Eventually(() => string.IsNullOrEmpty(AlbumRow(albumId).Operation), "the renamed album marked synced");
+
+            // GalleryViewModel.DeleteDisplayAlbum (local) with DeleteAlbumGalleryFiles: the row goes,
+            // the list keeps it marked deleted, its photos go to the bin
+            _albums.Load();
+            _gallery.Load();
+            SQLiteDBHelper.Instance.ExecuteNonQuery("DELETE FROM Album WHERE AlbumId = '" + albumId + "'");
+            _albums.Albums[albumId].IsDelete = 1;
+            MoveToRecycle(_gallery[p.UniqueId]);
+            _gallery.Load();
+            RunSync();
+            Assert.True(CloudRead(u => u.Albums[albumId].Deleted));
+            Assert.True(CloudRead(u => u.Files[p.UniqueId].InRecycle));
+            Eventually(() => AlbumRow(albumId)?.IsDelete == 2, "the deleted album settled");
+        }
+
+        [Fact]
+        public void G7_BurstFiles_AreTaggedByTheSync_AndGroupedUnderTheirLastCover()
+        {
+            CloudServer.PhotoFile cover = CloudPhoto("default-album-1", "IMG_20240101_BURST001_COVER.jpg", Bytes(100, 41), 1700000000000);
+            CloudServer.PhotoFile second = CloudPhoto("default-album-1", "IMG_20240101_BURST002.jpg", Bytes(100, 42), 1700000000001);
+            CloudServer.PhotoFile third = CloudPhoto("default-album-1", "IMG_20240101_BURST003.jpg", Bytes(100, 43), 1700000000002);
+            CloudServer.PhotoFile single = CloudPhoto("default-album-1", "beach.jpg", Bytes(100, 44), 1700000000003);
+            SyncDownAndLoad(4);
+
+            GalleryFile coverRow = Row(cover.UniqueId);
+            Assert.Equal(ContinuousShootingType.BURST_COVER, coverRow.ContinuousType);
+            Assert.Equal("IMG_20240101", coverRow.ContinuousName);
+            Assert.Equal(cover.UniqueId, coverRow.CoverUniqueId);
+            Assert.Equal(ContinuousShootingType.BURST, Row(second.UniqueId).ContinuousType);
+            Assert.Equal("IMG_20240101", Row(third.UniqueId).ContinuousName);
+            Assert.Equal(ContinuousShootingType.Normal, Row(single.UniqueId).ContinuousType);
+            Assert.Null(Row(single.UniqueId).ContinuousName);
+
+            // GalleryUserControlViewModel.AddOrDeleteContinuous: the album's burst files, ordered by
+            // name, grouped (ContinuousChanged) and written back
+            List<GalleryFile> burst = Rows("AlbumId = 'default-album-1' AND ContinuousName = 'IMG_20240101'").OrderBy(f => f.FileName).ThenBy(f => f.CreateTime).ToList();
+            List<GalleryFile> grouped = ContinuousShootingHelper.Group(burst);
+            Assert.Equal(3, grouped.Count);
+            WriteRows(grouped.ToArray());
+            Assert.Equal(ContinuousShootingType.Parent, Row(cover.UniqueId).ContinuousType);
+            Assert.Equal((int)ContinuousShootingType.Parent, int.Parse(SQLiteDBHelper.Instance.StringReader("SELECT ContinuousType FROM GalleryFile WHERE UniqueId = '" + cover.UniqueId + "'")));
+            foreach (string member in new[] { second.UniqueId, third.UniqueId })
+            {
+                Assert.Equal(ContinuousShootingType.Item, Row(member).ContinuousType);
+                Assert.Equal(cover.UniqueId, Row(member).CoverUniqueId);
+            }
+
+            // the grid shows the cover with its two members, and the single photo
+            _gallery.Load();
+            Assert.Equal(2, _gallery.Source.Count);
+            Assert.Equal(new[] { second.UniqueId, third.UniqueId }, _gallery[cover.UniqueId].ContinuousItemList.Select(f => f.UniqueId).OrderBy(s => s));
+
+            // a later cover of the same burst takes the group; the earlier one becomes a member
+            CloudServer.PhotoFile newCover = CloudPhoto("default-album-1", "IMG_20240101_BURST004_COVER.jpg", Bytes(100, 45), 1700000000004);
+            SyncDownAndLoad(5);
+            burst = Rows("AlbumId = 'default-album-1' AND ContinuousName = 'IMG_20240101'").OrderBy(f => f.FileName).ThenBy(f => f.CreateTime).ToList();
+            WriteRows(ContinuousShootingHelper.Group(burst).ToArray());
+            Assert.Equal(ContinuousShootingType.Parent, Row(newCover.UniqueId).ContinuousType);
+            Assert.Equal(ContinuousShootingType.Item, Row(cover.UniqueId).ContinuousType);
+            Assert.Equal(newCover.UniqueId, Row(cover.UniqueId).CoverUniqueId);
+            Assert.Equal(newCover.UniqueId, Row(third.UniqueId).CoverUniqueId);
+            _gallery.Load();
+            Assert.Equal(3, _gallery[newCover.UniqueId].ContinuousItemList.Count);
+        }
+
+        [Fact]
+        public void G7_Briefing_AddsNewCloudFiles_UpdatesChangedOnes_AndDropsOnesTheCloudNoLongerHas()
+        {
+            CloudServer.PhotoFile kept = CloudPhoto("default-album-1", "kept.jpg", Bytes(100, 51), 1600000000000);
+            CloudServer.PhotoFile changed = CloudPhoto("default-album-1", "changed.jpg", Bytes(100, 52), 1600000100000);
+            SyncDownAndLoad(2);
+            // a row of a photo the cloud no longer has
+            var gone = new GalleryFile
+            {
+                UniqueId = "p-gone", FileId = "obj-gone", FileName = "gone.jpg", AlbumId = "default-album-1", ServerAlbumId = "default-album-1",
+                CreateTime = 1500000000000, GalleryState = GalleryState.Sync, SavedFileType = FileType.Image, Sdsmtime = DateTime.Now.AddDays(-1),
+            };
+            WriteRows(gone);
+            // changes made in the cloud since
+            Thread.Sleep(20);
+            lock (_server.State.Sync)
+            {
+                CloudServer.PhotoFile f = Cloud.Files[changed.UniqueId];
+                f.FileName = "renamed.jpg";
+                f.Oversion = ++Cloud.LatestVersion;
+                f.Sdsmtime = CloudServer.Server.NowMs();
+            }
+            CloudServer.PhotoFile added = CloudPhoto("default-album-1", "added.jpg", Bytes(100, 53), 1600000200000);
+            _gallery.Load();
+
+            var deleted = new List<string>();
+            var updates = new List<Tuple<int, List<string>>>();
+            Action<GalleryFile> onDelete = f => deleted.Add(f.UniqueId);
+            Action<List<CloudFileInfo>, int> onUpdate = (files, type) => updates.Add(Tuple.Create(type, files.Select(f => f.uniqueId).ToList()));
+            BriefingHelper.Instance.DeleteFile += onDelete;
+            BriefingHelper.Instance.UpdataLocalFiles += onUpdate;
+            // the sync a successful briefing asks for is held off (a limited account)
+            ShareData.LimitedTime = DateTime.Now;
+            BriefingResult result;
+            try
+            {
+                result = BriefingHelper.Instance.BeginBriefing(BriefingType.OPENPHOTO);
+            }
+            finally
+            {
+                BriefingHelper.Instance.DeleteFile -= onDelete;
+                BriefingHelper.Instance.UpdataLocalFiles -= onUpdate;
+                ShareData.LimitedTime = DateTime.MinValue;
+            }
+
+            // the value GalleryUserControlViewModelBase.DownloadAllAction (SyncMode.Sync) finishes on
+            Assert.Equal(BriefingResult.BriefingSuccess, result);
+            Assert.Equal(new[] { "p-gone" }, deleted);
+            Assert.Contains(updates, u => u.Item1 == 0 && u.Item2.SequenceEqual(new[] { added.UniqueId }));
+            Assert.Contains(updates, u => u.Item1 == 1 && u.Item2.SequenceEqual(new[] { changed.UniqueId }));
+            Eventually(() => Row("p-gone") == null, "the gone row deleted");
+            Eventually(() => Row(added.UniqueId) != null, "the added row");
+            Eventually(() => Row(changed.UniqueId).FileName == "renamed.jpg", "the changed row");
+            Assert.Equal("kept.jpg", Row(kept.UniqueId).FileName);
+            Assert.True(LocalVersion().BriefingTime > 0);
+        }
+    }
+}

@@ -1,0 +1,545 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Reflection;
+using System.Text;
+using Newtonsoft.Json;
+using SyreBex.Common.Enum;
+using SyreBex.Common.Mvvm;
+using SyreBex.Common.Virtualization;
+using SyreBex.Global;
+using SyreBex.Interface;
+using SyreBex.Model;
+using SyreBex.Model.ServiceModel.CloudPhoto;
+using SyreBex.Model.PIMDS;
+using SyreBex.Model.SQLiteTableTrans;
+using SyreBex.Model.SqlTable.Main;
+using SyreBex.Model.UpdateModels;
+using SyreBex.Service;
+using SyreBex.Service.Static;
+using SyreBex.Service.UpDownLoad.Drive;
+using SyreBex.Utils;
+using SyreBex.Utils.Helpers;
+using SyreBex.ViewModel;
+using SyreBex.ViewModel.Base.Proxy;
+using Xunit;
+using TaskStatus = SyreBex.Common.Enum.TaskStatus;
+
+namespace RalvaNia.Tests
+{
+    /// <summary>
+    /// Part 013 (RalvaNia.ViewModel) against the replacement cloud (stubs/CloudServer) in-process:
+    /// the transfer list's task view models (C11), the portal calls reaching Portal.Business (C8),
+    /// the update check, "later" and package download (C17) and the space management's per-type
+    /// space and delete (C15). View models holding WPF types (Visibility, RoutedEventArgs) can't
+    /// load under Mono: for those the work beneath is run through the classes they call.
+    /// </summary>
+    [Collection("SQLiteDBHelper")]
+    public class ViewModelTests : IDisposable
+    {
+        private readonly CloudServer.Server _server = new CloudServer.Server();
+
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "ViewModelTests_" + Guid.NewGuid().ToString("N"));
+
+        private string _uid;
+
+        public ViewModelTests()
+        {
+            Directory.CreateDirectory(_folder);
+            _server.Start(0, 0);
+            JobSetup.Common(_server);
+        }
+
+        public void Dispose()
+        {
+            _server.Stop();
+            JobSetup.Forget();
+            if (_uid != null)
+            {
+                JobSetup.NewProcess();
+                JobSetup.ForgetUser(_uid);
+            }
+            try
+            {
+                Directory.Delete(_folder, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+
+        private static byte[] RandomBytes(int length, int seed)
+        {
+            byte[] data = new byte[length];
+            new Random(seed).NextBytes(data);
+            return data;
+        }
+
+        /// <summary>
+        /// The transfer window's side (TransferWindowViewModel, which holds WPF types): the
+        /// transferred sizes the task view models report, kept as it keeps them, and the portal's
+        /// upload requests.
+        /// </summary>
+        private class TransferWindow : ITransferManager
+        {
+            public long DownloadSize, UploadSize;
+            public readonly List<string> Calls = new List<string>();
+            public void RefreshDownLoadSize(long size, bool isTaskEmpty = false) { lock (Calls) DownloadSize = isTaskEmpty ? 0 : Math.Max(0, DownloadSize + size); }
+            public void RefreshUploadSize(long size) { lock (Calls) UploadSize = size; }
+            public long GetDownLoadSuccessedSize() { lock (Calls) return DownloadSize; }
+            public long GetUploadSuccessedSize() { lock (Calls) return UploadSize; }
+            public void UploadCloudDrive(int taskType, string uploadserverpath) { lock (Calls) Calls.Add("UploadCloudDrive " + taskType + " " + uploadserverpath); }
+            public void UploadGallery(string albumId) { }
+            public void SelectGalleryUploadFiles() { }
+            public void UploadCloudDisk(int uploadtype, string serverpath) { }
+            public void CloudDiskDragDrop(string serverpath) { }
+            public void AddDownloadTasks<T>(List<T> transferTask, TaskType taskType) { }
+            public void GetSelectAlbumId(string albumId) { }
+            public void PCDragUpload() { }
+            public void GalleryPicDetail(bool isGalleryPicDetail) { }
+            public void ShowPortalTriggerTransferError(string error) { }
+            public bool ExsitLoadingTask(string fileName) { return false; }
+            public string ExsitCompleteTask(string uniqueId) { return string.Empty; }
+            public void DriveDownloadFilesAsync<T>(T data) { }
+            public void DragDropUploadCloudDrive(string uploadserverpath) { }
+        }
+
+        #region C11 transfer list: upload and download task view models
+
+        private const int SliceSize = 64 * 1024;
+
+        /// <summary>
+        /// Collects the states in which TaskManager reports a view model's task as ended.
+        /// </summary>
+        private sealed class Ends<T> : IDisposable where T : CloudTask, new()
+        {
+            private readonly ITaskAction<T> _action;
+            public readonly List<TaskStatus> States = new List<TaskStatus>();
+
+            public Ends(ITaskAction<T> action)
+            {
+                _action = action;
+                TaskManager<T>.Instance.TaskCompelete += OnEnd;
+            }
+
+            private void OnEnd(ITaskAction<T> action)
+            {
+                if (action == _action)
+                {
+                    lock (States) States.Add(action.GetTask().TaskStatus);
+                }
+            }
+
+            public TaskStatus WaitFor(int count)
+            {
+                Assert.True(JobSetup.Wait(() => { lock (States) return States.Count >= count; }, 60000), "the task did not end");
+                lock (States) return States[count - 1];
+            }
+
+            public void Dispose()
+            {
+                TaskManager<T>.Instance.TaskCompelete -= OnEnd;
+            }
+        }
+
+        /// <summary>
+        /// Pauses the task view model from its transfer thread once two slices have gone through.
+        /// </summary>
+        private static void PauseInTheThirdSlice<T>(CloudTaskViewModel<T> vm) where T : CloudTask, new()
+        {
+            bool paused = false;
+            vm.Task.PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName == "Position" && vm.Task.Position > 2 * SliceSize && !paused)
+                {
+                    paused = true;
+                    vm.Pause(false, false);
+                }
+            };
+        }
+
+        [Fact]
+        public void C11_UploadAndDownloadTaskViewModels_RunThroughTaskManager_PauseMidway_AndResumeToTheSameFile()
+        {
+            _uid = JobSetup.SignIn(_server, "c11");
+            JobSetup.NewProcess();
+            ShareData.Sqlite3DBPwd = "c11key";
+            Assert.NotNull(SaveManager.Instance.DownloadTaskTrans);
+            SQLiteDBHelper.Instance.ExecuteMulitNoQuerySQL(new List<string> { UploadTaskTrans.CrteateSQL, DownloadTaskTrans.CrteateSQL });
+            string oldDownloadFolder = ShareData.UserPropertiesShow.DownLoadFolder;
+            IQuerySpace oldQuerySpace = AppManager.Instance.QuerySpace;
+            ITransferManager oldTransfer = AppManager.Instance.TransferManager;
+            ShareData.UserPropertiesShow.DownLoadFolder = _folder;
+            AppManager.Instance.QuerySpace = RefaceSpace.Instance;
+            AppManager.Instance.TransferManager = new TransferWindow();
+            ShareData.LastRefaceSpaceTime = DateTime.MinValue;
+            TaskManager<UploadTask>.Instance.Init(1);
+            TaskManager<DownloadTask>.Instance.Init(1);
+
+            _server.DriveSliceSize = SliceSize;
+            byte[] content = RandomBytes(8 * SliceSize - 1000, 11);
+            string source = Path.Combine(_folder, "report.bin");
+            File.WriteAllBytes(source, content);
+            int objectsBefore;
+            lock (_server.State.Sync) objectsBefore = _server.State.Objects.Count;
+
+            // upload (drive file): paused after two slices, resumed from its breakpoint
+            var upload = new UploadViewModel(new UploadTask
+            {
+                TaskType = TaskType.FilesUpload, TransferId = Guid.NewGuid().ToString(), FileName = "report.bin", LocalPath = source,
+                TotalLength = content.Length, RelativePath = "folder-11", StartTime = DateTime.Now,
+            });
+            PauseInTheThirdSlice(upload);
+            // the upload list (BaseListViewModel) adds it to the shared task cache, and its pages read it from there
+            var uploads = CloudTaskCacheSource<UploadViewModel, UploadTask>.Instance;
+            var page = new VirtualizingObservableCollection<UploadViewModel>(new CloudTaskPageProvider<UploadViewModel, UploadTask>(), null, null, 100, 100);
+            int listed = page.Count;
+            uploads.Add(upload);
+            page.Add(upload);
+            Assert.Equal(listed + 1, page.Count);
+            Assert.Same(upload, page[page.IndexOf(upload)]);
+            using (var ends = new Ends<UploadTask>(upload))
+            {
+                upload.StartToThreadPool();
+                Assert.Equal(TaskStatus.Paused, ends.WaitFor(1));
+                var breakpoint = JsonConvert.DeserializeObject<DriveBreakpointInfo>(upload.Task.OriginalFileLocalPath);
+                Assert.InRange(breakpoint.alreadyUploadSliceNum, 2, 7);
+                Assert.Null(upload.helper);
+
+                upload.Resume(false);
+                Assert.Equal(TaskStatus.Successed, ends.WaitFor(2));
+            }
+            string fileId = upload.Task.FileId;
+            Assert.False(string.IsNullOrEmpty(fileId));
+            CloudServer.DriveFile stored;
+            lock (_server.State.Sync)
+            {
+                stored = _server.State.User(_uid).DriveFiles[fileId];
+                // each slice went up once: the resumed run went on from the breakpoint
+                Assert.Equal(8, stored.ObjectKeys.Count);
+                Assert.Equal(objectsBefore + 8, _server.State.Objects.Count);
+            }
+            Assert.Equal("report.bin", stored.FileName);
+            Assert.Equal("folder-11", stored.ParentFolder);
+            Assert.True(uploads.GetPositionSum() >= content.Length);
+            Assert.True(page.Remove(upload));
+            Assert.True(uploads.Remove(upload));
+            Assert.Equal(listed, page.Count);
+            Assert.DoesNotContain(upload, uploads);
+
+            // download of the same drive file: paused inside a slice, resumed from the partial file
+            string target = Path.Combine(_folder, "down", "report.bin");
+            var download = new DownloadViewModel(new DownloadTask
+            {
+                TaskType = TaskType.下载文件, TransferId = Guid.NewGuid().ToString(), FileId = fileId, FileName = "report.bin",
+                UniqueId = stored.Sha256, TotalLength = content.Length, LocalPath = target, StartTime = DateTime.Now,
+            });
+            PauseInTheThirdSlice(download);
+            using (var ends = new Ends<DownloadTask>(download))
+            {
+                download.StartToThreadPool();
+                TaskStatus first = ends.WaitFor(1);
+                Assert.True(first == TaskStatus.Paused, first + " " + download.TaskException + " " + download.TaskMessage);
+                Assert.True(File.Exists(target + ".download"));
+                Assert.False(File.Exists(target));
+
+                download.Resume(false);
+                Assert.Equal(TaskStatus.Successed, ends.WaitFor(2));
+            }
+            Assert.Equal(TaskException.None, download.TaskException);
+            Assert.Equal(content, File.ReadAllBytes(target));
+            Assert.False(File.Exists(target + ".download"));
+
+            // a finished task is not started again
+            download.StartToThreadPool();
+            Assert.Equal(TaskStatus.Successed, download.Task.TaskStatus);
+            ShareData.UserPropertiesShow.DownLoadFolder = oldDownloadFolder;
+            AppManager.Instance.QuerySpace = oldQuerySpace;
+            AppManager.Instance.TransferManager = oldTransfer;
+        }
+
+        #endregion
+
+        #region C8 portal calls to Portal.Business
+
+        private class GlobalPage : IGlobal
+        {
+            public readonly List<string> Calls = new List<string>();
+            public readonly List<PageType> Pages = new List<PageType>();
+            public void RefreshPC(string json) { Calls.Add("RefreshPC " + json); }
+            public void Init() { Calls.Add("Init"); }
+            public void SkipToPage(PageType pageType) { Pages.Add(pageType); }
+            public void DeleteLocalUserInfoFiles() { }
+            public void StopTaskSyncShowMessageWindow() { }
+            public void QuerySyncSwitchOpen() { Calls.Add("QuerySyncSwitchOpen"); }
+            public void OpenSyncFolder() { Calls.Add("OpenSyncFolder"); }
+        }
+
+        private class PurchasePage : IPurchaseSpace, IContactsManager
+        {
+            public readonly List<string> Calls = new List<string>();
+            public void LoadedPage(string pageName) { Calls.Add("LoadedPage " + pageName); }
+            public void CloseUpPage(string param) { Calls.Add("CloseUpPage " + param); }
+            public void ExportContacts() { Calls.Add("ExportContacts"); }
+        }
+
+        /// <summary>
+        /// What PortalControlViewModel.PortalCallPCEvent does with a portal call: the class
+        /// "SyreBex.Portal.Business.&lt;Proxy&gt;" of its own assembly, the public method by name, a new
+        /// instance, the call's arguments (a call without arguments is dropped). The view model
+        /// itself can't load here: its command takes PortalCallPCEventArgs, a WPF RoutedEventArgs.
+        /// </summary>
+        private static bool PortalCallPC(Assembly viewModelAssembly, string proxy, string methodName, params object[] args)
+        {
+            Type type = viewModelAssembly.GetType("SyreBex.Portal.Business." + proxy);
+            MethodInfo method = type?.GetMethod(methodName);
+            if (method == null || args.Length == 0)
+            {
+                return false;
+            }
+            method.Invoke(Activator.CreateInstance(type), args);
+            return true;
+        }
+
+        [Fact]
+        public void C8_PortalCalls_ReachPortalBusiness_ByProxyAndMethodName_InTheViewModelAssembly()
+        {
+            Assembly assembly = typeof(SyreBex.Portal.Business.Global).Assembly;
+            Assert.Equal("RalvaNia.ViewModel", assembly.GetName().Name);
+            Assert.Same(assembly, typeof(UpdateSoftwareManager).Assembly);
+
+            IGlobal oldGlobal = AppManager.Instance.Global;
+            IPurchaseSpace oldPurchase = AppManager.Instance.PurchaseSpace;
+            IContactsManager oldContacts = AppManager.Instance.ContactsManager;
+            ITransferManager oldTransfer = AppManager.Instance.TransferManager;
+            var transfers = new TransferWindow();
+            AppManager.Instance.TransferManager = transfers;
+            ShareData.UserInfo = new UserInfoModel();
+            var global = new GlobalPage();
+            var page = new PurchasePage();
+            AppManager.Instance.Global = global;
+            AppManager.Instance.PurchaseSpace = page;
+            AppManager.Instance.ContactsManager = page;
+            try
+            {
+                // the module name comes bare or as a JSON string
+                Assert.True(PortalCallPC(assembly, "Global", "ChangeModule", "\"Gallery\""));
+                Assert.True(PortalCallPC(assembly, "Global", "ChangeModule", "CloudView"));
+                Assert.True(PortalCallPC(assembly, "Global", "RefreshPC", "{\"page\":1}"));
+                Assert.True(PortalCallPC(assembly, "Global", "QuerySyncSwitchOpen", new object[] { null }));
+                Assert.True(PortalCallPC(assembly, "Global", "PageLoaded", "purchase"));
+                Assert.True(PortalCallPC(assembly, "Global", "CloseUpPage", "{\"close\":true}"));
+                Assert.True(PortalCallPC(assembly, "Contacts", "ExportContacts", "{}"));
+                Assert.True(PortalCallPC(assembly, "CloudDisk", "DriveUpload", "{\"uploadtype\":1,\"uploadserverpath\":\"folder-8\"}"));
+                // unknown proxies and methods, and calls without arguments, do nothing
+                Assert.False(PortalCallPC(assembly, "NoSuchProxy", "Upload", "{}"));
+                Assert.False(PortalCallPC(assembly, "Global", "NoSuchMethod", "{}"));
+                Assert.False(PortalCallPC(assembly, "Global", "OpenSyncFolder"));
+
+                Assert.Equal(2, global.Pages.Count);
+                Assert.Equal(PageType.Gallery, global.Pages[0]);
+                Assert.Equal(PageType.CloudView, global.Pages[1]);
+                Assert.Equal(new[] { "RefreshPC {\"page\":1}", "QuerySyncSwitchOpen" }, global.Calls);
+                Assert.Equal(new[] { "LoadedPage purchase", "CloseUpPage {\"close\":true}", "ExportContacts" }, page.Calls);
+                Assert.Equal(new[] { "UploadCloudDrive 1 folder-8" }, transfers.Calls);
+            }
+            finally
+            {
+                AppManager.Instance.Global = oldGlobal;
+                AppManager.Instance.PurchaseSpace = oldPurchase;
+                AppManager.Instance.ContactsManager = oldContacts;
+                AppManager.Instance.TransferManager = oldTransfer;
+            }
+        }
+
+        #endregion
+
+        #region C17 software update
+
+        private class UpgradeWindows : IUpgrade
+        {
+            public readonly List<UpdateParameterModel> Reminders = new List<UpdateParameterModel>();
+            public readonly List<UpdateParameterModel> Downloads = new List<UpdateParameterModel>();
+            public void ShowUpdateReminderWindow(UpdateParameterModel model) { lock (Reminders) Reminders.Add(model); }
+            public void ShowUpdateDownLoadWindow(UpdateParameterModel model) { lock (Downloads) Downloads.Add(model); }
+            public bool GetMainWindowState() { return false; }
+        }
+
+        [Fact]
+        public void C17_UpdateCheck_FindsTheNewerVersion_DownloadsAVerifiedPackage_AndLaterPostponesTheReminder()
+        {
+            UpdateHelper ini = UpdateHelper.Instance;
+            string oldConfigVersion = ini.GetConfigValueFromLocalIniFile("configVersion");
+            string oldLazy = ini.GetConfigValueFromLocalIniFile("LazyUpdata");
+            IUpgrade oldUpgrade = AppManager.Instance.Upgrade;
+            bool oldAutoCheck = ShareData.UserPropertiesShow.IsAutoCheckUpdate;
+            string version = ShareData.UserPropertiesShow.Version;
+            var windows = new UpgradeWindows();
+            try
+            {
+                ini.WriteConfigValueToLocalIniFile("configVersion", "0");
+                ini.WriteConfigValueToLocalIniFile("LazyUpdata", "false");
+                AppManager.Instance.Upgrade = windows;
+                ShareData.UserPropertiesShow.IsAutoCheckUpdate = true;
+                UpdateSoftwareManager manager = UpdateSoftwareManager.Instance;
+
+                // nothing published
+                Assert.Null(manager.CheckUpdate(CheckUpdaeStatuTimeTypes.ClientInitToCheckUpdate));
+                Assert.Equal(UpdateStateTypes.Newest, manager.RequestCheckUpgrade(CheckUpdaeStatuTimeTypes.Force).UpdateStateType);
+
+                // a newer version
+                byte[] package = RandomBytes(300 * 1000, 17);
+                string notes = "<resource><zh-CN><item name=\"n1\" value=\"faster/nfixes\"/></zh-CN></resource>";
+                _server.PublishUpdate("12.1.0.0", package, false, notes);
+                UpdateParameterModel update = manager.CheckUpdate(CheckUpdaeStatuTimeTypes.ClientInitToCheckUpdate);
+                Assert.NotNull(update);
+                Assert.Equal("12.1.0.0", update.Version);
+                Assert.False(update.ForceUpgrade);
+                Assert.Equal(UpdateStateTypes.UpdateLow, update.UpdateStateType);
+                Assert.Equal(CheckUpdaeStatuTimeTypes.ClientInitToCheckUpdate, update.CheckUpdaeStatuTimeType);
+                Assert.Equal(package.Length, update.PackageFileInfo.size);
+                Assert.False(string.IsNullOrEmpty(update.Etag));
+                Assert.Equal("1", update.CloudConfigVersion);
+
+                // the download window's work: the package, checked with the published sha256, and the notes
+                string packageFile = Path.Combine(_folder, Path.GetFileName(update.PackageFileInfo.url));
+                using (var client = new WebClient())
+                {
+                    client.DownloadFile(new Uri(update.PackageFileInfo.url), packageFile);
+                    Assert.Equal(notes, Encoding.UTF8.GetString(client.DownloadData(update.UpdateNoteInfo.url)));
+                }
+                Assert.Equal(package, File.ReadAllBytes(packageFile));
+                Assert.Equal(update.PackageFileInfo.hash.ToUpper(), UpdateHelper.HashFile(packageFile, "sha256").ToUpper());
+
+                // once the package's config version is recorded (as the install does) only a
+                // manual check still offers it; a client at that version is up to date
+                ini.WriteConfigValueToLocalIniFile("configVersion", update.CloudConfigVersion);
+                Assert.Null(manager.CheckUpdate(CheckUpdaeStatuTimeTypes.AfterLogin));
+                Assert.Equal(UpdateStateTypes.UpdateLow, manager.RequestCheckUpgrade(CheckUpdaeStatuTimeTypes.Force).UpdateStateType);
+                ShareData.UserPropertiesShow.Version = "12.1.0.0";
+                Assert.Equal(UpdateStateTypes.Newest, manager.RequestCheckUpgrade(CheckUpdaeStatuTimeTypes.Force).UpdateStateType);
+                ShareData.UserPropertiesShow.Version = version;
+                ini.WriteConfigValueToLocalIniFile("configVersion", "0");
+
+                // after sign-in the reminder opens
+                manager.CheckUpdateAfterLogin().Wait();
+                Assert.Equal("12.1.0.0", Assert.Single(windows.Reminders).Version);
+
+                // "later": closing the choice without one postpones nothing; a choice of 60 minutes
+                // marks the next start for the update and keeps the reminder away meanwhile
+                Messenger.Instance().Notify("LazyUpdateSoftWare", 0);
+                Assert.Equal("false", ini.GetConfigValueFromLocalIniFile("LazyUpdata"));
+                Messenger.Instance().Notify("LazyUpdateSoftWare", 60);
+                Assert.Equal("true", ini.GetConfigValueFromLocalIniFile("LazyUpdata"));
+                Assert.InRange(manager.LazyUpdateTime.Value, DateTime.Now.AddMinutes(59), DateTime.Now.AddMinutes(61));
+                manager.CheckUpdateAfterLogin().Wait();
+                Assert.Single(windows.Reminders);
+
+                // a forced update is not postponed
+                _server.PublishUpdate("12.2.0.0", package, true, notes);
+                manager.CheckUpdateAfterLogin().Wait();
+                Assert.Equal(2, windows.Reminders.Count);
+                Assert.Equal("12.2.0.0", windows.Reminders[1].Version);
+                Assert.True(windows.Reminders[1].ForceUpgrade);
+                Assert.Equal(UpdateStateTypes.UpdateHigh, windows.Reminders[1].UpdateStateType);
+                Assert.Empty(windows.Downloads);
+            }
+            finally
+            {
+                ini.WriteConfigValueToLocalIniFile("configVersion", oldConfigVersion);
+                ini.WriteConfigValueToLocalIniFile("LazyUpdata", oldLazy);
+                AppManager.Instance.Upgrade = oldUpgrade;
+                ShareData.UserPropertiesShow.IsAutoCheckUpdate = oldAutoCheck;
+                ShareData.UserPropertiesShow.Version = version;
+            }
+        }
+
+        #endregion
+
+        #region C15 space management
+
+        [Fact]
+        public void C15_SpaceManagement_PerTypeSpace_AndDeletingTheHarassmentInterceptionData()
+        {
+            _uid = JobSetup.SignIn(_server, "c15");
+            string at = ShareData.UserInfo.AT;
+            lock (_server.State.Sync)
+            {
+                CloudServer.UserData user = _server.State.User(_uid);
+                user.Files["p1"] = new CloudServer.PhotoFile { UniqueId = "p1", FileId = "p1", Size = 4000 };
+                user.Files["p2"] = new CloudServer.PhotoFile { UniqueId = "p2", FileId = "p2", Size = 600, InRecycle = true };
+            }
+            _server.AddContact(_uid, "Li", "10086");
+            _server.AddContact(_uid, "Wang", "10010");
+            _server.AddNspFile("/Hicloud/devA/sysdata/PhoneManager_block.db", new byte[1200]);
+            _server.AddNspFile("/Hicloud/devA/sysdata/settings.db", new byte[300]);
+            _server.AddNspFile("/Hicloud/devB/sysdata/phonemanager_calls.db", new byte[800]);
+            _server.AddNspFile("/Hicloud/devA/media/recording/r1.amr", new byte[400]);
+            _server.AddNspFile("/Hicloud/devB/media/recording/r2.amr", new byte[250]);
+            _server.AddNspFile("/Sync/note/n1.txt", new byte[50]);
+
+            // PICTURE: the cloud photos and their recycle bin
+            var pictures = PCInterfaceFactory.Instance.HttpRequest<QueryUserSpaceResponse>(CloudPhotoInterfaceType.GET_NEW_USER_SPACE, new QueryUserSpaceBody());
+            Assert.Equal(0, pictures.code);
+            Assert.Equal(4600, pictures.cloudPhotoSize + pictures.recyclePhotoSize);
+            Assert.Equal(600, pictures.recyclePhotoSize);
+
+            // ADDRESSBOOK: the contact count
+            var contacts = PCInterfaceFactory.Instance.HttpRequest<StatisticResponse>(PIMDSType.PIMCONTACTS);
+            Assert.Equal(0, contacts.result.code);
+            Assert.Equal(2, contacts.data.Single(d => d.source == "contact").sumNum);
+
+            // NOTES: the size of the note folder
+            var notes = PCInterfaceFactory.Instance.HttpRequest<NSPFoldersResponse>(NSPRequestType.GET_SYS_DISK_FILES,
+                new NSPGetAttr(at, new List<string> { "/Sync/note" }, new List<string> { "name", "space" }));
+            Assert.Equal("50", Assert.Single(notes.successList).space);
+
+            // MEDIA_RECODE: the recording folders of every device under /Hicloud
+            List<string> devices = Devices(at);
+            Assert.Equal(new[] { "/Hicloud/devA", "/Hicloud/devB" }, devices.OrderBy(d => d));
+            var recordings = PCInterfaceFactory.Instance.HttpRequest<NSPFoldersResponse>(NSPRequestType.GET_SYS_DISK_FILES,
+                new NSPGetAttr(at, devices.Select(d => d + "/media/recording").ToList(), new List<string> { "name", "space", "fileCount" }));
+            Assert.Equal(650, recordings.successList.Where(f => f.type == "Directory").Sum(f => long.Parse(f.space)));
+            Assert.Equal(2, recordings.successList.Sum(f => f.fileCount));
+
+            // HARASSMENT_INTERCEPTION: the phone manager files in each device's sysdata
+            List<string> blocked = HarassmentFiles(at, devices);
+            Assert.Equal(2000, blocked.Sum(p => _server.State.NspFiles[p].Length));
+
+            // deleting it removes those files only
+            NSPResponse deleted = PCInterfaceFactory.Instance.HttpRequest<NSPResponse>(NSPRequestType.GET_SYS_DISK_FILES, new NSPDelFiles(at, blocked));
+            Assert.Equal(2, deleted.successList.Count);
+            Assert.Empty(deleted.failList);
+            Assert.Empty(HarassmentFiles(at, devices));
+            Assert.True(_server.State.NspFiles.ContainsKey("/Hicloud/devA/sysdata/settings.db"));
+            Assert.True(_server.State.NspFiles.ContainsKey("/Hicloud/devA/media/recording/r1.amr"));
+
+            // a second delete finds nothing to delete
+            NSPResponse again = PCInterfaceFactory.Instance.HttpRequest<NSPResponse>(NSPRequestType.GET_SYS_DISK_FILES, new NSPDelFiles(at, blocked));
+            Assert.Empty(again.successList);
+            Assert.Equal(2, again.failList.Count);
+        }
+
+        /// <summary>The device folders under /Hicloud, as GetItemSpace lists them.</summary>
+        private static List<string> Devices(string at)
+        {
+            var folders = PCInterfaceFactory.Instance.HttpRequest<NSPFilesResponse>(NSPRequestType.GET_SYS_DISK_FILES, new NSPFolders(at, new List<string> { "/Hicloud" }));
+            return folders.fileList.Select(f => f.name).ToList();
+        }
+
+        /// <summary>
+        /// The harassment-interception files as GetItemSpace and DeleteHarassmentInterception find
+        /// them: files in "&lt;device&gt;/sysdata" whose name holds "phonemanager".
+        /// </summary>
+        private static List<string> HarassmentFiles(string at, List<string> devices)
+        {
+            var files = PCInterfaceFactory.Instance.HttpRequest<NSPFilesResponse>(NSPRequestType.GET_SYS_DISK_FILES,
+                new NSPFiles(at, devices.Select(d => d + "/sysdata").ToList()));
+            return files.fileList.Where(f => f.type == "File" && f.name.ToLower().Contains("phonemanager")).Select(f => f.name).ToList();
+        }
+
+        #endregion
+    }
+}
