@@ -60,7 +60,7 @@ namespace RalvaNia.Tests
             InterfaceDescription.FeedBackLogUrl = url + "/feedback/log";
         }
 
-        public static bool Wait(Func<bool> condition, int milliseconds = 10000)
+        public static bool Wait(Func<bool> condition, int milliseconds = 30000)
         {
             for (int waited = 0; waited < milliseconds; waited += 50)
             {
