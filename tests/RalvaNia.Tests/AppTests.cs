@@ -209,6 +209,55 @@ namespace RalvaNia.Tests
         }
 
         [Fact]
+        public void C13_SettingsWindow_AutoStartAndUpdateCheckTurnedOff_StayOffAtTheNextStart()
+        {
+            string setting = FileHelper.SettingPath;
+            string savedSetting = File.Exists(setting) ? File.ReadAllText(setting) : null;
+            var run = new RegistryHepler(Registry.CurrentUser, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run");
+            string savedRun = run.Read("RALVANIA");
+            bool savedAutoStart = ShareData.UserPropertiesShow.IsAutoStartUp, savedCheck = ShareData.UserPropertiesShow.IsAutoCheckUpdate;
+            bool savedPlan = ShareData.UserPropertiesShow.IsJoinUserExperiencePlan;
+            try
+            {
+                Directory.CreateDirectory(FileHelper.UserLocalPath);
+                File.Delete(setting);
+                ClientInitialize.Instance.CreateOrUpdateSettingFile("2.0.1.0");
+                ClientInitialize.Instance.GetSettings();
+                Assert.True(ShareData.UserPropertiesShow.IsAutoStartUp);
+
+                // SetUpWindowViewModel.ConfirmSaveSetUpInfo: AutoRunStart(false) deletes the Run
+                // value, the two switches go to the settings file.
+                run.DeleteKey("RALVANIA");
+                ShareData.UserPropertiesShow.IsAutoCheckUpdate = false;
+                ShareData.UserPropertiesShow.IsJoinUserExperiencePlan = false;
+                ClientInitialize.Instance.UpdateSettings();
+
+                ShareData.UserPropertiesShow.IsAutoCheckUpdate = ShareData.UserPropertiesShow.IsJoinUserExperiencePlan = true;
+                ClientInitialize.Instance.CreateOrUpdateSettingFile("2.0.1.0");
+                ClientInitialize.Instance.GetSettings();
+                Assert.False(ShareData.UserPropertiesShow.IsAutoStartUp);
+                Assert.Null(run.Read("RALVANIA"));
+                Assert.False(ShareData.UserPropertiesShow.IsAutoCheckUpdate);
+                Assert.False(ShareData.UserPropertiesShow.IsJoinUserExperiencePlan);
+            }
+            finally
+            {
+                Restore(setting, savedSetting);
+                if (savedRun != null)
+                {
+                    run.Write("RALVANIA", savedRun);
+                }
+                else
+                {
+                    run.DeleteKey("RALVANIA");
+                }
+                ShareData.UserPropertiesShow.IsAutoStartUp = savedAutoStart;
+                ShareData.UserPropertiesShow.IsAutoCheckUpdate = savedCheck;
+                ShareData.UserPropertiesShow.IsJoinUserExperiencePlan = savedPlan;
+            }
+        }
+
+        [Fact]
         public void C1_ServerConfig_NamesEveryServiceOfTheCnRegionAsASetting_AndDoesNotPassTheIntegrityCheck()
         {
             string file = Path.Combine(RepositoryRoot(), "003_SyreBex", "ServerConfig");

@@ -14,6 +14,7 @@ using Newtonsoft.Json.Linq;
 using PushProxy;
 using PushProxy.Service;
 using SyreBex.Common.Enum;
+using SyreBex.Common.Mvvm;
 using SyreBex.Global;
 using SyreBex.Interface;
 using SyreBex.Model;
@@ -441,6 +442,31 @@ namespace RalvaNia.Tests
                     Assert.Equal("7", command.ExecuteScalar());
                 }
             }
+        }
+
+        #endregion
+
+        #region C7 tray menu
+
+        [Fact]
+        public void C7_OpeningTheTrayMenu_QueriesTheSpace_AndAsksTheCloudViewsToReload()
+        {
+            string uid = SignIn("c7");
+            lock (_server.State.Sync)
+            {
+                CloudServer.UserData user = _server.State.User(uid);
+                user.QuotaTotal = 20 * 1024 * 1024;
+                user.DriveFiles["d1"] = new CloudServer.DriveFile { Id = "d1", Size = 15 * 1024 * 1024 };
+            }
+            var reloads = new List<bool>();
+            Messenger.Instance().Register<bool>("ReInitCloudDataCommand", r => { lock (reloads) reloads.Add(r); });
+
+            // NotifyIconWindow's right click: QuerySpaceAsync(true, false); under 10 MB free the
+            // purchase item shows "cloud almost full"
+            DataTimingCheck.QuerySpaceAsync(true, false).Wait();
+            Assert.Equal(20 * 1024 * 1024, ShareData.UserSpaceFromServer.allStorage);
+            Assert.True(ShareData.UserSpaceFromServer.allStorage - ShareData.UserSpaceFromServer.usedSpace < 10 * 1024 * 1024);
+            lock (reloads) Assert.Contains(false, reloads);
         }
 
         #endregion
