@@ -30,7 +30,7 @@ using CloudFileInfo = SyreBex.Model.ServiceModel.FileInfo;
 namespace RalvaNia.Tests
 {
     /// <summary>
-    /// Part 006, the gallery's cloud jobs (G1, G3-G7), against stubs/CloudServer in-process, through
+    /// Part 006, the gallery's cloud jobs (G1, G3-G7) and its zoom and preview (G2), against stubs/CloudServer in-process, through
     /// the classes the gallery view models call: SyncHelper joined with 006's SyncLocalOperation and
     /// SyncServiceOperation as 013's MainWindowViewModel joins them, BriefingHelper, 006's
     /// ContinuousShootingHelper and the photo download path. The view models themselves
@@ -87,6 +87,7 @@ namespace RalvaNia.Tests
         private class GalleryView : IGallery
         {
             public readonly ObservableCollectionWithLock<GalleryFile> Source = new ObservableCollectionWithLock<GalleryFile>();
+            public readonly List<string> Calls = new List<string>();
 
             public void Load()
             {
@@ -146,12 +147,12 @@ namespace RalvaNia.Tests
             public void SyncUpdatedRefresh(List<CloudFileInfo> fileInfos) { }
             public void DisplayAblumImage(string defaultId) { }
             public void ChangeAlbum(string albumId, bool highLight = false, GalleryFile centerFile = null) { }
-            public void ChangePerRowNumber(double count, bool isDetailPage) { }
+            public void ChangePerRowNumber(double count, bool isDetailPage) { Calls.Add("ChangePerRowNumber " + count + " " + isDetailPage); }
             public void RefreshGallery(List<GalleryFile> addFiles) { }
             public void DownloadSelectPhotos(bool isDownloadAll = false) { }
             public void DeleteOrRestoreGalleryFiles(GalleryOperateType operateType) { }
             public void MoveGalleryFiles(string albumId, bool isDragMove, bool writeDB = true) { }
-            public void SetFavorite(string uniqueId, bool favorite, bool writeDB = true) { }
+            public void SetFavorite(string uniqueId, bool favorite, bool writeDB = true) { Calls.Add("SetFavorite " + uniqueId + " " + favorite); }
             public void ChangeSelectGalleryItem(GalleryFile albumItemModel, CurrentGalleryStatus currentGalleryStatus) { }
             public void DeleteAlbumGalleryFiles(string albumId, bool isLocalDelete = true) { }
             public void CancelGallerySelect() { }
@@ -473,6 +474,28 @@ namespace RalvaNia.Tests
             Eventually(() => Row(beach.UniqueId).GalleryState == GalleryState.Sync, "the favourite marked synced");
             Assert.True(Row(beach.UniqueId).IsFavorite);
             Eventually(() => LocalVersion().LatestVersion == CloudRead(u => u.LatestVersion), "the local file version after the upload");
+        }
+
+        [Fact]
+        public void G2_TheZoomSliderSetsThePhotosPerRow_AndUnfavouringInTheFavouritesAlbumTakesThePhotoOutOfThePreview()
+        {
+            ShareData.OtherUserProperties = new OtherUserProperties { GalleryRowCount = 4 };
+            var zoom = new GalleryZoomControlViewModel();
+            Assert.Equal(4, zoom.CurrentPosion);
+            // a double click on the slider jumps to its end; the drag's end saves the layout
+            zoom.PositionToMaxOrMinCommand.Execute("3");
+            zoom.ChangeSliderValueCommand.Execute("true");
+            Assert.Equal(new[] { "ChangePerRowNumber 3 False" }, _gallery.Calls);
+
+            var photo = new GalleryFile { UniqueId = "u2", IsFavorite = true, CreateTime = TimeHelper.ConvertDateTimeToLong(new DateTime(2020, 5, 17, 8, 30, 0)) };
+            var preview = new AlbumDetailDisplayViewModel(DefaultSystemAlbumType.Favorite.ToString()) { SelectedAlbumItem = photo };
+            GalleryFile left = null;
+            preview.RemoveDetailItem += (file, all) => left = file;
+            preview.GetDateText("  (2/5)");
+            Assert.Equal("2020/05/17 08:30  (2/5)", preview.DateText);
+            preview.SetFavoriteCommand.Execute(null);
+            Assert.Equal("SetFavorite u2 False", _gallery.Calls.Last());
+            Assert.Same(photo, left);
         }
 
         [Fact]

@@ -209,7 +209,7 @@ namespace RalvaNia.Tests
         private readonly List<string> _users = new List<string>();
 
         /// <summary>The main window's side of the app: records what the services ask of it.</summary>
-        private class AppWindow : IApp
+        internal class AppWindow : IApp
         {
             public readonly List<string> Calls = new List<string>();
             private void Call(string name) { lock (Calls) Calls.Add(name); }
@@ -218,8 +218,8 @@ namespace RalvaNia.Tests
             public void OpenWaitingWindow(int count, string title) { }
             public void SetRemainingCount() { }
             public void CloseWaitingWindow() { }
-            public void OpenDataMigratingWindow() { }
-            public void CloseDataMigratingWindow() { }
+            public void OpenDataMigratingWindow() { Call("OpenDataMigratingWindow"); }
+            public void CloseDataMigratingWindow() { Call("CloseDataMigratingWindow"); }
             public void Init() { }
             public void Logout() { }
             public void Exit() { }

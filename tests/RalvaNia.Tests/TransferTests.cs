@@ -16,8 +16,9 @@ namespace RalvaNia.Tests
 {
     /// <summary>
     /// Part 010 transfers against the replacement cloud (stubs/CloudServer, in-process): the drive
-    /// upload with its encrypted slices and the sliced download the transfer list runs (C12), and
-    /// the gallery photo upload of the sync (SyncUploadFiles).
+    /// upload with its encrypted slices and the sliced download the transfer list runs (C12), the
+    /// upload refused while the cloud migrates the data (C23), and the gallery photo upload of the
+    /// sync (SyncUploadFiles).
     /// </summary>
     [Collection("SQLiteDBHelper")]
     public class TransferTests : IDisposable
@@ -166,6 +167,37 @@ namespace RalvaNia.Tests
             string second = DownloadDriveFile(secondId, Path.Combine(_folder, "down", "report.bin"), content.Length);
             Assert.Equal(Path.Combine(_folder, "down", "report(1).bin"), second);
             Assert.Equal(content, File.ReadAllBytes(second));
+        }
+
+        [Fact]
+        public void C23_AnUploadWhileTheCloudMigratesItsData_OpensTheMigrationWindow_WhichClosesThroughTheApp()
+        {
+            string source = Path.Combine(_folder, "notes.bin");
+            File.WriteAllBytes(source, RandomBytes(1000, 23));
+            OpenDatabase(UploadTaskTrans.CrteateSQL);
+            SyncUserKeyService.InitSyncUserKey();
+            var app = new JobTests.AppWindow();
+            AppManager.Instance.App = app;
+            try
+            {
+                _server.SetDataMigrating(Uid, true);
+                int isFastUpload = 0;
+                Assert.False(new CloudDriveUpload().UpLoad(source, "folder-23", 1000, "notes.bin", null, Guid.NewGuid().ToString(),
+                    out TaskException exception, ref isFastUpload, out string serverPath, out string uploadInfo, out string fileId));
+                Assert.True(ShareData.UserInfo.DoPreDataMigrating);
+
+                // DataMigratingWindowViewModel: closing the window goes back to the app
+                new SyreBex.ViewModel.DataMigratingWindowViewModel().CloseWindowCommand.Execute(null);
+                lock (app.Calls) Assert.Equal(new[] { "OpenDataMigratingWindow", "CloseDataMigratingWindow" }, app.Calls);
+
+                _server.SetDataMigrating(Uid, false);
+                Assert.True(new CloudDriveUpload().UpLoad(source, "folder-23", 1000, "notes.bin", null, Guid.NewGuid().ToString(),
+                    out exception, ref isFastUpload, out serverPath, out uploadInfo, out fileId), exception.ToString());
+            }
+            finally
+            {
+                AppManager.Instance.App = null;
+            }
         }
 
         #endregion
