@@ -194,14 +194,7 @@ namespace RalvaNia.Tests
             {
                 Restore(setting, savedSetting);
                 Restore(syncSetting, savedSyncSetting);
-                if (savedRun != null)
-                {
-                    run.Write("RALVANIA", savedRun);
-                }
-                else
-                {
-                    run.DeleteKey("RALVANIA");
-                }
+                RestoreRunValue(run, savedRun);
                 ShareData.UserPropertiesShow.Language = savedLanguage;
                 ShareData.UserPropertiesShow.Version = savedVersion;
                 ShareData.UserPropertiesShow.IsAutoStartUp = savedAutoStart;
@@ -243,14 +236,7 @@ namespace RalvaNia.Tests
             finally
             {
                 Restore(setting, savedSetting);
-                if (savedRun != null)
-                {
-                    run.Write("RALVANIA", savedRun);
-                }
-                else
-                {
-                    run.DeleteKey("RALVANIA");
-                }
+                RestoreRunValue(run, savedRun);
                 ShareData.UserPropertiesShow.IsAutoStartUp = savedAutoStart;
                 ShareData.UserPropertiesShow.IsAutoCheckUpdate = savedCheck;
                 ShareData.UserPropertiesShow.IsJoinUserExperiencePlan = savedPlan;
@@ -415,6 +401,18 @@ namespace RalvaNia.Tests
             using (var reader = new StreamReader(stream))
             {
                 return reader.ReadToEnd();
+            }
+        }
+
+        private static void RestoreRunValue(RegistryHepler run, string value)
+        {
+            if (value != null)
+            {
+                run.Write("RALVANIA", value);
+            }
+            else
+            {
+                run.DeleteKey("RALVANIA");
             }
         }
 
