@@ -61,10 +61,7 @@ namespace RalvaNia.Tests
 
             string[] tokens = _server.IssueTokens(_uid);
             ShareData.UserInfo = new UserInfoModel { AT = tokens[0], RT = tokens[1], UserId = _uid, CountryCode = "CN" };
-            typeof(SaveManager).GetField("_saveManager", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            ShareData.Sqlite3DBPwd = null;
-            ShareData.IsSqliteInitSuccess = false;
-            Assert.True(ClientInitialize.Instance.UserInitialize());
+            Assert.True(JobSetup.UserInitializing(ClientInitialize.Instance.UserInitialize));
         }
 
         public void Dispose()

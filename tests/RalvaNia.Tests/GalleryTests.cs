@@ -252,10 +252,9 @@ namespace RalvaNia.Tests
             typeof(DataTimingCheck).GetField("atIsLost", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
             string[] tokens = _server.IssueTokens(_uid);
             ShareData.UserInfo = new UserInfoModel { AT = tokens[0], RT = tokens[1], UserId = _uid, CountryCode = "CN" };
-            typeof(SaveManager).GetField("_saveManager", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            ShareData.Sqlite3DBPwd = null;
-            ShareData.IsSqliteInitSuccess = false;
-            Assert.True(ClientInitialize.Instance.UserInitialize());
+            // it goes on in the background (SetModel); a test as short as G2 would delete the
+            // database under it
+            Assert.True(JobSetup.UserInitializing(ClientInitialize.Instance.UserInitialize));
             ShareData.UserPropertiesShow.CacheFileRealFolder = _folder;
             ShareData.LockToken = null;
             ShareData.LimitedTime = DateTime.MinValue;
