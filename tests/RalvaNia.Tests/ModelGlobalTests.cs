@@ -14,6 +14,7 @@ using SyreBex.Model.ServiceModel.CloudPhoto;
 using SyreBex.Model.SQLiteTableTrans;
 using SyreBex.Model.SqlTable.Gallery;
 using SyreBex.Model.SqlTable.Main;
+using SyreBex.Service;
 using SyreBex.Utils;
 using Xunit;
 using TaskStatus = SyreBex.Common.Enum.TaskStatus;
@@ -29,6 +30,8 @@ namespace RalvaNia.Tests
     {
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "RalvaNiaModel" + Guid.NewGuid().ToString("N"));
 
+        private readonly string _uid = "model-" + Guid.NewGuid().ToString("N").Substring(0, 12);
+
         public ModelGlobalTests()
         {
             Directory.CreateDirectory(_folder);
@@ -37,6 +40,7 @@ namespace RalvaNia.Tests
         public void Dispose()
         {
             Directory.Delete(_folder, true);
+            JobSetup.ForgetUser(_uid);
         }
 
         #region TaskManager
@@ -206,11 +210,16 @@ namespace RalvaNia.Tests
 
         #region *Trans through SQLiteDBHelper
 
-        private void OpenDatabase(params string[] createSql)
+        /// <summary>
+        /// The user database with the tables the program makes (ClientInitialize.CreateTables), for
+        /// a user of this test alone.
+        /// </summary>
+        private void OpenDatabase()
         {
-            string file = Path.Combine(_folder, "gallery.dat");
-            SQLiteDBHelper.Instance.InitialSQLite($"Data Source={file};Pooling=true;FailIfMissing=false;Password=pwd;Journal Mode=WAL");
-            SQLiteDBHelper.Instance.ExecuteMulitNoQuerySQL(createSql.ToList());
+            ShareData.UserInfo = new UserInfoModel { UserId = _uid };
+            ShareData.PcclientProperties = ShareData.PcclientProperties ?? new SyreBex.Model.ServiceModel.PcclientProperties();
+            JobSetup.NewProcess();
+            Assert.True(ClientInitialize.Instance.CreateTables());
         }
 
         /// <summary>
@@ -221,7 +230,7 @@ namespace RalvaNia.Tests
         [Fact]
         public async Task GalleryFileTrans_InsertSelectAndUpdateRoundTrip()
         {
-            OpenDatabase(GalleryFileTrans.CrteateSQL);
+            OpenDatabase();
             var db = SQLiteDBHelper.Instance;
             var trans = new GalleryFileTrans();
             var full = new GalleryFile
@@ -280,7 +289,7 @@ namespace RalvaNia.Tests
         [Fact]
         public async Task AlbumLocalVersionTrans_InsertSelectAndTempVersionUpdate()
         {
-            OpenDatabase(AlbumLocalVersionTrans.CrteateSQL);
+            OpenDatabase();
             var db = SQLiteDBHelper.Instance;
             var trans = new AlbumLocalVersionTrans();
             var version = new AlbumLocalVersion
@@ -315,7 +324,7 @@ namespace RalvaNia.Tests
         [Fact]
         public async Task UserPropertiesShow_RoundTripsThroughUserPropertiesRows()
         {
-            OpenDatabase(UserPropertiesTrans.CrteateSQL);
+            OpenDatabase();
             var db = SQLiteDBHelper.Instance;
             var trans = new UserPropertiesTrans();
             var saved = typeof(UserPropertiesShow).GetProperties()

@@ -58,6 +58,7 @@ namespace RalvaNia.Tests
         public void Dispose()
         {
             _server.Stop();
+            JobSetup.ForgetUser(Uid);
             try
             {
                 Directory.Delete(_folder, true);
@@ -226,7 +227,9 @@ namespace RalvaNia.Tests
         [Fact]
         public void SyncUploadFiles_UploadsGalleryFiles_AndMovesTheirRowsToTheCloudIds()
         {
-            OpenDatabase(GalleryFileTrans.CrteateSQL);
+            // the tables the program makes for the user
+            JobSetup.NewProcess();
+            Assert.True(ClientInitialize.Instance.CreateTables());
             var trans = new GalleryFileTrans();
             byte[] photo = RandomBytes(70 * 1000, 5);
             GalleryFile file = LocalFile("beach.jpg", photo);

@@ -15,24 +15,6 @@ namespace SyreBex.Model.SQLiteTableTrans
     {
         #region Sql语句
         /// <summary>
-        /// 创建相册本地版本表（与ClientInitialize相同）
-        /// </summary>
-        public const string CrteateSQL = @"CREATE TABLE IF NOT EXISTS AlbumLocalVersion (
-                                            AlbumVersion VARCHAR PRIMARY KEY
-                                                                     NOT NULL,
-                                            AlbumListVersion VARCHAR,
-                                            LatestVersion INTEGER,
-                                            ClearVersion     VARCHAR,
-                                            UpdateTime INTEGER,
-                                            HasDownAll       INTEGER,
-                                            TempVersion INTEGER,
-                                            Cursor           VARCHAR,
-                                            RecyCursor VARCHAR,
-                                            BriefingTime INTEGER,
-                                            SyncToken VARCHAR
-                                        );";
-
-        /// <summary>
         /// 获取所有数据
         /// </summary>
         public const string SelectALL = @"SELECT * FROM AlbumLocalVersion";

@@ -18,45 +18,6 @@ namespace SyreBex.Model.SQLiteTableTrans
     {
         #region Sql语句
         /// <summary>
-        /// 创建图库文件表（与ClientInitialize相同）
-        /// </summary>
-        public const string CrteateSQL = @"CREATE TABLE IF NOT EXISTS GalleryFile (
-                                            UniqueId               VARCHAR  PRIMARY KEY
-                                                                            NOT NULL,
-                                            FileId                 VARCHAR,
-                                            VideoThumbId           VARCHAR,
-                                            Hash                   VARCHAR,
-                                            CreateTime             INTEGER,
-                                            FirstUpdateTime        INTEGER,
-                                            ThumbFileId            VARCHAR,
-                                            LcdFileId              VARCHAR,
-                                            Size                   INTEGER,
-                                            RecycleAlbumId         VARCHAR,
-                                            RecycleTime            INTEGER,
-                                            Guid                   VARCHAR,
-                                            Expand                 VARCHAR,
-                                            GalleryState           INTEGER,
-                                            IsLocalUpload          INTEGER,
-                                            LocalUploadTime        INTEGER,
-                                            OriginalAlbumId        VARCHAR,
-                                            ServerAlbumId          VARCHAR,
-                                            Offset               INTEGER,
-                                            LocalPath              VARCHAR,
-                                            OperateTime            INTEGER,
-                                            CoverUniqueId          VARCHAR,
-                                            ContinuousType         INTEGER,
-                                            ContinuousName         VARCHAR,
-                                            IsDeleted              INTEGER,
-                                            FileName               VARCHAR,
-                                            AlbumId                VARCHAR,
-                                            IsFavorite             INTEGER,
-                                            SavedFileType          INTEGER,
-                                            CheckSumn              VARCHAR,
-                                            Sdsmtime               DATETIME,
-                                            VideoDownloadLocalPath VARCHAR
-                                        )";
-
-        /// <summary>
         /// 获取所有数据
         /// </summary>
         public const string SelectALL = @"SELECT * FROM GalleryFile";
