@@ -193,10 +193,10 @@ namespace Burn
             }
             string text = Convert.ToString(value);
             // The caller's buffer holds pcchValue characters with the terminating null; too small
-            // and it learns the length it needs.
+            // and it learns the length it needs, the terminating null counted.
             if (wzValue == IntPtr.Zero || pcchValue <= text.Length)
             {
-                pcchValue = text.Length;
+                pcchValue = text.Length + 1;
                 return E_MOREDATA;
             }
             Marshal.Copy(text.ToCharArray(), 0, wzValue, text.Length);

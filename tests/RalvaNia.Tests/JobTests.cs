@@ -93,7 +93,8 @@ namespace RalvaNia.Tests
 
         /// <summary>
         /// Runs a sign-in step that ends in ClientInitialize.UserInitialize in a new process's
-        /// state, off the test's synchronization context as the login windows do, and waits for
+        /// state, after the sync settings file that App.InitSetting writes first, off the test's
+        /// synchronization context as the login windows do, and waits for
         /// the part that goes on in the background (SetModel is async void; its last step starts
         /// the BI log timer). The log upload timers it started are stopped then, as the end of the
         /// process stops them, so that none of it runs into the tests that follow.
@@ -102,6 +103,7 @@ namespace RalvaNia.Tests
         {
             FieldInfo timer = typeof(BiLogHelper).GetField("LogTimer", BindingFlags.NonPublic | BindingFlags.Instance);
             object before = timer.GetValue(BiLogHelper.Instance);
+            ClientInitialize.Instance.CreateOrUpdateSyncSettingFile();
             T result = Task.Run(() =>
             {
                 NewProcess();
