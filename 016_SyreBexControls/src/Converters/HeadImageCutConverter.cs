@@ -27,9 +27,21 @@ namespace SyreBex.Controls.Converters
             }
             try
             {
-                var rect = GetCutRect(image.PixelWidth, image.PixelHeight, width, height);
-                var cropped = new CroppedBitmap(image, new Int32Rect(rect.X, rect.Y, rect.Width, rect.Height));
-                var scaled = new TransformedBitmap(cropped, new ScaleTransform((double)width / rect.Width, (double)height / rect.Height));
+                // 源图更宽时裁去左右两侧，更高时裁去上下两侧；宽高至少 1 像素
+                long cutWidth = image.PixelWidth;
+                long cutHeight = image.PixelHeight;
+                if ((long)image.PixelWidth * height > (long)image.PixelHeight * width)
+                {
+                    cutWidth = (long)image.PixelHeight * width / height;
+                }
+                else
+                {
+                    cutHeight = (long)image.PixelWidth * height / width;
+                }
+                cutWidth = Math.Max(1, cutWidth);
+                cutHeight = Math.Max(1, cutHeight);
+                var cropped = new CroppedBitmap(image, new Int32Rect((int)(image.PixelWidth - cutWidth) / 2, (int)(image.PixelHeight - cutHeight) / 2, (int)cutWidth, (int)cutHeight));
+                var scaled = new TransformedBitmap(cropped, new ScaleTransform((double)width / cutWidth, (double)height / cutHeight));
                 scaled.Freeze();
                 return scaled;
             }
@@ -38,27 +50,6 @@ namespace SyreBex.Controls.Converters
                 LogHelper.WriteErrorLog(ex);
                 return null;
             }
-        }
-
-        /// <summary>
-        /// 源图（sourceWidth × sourceHeight 像素）中居中、宽高比为 width:height 的最大区域。
-        /// 源图更宽时裁去左右两侧，更高时裁去上下两侧；宽高至少 1 像素
-        /// </summary>
-        public static (int X, int Y, int Width, int Height) GetCutRect(int sourceWidth, int sourceHeight, int width, int height)
-        {
-            long cutWidth = sourceWidth;
-            long cutHeight = sourceHeight;
-            if ((long)sourceWidth * height > (long)sourceHeight * width)
-            {
-                cutWidth = (long)sourceHeight * width / height;
-            }
-            else
-            {
-                cutHeight = (long)sourceWidth * height / width;
-            }
-            cutWidth = Math.Max(1, cutWidth);
-            cutHeight = Math.Max(1, cutHeight);
-            return ((int)(sourceWidth - cutWidth) / 2, (int)(sourceHeight - cutHeight) / 2, (int)cutWidth, (int)cutHeight);
         }
     }
 }
