@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Media;
 using System.Net;
 using System.Net.Security;
@@ -65,11 +66,15 @@ namespace SyreBex
 
         protected override void OnStartup(StartupEventArgs e)
         {
-            StartupArguments args = StartupArguments.Parse(e.Args);
-            // Any first argument containing "Restart" bypasses the single-instance check, so a
-            // restarted client can start before the old process has exited. Every other second
-            // launch leaves through Environment.Exit below.
-            if (SingleInstance<App>.InitializeAsFirstInstance(AppId) || args.IsRestart)
+            string args = string.Empty;
+            if (e.Args.Length > 0)
+            {
+                args = e.Args[0];
+            }
+            // Only the first argument is inspected. Any first argument containing "Restart"
+            // bypasses the single-instance check, so a restarted client can start before the old
+            // process has exited. Every other second launch leaves through Environment.Exit below.
+            if (SingleInstance<App>.InitializeAsFirstInstance(AppId) || args.Contains("Restart"))
             {
                 Type declaringType = MethodBase.GetCurrentMethod().DeclaringType;
                 var @namespace = declaringType.Namespace;
@@ -85,24 +90,39 @@ namespace SyreBex
                 // start a login through AppManager later.
                 AppManager.Instance.LoginFactory = this;
                 AppManager.Instance.SoundPlayManager = new SoundPlayManager();
-                // Portal tasks handed over by "Restart <TaskType> <AcceptId> <haveRecycle> <taskId…>"
-                // are resumed once the same user has signed in again.
-                args.ApplyRestartTask();
+                // MainWindow.MainLogOutRestartClientAsync hands the portal's task on as
+                // "Restart <TaskType> <AcceptId> <haveRecycle> <taskId…>"; the transfer window takes it.
+                if (args == "Restart" && e.Args.Length > 3)
+                {
+                    ShareData.TaskType = e.Args[1];
+                    ShareData.AcceptId = e.Args[2];
+                    ShareData.haveRecycle = e.Args[3];
+                    ShareData.TaskId = e.Args.Skip(4).ToArray();
+                }
 
                 Start(delegate
                 {
                     base.OnStartup(e);
                 });
 
-                // "/background" starts with only the tray window and tries an auto-login.
-                // "UpgradeInitData" ends the process once startup has run.
-                if (args.IsUpgradeInitData)
+                bool isBackground = false;
+                if (e.Args.Length > 0)
                 {
-                    Process.GetCurrentProcess().Kill();
-                    return;
+                    string arg0 = e.Args[0];
+                    // "/background" starts with only the tray window and tries an auto-login.
+                    // "UpgradeInitData" ends the process once startup has run.
+                    if ("/background".Equals(arg0, StringComparison.CurrentCultureIgnoreCase))
+                    {
+                        isBackground = true;
+                    }
+                    else if ("UpgradeInitData".Equals(arg0, StringComparison.CurrentCultureIgnoreCase))
+                    {
+                        Process.GetCurrentProcess().Kill();
+                        return;
+                    }
                 }
 
-                if (args.IsBackground)
+                if (isBackground)
                 {
                     if (notificationWindow == null)
                     {
@@ -335,6 +355,9 @@ namespace SyreBex
                         LogHelper.WriteErrorLog(ex);
                     }
                 });
+                // This returns true as soon as the copy has been queued. It does not wait for the
+                // copy to finish and does not report its result.
+                return true;
             });
             #endregion
 
@@ -428,9 +451,8 @@ namespace SyreBex
 
         public void LoginSelection([CallerMemberName]string memberName = "")
         {
-            // The lock and the static flag let one selection run at a time. The flag is cleared once
-            // the selection has its window (LoginWithWeb) or its SDK answer (PCManagerLoginCallBack);
-            // from then on loginWindow and splashWindow stand for the running login.
+            // The lock and the static flag make only the first call start a login. Nothing in this
+            // class resets LoginWindowSelected, so later calls return at once.
             lock (lock_object)
             {
                 try
@@ -488,9 +510,7 @@ namespace SyreBex
             // UI thread whichever thread the SDK calls from.
             this.Dispatcher.BeginInvoke(new Action(() =>
             {
-                LoginWindowSelected = false;
-                // Without the PC manager ("not installed") the sign-in goes through the web.
-                if (code == LoginErrorCode.ToWebLogin || code == LoginErrorCode.EN_ERR_NOT_INSTALLED)
+                if (code == LoginErrorCode.ToWebLogin)
                 {
                     LogHelper.WriteTraceLog("Login By Web");
                     LoginWithWeb();
@@ -639,7 +659,6 @@ namespace SyreBex
                 loginWindow.Show();
                 loginWindow.Activate();
             }
-            LoginWindowSelected = false;
         }
 
         /// <summary>

@@ -45,18 +45,5 @@ namespace SyreBex {
     /// Window messages a MessageHandler receives.
     /// </summary>
     public enum WM {
-        NULL = 0x0000,
-        CREATE = 0x0001,
-        DESTROY = 0x0002,
-        ACTIVATE = 0x0006,
-        CLOSE = 0x0010,
-        QUIT = 0x0012,
-        SHOWWINDOW = 0x0018,
-        ACTIVATEAPP = 0x001C,
-        COPYDATA = 0x004A,
-        SYSCOMMAND = 0x0112,
-        MOUSEWHEEL = 0x020A,
-        MOUSEHWHEEL = 0x020E,
-        USER = 0x0400,
     }
 }

@@ -354,22 +354,6 @@ namespace SyreBex
                         }
                     }
 
-                    // A full cloud space cannot take the synced files: setup is deferred the same way,
-                    // with the cloud space notice.
-                    if (ShareData.UserSpaceFromServer != null && ShareData.UserSpaceFromServer.allStorage != 0
-                        && ShareData.UserSpaceFromServer.usedSpace >= ShareData.UserSpaceFromServer.allStorage)
-                    {
-                        LogHelper.WriteTraceLog(ModuleType.OpenSyncDisk, UpLogType.None, this.GetType().Name,
-                            "Cloud Space is Full");
-                        Messenger.Instance().Notify("OpenLater_FirstOpen");
-                        Dispatcher.Invoke(ActiveCloudSpaceCheckWindow);
-                        Dispatcher.BeginInvoke(new System.Action(() =>
-                        {
-                            Close();
-                        }));
-                        return;
-                    }
-
                     //APP254、256问题
                     if (Directory.Exists(ShareData.UserPropertiesShow.SyncCloudFolder))//选择同步路径已存在
                     {
@@ -474,13 +458,6 @@ namespace SyreBex
             diskCapacityWindow.Activate();
             diskCapacityWindow.Owner = this;
             diskCapacityWindow.ShowDialog();
-        }
-        private void ActiveCloudSpaceCheckWindow()
-        {
-            CloudSpaceCheck cloudSpaceCheckWindow = new CloudSpaceCheck();
-            cloudSpaceCheckWindow.Activate();
-            cloudSpaceCheckWindow.Owner = this;
-            cloudSpaceCheckWindow.ShowDialog();
         }
         private void ActivePathLenCheckWindow()
         {

@@ -37,6 +37,7 @@ namespace SyreBex
             Closed += (sender, e) => ClosedWindow();
 
             Application.Current.MainWindow = this;
+            Application.Current.MainWindow = this;
         }
         /// <summary>
         /// 界面关闭的务区

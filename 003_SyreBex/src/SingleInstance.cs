@@ -29,14 +29,6 @@ namespace SyreBex
         private static IList<string> commandLineArgs;
 
         /// <summary>
-        /// 本实例的命令行参数（第 0 项为程序路径）
-        /// </summary>
-        public static IList<string> CommandLineArgs
-        {
-            get { return commandLineArgs; }
-        }
-
-        /// <summary>
         /// 是第一个实例时返回 true；否则把参数交给第一个实例并返回 false
         /// </summary>
         public static bool InitializeAsFirstInstance(string uniqueName)

@@ -659,10 +659,11 @@ namespace SyreBex
                 }
                 else if ("0".Equals(ShareData.TaskType))
                 {
-                    // The task is queried the way type "1" queries its tasks.
+                    // The request object built here is not passed to the call below, which sends
+                    // null.
                     TaskInfoRequest request = new TaskInfoRequest() { taskID = ShareData.TaskId[0], type = 1 };
                     TaskInfoResponse response = PCInterfaceFactory.Instance.HttpRequest<TaskInfoResponse>(
-                        PortalInferfaceType.GetTaskInfo, request, "POST", null, null, null);
+                        PortalInferfaceType.GetTaskInfo, null, "Get", null, null, null);
                 }
             }
             catch (Exception ex)

@@ -22,7 +22,6 @@ namespace IWshRuntimeLibrary
     [Guid("F935DC23-1CF0-11D0-ADB9-00C04FD58A0B")]
     public interface IWshShortcut
     {
-        string FullName { get; }
         string TargetPath { get; set; }
         string Arguments { get; set; }
         string Description { get; set; }
@@ -48,9 +47,11 @@ namespace IWshRuntimeLibrary
 
         private static readonly Guid LinkClsid = new Guid("00021401-0000-0000-C000-000000000046");
 
+        private readonly string _fullName;
+
         public WshShortcut(string fullName)
         {
-            FullName = fullName;
+            _fullName = fullName;
             TargetPath = Arguments = Description = WorkingDirectory = "";
             IconLocation = ",0";
             WindowStyle = 1;
@@ -60,7 +61,6 @@ namespace IWshRuntimeLibrary
             }
         }
 
-        public string FullName { get; private set; }
         public string TargetPath { get; set; }
         public string Arguments { get; set; }
         public string Description { get; set; }
@@ -78,7 +78,7 @@ namespace IWshRuntimeLibrary
 
         public void Save()
         {
-            if (!Path.GetExtension(FullName).Equals(".lnk", StringComparison.OrdinalIgnoreCase))
+            if (!Path.GetExtension(_fullName).Equals(".lnk", StringComparison.OrdinalIgnoreCase))
             {
                 throw new COMException("The shortcut path must end with .lnk", unchecked((int)0x80020009));
             }
@@ -120,7 +120,7 @@ namespace IWshRuntimeLibrary
                     }
                 }
                 writer.Write(0);
-                File.WriteAllBytes(FullName, stream.ToArray());
+                File.WriteAllBytes(_fullName, stream.ToArray());
             }
         }
 

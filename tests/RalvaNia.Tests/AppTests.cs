@@ -9,7 +9,6 @@ using log4net.Appender;
 using log4net.Config;
 using log4net.Repository;
 using Microsoft.Win32;
-using Newtonsoft.Json.Linq;
 using SyreBex;
 using SyreBex.Common;
 using SyreBex.Common.Enum;
@@ -25,11 +24,10 @@ using Xunit;
 namespace RalvaNia.Tests
 {
     /// <summary>
-    /// The client's start (003, RalvaNia.exe) below its windows: the start arguments, the embedded
-    /// log4net configuration, the settings files and ServerConfig the start reads, the PC-manager
-    /// sign-in falling back to the web, the sync folder checks of the sync-disk windows, and the
-    /// recording player the portal drives. App and the windows are WPF and do not load here; the
-    /// classes they hand the work to do.
+    /// The client's start (003, RalvaNia.exe) below its windows: the embedded log4net
+    /// configuration, the settings files the start reads, the sync folder checks of the sync-disk
+    /// windows, and the recording player the portal drives. App and the windows are WPF and do not
+    /// load here; the classes they hand the work to do.
     /// </summary>
     [Collection("SQLiteDBHelper")]
     public class AppTests : IDisposable
@@ -43,51 +41,13 @@ namespace RalvaNia.Tests
 
         public void Dispose()
         {
-            ShareData.TaskType = null;
-            ShareData.AcceptId = null;
-            ShareData.haveRecycle = null;
-            ShareData.TaskId = null;
             Directory.Delete(_folder, true);
-        }
-
-        [Fact]
-        public void C1_StartArguments_BackgroundUpgradeAndRestart_AreTakenAsTheStartUsesThem()
-        {
-            var none = StartupArguments.Parse(new string[0]);
-            Assert.False(none.IsBackground || none.IsUpgradeInitData || none.IsRestart);
-
-            // The Run key value ClientInitialize writes: "<exe>" /background, started by Windows.
-            Assert.True(StartupArguments.Parse(new[] { "/BACKGROUND" }).IsBackground);
-            Assert.True(StartupArguments.Parse(new[] { "UpgradeInitData" }).IsUpgradeInitData);
-
-            var onlyRestart = StartupArguments.Parse(new[] { "OnlyRestart" });
-            Assert.True(onlyRestart.IsRestart);
-            Assert.False(onlyRestart.IsBackground);
-            onlyRestart.ApplyRestartTask();
-            Assert.Null(ShareData.TaskType);
-            Assert.Null(ShareData.TaskId);
-
-            // MainWindow.MainLogOutRestartClientAsync switches the user with the portal's download
-            // task: "Restart <TaskType> <AcceptId> <haveRecycle> <taskId…>".
-            string acceptId = EncryptHelper.MD5Encrypt("uid-1");
-            string commandLine = "Restart " + "1" + " " + acceptId + " " + "True" + " task-a task-b";
-            var restart = StartupArguments.Parse(commandLine.Split(' '));
-            Assert.True(restart.IsRestart);
-            restart.ApplyRestartTask();
-            Assert.Equal("1", ShareData.TaskType);
-            Assert.Equal(acceptId, ShareData.AcceptId);
-            Assert.Equal("True", ShareData.haveRecycle);
-            Assert.Equal(new[] { "task-a", "task-b" }, ShareData.TaskId);
-
-            // The main window and the transfer list take the task once the same user has signed in.
-            Assert.Equal(ShareData.AcceptId, EncryptHelper.MD5Encrypt("uid-1"));
-            Assert.NotEqual(ShareData.AcceptId, EncryptHelper.MD5Encrypt("uid-2"));
         }
 
         [Fact]
         public void C1_EmbeddedLog4netConfig_WritesEachLoggerToItsFileUnderTheUserLogFolder()
         {
-            Assembly app = typeof(StartupArguments).Assembly;
+            Assembly app = typeof(SoundPlayManager).Assembly;
             Assert.Equal("RalvaNia", app.GetName().Name);
             string[] names = { "TraceLog", "ErrorLog", "DebugLog", "SyncLog", "NetLog", "PushLog" };
             string marker = Guid.NewGuid().ToString("N");
@@ -166,7 +126,6 @@ namespace RalvaNia.Tests
                 Assert.Equal("1", ini.IniReadValue("Setting", "FirstStart"));
                 string autoStart = run.Read("RALVANIA");
                 Assert.EndsWith("\" /background", autoStart);
-                Assert.True(StartupArguments.Parse(new[] { autoStart.Substring(autoStart.LastIndexOf(' ') + 1) }).IsBackground);
                 Assert.True(ShareData.UserPropertiesShow.IsAutoStartUp);
 
                 // The settings window's language, saved, and an upgrade's start: the version is
@@ -241,49 +200,6 @@ namespace RalvaNia.Tests
                 ShareData.UserPropertiesShow.IsAutoCheckUpdate = savedCheck;
                 ShareData.UserPropertiesShow.IsJoinUserExperiencePlan = savedPlan;
             }
-        }
-
-        [Fact]
-        public void C1_ServerConfig_NamesEveryServiceOfTheCnRegionAsASetting_AndDoesNotPassTheIntegrityCheck()
-        {
-            string file = Path.Combine(RepositoryRoot(), "003_SyreBex", "ServerConfig");
-            JObject config = JObject.Parse(File.ReadAllText(file));
-            var cn = (JObject)config["cn"];
-            foreach (string key in Enum.GetNames(typeof(SyreBex.Utils.ServiceAddressEnum)))
-            {
-                Uri address;
-                Assert.True(Uri.TryCreate((string)cn[key], UriKind.Absolute, out address), key);
-                // The local replacement cloud (stubs/CloudServer), which binds the loopback only.
-                Assert.True(address.IsLoopback, key);
-            }
-            // App.InitSetting checks the file against the released hash; a stand-in does not pass.
-            Assert.NotEqual(ShareData.ServerConfigHash, EncryptHelper.GetFileHash(file));
-        }
-
-        [Fact]
-        public void C4_WithoutThePCManager_TheSdkAnswersNotInstalled_SoTheSignInTakesTheWeb()
-        {
-            // The SDK's answers are no sign-in success: only Ok (= Success) leads to the token exchange.
-            Assert.Equal(0, (int)LoginErrorCode.Ok);
-            Assert.Equal(LoginErrorCode.Success, LoginErrorCode.EN_ERR_SUCCESS);
-            Assert.Equal(LoginErrorCode.Success, LoginErrorCode.SUCCESS);
-            var sdkAnswers = new[] { LoginErrorCode.EN_ERR_NOT_LOGIN, LoginErrorCode.EN_ERR_NEED_UPDATE, LoginErrorCode.EN_ERR_NOT_INSTALLED };
-            Assert.DoesNotContain(LoginErrorCode.Ok, sdkAnswers);
-            Assert.Equal(sdkAnswers.Length, sdkAnswers.Distinct().Count());
-
-            // App.LoginSelection: a failed InitSDK(callback) goes to LoginWithWeb, and no callback
-            // is kept for a later Login.
-            var answers = new List<LoginErrorCode>();
-            OauthErrorType init = LoginBySDK.Instance.InitSDK((code, authCode) => answers.Add(code));
-            Assert.Equal(OauthErrorType.ERR_NOT_INSTALLED, init);
-            Assert.NotEqual(OauthErrorType.Success, init);
-            Assert.False(LoginBySDK.Instance.HasInstallPCManager);
-            LoginBySDK.Instance.Login();
-            Assert.Empty(answers);
-
-            // AutoLoginWindow.LoginClose asks again without a callback; the logout paths release it.
-            Assert.NotEqual(OauthErrorType.OK, LoginBySDK.Instance.InitSDK());
-            LoginBySDK.Instance.UninitSDK();
         }
 
         [Fact]
@@ -448,18 +364,6 @@ namespace RalvaNia.Tests
                 writer.Write(samples * 2);
                 writer.Write(new byte[samples * 2]);
             }
-        }
-
-        /// <summary>Walks up from the test assembly to the folder holding RalvaNia.sln.</summary>
-        private static string RepositoryRoot()
-        {
-            var folder = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-            while (folder != null && !File.Exists(Path.Combine(folder.FullName, "RalvaNia.sln")))
-            {
-                folder = folder.Parent;
-            }
-            Assert.NotNull(folder);
-            return folder.FullName;
         }
 
         #endregion

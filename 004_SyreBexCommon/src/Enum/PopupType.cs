@@ -10,9 +10,6 @@ namespace SyreBex.Common.Enum
         /// </summary>
         public enum PopupEnum
         {
-            Loading,
-            Complete,
-            Error,
             RecycleSizeTooBig,
             GetLatestVersionFailed,
             LoadError,

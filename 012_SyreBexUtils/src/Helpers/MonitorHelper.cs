@@ -31,7 +31,7 @@ namespace SyreBex.Utils.Helpers
         /// </summary>
         private bool _isReset;
 
-        private Action<string> _copySyncDiskDocument;
+        private Func<string, bool> _copySyncDiskDocument;
 
         #endregion
 
@@ -48,7 +48,7 @@ namespace SyreBex.Utils.Helpers
         /// <summary>
         /// 设置向同步根目录复制同步盘说明文档的方法，开始守护时以同步根目录调用
         /// </summary>
-        public void SetCopySyncDiskDocumentFunc(Action<string> copySyncDiskDocument)
+        public void SetCopySyncDiskDocumentFunc(Func<string, bool> copySyncDiskDocument)
         {
             _copySyncDiskDocument = copySyncDiskDocument;
         }

@@ -1,28 +1,9 @@
-using SyreBex.Common.Mvvm;
-using SyreBex.Global;
-using SyreBex.Model;
-
 namespace SyreBex.ViewModel
 {
     /// <summary>
-    /// 用户头像栏：注销与退出经 Messenger 交给主窗口
-    /// （"MainUserInfoHeaderLogOutCommand"、"MainUserInfoHeaderExitCommand"）
+    /// 用户头像栏（SetUpWindowViewModel 只声明了这一类型的静态字段）
     /// </summary>
-    public class MainUserInfoHeadControlViewModel : BindableBase
+    public class MainUserInfoHeadControlViewModel
     {
-        public UserInfoModel Model
-        {
-            get { return ShareData.UserInfo; }
-        }
-
-        public RelayCommand LogOutCommand { get; private set; }
-
-        public RelayCommand ExitCommand { get; private set; }
-
-        public MainUserInfoHeadControlViewModel()
-        {
-            LogOutCommand = new RelayCommand(() => Messenger.Instance().Notify("MainUserInfoHeaderLogOutCommand"));
-            ExitCommand = new RelayCommand(() => Messenger.Instance().Notify("MainUserInfoHeaderExitCommand"));
-        }
     }
 }
