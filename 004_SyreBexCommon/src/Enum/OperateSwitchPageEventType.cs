@@ -290,7 +290,6 @@ namespace SyreBex.Common.Enum
         GALLERY_ALBUM_CAMERA_BACK_PICTURE,
         [OperateEvent("PICTURE_DETAIL", BaseType = BaseCmd.Gallery)]
         PICTURE_DETAIL,
-        GALLERY_DETAIL = Gallery_Detail,
         [OperateEvent("BasicAllPictures", BaseType = BaseCmd.Gallery)]
         BasicAllPictures,
         [OperateEvent("BasicRecentlyUpload", BaseType = BaseCmd.Gallery)]
@@ -335,6 +334,8 @@ namespace SyreBex.Common.Enum
         StorageDiskLessThan100MB,
         [OperateEvent("选择同步盘不足", BaseType = BaseCmd.PCOperate)]
         选择同步盘不足,
+        // AlbumDetailFullScreenViewModel 以 GALLERY_DETAIL.ToString() 作下一页名: 自有取值, 名字才确定
+        GALLERY_DETAIL,
         #endregion
     }
 }

@@ -73,7 +73,6 @@ namespace SyreBex.Common.Enum
         Gallery_Menu,
         ShiftOperateMouseLeftClick,
         MouseLeftClick,
-        Selected = SELECTED,
         Clean,
         SingleClick,
         RightMouse,
@@ -99,6 +98,7 @@ namespace SyreBex.Common.Enum
         UI,
         SwitchPage,
         同步设置,
+        Selected = SELECTED,
         ClICK = Click,
         ShortcutKey = ShortCutKey,
         #endregion
