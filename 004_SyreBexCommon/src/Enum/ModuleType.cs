@@ -43,7 +43,6 @@ namespace SyreBex.Common.Enum
         SDKKIT_OAUTH_SIGN,
         CLIENT_UPGRADE,
         UpdateHandle,
-        GALLERY = Gallery,
         PicGallery,
         GalleryApp,
         Sync,
@@ -54,7 +53,6 @@ namespace SyreBex.Common.Enum
         Free,
         Standard,
         CloudAlbum,
-        Main = MAIN,
         UserInterface,
         AccountStart,
         SetUpWindow,
@@ -64,6 +62,9 @@ namespace SyreBex.Common.Enum
         LocalFolderChoosePolicyManager,
         LocalManage,
         ClientManage,
-        BackUp
+        BackUp,
+        // 各值的 ToString() 即门户脚本名、插件 dll 名、下载目录名: 每个值只有一个名字, 所以 GALLERY、Main 各有自己的取值
+        GALLERY,
+        Main
     }
 }
