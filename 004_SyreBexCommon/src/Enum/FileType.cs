@@ -15,11 +15,11 @@ namespace SyreBex.Common.Enum
         Unknown,
         BuffImage,
         Invaild,
-        video = Video,
         CoverType,
         Hidden,
         General,
         NONE,
+        video = Video,
         IMAGE = Image,
         IMG = Image,
         UNKOWN = Unknown
