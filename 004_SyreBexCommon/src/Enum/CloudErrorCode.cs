@@ -9,6 +9,7 @@ namespace SyreBex.Common.Enum
         SUCCESS = 0,
         INVALID_PARAM = 1,
         CANNOT_CREATE_ALBUM_WITH_UNKNOWN_TYPE = 31,
-        CANNOT_UPLOAD_FILE_TO_UNKNOWN_TYPE_ALBUM = 31
+        // 建相册与改文件的应答用同一个部分失败码(失败项在 failList 中): 一个意思, 所以是别名
+        CANNOT_UPLOAD_FILE_TO_UNKNOWN_TYPE_ALBUM = CANNOT_CREATE_ALBUM_WITH_UNKNOWN_TYPE
     }
 }
