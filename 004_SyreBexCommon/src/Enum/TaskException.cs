@@ -143,7 +143,6 @@ namespace SyreBex.Common.Enum
         HugeResolution,
 
         #region 调用方使用的取值
-        LocalFIleNotExit,
         UpLoadFail,
         Clouddownload_NetError,
         Clouddownload_ServerError,
@@ -192,6 +191,7 @@ namespace SyreBex.Common.Enum
         DomainReservedPath,
         DownloadHasStorage,
         NormalError,
+        LocalFIleNotExit = LocalFileNotExist,
         NONE = None,
         UserNotExists = UserNotExist,
         #endregion
