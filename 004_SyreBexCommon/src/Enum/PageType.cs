@@ -43,8 +43,6 @@ namespace SyreBex.Common.Enum
         CustomStatement,
         AlbumPage,
         WelcomePage,
-        CONTACT = contact,
-        GALLERY = Gallery,
         #endregion
     }
 }

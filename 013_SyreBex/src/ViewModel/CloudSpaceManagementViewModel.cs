@@ -209,11 +209,11 @@ namespace SyreBex.ViewModel
                     CloseWindow();
                     break;
                 case CloudSpaceType.ADDRESSBOOK:
-                    SyreBex.Global.AppManager.Instance.App.ChangeModules(PageType.CONTACT);
+                    SyreBex.Global.AppManager.Instance.App.ChangeModules(PageType.contact);
                     CloseWindow();
                     break;
                 case CloudSpaceType.PICTURE:
-                    SyreBex.Global.AppManager.Instance.App.ChangeModules(PageType.GALLERY);
+                    SyreBex.Global.AppManager.Instance.App.ChangeModules(PageType.Gallery);
                     CloseWindow();
                     break;
                 case CloudSpaceType.MEDIA_RECODE:
