@@ -222,7 +222,7 @@ namespace SyreBex.Utils.Helpers
 
 }
 
-namespace SyreBex.Utils.Helpers
+namespace SyreBex.Utils.Helpers.SyreBex.Utils.Helpers
 {
 	/// <summary>
 	/// 接口访问日志辅助类
