@@ -95,7 +95,8 @@ namespace RalvaNia.Tests
             public void SelectGalleryUploadFiles() { }
             public void UploadCloudDisk(int uploadtype, string serverpath) { }
             public void CloudDiskDragDrop(string serverpath) { }
-            public void AddDownloadTasks<T>(List<T> transferTask, TaskType taskType) { }
+            public readonly List<object> Downloads = new List<object>();
+            public void AddDownloadTasks<T>(List<T> transferTask, TaskType taskType) { lock (Calls) Downloads.AddRange(transferTask.Cast<object>()); }
             public void GetSelectAlbumId(string albumId) { }
             public void PCDragUpload() { }
             public void GalleryPicDetail(bool isGalleryPicDetail) { }
@@ -351,6 +352,35 @@ namespace RalvaNia.Tests
                 AppManager.Instance.PurchaseSpace = oldPurchase;
                 AppManager.Instance.ContactsManager = oldContacts;
                 AppManager.Instance.TransferManager = oldTransfer;
+            }
+        }
+
+        /// <summary>
+        /// A recording the portal asks to download (with the default download folder set, no
+        /// folder dialog) is queued under the recording module's folder: the task's file name is
+        /// ModuleType.Sound's name, then the recording's name and extension.
+        /// </summary>
+        [Fact]
+        public void C8_ARecordingDownloadFromThePortal_IsQueuedInTheSoundFolder()
+        {
+            Assembly assembly = typeof(SyreBex.Portal.Business.Global).Assembly;
+            ITransferManager oldTransfer = AppManager.Instance.TransferManager;
+            int oldDefaultFolder = ShareData.UserPropertiesShow.IsDefaultDownLoadFolder;
+            var transfers = new TransferWindow();
+            AppManager.Instance.TransferManager = transfers;
+            ShareData.UserPropertiesShow.IsDefaultDownLoadFolder = (int)IsDefaultDownLoadFolderEnum.YES;
+            try
+            {
+                Assert.True(PortalCallPC(assembly, "SoundRecording", "Download",
+                    "[{\"name\":\"call 1\",\"fullpath\":\"/Hicloud/devA/media/recording/r1.amr\",\"size\":\"400\"}]"));
+                var task = Assert.IsType<DownloadTask>(Assert.Single(transfers.Downloads));
+                Assert.Equal("Sound" + Path.DirectorySeparatorChar + "call 1.amr", task.FileName);
+                Assert.Equal("/Hicloud/devA/media/recording/r1.amr", task.RelativePath);
+            }
+            finally
+            {
+                AppManager.Instance.TransferManager = oldTransfer;
+                ShareData.UserPropertiesShow.IsDefaultDownLoadFolder = oldDefaultFolder;
             }
         }
 
