@@ -33,8 +33,6 @@ namespace SyreBex.Common.Enum
         #region 调用方使用的取值
         WaitNetwork,
         Started,
-        Stoptask,
-        Stop,
         Execute,
         CanWaiting,
         Prepare,
@@ -52,6 +50,8 @@ namespace SyreBex.Common.Enum
         WAITING = Waiting,
         ERROR = Error,
         PAUSE = Pause,
+        Stop = Pause,
+        Stoptask = STOPED,
         #endregion
     }
 }

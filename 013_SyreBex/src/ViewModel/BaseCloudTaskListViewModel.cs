@@ -150,7 +150,7 @@ namespace SyreBex.ViewModel
                             action.IsSuccessed = true;
                         }
                     }
-                    else if (task.TaskStatus == Common.Enum.TaskStatus.STOPED)
+                    else if (task.TaskStatus == Common.Enum.TaskStatus.Stoptask)
                     {
                         this.RemoveTask(action);
                     }

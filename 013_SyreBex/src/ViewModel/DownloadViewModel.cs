@@ -253,7 +253,7 @@ namespace SyreBex.ViewModel
                             }
                             else
                             {
-                                return helper.IsPauseToWait ? TaskStatus.Wait : TaskStatus.Paused;
+                                return helper.IsPauseToWait ? TaskStatus.Wait : TaskStatus.Stop;
                             }
                         }
 
@@ -368,7 +368,7 @@ namespace SyreBex.ViewModel
                     }
                     else
                     {
-                        return helper.IsPauseToWait ? TaskStatus.Wait : TaskStatus.Paused;
+                        return helper.IsPauseToWait ? TaskStatus.Wait : TaskStatus.Stop;
                     }
                 }
             }
@@ -649,7 +649,7 @@ namespace SyreBex.ViewModel
                                     // A paused or stopped drive task clears TaskException so that
                                     // a pause or stop is not shown as an error.
                                     this.TaskException = TaskException.None;
-                                    return helper.IsPauseToWait ? TaskStatus.Wait : TaskStatus.Paused;
+                                    return helper.IsPauseToWait ? TaskStatus.Wait : TaskStatus.Stop;
                                 }
                             }
                             // Breaking here, when the loop did not complete, leaves the method
@@ -695,7 +695,7 @@ namespace SyreBex.ViewModel
                                     }
                                     else
                                     {
-                                        return helper.IsPauseToWait ? TaskStatus.Wait : TaskStatus.Paused;
+                                        return helper.IsPauseToWait ? TaskStatus.Wait : TaskStatus.Stop;
                                     }
                                 }
                             }
