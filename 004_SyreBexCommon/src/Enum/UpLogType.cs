@@ -883,6 +883,7 @@ namespace SyreBex.Common.Enum
         GetDataMigratingVersion =60013,
 
         #region 调用方使用的取值
+        // OpenSyncDisk/Success (0)、IPC/PCOperateLogin (1)、ChannelStop/PCOperateLogout (2) 同值出自第一次提交本身，照原样保留
         UpLogTypeBi = 60014,
         DeviceRegister,
         DeviceUnRegister,
