@@ -48,18 +48,6 @@ namespace SyreBex.WebBrowser
             remove { RemoveHandler(PortalCallPCRoutedEvent, value); }
         }
 
-        public event RoutedEventHandler InitCompleted
-        {
-            add { AddHandler(InitCompletedRoutedEvent, value); }
-            remove { RemoveHandler(InitCompletedRoutedEvent, value); }
-        }
-
-        public event RoutedEventHandler OnRefresh
-        {
-            add { AddHandler(OnRefreshRoutedEvent, value); }
-            remove { RemoveHandler(OnRefreshRoutedEvent, value); }
-        }
-
         /// <summary>
         /// A load failed: a network error, an HTTP error status, or a load check (908, 408).
         /// </summary>
@@ -116,7 +104,6 @@ namespace SyreBex.WebBrowser
         /// A main-frame page has loaded; Html is its source.
         /// </summary>
         public event NavigateEventHandler Navigated;
-        public event WebLoadedEventHandler WebLoaded;
         public event GetAuthCodeEventHandler GetAuthCode;
         public event NavigateToWindowEventHandler NavigateToWindow;
         public event DownLoadedEventHandler DownLoaded;
@@ -196,11 +183,6 @@ namespace SyreBex.WebBrowser
             Dispatcher.BeginInvoke(new Action(() => GetAuthCode?.Invoke(this, args)));
         }
 
-        protected void RaiseWebBrowserInitialized()
-        {
-            WebBrowserInitialized?.Invoke();
-        }
-
         protected virtual void webBrowser_FrameLoading(object sender, FrameLoadStartEventArgs e)
         {
             if (e.Frame.IsMainFrame)
@@ -240,7 +222,6 @@ namespace SyreBex.WebBrowser
                     RaiseEvent(new NavigateErrorEventArgs(ErrorRoutedEvent, this) { ErrorCode = statusCode, FailedUrl = url });
                 }
                 Navigated?.Invoke(this, new NavigateEventArgs { Url = url, Html = t.IsFaulted ? string.Empty : t.Result, StatusCode = statusCode });
-                WebLoaded?.Invoke(this, new WebStatusEventArgs { Url = url });
             })));
         }
 

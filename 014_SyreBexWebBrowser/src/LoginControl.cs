@@ -1,5 +1,7 @@
+using System;
 using CefSharp;
 using CefSharp.WinForms;
+using SyreBex.Utils.Helpers;
 using SyreBex.Interface;
 using System.Windows;
 
@@ -24,6 +26,21 @@ namespace SyreBex.WebBrowser
         public void SetFocus()
         {
             _webBrowserChrome.Focus();
+        }
+
+        public new event Action WebBrowserInitialized;
+
+        protected override void WebBrowser_Initialized(object sender, EventArgs e)
+        {
+            base.WebBrowser_Initialized(sender, e);
+            _webBrowserChrome.IsBrowserInitializedChanged += _webBrowserChrome_IsBrowserInitializedChanged;
+        }
+
+        private void _webBrowserChrome_IsBrowserInitializedChanged(object sender, EventArgs e)
+        {
+            LogHelper.WriteNetLog("[Chrome] IsBrowserInitializedChanged :" + _webBrowserChrome.IsBrowserInitialized);
+            _webBrowserChrome.IsBrowserInitializedChanged -= _webBrowserChrome_IsBrowserInitializedChanged;
+            WebBrowserInitialized?.Invoke();
         }
     }
 }

@@ -33,8 +33,8 @@ namespace SyreBex.WebBrowser
             if (browser != null && e.NewValue != null)
             {
                 LogHelper.WriteNetLog("[Chrome]:Load Url " + e.NewValue);
-                CycleCheckLoad(browser, e);
                 browser._webBrowserChrome.Load(e.NewValue.ToString());
+                CycleCheckLoad(browser, e);
             }
         }
         private static void CycleCheckPortalLoad()
@@ -68,9 +68,6 @@ namespace SyreBex.WebBrowser
                 var uri = new Uri(e.NewValue.ToString());
                 if (!"/CAS/portal/cloudIframeLogin.html".Equals(uri.AbsolutePath))//二次鉴权页面不需要判断加载失败情形
                     return;
-                // Cleared before the load starts; the request handler and the page load set them.
-                ShareData.OnBeforeBrowseFlag = false;
-                ShareData.LoginPageLoaded = false;
 
                 var thread = new Thread(() =>
                 {
@@ -140,8 +137,7 @@ namespace SyreBex.WebBrowser
 
         private void _webBrowserChrome_IsBrowserInitializedChanged(object sender, EventArgs e)
         {
-            LogHelper.WriteNetLog("[Chrome] IsBrowserInitializedChanged :" + _webBrowserChrome.IsBrowserInitialized);
-            RaiseWebBrowserInitialized();
+            
         }
 
         public override void Dispose()

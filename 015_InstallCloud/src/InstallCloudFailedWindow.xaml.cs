@@ -1,4 +1,6 @@
+using SyreBex.Common.Enum;
 using SyreBex.Utils.Helpers;
+using InstallCloud.Utils;
 using System;
 using System.IO;
 using System.Threading;
@@ -110,9 +112,103 @@ namespace InstallCloud
         /// <param name="errorCode"></param>
         public void SetErrorMsg(InstallErrorType errorType, int errorCode = 0)
         {
+            // Defaults give a generic failure with only the OK button; only MajorGrade and Repair
+            // switch to the cover button.
             try
             {
-                viewModel.SetErrorMsg(errorType, errorCode, key => this.FindResource(key) as string);
+                string errorMsg = "Install_Failed_Error";
+                string errorTitle = "Install_Failed_Warning";
+                viewModel.CoverInstallBtnVisibility = false;
+                viewModel.OnlyFinishedInstallBtnVisibility = true;
+                switch (errorType)
+                {
+                    case InstallErrorType.PathInvalid:
+                        errorMsg = "Install_Path_Error";
+                        errorTitle = "Prompt_Title";
+                        break;
+                    case InstallErrorType.SpaceNotEnough:
+                        errorMsg = "Install_Space_Error";
+                        errorTitle = "Prompt_Title";
+                        break;
+                    case InstallErrorType.DownGrade:
+                        errorMsg = "Install_Msg_Downgrade";
+                        errorTitle = "Install_Error_Downgrade";
+                        break;
+                    case InstallErrorType.LowVerison:
+                        errorMsg = "Install_Msg_LowVersion";
+                        errorTitle = "Prompt_Title";
+                        break;
+                    case InstallErrorType.UnKnownUninstall:
+                        errorMsg = "Uninstall_Failed_Error";
+                        errorTitle = "Uninstall_Failed_Warning";
+                        break;
+                    case InstallErrorType.MajorGrade:
+                        errorMsg = "Install_Msg_CoverInstall";
+                        errorTitle = "Prompt_Title";
+                        viewModel.CoverInstallBtnVisibility = true;
+                        viewModel.ShowCoverInstallCancelBtnVisibility = true;
+                        viewModel.OnlyFinishedInstallBtnVisibility = false;
+                        break;
+                    case InstallErrorType.Repair:
+                        errorMsg = "Install_Repair";
+                        errorTitle = "Prompt_Title";
+                        viewModel.CoverInstallBtnVisibility = true;
+                        viewModel.ShowCoverInstallCancelBtnVisibility = false;
+                        viewModel.OnlyFinishedInstallBtnVisibility = false;
+                        break;
+                    case InstallErrorType.PlatformError:
+                        errorMsg = "Install_PlatformError";
+                        errorTitle = "Prompt_Title";
+                        break;
+                    case InstallErrorType.NoSomePlatformError:
+                        errorMsg = "Install_NoSomePlatformError";
+                        errorTitle = "Prompt_Title";
+                        break;
+                    case InstallErrorType.PathDisable:
+                        errorMsg = "Install_Path_Disable";
+                        errorTitle = "Prompt_Title";
+                        break;
+                }
+
+                // These codes map to a restart-required message; errorCode is zeroed so no hex
+                // Windows error line is added.
+                switch (errorCode)
+                {
+                    case 656:
+                    case 1303:
+                    case 1641:
+                    case 3010:
+                    case 350:
+                        errorMsg = "Install_RestartOS_Error";
+                        if(errorType ==  InstallErrorType.UnKnownUninstall)
+                        {
+                            errorMsg = "UnInstall_RestartOS_Error";
+                        }
+                        errorCode = 0;
+                        break;
+                    default:
+                        break;
+                }
+                viewModel.Install_Tip_Warning = this.FindResource(errorTitle) as string;
+                viewModel.Install_Tip_Msg = this.FindResource(errorMsg) as string;
+                // PlatformError and NoSomePlatformError put the code into the main message
+                // instead; their format strings must take the numeric code as argument 0.
+                if (errorType == InstallErrorType.PlatformError)
+                {
+                    viewModel.Install_Tip_Msg = string.Format(this.FindResource(errorMsg) as string, errorCode, errorCode);
+                }
+                else if (errorType == InstallErrorType.NoSomePlatformError)
+                {
+                    viewModel.Install_Tip_Msg = string.Format(this.FindResource(errorMsg) as string, errorCode);
+                }
+                else if (errorCode != 0)
+                {
+                    // Other nonzero codes are shown in hex, e.g. 1603 becomes "643", and also sent
+                    // to the BI log.
+                    string msg = string.Format(this.FindResource("Install_Windows_ErrorMsg") as string, errorCode.ToString("X"));
+                    viewModel.Install_Windows_ErrorMsg = msg;
+                    LogUtils.WriteBiLog( UpLogType.LogOfErrorMessage, msg);
+                }
             }
             catch (Exception e)
             {

@@ -2,6 +2,7 @@ using SyreBex.Common.Enum;
 using SyreBex.Controls.Properties;
 using SyreBex.Utils.Helpers;
 using InstallCloud.Utils;
+using Microsoft.Win32;
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -61,11 +62,15 @@ namespace InstallCloud
                 viewModel.UserExperienceAction += _viewModel_UserExperienceAction;
                 viewModel.StartInstallStoryboard += ViewModel_StartInstallStoryboard;
 
-                // The silent modes install with the window hidden. The window stays open, so the
-                // dispatcher keeps running until the install ends: the view model then starts the
-                // client (this window closes) or ends the run itself.
-                if (_viewModel.PreInstall || _viewModel.HousekeepSilentInstall || _viewModel.HousekeepDeskInstall
-                    || _viewModel.HousekeepInstall || _viewModel.UpgradeInstall)
+                // These silent modes install with the window hidden and close right away;
+                // HousekeepInstall stays open, hidden, until ShowInstallTip or launch closes it.
+                if (_viewModel.PreInstall || _viewModel.HousekeepSilentInstall || _viewModel.HousekeepDeskInstall)
+                {
+                    Visibility = Visibility.Hidden;
+                    _viewModel.StartInstallCloud();
+                    Close();
+                }
+                if (_viewModel.HousekeepInstall)
                 {
                     Visibility = Visibility.Hidden;
                     _viewModel.StartInstallCloud();
@@ -151,14 +156,26 @@ namespace InstallCloud
         }
 
         /// <summary>
-        /// 显示安装错误/确认提示；true when the user chose to install over the installed version.
-        /// Only interactive runs get here: the view model reports the silent modes' results itself.
+        /// In silent modes no dialog appears; the error type is written under the current user's
+        /// registry key and the window closes.
         /// </summary>
-        public bool ShowInstallTip(InstallErrorType errType, int errorCode = 0)
+        public void ShowInstallTip(InstallErrorType errType, int errorCode = 0)
         {
+            if (viewModel.HousekeepInstall || viewModel.PreInstall || viewModel.HousekeepSilentInstall || viewModel.HousekeepDeskInstall)
+            {
+                RegistryKey pcmKey = Registry.CurrentUser.CreateSubKey("SOFTWARE\\Galvorio\\PCManager\\HiCloud");
+                pcmKey.SetValue("HiCloudInstallResult", errType);
+                pcmKey.Dispose();
+                WixBA.Model.Error("****ShowInstallTip****" + errType);
+                Close();
+                return;
+            }
+
+            // Interactive failures reset the configured version before the modal dialog opens.
+            AppService.GetInstance().InstallFailResetConfigVersion();
             InstallCloudFailedWindow installCloudFailed = new InstallCloudFailedWindow(errType, errorCode);
             installCloudFailed.Owner = this;
-            return installCloudFailed.ShowDialog() == true;
+            installCloudFailed.ShowDialog();
         }
 
         /// <summary>

@@ -100,8 +100,10 @@ namespace SyreBex.WebBrowser.Base
                 //是否自动登录，发送自动登录请求携带此参数标志
                 frame.EvaluateScriptAsync("(function(){if($('span.on').length > 0) return true; else return false;  })()", request.Url, 1, null).ContinueWith(t =>
                 {
-                    if (!t.IsFaulted && t.Result != null && t.Result.Result is bool)
+                    if (!t.IsFaulted)
                     {
+                        // A null or non-bool result makes this cast throw inside the continuation,
+                        // where the exception is not observed.
                         IsAutoLogin?.Invoke((bool)t.Result.Result);
                     }
                 });
@@ -196,6 +198,8 @@ namespace SyreBex.WebBrowser.Base
             //是否自动登录，发送自动登录请求携带此参数标志
             frame.EvaluateScriptAsync("(function(){if($('span.on').length > 0) return true; else return false;  })()", request.Url, 1, null).ContinueWith(t =>
             {
+                // Checks for null results before casting, unlike the same script in
+                // OnBeforeResourceLoad.
                 if (!t.IsFaulted && t.Result != null && t.Result.Result != null)
                 {
                     IsAutoLogin?.Invoke((bool)t.Result.Result);

@@ -1,12 +1,11 @@
 using CefSharp;
-using SyreBex.Common.EventParameter;
 using System.Windows;
 
 namespace SyreBex.WebBrowser.Handlers
 {
     /// <summary>
-    /// Alerts and every unlisted dialog type are suppressed. A confirm goes to the client's prompt
-    /// box. A prompt shows a notice first, then is suppressed too.
+    /// Alerts and every unlisted dialog type are suppressed. A prompt shows a notice first, then is
+    /// suppressed too.
     /// </summary>
     public class JsDialogHandler : IJsDialogHandler
     {
@@ -18,15 +17,10 @@ namespace SyreBex.WebBrowser.Handlers
                     suppressMessage = true;
                     return false;
                 case CefJsDialogType.Confirm:
-                    // Returning true means this handler owns the dialog: the client's prompt box
-                    // asks, and the user's choice answers the page.
-                    System.Windows.Application.Current.Dispatcher.BeginInvoke(new System.Action(() =>
-                    {
-                        var window = System.Windows.Application.Current.MainWindow;
-                        var prompt = new PromptModel(window.FindResource("Prompt_Title") as string, messageText,
-                            window.FindResource("Prompt_ConfirmButton") as string, window.FindResource("Prompt_CancelButton") as string);
-                        new ShowBoxEventArgs(prompt, ok => callback.Continue(ok));
-                    }));
+                    System.Windows.Application.Current.MainWindow.FindResource("Prompt_ConfirmButton");
+                    System.Windows.Application.Current.MainWindow.FindResource("Prompt_CancelButton");
+                    // Returning true means this handler owns the dialog; the looked-up resources
+                    // are discarded and the callback is never called.
                     return true;
                 case CefJsDialogType.Prompt:
                     MessageBox.Show("系统不支持prompt形式的提示框", "系统提示");
