@@ -1,7 +1,6 @@
 using InstallCloud.Utils;
 using IWshRuntimeLibrary;
 using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
-using Microsoft.Win32;
 using SyreBex.Common.Enum;
 using SyreBex.Common.Mvvm;
 using SyreBex.Utils.Helpers;
@@ -21,9 +20,9 @@ namespace InstallCloud
     /// 安装/卸载视图模型
     /// Holds the installer's work: the command-line modes of InstallConfig, Burn's detect, plan and
     /// apply callbacks, the install path checks, progress, errors and restart codes, the client's
-    /// Setting.ini, the desktop shortcut, launching the client and the silent results.
-    /// Burn calls back on its engine thread; everything that reaches a window runs on
-    /// WixBA.Dispatcher. No WPF type is kept in a field, so the logic also loads where WPF is
+    /// Setting.ini, the desktop shortcut, launching the client and the exit code of silent runs;
+    /// errors go to the window's ShowInstallTip. Burn calls back on its engine thread; everything
+    /// that reaches a window runs on WixBA.Dispatcher. No WPF type is kept in a field, so the logic also loads where WPF is
     /// missing.
     /// </summary>
     public class InstallationViewModel : BindableBase
@@ -51,17 +50,14 @@ namespace InstallCloud
         /// </summary>
         private const int FailedResult = unchecked((int)0x80004005);
 
-        private const string InstallResultKey = "SOFTWARE\\Galvorio\\PCManager\\HiCloud";
-        private const string InstallResultName = "HiCloudInstallResult";
-
         private static readonly char[] InvalidPathChars = Path.GetInvalidPathChars().Concat(new[] { '*', '?', '"', '<', '>', '|' }).ToArray();
 
         private InstallationState state = InstallationState.Initializing;
         private DetectionState detectionState = DetectionState.Absent;
         private InstallErrorType detectedError = InstallErrorType.None;
-        private bool detected;
-        private bool installRequested;
-        private bool uninstallRequested;
+        private readonly ManualResetEvent detected = new ManualResetEvent(false);
+        private readonly ManualResetEvent idle = new ManualResetEvent(true);
+        private Action pendingTip;
         private int errorCode;
         private bool restartRequired;
 
@@ -95,7 +91,6 @@ namespace InstallCloud
             HousekeepInstall = args.Contains(InstallConfig.HousekeepCommand);
             HousekeepSilentInstall = args.Contains(InstallConfig.HousekeepSilentCommand);
             HousekeepDeskInstall = args.Contains(InstallConfig.HouseKeepDeskCommand);
-            UpgradeInstall = args.Contains(InstallConfig.UpgradeCommand);
 
             string installDirectory = Model.InstallDirectory;
             Install_Path_Selection_Default = string.IsNullOrEmpty(installDirectory)
@@ -134,28 +129,20 @@ namespace InstallCloud
         public bool HousekeepDeskInstall { get; private set; }
 
         /// <summary>
-        /// /silent/up: 客户端升级，完成后重新启动客户端
-        /// </summary>
-        public bool UpgradeInstall { get; private set; }
-
-        /// <summary>
         /// No one answers a dialog: a command-line mode, or Burn's quiet and passive display.
         /// </summary>
         private bool IsSilent
         {
-            get
-            {
-                return PreInstall || HousekeepInstall || HousekeepSilentInstall || HousekeepDeskInstall || UpgradeInstall
-                    || Model.Command.Display != Display.Full;
-            }
+            get { return PreInstall || HousekeepInstall || HousekeepSilentInstall || HousekeepDeskInstall || !HasWindow; }
         }
 
         /// <summary>
-        /// The PC manager's modes, which read their result from the registry.
+        /// Burn's full display: MainWindow or UninstallCloudWindow is shown (hidden in the silent
+        /// modes). Quiet and passive runs have no window, and the view model ends the run itself.
         /// </summary>
-        private bool ReportsToHousekeeper
+        private bool HasWindow
         {
-            get { return PreInstall || HousekeepInstall || HousekeepSilentInstall || HousekeepDeskInstall; }
+            get { return Model.Command.Display == Display.Full; }
         }
         #endregion
 
@@ -252,9 +239,14 @@ namespace InstallCloud
         public event Action StartInstallStoryboard;
 
         /// <summary>
-        /// 显示错误/确认提示；returns whether the user chose to install over what is there
+        /// 显示错误提示：MainWindow.ShowInstallTip, or the failure window over UninstallCloudWindow
         /// </summary>
-        public event Func<InstallErrorType, int, bool> InstallTipAction;
+        public event Action<InstallErrorType, int> InstallTipAction;
+
+        /// <summary>
+        /// 覆盖安装确认；returns whether the user chose to install over what is there
+        /// </summary>
+        public event Func<InstallErrorType, bool> CoverInstallTipAction;
 
         private void BtnStartInstall()
         {
@@ -284,35 +276,39 @@ namespace InstallCloud
 
         #region 安装与卸载
         /// <summary>
-        /// 开始安装；waits for detection when called before it is done
+        /// Blocks until Burn's detection has ended; WixBA waits so before it makes the window,
+        /// whose constructor starts the install in the silent modes.
+        /// </summary>
+        public void WaitForDetect()
+        {
+            detected.WaitOne();
+        }
+
+        /// <summary>
+        /// Blocks while a plan or apply runs: a silent mode's window may close before the install
+        /// has completed, and the run must not quit before.
+        /// </summary>
+        public void WaitForApply()
+        {
+            idle.WaitOne();
+        }
+
+        /// <summary>
+        /// An error found while the window was being made, before WixBA could wire
+        /// InstallTipAction, is shown once it is wired.
+        /// </summary>
+        public void ShowPendingTip()
+        {
+            Action tip = pendingTip;
+            pendingTip = null;
+            tip?.Invoke();
+        }
+
+        /// <summary>
+        /// 开始安装；called after detection, on the dispatcher's thread
         /// </summary>
         public void StartInstallCloud()
         {
-            installRequested = true;
-            if (detected)
-            {
-                BeginInstall();
-            }
-        }
-
-        /// <summary>
-        /// 开始卸载；waits for detection when called before it is done
-        /// </summary>
-        public void StartUninstallCloud()
-        {
-            uninstallRequested = true;
-            if (detected)
-            {
-                BeginUninstall();
-            }
-        }
-
-        /// <summary>
-        /// Runs on the dispatcher once detection is done and an install was asked for.
-        /// </summary>
-        private void BeginInstall()
-        {
-            installRequested = false;
             if (state == InstallationState.Planning || state == InstallationState.Applying)
             {
                 return;
@@ -339,7 +335,7 @@ namespace InstallCloud
                 case InstallErrorType.MajorGrade:
                 case InstallErrorType.Repair:
                     // Asks before installing over another or the same version; silent modes do.
-                    if (!IsSilent && !(InstallTipAction?.Invoke(detectedError, 0) ?? false))
+                    if (!IsSilent && !(CoverInstallTipAction?.Invoke(detectedError) ?? false))
                     {
                         return;
                     }
@@ -350,7 +346,7 @@ namespace InstallCloud
             LogUtils.WriteOperLog(OperateBisicEventType.CLICK_INSTALL_CLOUD, OperateType.Mouse);
             Install_Path_Selection_Default = path;
             Model.InstallDirectory = path;
-            Model.isCreateDesktopShortcut = PreInstall || HousekeepSilentInstall || UpgradeInstall ? "0" : "1";
+            Model.isCreateDesktopShortcut = PreInstall || HousekeepSilentInstall ? "0" : "1";
             Model.Info("Install to " + path + ", action " + action + ", desktop shortcut " + Model.isCreateDesktopShortcut);
             InstallFirstUI = false;
             InstallSecondUI = true;
@@ -360,9 +356,11 @@ namespace InstallCloud
             Plan(action);
         }
 
-        private void BeginUninstall()
+        /// <summary>
+        /// 开始卸载；called after detection, on the dispatcher's thread
+        /// </summary>
+        public void StartUninstallCloud()
         {
-            uninstallRequested = false;
             if (state == InstallationState.Planning || state == InstallationState.Applying)
             {
                 return;
@@ -375,6 +373,7 @@ namespace InstallCloud
         private void Plan(LaunchAction action)
         {
             state = InstallationState.Planning;
+            idle.Reset();
             errorCode = 0;
             restartRequired = false;
             Model.PlannedAction = action;
@@ -481,19 +480,8 @@ namespace InstallCloud
                 detectedError = InstallErrorType.Repair;
             }
             Model.Info("DetectComplete: " + e.Status + ", " + detectionState + ", " + detectedError);
-            WixBA.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() =>
-            {
-                detected = true;
-                state = InstallationState.Waiting;
-                if (uninstallRequested)
-                {
-                    BeginUninstall();
-                }
-                else if (installRequested)
-                {
-                    BeginInstall();
-                }
-            }));
+            state = InstallationState.Waiting;
+            detected.Set();
         }
 
         private void Bootstrapper_PlanComplete(object sender, PlanCompleteEventArgs e)
@@ -560,6 +548,7 @@ namespace InstallCloud
             bool restarting = restart == ApplyRestart.RestartRequired || restart == ApplyRestart.RestartInitiated || restartRequired;
             Model.Result = Hresult.Succeeded(status) && restarting ? RebootRequiredCode : status;
             Model.Info("Completed: " + Model.PlannedAction + ", status " + status + ", restart " + restart + ", exit code " + Model.Result);
+            idle.Set();
             WixBA.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() =>
             {
                 bool uninstall = Model.PlannedAction == LaunchAction.Uninstall;
@@ -596,10 +585,6 @@ namespace InstallCloud
                     }
                     return;
                 }
-                if (!uninstall)
-                {
-                    AppService.GetInstance().InstallFailResetConfigVersion();
-                }
                 InstallErrorType errType = uninstall ? InstallErrorType.UnKnownUninstall
                     : PlatformCodes.Contains(code) ? InstallErrorType.PlatformError : InstallErrorType.UnKnownInstall;
                 ReportError(errType, code);
@@ -620,10 +605,9 @@ namespace InstallCloud
             {
                 return;
             }
-            WriteInstallResult(InstallErrorType.None);
-            // The client's own update and the PC manager's visible-mode install end with the
-            // client running; MainWindow starts it and closes.
-            if ((UpgradeInstall || HousekeepInstall) && InstallSuccessImmediateExpAction != null)
+            // The PC manager's visible-mode install ends with the client running: MainWindow
+            // starts it and closes.
+            if (HousekeepInstall && InstallSuccessImmediateExpAction != null)
             {
                 InstallSuccessImmediateExpAction(true);
             }
@@ -644,49 +628,28 @@ namespace InstallCloud
         }
 
         /// <summary>
-        /// Interactive: the tip window. Silent: the PC manager's registry result, the tip only for
-        /// an update the user started from the client, then the end.
+        /// The window's tip in every mode (MainWindow.ShowInstallTip writes the PC manager's result
+        /// in its silent modes and closes); a run without a window ends here.
         /// </summary>
         private void ReportError(InstallErrorType errType, int code)
         {
             Model.Error("ShowInstallTip: " + errType + ", code " + code);
-            if (!IsSilent)
-            {
-                InstallTipAction?.Invoke(errType, code);
-                return;
-            }
-            WriteInstallResult(errType);
-            // A run that stops before applying still ends with a failure code for its caller.
-            if (Hresult.Succeeded(Model.Result))
+            // A silent run that stops before applying still ends with a failure code for its caller.
+            if (IsSilent && Hresult.Succeeded(Model.Result))
             {
                 Model.Result = code != 0 ? HresultFromWin32(code) : FailedResult;
             }
-            if (UpgradeInstall)
+            if (!HasWindow)
             {
-                InstallTipAction?.Invoke(errType, code);
+                WixBA.Exit();
             }
-            WixBA.Exit();
-        }
-
-        /// <summary>
-        /// The PC manager reads HiCloudInstallResult as the InstallErrorType number, 0 for success.
-        /// </summary>
-        private void WriteInstallResult(InstallErrorType errType)
-        {
-            if (!ReportsToHousekeeper)
+            else if (InstallTipAction == null)
             {
-                return;
+                pendingTip = () => InstallTipAction?.Invoke(errType, code);
             }
-            try
+            else
             {
-                using (RegistryKey key = Registry.CurrentUser.CreateSubKey(InstallResultKey))
-                {
-                    key.SetValue(InstallResultName, (int)errType, RegistryValueKind.DWord);
-                }
-            }
-            catch (Exception ex)
-            {
-                Model.Error("WriteInstallResult:" + ex.GetType() + "," + ex.Message);
+                InstallTipAction(errType, code);
             }
         }
 
@@ -708,8 +671,9 @@ namespace InstallCloud
                 {
                     ini.IniWriteValue("Setting", InstallConfig.VersionType, Model.VersionType);
                 }
-                // The client reports a new install once on its next start, then clears this.
-                if (!UpgradeInstall)
+                // The client reports a new install once on its next start, then clears this; an
+                // install over an older or the same version is none.
+                if (detectedError == InstallErrorType.None)
                 {
                     ini.IniWriteValue("Setting", InstallConfig.InstallTime, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss", DateTimeFormatInfo.InvariantInfo));
                 }

@@ -32,6 +32,10 @@ namespace InstallCloud
             try
             {
                 InstallationViewModel viewModel = new InstallationViewModel();
+                // Detection ends before the window is made: in its silent modes MainWindow's
+                // constructor starts the install at once.
+                Engine.Detect();
+                viewModel.WaitForDetect();
                 if (Command.Display == Display.Full)
                 {
                     ShowView(viewModel);
@@ -50,8 +54,12 @@ namespace InstallCloud
                         viewModel.StartInstallCloud();
                     }
                 }
-                Engine.Detect();
-                Dispatcher.Run();
+                // A window closed in its constructor has already ended the dispatcher.
+                if (!Dispatcher.HasShutdownStarted)
+                {
+                    Dispatcher.Run();
+                }
+                viewModel.WaitForApply();
             }
             catch (Exception ex)
             {
@@ -66,7 +74,8 @@ namespace InstallCloud
 
         /// <summary>
         /// Install (and repair) shows MainWindow; uninstall shows UninstallCloudWindow, which starts
-        /// removing at once. Either window reports the view model's errors in InstallCloudFailedWindow.
+        /// removing at once. Errors go to MainWindow.ShowInstallTip, or to InstallCloudFailedWindow
+        /// over the uninstall window; its cover button confirms an install over what is there.
         /// </summary>
         private static void ShowView(InstallationViewModel viewModel)
         {
@@ -77,17 +86,27 @@ namespace InstallCloud
                 {
                     InstallCloudFailedWindow failedWindow = new InstallCloudFailedWindow(errType, errorCode);
                     failedWindow.Owner = view;
-                    return failedWindow.ShowDialog() == true;
+                    failedWindow.ShowDialog();
                 };
                 view.Show();
                 viewModel.StartUninstallCloud();
             }
             else
             {
-                // In the silent modes of InstallConfig the constructor has hidden the window and
-                // started the install; Show would make it visible.
+                // In the silent modes of InstallConfig the constructor hides the window and starts
+                // the install; some of them close it, which the install in progress refuses.
                 MainWindow view = new MainWindow(viewModel);
                 viewModel.InstallTipAction += view.ShowInstallTip;
+                viewModel.CoverInstallTipAction += errType =>
+                {
+                    bool cover = false;
+                    InstallCloudFailedWindow failedWindow = new InstallCloudFailedWindow(errType, 0);
+                    failedWindow.Owner = view;
+                    failedWindow.SetCoverAction(() => cover = true);
+                    failedWindow.ShowDialog();
+                    return cover;
+                };
+                viewModel.ShowPendingTip();
                 if (view.Visibility != Visibility.Hidden)
                 {
                     view.Show();
