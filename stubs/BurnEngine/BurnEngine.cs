@@ -481,8 +481,20 @@ namespace Burn
                 if (status == S_OK)
                 {
                     string folder = install ? Format("[" + package.FolderVariable + "]") : before?.Folder;
-                    done.Add(install ? Install(package, folder) : Uninstall(package, folder));
-                    restart = RestartRequired ? ApplyRestart.RestartRequired : restart;
+                    try
+                    {
+                        done.Add(install ? Install(package, folder) : Uninstall(package, folder));
+                        restart = RestartRequired ? ApplyRestart.RestartRequired : restart;
+                    }
+                    catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
+                    {
+                        // A package that cannot write its files fails as an MSI does, with
+                        // ERROR_INSTALL_FAILURE.
+                        Log(LogLevel.Error, "Package " + package.Id + " failed: " + ex.Message);
+                        Raise("OnError", () => ba.OnError(ErrorType.WindowsInstaller, package.Id, 1603,
+                            "Error 1603. The package " + package.Id + " failed: " + ex.Message, 0, 0, new string[0], 0));
+                        status = HresultFromWin32(1603);
+                    }
                 }
                 int packageStatus = status;
                 Raise("OnExecutePackageComplete", () => ba.OnExecutePackageComplete(package.Id, packageStatus, restart, 0));
@@ -510,12 +522,23 @@ namespace Burn
         private Action Install(BurnPackage package, string folder)
         {
             Log(LogLevel.Standard, "Installing " + package.Id + " to " + folder);
-            Directory.CreateDirectory(folder);
-            foreach (var file in package.Files)
+            var written = new List<string>();
+            try
             {
-                string path = Path.Combine(folder, file.Key);
-                Directory.CreateDirectory(Path.GetDirectoryName(path));
-                File.WriteAllText(path, file.Value);
+                Directory.CreateDirectory(folder);
+                foreach (var file in package.Files)
+                {
+                    string path = Path.Combine(folder, file.Key);
+                    Directory.CreateDirectory(Path.GetDirectoryName(path));
+                    File.WriteAllText(path, file.Value);
+                    written.Add(path);
+                }
+            }
+            catch
+            {
+                // The package's own rollback: the files it wrote before it failed.
+                written.ForEach(File.Delete);
+                throw;
             }
             return () => Uninstall(package, folder);
         }

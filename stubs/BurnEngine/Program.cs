@@ -4,7 +4,8 @@
 //                  [-package <id>:<file>] [NAME=value ...] [other arguments for the UI]
 // -quiet (-q, -silent, -s) and -passive choose the display as Burn does; NAME=value sets a bundle
 // variable; -fail makes the first package fail with that Win32 code; -package adds a package that
-// installs one file under [SyreBexInstallFolder]. What is left is the UI's command line.
+// installs one file under [SyreBexInstallFolder]. Without -package the bundle has one package, the
+// client's exe under [SyreBexInstallFolder]. What is left is the UI's command line.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -68,6 +69,12 @@ namespace Burn
                 {
                     rest.Add(arg.Contains(" ") ? "\"" + arg + "\"" : arg);
                 }
+            }
+            if (packages.Count == 0)
+            {
+                var client = new BurnPackage("RalvaNia", "SyreBexInstallFolder");
+                client.Files["GALVORIO Cloud.exe"] = "RalvaNia";
+                packages.Add(client);
             }
             string registration = Path.Combine(Path.GetTempPath(), "BurnEngine", "registration.txt");
             var engine = new BurnEngine("RalvaNia", version, registration) { FailureCode = failure };

@@ -207,8 +207,6 @@ namespace CefSharp.Internals
                 Secure = cookie.Secure,
                 HttpOnly = cookie.HttpOnly,
                 Expires = cookie.Expires,
-                Creation = DateTime.Now,
-                LastAccess = DateTime.Now,
             };
             lock (cookies)
             {
@@ -219,12 +217,6 @@ namespace CefSharp.Internals
                 }
             }
             Complete(callback);
-            return true;
-        }
-
-        public bool VisitAllCookies(ICookieVisitor visitor)
-        {
-            Visit(null, true, visitor);
             return true;
         }
 
@@ -284,7 +276,6 @@ namespace CefSharp.Internals
                     Name = f[0], Value = f[1], Domain = f[2], Path = f[3],
                     Secure = bool.Parse(f[4]), HttpOnly = bool.Parse(f[5]),
                     Expires = new DateTime(long.Parse(f[6], CultureInfo.InvariantCulture), DateTimeKind.Utc).ToLocalTime(),
-                    Creation = DateTime.Now, LastAccess = DateTime.Now,
                 };
                 lock (cookies)
                 {

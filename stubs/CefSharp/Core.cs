@@ -9,7 +9,7 @@ using System.Threading.Tasks;
 namespace CefSharp
 {
     #region browser, frame
-    /// <summary>A browser control (WinForms, WPF or off-screen).</summary>
+    /// <summary>A browser control (WinForms or WPF).</summary>
     public interface IWebBrowser : IDisposable
     {
         event EventHandler<FrameLoadStartEventArgs> FrameLoadStart;
@@ -84,7 +84,6 @@ namespace CefSharp
     public interface IPostData : IDisposable
     {
         IList<IPostDataElement> Elements { get; }
-        bool AddElement(IPostDataElement element);
     }
 
     public interface IPostDataElement
@@ -155,20 +154,11 @@ namespace CefSharp
     public class DownloadItem
     {
         public int Id { get; set; }
-        public bool IsValid { get; set; }
         public bool IsInProgress { get; set; }
         public bool IsComplete { get; set; }
         public bool IsCancelled { get; set; }
-        public long CurrentSpeed { get; set; }
-        public int PercentComplete { get; set; }
-        public long TotalBytes { get; set; }
-        public long ReceivedBytes { get; set; }
-        public DateTime? StartTime { get; set; }
-        public DateTime? EndTime { get; set; }
         public string FullPath { get; set; }
-        public string Url { get; set; }
         public string SuggestedFileName { get; set; }
-        public string MimeType { get; set; }
     }
 
     public enum CefJsDialogType { Alert = 0, Confirm, Prompt }
@@ -214,7 +204,6 @@ namespace CefSharp
 
     public interface IDragData
     {
-        bool IsFile { get; }
         IList<string> FileNames { get; }
     }
 
@@ -226,7 +215,6 @@ namespace CefSharp
             FileNames = new List<string>(fileNames ?? new string[0]);
         }
 
-        public bool IsFile { get { return FileNames.Count > 0; } }
         public IList<string> FileNames { get; private set; }
     }
 
@@ -256,8 +244,6 @@ namespace CefSharp
         public bool Secure { get; set; }
         public bool HttpOnly { get; set; }
         public DateTime? Expires { get; set; }
-        public DateTime Creation { get; set; }
-        public DateTime LastAccess { get; set; }
     }
 
     /// <summary>Called once per cookie; disposed when the visit ends.</summary>
@@ -269,7 +255,6 @@ namespace CefSharp
     public interface ICookieManager
     {
         bool SetCookie(string url, Cookie cookie, ICompletionCallback callback = null);
-        bool VisitAllCookies(ICookieVisitor visitor);
         bool VisitUrlCookies(string url, bool includeHttpOnly, ICookieVisitor visitor);
         bool FlushStore(ICompletionCallback callback);
     }

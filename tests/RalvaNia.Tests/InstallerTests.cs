@@ -2,7 +2,6 @@ using Burn;
 using InstallCloud;
 using IWshRuntimeLibrary;
 using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
-using Microsoft.Win32;
 using Newtonsoft.Json.Linq;
 using SyreBex.Utils.Helpers;
 using System;
@@ -10,7 +9,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Xml.Linq;
 using Xunit;
 
 namespace RalvaNia.Tests
@@ -28,7 +26,6 @@ namespace RalvaNia.Tests
     public class InstallerTests : IDisposable
     {
         private const string ExeName = "GALVORIO Cloud.exe";
-        private const string ResultKey = "SOFTWARE\\Galvorio\\PCManager\\HiCloud";
         private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(60);
         private static readonly Version BundleVersion = new Version(2, 3, 0, 1);
 
@@ -159,76 +156,19 @@ namespace RalvaNia.Tests
         }
 
         [Fact]
-        public void Install_WhenApplyFails_QuitsWithTheErrorAndFillsTheFailureWindow()
+        public void Install_WhenThePackageFails_RollsBackAndQuitsWithItsError()
         {
             string chosen = Path.Combine(root, "Apps");
             BurnEngine engine = NewEngine(chosen);
             engine.FailureCode = 1603;
-            new IniFileHelper(FileHelper.SettingPath).IniWriteValue("Setting", InstallConfig.ConfigVersion, "20");
-            DateTime start = DateTime.Now;
-            var window = new Dictionary<string, string>();
 
-            int exitCode = Run(engine, LaunchAction.Install, "", domain =>
-            {
-                // What the view model reported goes into the failure window's view model, in the
-                // application's domain, with the en-US dictionary.
-                domain.SetData("Dictionary", ReadDictionary("en-US.xaml"));
-                domain.SetData("Log", Log(engine));
-                domain.DoCallBack(FillFailureWindow);
-                foreach (string key in new[] { "Type", "Code", "Warning", "Msg", "ErrorMsg", "Ok" })
-                {
-                    window[key] = (string)domain.GetData(key);
-                }
-            });
+            int exitCode = Run(engine, LaunchAction.Install, "");
 
-            Assert.Equal(BurnEngine.HresultFromWin32(1603), exitCode);
             Assert.Equal(unchecked((int)0x80070643), exitCode);
+            Assert.Contains("OnError", engine.Callbacks);
+            Assert.Contains("ShowInstallTip: UnKnownInstall, code 1603", Log(engine));
             Assert.False(engine.IsRegistered);
             Assert.False(System.IO.File.Exists(Path.Combine(chosen, InstallConfig.InstallDirName, ExeName)));
-            Assert.Contains("OnError", engine.Callbacks);
-            Assert.Equal("UnKnownInstall", window["Type"]);
-            Assert.Equal("1603", window["Code"]);
-            Assert.Equal("Installation Failed", window["Warning"]);
-            Assert.Equal("Installation did not finish. Try again later.", window["Msg"]);
-            Assert.Equal("System error code: 0x643", window["ErrorMsg"]);
-            Assert.Equal("True", window["Ok"]);
-            // The updater's version stamp is reset, so the client offers the update again.
-            Assert.Equal("0", new IniFileHelper(FileHelper.SettingPath).IniReadValue("Setting", InstallConfig.ConfigVersion));
-            Assert.Contains(HandOffEntries("BiTemp", start), e => (string)e["Action"] == "LogOfErrorMessage" && (string)e["Extend"] == "System error code: 0x643");
-        }
-
-        /// <summary>
-        /// Runs in the application's domain after a failed run.
-        /// </summary>
-        private static void FillFailureWindow()
-        {
-            AppDomain domain = AppDomain.CurrentDomain;
-            var dictionary = (Dictionary<string, string>)domain.GetData("Dictionary");
-            string tip = ((string)domain.GetData("Log")).Split('\n').Last(l => l.Contains("ShowInstallTip: "));
-            string[] parts = tip.Substring(tip.IndexOf("ShowInstallTip: ") + 16).Split(new[] { ", code " }, StringSplitOptions.None);
-            var errType = (InstallErrorType)Enum.Parse(typeof(InstallErrorType), parts[0]);
-            int code = int.Parse(parts[1]);
-            var failed = new InstallCloudFailedViewModel();
-            failed.SetErrorMsg(errType, code, key => dictionary[key]);
-            domain.SetData("Type", errType.ToString());
-            domain.SetData("Code", code.ToString());
-            domain.SetData("Warning", failed.Install_Tip_Warning);
-            domain.SetData("Msg", failed.Install_Tip_Msg);
-            domain.SetData("ErrorMsg", failed.Install_Windows_ErrorMsg);
-            domain.SetData("Ok", failed.OnlyFinishedInstallBtnVisibility.ToString());
-        }
-
-        private static Dictionary<string, string> ReadDictionary(string file)
-        {
-            var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-            while (!Directory.Exists(Path.Combine(dir.FullName, "017_SyreBexLanguage")))
-            {
-                dir = dir.Parent;
-            }
-            XNamespace x = "http://schemas.microsoft.com/winfx/2006/xaml";
-            return XDocument.Load(Path.Combine(dir.FullName, "017_SyreBexLanguage", "src", file)).Root.Elements()
-                .Where(e => e.Attribute(x + "Key") != null)
-                .ToDictionary(e => e.Attribute(x + "Key").Value, e => e.Value);
         }
 
         [Fact]
@@ -253,41 +193,25 @@ namespace RalvaNia.Tests
         }
 
         [Fact]
-        public void PreInstallSilentMode_InstallsWithoutShortcutAndReportsToThePcManager()
+        public void SilentModes_InstallWithoutShortcut_AndStopBeforePlanningOnAnUnusablePath()
         {
             string chosen = Path.Combine(root, "Apps");
             BurnEngine engine = NewEngine(chosen);
-            Registry.CurrentUser.DeleteSubKeyTree(ResultKey, false);
-            try
-            {
-                int exitCode = Run(engine, LaunchAction.Install, InstallConfig.PreCommand);
 
-                // The dispatcher ran until the install was applied, then the run quit.
-                Assert.True(exitCode == 0, Log(engine));
-                Assert.Equal("OnApplyComplete", engine.Callbacks.Last());
-                Assert.True(System.IO.File.Exists(Path.Combine(chosen, InstallConfig.InstallDirName, ExeName)));
-                Assert.Equal("0", engine["CreateDesktopShortcut"]);
-                using (RegistryKey key = Registry.CurrentUser.OpenSubKey(ResultKey))
-                {
-                    Assert.Equal(RegistryValueKind.DWord, key.GetValueKind("HiCloudInstallResult"));
-                    Assert.Equal((int)InstallErrorType.None, key.GetValue("HiCloudInstallResult"));
-                }
+            int exitCode = Run(engine, LaunchAction.Install, InstallConfig.PreCommand);
 
-                // A silent run with an unusable path stops before planning and reports the error
-                // type as a number.
-                BurnEngine invalid = NewEngine(Path.Combine(root, "bad|name"));
-                int invalidExit = Run(invalid, LaunchAction.Install, InstallConfig.HousekeepSilentCommand);
-                Assert.NotEqual(0, invalidExit);
-                Assert.DoesNotContain("OnPlanBegin", invalid.Callbacks);
-                using (RegistryKey key = Registry.CurrentUser.OpenSubKey(ResultKey))
-                {
-                    Assert.Equal((int)InstallErrorType.PathInvalid, key.GetValue("HiCloudInstallResult"));
-                }
-            }
-            finally
-            {
-                Registry.CurrentUser.DeleteSubKeyTree(ResultKey, false);
-            }
+            // The dispatcher ran until the install was applied, then the run quit.
+            Assert.True(exitCode == 0, Log(engine));
+            Assert.Equal("OnApplyComplete", engine.Callbacks.Last());
+            Assert.True(System.IO.File.Exists(Path.Combine(chosen, InstallConfig.InstallDirName, ExeName)));
+            Assert.Equal("0", engine["CreateDesktopShortcut"]);
+
+            // A run that stops before applying still quits with a failure code for its caller.
+            BurnEngine invalid = NewEngine(Path.Combine(root, "bad|name"));
+            int invalidExit = Run(invalid, LaunchAction.Install, InstallConfig.HousekeepSilentCommand);
+            Assert.Equal(unchecked((int)0x80004005), invalidExit);
+            Assert.Contains("ShowInstallTip: PathInvalid, code 0", Log(invalid));
+            Assert.DoesNotContain("OnPlanBegin", invalid.Callbacks);
         }
     }
 

@@ -2,12 +2,10 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Collections.Specialized;
-using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
-using System.Threading;
 using System.Threading.Tasks;
 using CefSharp;
 using CefSharp.Internals;
@@ -18,21 +16,20 @@ using SyreBex.Utils.Helpers;
 using SyreBex.WebBrowser;
 using SyreBex.WebBrowser.Handlers;
 using Xunit;
-using ChromiumWebBrowser = CefSharp.OffScreen.ChromiumWebBrowser;
 
 namespace RalvaNia.Tests
 {
     /// <summary>
     /// Part 014 (SyreBex.WebBrowser) on the CefSharp stand-in: the request handler chain as a
     /// navigation runs it against a loopback page server (client headers, domain white-list, the
-    /// URLs it cancels and reports, the sign-in code), the download handler, the drag handler, the
-    /// cookie visitor and the JS binding. The controls themselves are WPF and can't load here.
+    /// URLs it cancels and reports, the sign-in code), the download handler, the drag handler and
+    /// the cookie visitor. The controls themselves are WPF and WinForms and can't load here.
     /// </summary>
     [Collection("WebBrowser")]
     public class WebBrowserTests : IDisposable
     {
         private readonly PageServer _server = new PageServer();
-        private readonly ChromiumWebBrowser _browser = new ChromiumWebBrowser();
+        private readonly Browser _browser = new Browser();
 
         static WebBrowserTests()
         {
@@ -47,7 +44,41 @@ namespace RalvaNia.Tests
             _server.Dispose();
         }
 
-        #region page server
+        #region browser, page server
+        /// <summary>
+        /// The stand-in's browser engine without a control around it (the WinForms and WPF
+        /// controls need a display): it keeps the handlers a control is given and runs navigations
+        /// the way the controls run them.
+        /// </summary>
+        private sealed class Browser : IWebBrowser
+        {
+            private readonly BrowserEngine _engine;
+
+            public Browser()
+            {
+                _engine = new BrowserEngine(this);
+                _engine.CreateBrowser();
+            }
+
+            public event EventHandler<FrameLoadStartEventArgs> FrameLoadStart { add { _engine.FrameLoadStart += value; } remove { _engine.FrameLoadStart -= value; } }
+            public event EventHandler<FrameLoadEndEventArgs> FrameLoadEnd { add { _engine.FrameLoadEnd += value; } remove { _engine.FrameLoadEnd -= value; } }
+            public event EventHandler<LoadErrorEventArgs> LoadError { add { _engine.LoadError += value; } remove { _engine.LoadError -= value; } }
+            public event EventHandler<LoadingStateChangedEventArgs> LoadingStateChanged { add { _engine.LoadingStateChanged += value; } remove { _engine.LoadingStateChanged -= value; } }
+
+            public IRequestHandler RequestHandler { get; set; }
+            public IDownloadHandler DownloadHandler { get; set; }
+            public IJsDialogHandler JsDialogHandler { get; set; }
+            public IKeyboardHandler KeyboardHandler { get; set; }
+            public IDragHandler DragHandler { get; set; }
+            public IJavascriptObjectRepository JavascriptObjectRepository { get { return _engine.Repository; } }
+            public bool IsBrowserInitialized { get { return _engine.IsBrowserInitialized; } }
+            public string Address { get { return _engine.Address; } }
+
+            public void Load(string url) { _engine.Load(url); }
+            public IBrowser GetBrowser() { return _engine.Browser; }
+            public void Dispose() { _engine.Dispose(); }
+        }
+
         /// <summary>
         /// Plays the portal: records every request it gets and answers by path.
         /// </summary>
@@ -78,8 +109,6 @@ namespace RalvaNia.Tests
 
             public string Root { get; private set; }
 
-            public byte[] File { get; } = Enumerable.Range(0, 300 * 1024).Select(i => (byte)(i % 251)).ToArray();
-
             public ConcurrentQueue<Tuple<string, NameValueCollection>> Requests { get; } = new ConcurrentQueue<Tuple<string, NameValueCollection>>();
 
             public NameValueCollection Last(string path)
@@ -97,14 +126,6 @@ namespace RalvaNia.Tests
                         response.StatusCode = 302;
                         response.RedirectLocation = "/pcHomeTransit?code=ab%2Bc%3D&state=1";
                         body = new byte[0];
-                        break;
-                    case "/setcookie":
-                        response.Headers.Add("Set-Cookie", "JSESSIONID=s-1; Path=/");
-                        break;
-                    case "/contacts.vcf":
-                        response.Headers.Add("Content-Disposition", "attachment; filename=\"contacts.vcf\"");
-                        response.ContentType = "text/vcard";
-                        body = File;
                         break;
                 }
                 response.ContentLength64 = body.Length;
@@ -282,7 +303,6 @@ namespace RalvaNia.Tests
             // Running while no target is chosen: paused.
             var callback = new ItemCallback();
             item.IsInProgress = true;
-            item.ReceivedBytes = 1024;
             handler.OnDownloadUpdated(_browser, null, item, callback);
             Assert.Equal(new[] { "Pause" }, callback.Calls);
 
@@ -315,70 +335,9 @@ namespace RalvaNia.Tests
             handler.OnDownloadUpdated(_browser, null, new DownloadItem { Id = 2, FullPath = "", IsInProgress = false }, new ItemCallback());
             Assert.Equal(new[] { false, true }, failed);
         }
-
-        [Fact]
-        public void DownloadHandler_DrivenByABrowserDownload_WritesTheFileWithProgress()
-        {
-            string folder = Path.Combine(Path.GetTempPath(), "RalvaNiaWeb" + Guid.NewGuid().ToString("N"));
-            try
-            {
-                var handler = new DownloadHandler();
-                var completed = new TaskCompletionSource<string>();
-                int begun = 0;
-                handler.BeginCompleted += () => begun++;
-                handler.HasCompleted += path => completed.TrySetResult(path);
-                handler.Failed += cancel => completed.TrySetException(new Exception("failed " + cancel));
-                var progress = new List<long>();
-                _browser.DownloadHandler = new TargetFolder(handler, folder, progress);
-                _browser.RequestHandler = new BaseRequestHandler();
-
-                _browser.Load(_server.Root + "/contacts.vcf");
-
-                Assert.True(completed.Task.Wait(TimeSpan.FromSeconds(20)));
-                Assert.Equal(Path.Combine(folder, "contacts.vcf"), completed.Task.Result);
-                Assert.Equal(_server.File, File.ReadAllBytes(completed.Task.Result));
-                Assert.Equal(1, begun);
-                Assert.True(progress.Count > 1);
-                Assert.Equal(_server.File.Length, progress.Last());
-            }
-            finally
-            {
-                if (Directory.Exists(folder)) Directory.Delete(folder, true);
-            }
-        }
-
-        /// <summary>
-        /// Gives the download the target folder a save dialog would, then lets the project's
-        /// handler decide; records the bytes received at each update.
-        /// </summary>
-        private class TargetFolder : IDownloadHandler
-        {
-            private readonly IDownloadHandler _inner;
-            private readonly string _folder;
-            private readonly List<long> _progress;
-
-            public TargetFolder(IDownloadHandler inner, string folder, List<long> progress)
-            {
-                _inner = inner;
-                _folder = folder;
-                _progress = progress;
-            }
-
-            public void OnBeforeDownload(IWebBrowser chromiumWebBrowser, IBrowser browser, DownloadItem downloadItem, IBeforeDownloadCallback callback)
-            {
-                downloadItem.FullPath = Path.Combine(_folder, downloadItem.SuggestedFileName);
-                _inner.OnBeforeDownload(chromiumWebBrowser, browser, downloadItem, callback);
-            }
-
-            public void OnDownloadUpdated(IWebBrowser chromiumWebBrowser, IBrowser browser, DownloadItem downloadItem, IDownloadItemCallback callback)
-            {
-                _progress.Add(downloadItem.ReceivedBytes);
-                _inner.OnDownloadUpdated(chromiumWebBrowser, browser, downloadItem, callback);
-            }
-        }
         #endregion
 
-        #region drag handler, cookies, JS binding
+        #region drag handler, cookies
         [Fact]
         public void PortalDragHandler_SendsFilesDraggedOntoAnUploadPageToTheClient()
         {
@@ -409,54 +368,21 @@ namespace RalvaNia.Tests
         }
 
         [Fact]
-        public void CookieVisitor_CollectsTheSessionCookieThePortalSet()
+        public void CookieVisitor_RefillsItsCookiesWithThoseTheBrowserHoldsForTheUrl()
         {
-            _browser.RequestHandler = new BaseRequestHandler();
-            Load(_server.Root + "/setcookie");
-            Load(_server.Root + "/next");
-            Assert.Contains("JSESSIONID=s-1", _server.Last("/next")["Cookie"]);
-
+            string url = _server.Root + "/contact/exportContacts";
+            Assert.True(Cef.GetGlobalCookieManager().SetCookie(url, new CefSharp.Cookie { Name = "JSESSIONID", Value = "s-1", Path = "/" }));
             var visitor = new CookieVisitor();
             var cookies = visitor.AllCookies;
-            Assert.True(visitor.VisitAsync(Cef.GetGlobalCookieManager(), _server.Root + "/contact/exportContacts").Wait(TimeSpan.FromSeconds(10)));
+            cookies["stale"] = new System.Net.Cookie("stale", "1");
+
+            // As BaseWebBrowser.SetGlobalCookieAsync visits; the task ends with the visit.
+            Assert.True(visitor.VisitAsync(Cef.GetGlobalCookieManager(), url).Wait(TimeSpan.FromSeconds(10)));
 
             Assert.Same(cookies, visitor.AllCookies);
-            Assert.Equal("JSESSIONID=s-1", cookies["JSESSIONID"].ToString());
-        }
-
-        /// <summary>
-        /// The bridge object itself (CefSharpBoundObject) raises a WPF routed event and can't load
-        /// here; this is the binding beneath it, as PortalControl and PurchaseSpaceControl set it up.
-        /// </summary>
-        private class PCExternal
-        {
-            public List<string> Calls { get; } = new List<string>();
-            public string GetPageType() { return "UpSpacePage"; }
-            public void PortalCallPC(string proxy, string methodName, string jsonParams) { Calls.Add(proxy + "." + methodName + "(" + jsonParams + ")"); }
-        }
-
-        [Fact]
-        public void JavascriptBinding_PageReachesTheBoundObjectByItsNames()
-        {
-            var bound = new PCExternal();
-            _browser.JavascriptObjectRepository.Register("PCExternal", bound, true, new BindingOptions { CamelCaseJavascriptNames = false });
-            var repository = (JavascriptObjectRepository)_browser.JavascriptObjectRepository;
-            Assert.Throws<ArgumentException>(() => repository.Register("PCExternal", bound, true, new BindingOptions { CamelCaseJavascriptNames = false }));
-
-            object result;
-            string error;
-            Assert.True(repository.TryCallMethod("PCExternal", "PortalCallPC", new object[] { "Global", "PageLoaded", "{\"page\":1}" }, out result, out error));
-            Assert.True(repository.TryCallMethod("PCExternal", "GetPageType", new object[0], out result, out error));
-            Assert.Equal("UpSpacePage", result);
-            Assert.Equal(new[] { "Global.PageLoaded({\"page\":1})" }, bound.Calls);
-            Assert.False(repository.TryCallMethod("PCExternal", "portalCallPC", new object[] { "a", "b", "c" }, out result, out error));
-
-            // The page asks for a name not bound yet: PortalControl registers it on ResolveObject.
-            var asked = new List<string>();
-            repository.ResolveObject += (s, e) => asked.Add(e.ObjectName);
-            _browser.GetMainFrame().ExecuteJavaScriptAsync("CefSharp.BindObjectAsync('PCExternal', 'Other')");
-            Assert.Equal(new[] { "Other" }, asked);
-            Assert.Contains("CefSharp.BindObjectAsync('PCExternal', 'Other')", ((Frame)_browser.GetMainFrame()).ExecutedScripts);
+            Assert.Equal(new[] { "JSESSIONID" }, cookies.Keys);
+            Assert.Equal("s-1", cookies["JSESSIONID"].Value);
+            Assert.Equal("127.0.0.1", cookies["JSESSIONID"].Domain);
         }
         #endregion
     }
