@@ -3,6 +3,8 @@ using System.Windows;
 using System.ComponentModel;
 using System.Threading;
 using System.IO;
+using static InstallCloud.InstallationViewModel;
+using SyreBex.Common.Enum;
 using SyreBex.Utils.Helpers;
 
 namespace InstallCloud
