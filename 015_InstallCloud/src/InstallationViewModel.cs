@@ -22,8 +22,8 @@ namespace InstallCloud
     /// apply callbacks, the install path checks, progress, errors and restart codes, the client's
     /// Setting.ini, the desktop shortcut, launching the client and the exit code of silent runs;
     /// errors go to the window's ShowInstallTip. Burn calls back on its engine thread; everything
-    /// that reaches a window runs on WixBA.Dispatcher. No WPF type is kept in a field, so the logic also loads where WPF is
-    /// missing.
+    /// that reaches a window runs on WixBA.Dispatcher. No WPF type is kept in a field, so the
+    /// logic also loads where WPF is missing.
     /// </summary>
     public class InstallationViewModel : BindableBase
     {
