@@ -854,6 +854,10 @@ namespace SyreBex.Model.ServiceModel
         public string PurchaseSpace = "upgradeSpaceHome";
         //主窗口门户页（PageType.PCPORTAL）
         public string PCPORTAL = "pcHome";
+        //空间管理进入的笔记、心相册、录音页（PageType.NOTEBOOK / COLLECTION / RADIO）
+        public string NOTEBOOK = "notepad";
+        public string COLLECTION = "collection";
+        public string RADIO = "record";
 
         #endregion
         #region 家庭共享
