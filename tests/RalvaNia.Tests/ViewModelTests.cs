@@ -3,17 +3,16 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Reflection;
+using System.Runtime.Serialization;
 using System.Text;
 using Newtonsoft.Json;
 using SyreBex.Common.Enum;
+using SyreBex.Common.EventParameter;
 using SyreBex.Common.Mvvm;
 using SyreBex.Common.Virtualization;
 using SyreBex.Global;
 using SyreBex.Interface;
 using SyreBex.Model;
-using SyreBex.Model.ServiceModel.CloudPhoto;
-using SyreBex.Model.PIMDS;
 using SyreBex.Model.SQLiteTableTrans;
 using SyreBex.Model.SqlTable.Main;
 using SyreBex.Model.UpdateModels;
@@ -79,18 +78,18 @@ namespace RalvaNia.Tests
 
         /// <summary>
         /// The transfer window's side (TransferWindowViewModel, which holds WPF types): the
-        /// transferred sizes the task view models report, kept as it keeps them, and the portal's
-        /// upload requests.
+        /// transferred sizes the task view models report, kept as it keeps them (C11, and C12 in
+        /// TransferTests).
         /// </summary>
-        private class TransferWindow : ITransferManager
+        internal class TransferWindow : ITransferManager
         {
+            private readonly object _locker = new object();
             public long DownloadSize, UploadSize;
-            public readonly List<string> Calls = new List<string>();
-            public void RefreshDownLoadSize(long size, bool isTaskEmpty = false) { lock (Calls) DownloadSize = isTaskEmpty ? 0 : Math.Max(0, DownloadSize + size); }
-            public void RefreshUploadSize(long size) { lock (Calls) UploadSize = size; }
-            public long GetDownLoadSuccessedSize() { lock (Calls) return DownloadSize; }
-            public long GetUploadSuccessedSize() { lock (Calls) return UploadSize; }
-            public void UploadCloudDrive(int taskType, string uploadserverpath) { lock (Calls) Calls.Add("UploadCloudDrive " + taskType + " " + uploadserverpath); }
+            public void RefreshDownLoadSize(long size, bool isTaskEmpty = false) { lock (_locker) DownloadSize = isTaskEmpty ? 0 : Math.Max(0, DownloadSize + size); }
+            public void RefreshUploadSize(long size) { lock (_locker) UploadSize = size; }
+            public long GetDownLoadSuccessedSize() { lock (_locker) return DownloadSize; }
+            public long GetUploadSuccessedSize() { lock (_locker) return UploadSize; }
+            public void UploadCloudDrive(int taskType, string uploadserverpath) { }
             public void UploadGallery(string albumId) { }
             public void SelectGalleryUploadFiles() { }
             public void UploadCloudDisk(int uploadtype, string serverpath) { }
@@ -264,93 +263,111 @@ namespace RalvaNia.Tests
 
         #region C8 portal calls to Portal.Business
 
-        private class GlobalPage : IGlobal
+        /// <summary>
+        /// The main window's side the portal calls reach: MainWindowViewModel (AppManager.Global)
+        /// and PurchaseSpaceWindow (AppManager.PurchaseSpace) hold WPF types and can't load here.
+        /// </summary>
+        private class MainWindowSide : IGlobal, IPurchaseSpace
         {
             public readonly List<string> Calls = new List<string>();
             public readonly List<PageType> Pages = new List<PageType>();
-            public void RefreshPC(string json) { Calls.Add("RefreshPC " + json); }
-            public void Init() { Calls.Add("Init"); }
+            public void RefreshPC(string json) { }
+            public void Init() { }
             public void SkipToPage(PageType pageType) { Pages.Add(pageType); }
             public void DeleteLocalUserInfoFiles() { }
             public void StopTaskSyncShowMessageWindow() { }
-            public void QuerySyncSwitchOpen() { Calls.Add("QuerySyncSwitchOpen"); }
-            public void OpenSyncFolder() { Calls.Add("OpenSyncFolder"); }
-        }
-
-        private class PurchasePage : IPurchaseSpace, IContactsManager
-        {
-            public readonly List<string> Calls = new List<string>();
+            public void QuerySyncSwitchOpen() { }
+            public void OpenSyncFolder() { }
             public void LoadedPage(string pageName) { Calls.Add("LoadedPage " + pageName); }
             public void CloseUpPage(string param) { Calls.Add("CloseUpPage " + param); }
-            public void ExportContacts() { Calls.Add("ExportContacts"); }
+        }
+
+        /// <summary>A short silent recording (8 kHz, 16 bit, mono).</summary>
+        private static byte[] Wave()
+        {
+            const int samples = 800;
+            using (var stream = new MemoryStream())
+            using (var writer = new BinaryWriter(stream))
+            {
+                writer.Write("RIFF".ToCharArray());
+                writer.Write(36 + samples * 2);
+                writer.Write("WAVEfmt ".ToCharArray());
+                writer.Write(16);
+                writer.Write((short)1);
+                writer.Write((short)1);
+                writer.Write(8000);
+                writer.Write(16000);
+                writer.Write((short)2);
+                writer.Write((short)16);
+                writer.Write("data".ToCharArray());
+                writer.Write(samples * 2);
+                writer.Write(new byte[samples * 2]);
+                writer.Flush();
+                return stream.ToArray();
+            }
         }
 
         /// <summary>
-        /// What PortalControlViewModel.PortalCallPCEvent does with a portal call: the class
-        /// "SyreBex.Portal.Business.&lt;Proxy&gt;" of its own assembly, the public method by name, a new
-        /// instance, the call's arguments (a call without arguments is dropped). The view model
-        /// itself can't load here: its command takes PortalCallPCEventArgs, a WPF RoutedEventArgs.
+        /// PortalControlViewModel hands a portal call to the class SyreBex.Portal.Business.&lt;Proxy&gt;
+        /// and its method by name; the view model can't load here (its command takes a WPF
+        /// RoutedEventArgs), so the test calls those classes as the dispatch does.
         /// </summary>
-        private static bool PortalCallPC(Assembly viewModelAssembly, string proxy, string methodName, params object[] args)
-        {
-            Type type = viewModelAssembly.GetType("SyreBex.Portal.Business." + proxy);
-            MethodInfo method = type?.GetMethod(methodName);
-            if (method == null || args.Length == 0)
-            {
-                return false;
-            }
-            method.Invoke(Activator.CreateInstance(type), args);
-            return true;
-        }
-
         [Fact]
-        public void C8_PortalCalls_ReachPortalBusiness_ByProxyAndMethodName_InTheViewModelAssembly()
+        public void C8_PortalCalls_SwitchTheModule_CloseThePurchasePage_AndPlayACloudRecording()
         {
-            Assembly assembly = typeof(SyreBex.Portal.Business.Global).Assembly;
-            Assert.Equal("RalvaNia.ViewModel", assembly.GetName().Name);
-            Assert.Same(assembly, typeof(UpdateSoftwareManager).Assembly);
-
+            _uid = JobSetup.SignIn(_server, "c8");
+            var said = new List<PCCallPortalEventArgs>();
+            Action<PCCallPortalEventArgs> listen = e => { lock (said) said.Add(e); };
+            Messenger.Instance().Register("SoundPlayPCCallCommand", listen);
+            Messenger.Instance().Register("SoundEndPCCallCommand", listen);
+            IApp oldApp = AppManager.Instance.App;
             IGlobal oldGlobal = AppManager.Instance.Global;
             IPurchaseSpace oldPurchase = AppManager.Instance.PurchaseSpace;
-            IContactsManager oldContacts = AppManager.Instance.ContactsManager;
-            ITransferManager oldTransfer = AppManager.Instance.TransferManager;
-            var transfers = new TransferWindow();
-            AppManager.Instance.TransferManager = transfers;
-            ShareData.UserInfo = new UserInfoModel();
-            var global = new GlobalPage();
-            var page = new PurchasePage();
-            AppManager.Instance.Global = global;
-            AppManager.Instance.PurchaseSpace = page;
-            AppManager.Instance.ContactsManager = page;
+            ISoundPlayManager oldPlayer = AppManager.Instance.SoundPlayManager;
+            var main = new MainWindowSide();
+            AppManager.Instance.App = new JobTests.AppWindow();
+            AppManager.Instance.Global = main;
+            AppManager.Instance.PurchaseSpace = main;
+            // as App registers it
+            AppManager.Instance.SoundPlayManager = new SyreBex.SoundPlayManager();
             try
             {
                 // the module name comes bare or as a JSON string
-                Assert.True(PortalCallPC(assembly, "Global", "ChangeModule", "\"Gallery\""));
-                Assert.True(PortalCallPC(assembly, "Global", "ChangeModule", "CloudView"));
-                Assert.True(PortalCallPC(assembly, "Global", "RefreshPC", "{\"page\":1}"));
-                Assert.True(PortalCallPC(assembly, "Global", "QuerySyncSwitchOpen", new object[] { null }));
-                Assert.True(PortalCallPC(assembly, "Global", "PageLoaded", "purchase"));
-                Assert.True(PortalCallPC(assembly, "Global", "CloseUpPage", "{\"close\":true}"));
-                Assert.True(PortalCallPC(assembly, "Contacts", "ExportContacts", "{}"));
-                Assert.True(PortalCallPC(assembly, "CloudDisk", "DriveUpload", "{\"uploadtype\":1,\"uploadserverpath\":\"folder-8\"}"));
-                // unknown proxies and methods, and calls without arguments, do nothing
-                Assert.False(PortalCallPC(assembly, "NoSuchProxy", "Upload", "{}"));
-                Assert.False(PortalCallPC(assembly, "Global", "NoSuchMethod", "{}"));
-                Assert.False(PortalCallPC(assembly, "Global", "OpenSyncFolder"));
+                var global = new SyreBex.Portal.Business.Global();
+                global.ChangeModule("\"Gallery\"");
+                global.ChangeModule("CloudView");
+                global.PageLoaded("purchase");
+                global.CloseUpPage("{\"close\":true}");
+                Assert.Equal(new List<PageType> { PageType.Gallery, PageType.CloudView }, main.Pages);
+                Assert.Equal(new[] { "LoadedPage purchase", "CloseUpPage {\"close\":true}" }, main.Calls);
 
-                Assert.Equal(2, global.Pages.Count);
-                Assert.Equal(PageType.Gallery, global.Pages[0]);
-                Assert.Equal(PageType.CloudView, global.Pages[1]);
-                Assert.Equal(new[] { "RefreshPC {\"page\":1}", "QuerySyncSwitchOpen" }, global.Calls);
-                Assert.Equal(new[] { "LoadedPage purchase", "CloseUpPage {\"close\":true}", "ExportContacts" }, page.Calls);
-                Assert.Equal(new[] { "UploadCloudDrive 1 folder-8" }, transfers.Calls);
+                // a recording on the cloud: its address is asked for, the player loads it and tells the page it plays
+                _server.AddNspFile("/Recorder/r1.wav", Wave());
+                var sound = new SyreBex.Portal.Business.SoundRecording();
+                sound.Play("{\"fullpath\":\"/Recorder/r1.wav\",\"name\":\"r1\"}");
+                Assert.True(JobSetup.Wait(() => { lock (said) return said.Count >= 1; }), "the recording did not play");
+                lock (said)
+                {
+                    Assert.Equal("Play", said[0].MethodName);
+                    Assert.Equal(new object[] { "/Recorder/r1.wav" }, said[0].ArrParams);
+                }
+
+                // one the cloud doesn't have: the playing ends and the page is told
+                sound.Play("{\"fullpath\":\"/Recorder/none.wav\",\"name\":\"none\"}");
+                lock (said)
+                {
+                    Assert.Equal(2, said.Count);
+                    Assert.Equal("End", said[1].MethodName);
+                    Assert.Equal(new object[] { true }, said[1].ArrParams);
+                }
+                Assert.Null(((SyreBex.SoundPlayManager)AppManager.Instance.SoundPlayManager).Current);
             }
             finally
             {
+                AppManager.Instance.App = oldApp;
                 AppManager.Instance.Global = oldGlobal;
                 AppManager.Instance.PurchaseSpace = oldPurchase;
-                AppManager.Instance.ContactsManager = oldContacts;
-                AppManager.Instance.TransferManager = oldTransfer;
+                AppManager.Instance.SoundPlayManager = oldPlayer;
             }
         }
 
@@ -464,7 +481,6 @@ namespace RalvaNia.Tests
         public void C15_SpaceManagement_PerTypeSpace_AndDeletingTheHarassmentInterceptionData()
         {
             _uid = JobSetup.SignIn(_server, "c15");
-            string at = ShareData.UserInfo.AT;
             lock (_server.State.Sync)
             {
                 CloudServer.UserData user = _server.State.User(_uid);
@@ -480,64 +496,34 @@ namespace RalvaNia.Tests
             _server.AddNspFile("/Hicloud/devB/media/recording/r2.amr", new byte[250]);
             _server.AddNspFile("/Sync/note/n1.txt", new byte[50]);
 
+            // CloudSpaceManagementWindow's view model. Its constructors build the bound model,
+            // whose Visibility fields (PresentationCore) can't load here; GetItemSpace and
+            // DeleteMessage, which the window calls, read none of what they build.
+            var vm = (CloudSpaceManagementViewModel)FormatterServices.GetUninitializedObject(typeof(CloudSpaceManagementViewModel));
+
             // PICTURE: the cloud photos and their recycle bin
-            var pictures = PCInterfaceFactory.Instance.HttpRequest<QueryUserSpaceResponse>(CloudPhotoInterfaceType.GET_NEW_USER_SPACE, new QueryUserSpaceBody());
-            Assert.Equal(0, pictures.code);
-            Assert.Equal(4600, pictures.cloudPhotoSize + pictures.recyclePhotoSize);
-            Assert.Equal(600, pictures.recyclePhotoSize);
-
-            // ADDRESSBOOK: the contact count
-            var contacts = PCInterfaceFactory.Instance.HttpRequest<StatisticResponse>(PIMDSType.PIMCONTACTS);
-            Assert.Equal(0, contacts.result.code);
-            Assert.Equal(2, contacts.data.Single(d => d.source == "contact").sumNum);
-
-            // NOTES: the size of the note folder
-            var notes = PCInterfaceFactory.Instance.HttpRequest<NSPFoldersResponse>(NSPRequestType.GET_SYS_DISK_FILES,
-                new NSPGetAttr(at, new List<string> { "/Sync/note" }, new List<string> { "name", "space" }));
-            Assert.Equal("50", Assert.Single(notes.successList).space);
-
+            CloudSpaceItem pictures = vm.GetItemSpace(CloudSpaceType.PICTURE);
+            Assert.Equal(4600, pictures.Size);
+            Assert.Equal(600, pictures.RecySize);
+            // ADDRESSBOOK: the contact count; NOTES: the size of the note folder
+            Assert.Equal("2", vm.GetItemSpace(CloudSpaceType.ADDRESSBOOK).Number);
+            Assert.Equal(50, vm.GetItemSpace(CloudSpaceType.NOTES).Size);
             // MEDIA_RECODE: the recording folders of every device under /Hicloud
-            List<string> devices = Devices(at);
-            Assert.Equal(new[] { "/Hicloud/devA", "/Hicloud/devB" }, devices.OrderBy(d => d));
-            var recordings = PCInterfaceFactory.Instance.HttpRequest<NSPFoldersResponse>(NSPRequestType.GET_SYS_DISK_FILES,
-                new NSPGetAttr(at, devices.Select(d => d + "/media/recording").ToList(), new List<string> { "name", "space", "fileCount" }));
-            Assert.Equal(650, recordings.successList.Where(f => f.type == "Directory").Sum(f => long.Parse(f.space)));
-            Assert.Equal(2, recordings.successList.Sum(f => f.fileCount));
-
+            CloudSpaceItem recordings = vm.GetItemSpace(CloudSpaceType.MEDIA_RECODE);
+            Assert.Equal(650, recordings.Size);
+            Assert.Equal("2", recordings.Number);
             // HARASSMENT_INTERCEPTION: the phone manager files in each device's sysdata
-            List<string> blocked = HarassmentFiles(at, devices);
-            Assert.Equal(2000, blocked.Sum(p => _server.State.NspFiles[p].Length));
+            Assert.Equal(2000, vm.GetItemSpace(CloudSpaceType.HARASSMENT_INTERCEPTION).Size);
 
-            // deleting it removes those files only
-            NSPResponse deleted = PCInterfaceFactory.Instance.HttpRequest<NSPResponse>(NSPRequestType.GET_SYS_DISK_FILES, new NSPDelFiles(at, blocked));
-            Assert.Equal(2, deleted.successList.Count);
-            Assert.Empty(deleted.failList);
-            Assert.Empty(HarassmentFiles(at, devices));
+            // deleting it removes those files only, and the type has no space left
+            Assert.Equal(DeleteResult.OK, vm.DeleteMessage(CloudSpaceType.HARASSMENT_INTERCEPTION));
+            Assert.Null(vm.GetItemSpace(CloudSpaceType.HARASSMENT_INTERCEPTION));
             Assert.True(_server.State.NspFiles.ContainsKey("/Hicloud/devA/sysdata/settings.db"));
             Assert.True(_server.State.NspFiles.ContainsKey("/Hicloud/devA/media/recording/r1.amr"));
+            Assert.Equal(650, vm.GetItemSpace(CloudSpaceType.MEDIA_RECODE).Size);
 
             // a second delete finds nothing to delete
-            NSPResponse again = PCInterfaceFactory.Instance.HttpRequest<NSPResponse>(NSPRequestType.GET_SYS_DISK_FILES, new NSPDelFiles(at, blocked));
-            Assert.Empty(again.successList);
-            Assert.Equal(2, again.failList.Count);
-        }
-
-        /// <summary>The device folders under /Hicloud, as GetItemSpace lists them.</summary>
-        private static List<string> Devices(string at)
-        {
-            var folders = PCInterfaceFactory.Instance.HttpRequest<NSPFilesResponse>(NSPRequestType.GET_SYS_DISK_FILES, new NSPFolders(at, new List<string> { "/Hicloud" }));
-            return folders.fileList.Select(f => f.name).ToList();
-        }
-
-        /// <summary>
-        /// The harassment-interception files as GetItemSpace and DeleteHarassmentInterception find
-        /// them: files in "&lt;device&gt;/sysdata" whose name holds "phonemanager".
-        /// </summary>
-        private static List<string> HarassmentFiles(string at, List<string> devices)
-        {
-            var files = PCInterfaceFactory.Instance.HttpRequest<NSPFilesResponse>(NSPRequestType.GET_SYS_DISK_FILES,
-                new NSPFiles(at, devices.Select(d => d + "/sysdata").ToList()));
-            return files.fileList.Where(f => f.type == "File" && f.name.ToLower().Contains("phonemanager")).Select(f => f.name).ToList();
+            Assert.Equal(DeleteResult.NOK, vm.DeleteMessage(CloudSpaceType.HARASSMENT_INTERCEPTION));
         }
 
         #endregion
