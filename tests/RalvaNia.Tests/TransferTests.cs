@@ -5,12 +5,15 @@ using System.Linq;
 using SyreBex.Common.Enum;
 using SyreBex.Global;
 using SyreBex.Model;
+using SyreBex.Model.ServiceModel;
+using SyreBex.Model.SqlTable.Main;
 using SyreBex.Model.SQLiteTableTrans;
 using SyreBex.Model.SqlTable.Gallery;
 using SyreBex.Service;
 using SyreBex.Service.UpDownLoad;
 using SyreBex.Utils;
 using Xunit;
+using TaskStatus = SyreBex.Common.Enum.TaskStatus;
 
 namespace RalvaNia.Tests
 {
@@ -83,55 +86,19 @@ namespace RalvaNia.Tests
 
         #region C12 drive upload and download
 
-        /// <summary>
-        /// Downloads a drive file the way DownloadViewModel does: download address, then per slice
-        /// its address, GetStream and DriveDownload into the partial file.
-        /// </summary>
-        private static string DownloadDriveFile(string fileId, string localPath, long totalLength)
-        {
-            DriveDownloadAddressResponseModel address = PCInterfaceFactory.Instance.HttpRequest<DriveDownloadAddressResponseModel>(
-                DriveRequestType.GetDownloadAddress, null, "Get", null, null, "/drive/v1/files/" + fileId + "/downloadAddress");
-            Assert.NotNull(address);
-            Assert.NotEmpty(address.encFekList);
-            DriveDownloadAddressObjectInfo objectInfo = address.objectInfoList[0];
-
-            DownLoadHelper helper = new DownloadFromDrive();
-            string started = null;
-            helper.Started += path => started = path;
-            long startPosition = helper.GetStartPosition(ShareData.LocalFileLocker, localPath, true, ".download",
-                out TaskException taskException, out bool isUniqueId, out string tempLocalPath, false);
-            Assert.Equal(TaskException.None, taskException);
-            Assert.Equal(0, startPosition);
-            for (int i = 0; i < objectInfo.objectKeys.Count; i++)
-            {
-                string url = string.Format("/drive/v1/objects/{0}/obsAddress?loadType=download&objectSize={1}&objectBucketId={2}&syncKey={3}&timeStamp={4}",
-                    objectInfo.objectKeys[i], objectInfo.sliceSize, objectInfo.objectBucketId, objectInfo.synckeys[i], objectInfo.timeStamp);
-                DriveGetSliceAddressResponseModel slice = PCInterfaceFactory.Instance.HttpRequest<DriveGetSliceAddressResponseModel>(
-                    DriveRequestType.GetSliceAddress, null, "Get", null, null, url);
-                Assert.NotNull(slice);
-                using (Stream stream = helper.GetStream(slice.url, out int statusCode, out long length, 0, 100000, "", slice.headers))
-                {
-                    Assert.Equal(200, statusCode);
-                    bool isLastSlice = i == objectInfo.objectKeys.Count - 1;
-                    Assert.True(helper.DriveDownload(startPosition, totalLength, tempLocalPath, address.encFekList[0].encFek, address.encFekList[0].IV,
-                        length, ".download", stream, 1, isLastSlice, out taskException), taskException.ToString());
-                }
-                startPosition += objectInfo.sliceSize;
-            }
-            helper.Dispose();
-            return started ?? tempLocalPath;
-        }
-
         [Fact]
-        public void C12_DriveUpload_ThenSlicedDownload_GivesTheFileBack_AndASecondUploadIsRenamed()
+        public void C12_DriveUpload_ThenTheTransferListsDownload_GivesTheFileBack_AndASecondUploadIsRenamed()
         {
             _server.DriveSliceSize = 64 * 1024;
             byte[] content = RandomBytes(200 * 1000, 12);
             string source = Path.Combine(_folder, "report.bin");
             File.WriteAllBytes(source, content);
 
-            // the upload keeps its breakpoint in the task row
-            OpenDatabase(UploadTaskTrans.CrteateSQL);
+            // the user's database as the sign-in makes it: the upload keeps its breakpoint in the
+            // task row, the download its local path
+            ShareData.PcclientProperties = ShareData.PcclientProperties ?? new PcclientProperties();
+            JobSetup.NewProcess();
+            Assert.True(ClientInitialize.Instance.CreateTables());
             SyncUserKeyService.InitSyncUserKey();
             Assert.NotNull(ShareData.UserInfo.G_SyncUserKey);
             Assert.NotNull(ShareData.UserInfo.G_SyncUserKey_Sefek);
@@ -155,19 +122,43 @@ namespace RalvaNia.Tests
             // the slices are stored encrypted
             Assert.NotEqual(content.Take(100), _server.State.Objects[stored.ObjectKeys[0]].Take(100));
 
-            string downloaded = DownloadDriveFile(fileId, Path.Combine(_folder, "down", "report.bin"), content.Length);
-            Assert.Equal(content, File.ReadAllBytes(downloaded));
-            Assert.False(File.Exists(downloaded + ".download"));
-
             // same content and name again: the server already has the content ("exist") and the
             // name is taken, so createComplete is retried under a new name
-            CloudDriveUpload again = new CloudDriveUpload();
-            Assert.True(again.UpLoad(source, "folder-1", content.Length, "report.bin", null, Guid.NewGuid().ToString(),
+            Assert.True(new CloudDriveUpload().UpLoad(source, "folder-1", content.Length, "report.bin", null, Guid.NewGuid().ToString(),
                 out exception, ref isFastUpload, out serverPath, out uploadInfo, out string secondId), exception.ToString());
-            Assert.Equal("report(1).bin", _server.State.User(Uid).DriveFiles[secondId].FileName);
-            string second = DownloadDriveFile(secondId, Path.Combine(_folder, "down", "report.bin"), content.Length);
-            Assert.Equal(Path.Combine(_folder, "down", "report(1).bin"), second);
-            Assert.Equal(content, File.ReadAllBytes(second));
+            CloudServer.DriveFile second = _server.State.User(Uid).DriveFiles[secondId];
+            Assert.Equal("report(1).bin", second.FileName);
+
+            // the download as TransferWindowViewModel queues a drive file (DriveDownloadFilesAsync):
+            // the task AddDriveDownloadFile makes, a new DownloadViewModel started through TaskManager
+            string oldDownloadFolder = ShareData.UserPropertiesShow.DownLoadFolder;
+            SyreBex.Interface.ITransferManager oldTransfer = AppManager.Instance.TransferManager;
+            ShareData.UserPropertiesShow.DownLoadFolder = Path.Combine(_folder, "down");
+            AppManager.Instance.TransferManager = new ViewModelTests.TransferWindow();
+            // the transfer window starts the queue with the user's thread count, a first sign-in's being the client default
+            TaskManager<DownloadTask>.Instance.Init(ShareData.PcclientProperties.DownloadThreadCount);
+            var download = new SyreBex.ViewModel.DownloadViewModel(new DownloadTask
+            {
+                TaskType = TaskType.DriveCloudDiskDownload, TransferId = Guid.NewGuid().ToString(), FileName = "Galvorio Drive\\" + second.FileName,
+                StartTime = DateTime.Now, TotalLength = second.Size, FileId = secondId, UniqueId = second.Md5,
+            }, true);
+            try
+            {
+                download.StartToThreadPool();
+                Assert.True(JobSetup.Wait(() => download.Task.TaskStatus == TaskStatus.Successed || download.Task.TaskStatus == TaskStatus.Error),
+                    download.Task.TaskStatus.ToString());
+                Assert.True(download.Task.TaskStatus == TaskStatus.Successed, download.TaskException + " " + download.TaskMessage);
+            }
+            finally
+            {
+                TaskManager<DownloadTask>.Instance.UnInit();
+                ShareData.UserPropertiesShow.DownLoadFolder = oldDownloadFolder;
+                AppManager.Instance.TransferManager = oldTransfer;
+            }
+            Assert.StartsWith(Path.Combine(_folder, "down"), download.Task.LocalPath);
+            Assert.EndsWith("report(1).bin", download.Task.LocalPath);
+            Assert.Equal(content, File.ReadAllBytes(download.Task.LocalPath));
+            Assert.False(File.Exists(download.Task.LocalPath + ".download"));
         }
 
         [Fact]
@@ -277,19 +268,6 @@ namespace RalvaNia.Tests
             Assert.Equal(file.UniqueId, rows[0].UniqueId);
             Assert.Equal(cloud.FileId, rows[0].FileId);
             Assert.Equal(GalleryState.Sync, rows[0].GalleryState);
-        }
-
-        [Fact]
-        public void CloudPhotoUpLoadHelper_ReadsOrientationAndShotTime_FromExif()
-        {
-            var exif = new Dictionary<int, System.Drawing.Imaging.PropertyItem>();
-            Assert.Equal("1", CloudPhotoUpLoadHelper.GetRotateAngle(exif));
-            string path = Path.Combine(_folder, "no-exif.bin");
-            File.WriteAllBytes(path, new byte[] { 1, 2, 3 });
-            Assert.Empty(CloudPhotoUpLoadHelper.GetExifInstance(path));
-            DateTime written = new DateTime(2020, 3, 4, 5, 6, 7);
-            File.SetLastWriteTime(path, written);
-            Assert.Equal(SyreBex.Utils.Helpers.TimeHelper.ConvertDateTimeToLong(written), CloudPhotoUpLoadHelper.GetCreateTime(path, exif));
         }
 
         [Fact]

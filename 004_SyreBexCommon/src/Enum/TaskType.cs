@@ -52,7 +52,6 @@ namespace SyreBex.Common.Enum
         DriveCloudDiskUpload,
         FamilyAlbumDownload,
         FamilyAlbumUpload,
-        下载文件,
         下载云相册文件,
         下载云盘文件,
         云盘文件外链,
@@ -63,6 +62,8 @@ namespace SyreBex.Common.Enum
         DriverUpload,
         AckUpload,
         GalleryOrDriverUpload,
+        // DownloadViewModel's name for the drive download TransferWindowViewModel queues
+        下载文件 = DriveCloudDiskDownload,
         #endregion
     }
 }
