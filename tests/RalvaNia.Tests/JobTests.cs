@@ -825,7 +825,7 @@ namespace RalvaNia.Tests
     }
 
     /// <summary>
-    /// The push tests (PushTests, JobPushTests) and the rest share ShareData, the TRS answer and the
+    /// The push tests (JobPushTests) and the rest share ShareData, the TRS answer and the
     /// push connection; the collection runs after the parallel ones, alone.
     /// </summary>
     [CollectionDefinition("Push", DisableParallelization = true)]
