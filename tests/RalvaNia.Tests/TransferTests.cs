@@ -32,21 +32,9 @@ namespace RalvaNia.Tests
 
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "TransferTests_" + Guid.NewGuid().ToString("N"));
 
-        private class BiLog : SyreBex.Interface.IBiLog
-        {
-            public void OperateLog(UpLogType logType, Dictionary<string, object> dicextend) { }
-            public void OperateLog(UpLogType logType, string code, string info, Dictionary<string, object> dicextend) { }
-            public void OperateLog(UpLogType logType, string msg, string serialnumber = null) { }
-            public void OperateLog(UpLogType logType, string code, string info, string msg, string serialnumber = null) { }
-        }
-
         public TransferTests()
         {
             Directory.CreateDirectory(_folder);
-            if (AppManager.Instance.Bilog == null)
-            {
-                AppManager.Instance.Bilog = new BiLog();
-            }
             _server.Start(0, 0);
             string[] tokens = _server.IssueTokens(Uid);
             ShareData.UserInfo = new UserInfoModel { AT = tokens[0], RT = tokens[1], UserId = Uid, CountryCode = "CN" };
