@@ -173,7 +173,10 @@ namespace PushProxy
                 {
                     PushToClientParameter parameter = msg as PushToClientParameter;
 
-                    if (pushMsgEvent != null && parameter != null && parameter.Cmd != PushToClientCommand.SocketStatus)
+                    // The non-short-circuit & evaluates parameter.Cmd even when no handler is set,
+                    // so a message that is not a PushToClientParameter throws and ends up in the
+                    // catch.
+                    if (pushMsgEvent != null & parameter.Cmd != PushToClientCommand.SocketStatus)
                     {
                         LogUtils.Info("notify client ，cp msg is coming:" + parameter.Cmd,true,true);
                         pushMsgEvent(msg);

@@ -12,32 +12,36 @@ namespace SyreBex.Service {
 
 
         /// <summary>
-        /// The default headers, built from the current ShareData values on every read (version,
-        /// language, device and signed-in user can change while the program runs).
+        /// Built once, when the class is first used, so later changes to these ShareData values
+        /// aren't reflected.
+        /// </summary>
+        private static readonly Dictionary<string, string> defaultHeaders = new Dictionary<string, string>()
+            {
+				{"User-Agent", "CloudPC/" + ShareData.UserPropertiesShow.Version},
+				{"x-hw-source-agent", "CloudPC"},
+                {"SiteId", ShareData.SiteId},               
+                {"Accept-Language", ShareData.UserPropertiesShow.Language.ToLower()},
+                {"ClientIP", ShareData.ILocalIPv4},
+                {"x-hw-device-id", ShareData.MacAddressEncrypt },
+                
+                {"x-hw-device-type", "8"},
+                {"x-hw-terminal", ShareData.PCModel},
+                {"x-hw-device-name", EncoderHelper.UrlEncode(ShareData.CurrentDeviceType)},
+                {"x-hw-auth-version", "1"},
+            };
+        /// <summary>
+        /// userId and x-hw-country-code are added the first time they're present and never replaced
+        /// afterwards.
         /// </summary>
         public static Dictionary<string, string> DefaultHeaders {
             get {
-                var headers = new Dictionary<string, string>()
-                {
-                    {"User-Agent", "CloudPC/" + ShareData.UserPropertiesShow.Version},
-                    {"x-hw-source-agent", "CloudPC"},
-                    {"SiteId", ShareData.SiteId},
-                    {"Accept-Language", ShareData.UserPropertiesShow.Language?.ToLower()},
-                    {"ClientIP", ShareData.ILocalIPv4},
-                    {"x-hw-device-id", ShareData.MacAddressEncrypt },
-
-                    {"x-hw-device-type", "8"},
-                    {"x-hw-terminal", ShareData.PCModel},
-                    {"x-hw-device-name", EncoderHelper.UrlEncode(ShareData.CurrentDeviceType)},
-                    {"x-hw-auth-version", "1"},
-                };
-                if (ShareData.UserInfo != null && ShareData.UserInfo.UserId != null) {
-                    headers.Add("userId", ShareData.UserInfo.UserId.ToString());
+                if (ShareData.UserInfo != null && ShareData.UserInfo.UserId != null && !defaultHeaders.ContainsKey("userId")) {
+                    defaultHeaders.Add("userId" ,ShareData.UserInfo.UserId.ToString());
                 }
-                if (ShareData.UserInfo != null && ShareData.UserInfo.CountryCode != null) {
-                    headers.Add("x-hw-country-code", ShareData.UserInfo.CountryCode);
+                if (ShareData.UserInfo != null && ShareData.UserInfo.CountryCode != null && !defaultHeaders.ContainsKey("x-hw-country-code")) {
+                    defaultHeaders.Add("x-hw-country-code", ShareData.UserInfo.CountryCode );
                 }
-                return headers;
+                return defaultHeaders;
             }
         }
 

@@ -14,58 +14,18 @@ namespace SyreBex.Service
     public class SyncUserKeyService
     {
         [DllImport("TempAesKey.dll", EntryPoint = "GetTempAesKey", CallingConvention = CallingConvention.Cdecl)]
-        private static extern IntPtr NativeGetTempAesKey(byte[] data, byte[] randomByte);
+        public static extern IntPtr GetTempAesKey(byte[] data, byte[] randomByte);
 
         [DllImport("TempAesKey.dll", EntryPoint = "AES_GCM_Encrypt", CallingConvention = CallingConvention.Cdecl)]
-        private static extern IntPtr NativeAES_GCM_Encrypt(byte[] data, byte[] randomByte,
+        public static extern IntPtr AES_GCM_Encrypt(byte[] data, byte[] randomByte,
                                    int dataLength, int keyLength);
 
 
         [DllImport("TempAesKey.dll", EntryPoint = "AES_GCM_Decrypt", CallingConvention = CallingConvention.Cdecl)]
-        private static extern IntPtr NativeAES_GCM_Decrypt(byte[] data, byte[] randomByte,
+        public static extern IntPtr AES_GCM_Decrypt(byte[] data, byte[] randomByte,
                                    int dataLength, int keyLength);
 
-        /// <summary>
-        /// Set once TempAesKey.dll turns out to be absent; its managed stand-in is used from then on.
-        /// </summary>
-        private static bool nativeMissing = false;
-
-        public static IntPtr GetTempAesKey(byte[] data, byte[] randomByte)
-        {
-            return CallNative(() => NativeGetTempAesKey(data, randomByte), () => NativeStubs.TempAesKey.GetTempAesKey(data, randomByte));
-        }
-
-        public static IntPtr AES_GCM_Encrypt(byte[] data, byte[] randomByte, int dataLength, int keyLength)
-        {
-            return CallNative(() => NativeAES_GCM_Encrypt(data, randomByte, dataLength, keyLength),
-                () => NativeStubs.TempAesKey.AES_GCM_Encrypt(data, randomByte, dataLength, keyLength));
-        }
-
-        public static IntPtr AES_GCM_Decrypt(byte[] data, byte[] randomByte, int dataLength, int keyLength)
-        {
-            return CallNative(() => NativeAES_GCM_Decrypt(data, randomByte, dataLength, keyLength),
-                () => NativeStubs.TempAesKey.AES_GCM_Decrypt(data, randomByte, dataLength, keyLength));
-        }
-
-        private static IntPtr CallNative(Func<IntPtr> native, Func<IntPtr> managed)
-        {
-            if (!nativeMissing)
-            {
-                try
-                {
-                    return native();
-                }
-                catch (DllNotFoundException)
-                {
-                    nativeMissing = true;
-                }
-                catch (EntryPointNotFoundException)
-                {
-                    nativeMissing = true;
-                }
-            }
-            return managed();
-        }
+        private static readonly bool OnWindows = Environment.OSVersion.Platform == PlatformID.Win32NT;
 
         [HandleProcessCorruptedStateExceptions]
         public static void InitSyncUserKey()
@@ -96,7 +56,8 @@ namespace SyreBex.Service
             }
             byte[] r = AESCBCUtils.CreateSecretKey(); //临时AES密钥
             var userRandomToBase64 = Convert.ToBase64String(r);
-            var tempAesKey = Marshal.PtrToStringAnsi(GetTempAesKey(Encoding.Default.GetBytes(publicKey), r));
+            // TempAesKey.dll is Windows-only: elsewhere its stand-in (stubs/NativeStubs) takes the calls.
+            var tempAesKey = Marshal.PtrToStringAnsi(OnWindows ? GetTempAesKey(Encoding.Default.GetBytes(publicKey), r) : NativeStubs.TempAesKey.GetTempAesKey(Encoding.Default.GetBytes(publicKey), r));
             if (string.IsNullOrEmpty(tempAesKey))
             {
                 LogHelper.WriteErrorLog("Get tempAesKey Error!");
@@ -112,7 +73,7 @@ namespace SyreBex.Service
                 {
                     if (item.keyType == 1)
                     {
-                        var plainText = AES_GCM_Decrypt(Convert.FromBase64String(item.encryptedKey), r, Convert.FromBase64String(item.encryptedKey).Length, r.Length);
+                        var plainText = OnWindows ? AES_GCM_Decrypt(Convert.FromBase64String(item.encryptedKey), r, Convert.FromBase64String(item.encryptedKey).Length, r.Length) : NativeStubs.TempAesKey.AES_GCM_Decrypt(Convert.FromBase64String(item.encryptedKey), r, Convert.FromBase64String(item.encryptedKey).Length, r.Length);
                         var data = Marshal.PtrToStringAnsi(plainText);
                         ShareData.UserInfo.G_SyncUserKey = AESCBCUtils.strToToHexByte(data);
                         // The user key's hex text is also the HMAC key the drive upload derives
@@ -121,7 +82,7 @@ namespace SyreBex.Service
                     }
                     if (item.keyType == 3)
                     {
-                        var plainText = AES_GCM_Decrypt(Convert.FromBase64String(item.encryptedKey), r, Convert.FromBase64String(item.encryptedKey).Length, r.Length);
+                        var plainText = OnWindows ? AES_GCM_Decrypt(Convert.FromBase64String(item.encryptedKey), r, Convert.FromBase64String(item.encryptedKey).Length, r.Length) : NativeStubs.TempAesKey.AES_GCM_Decrypt(Convert.FromBase64String(item.encryptedKey), r, Convert.FromBase64String(item.encryptedKey).Length, r.Length);
                         var data = Marshal.PtrToStringAnsi(plainText);
                         ShareData.UserInfo.G_SyncUserKey_Sefek = AESCBCUtils.strToToHexByte(data);
                     }

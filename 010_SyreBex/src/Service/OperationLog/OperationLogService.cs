@@ -36,35 +36,7 @@ namespace SyreBex.Service.OperationLog
             public string AesdEncrypt;
         }
         [DllImport("EncryptDll.dll", EntryPoint = "RefreshKey", CallingConvention = CallingConvention.Cdecl)]
-        private static extern IntPtr NativeRefreshKey(byte[] data, int length);
-
-        /// <summary>
-        /// Set once EncryptDll.dll turns out to be absent; its managed stand-in is used from then on.
-        /// </summary>
-        private static bool encryptDllMissing = false;
-
-        /// <summary>
-        /// Encrypts a log upload; the result points to an EncryptStr.
-        /// </summary>
-        public static IntPtr RefreshKey(byte[] data, int length)
-        {
-            if (!encryptDllMissing)
-            {
-                try
-                {
-                    return NativeRefreshKey(data, length);
-                }
-                catch (DllNotFoundException)
-                {
-                    encryptDllMissing = true;
-                }
-                catch (EntryPointNotFoundException)
-                {
-                    encryptDllMissing = true;
-                }
-            }
-            return NativeStubs.EncryptDll.RefreshKey(data, length);
-        }
+        public static extern IntPtr RefreshKey(byte[] data, int length);
         private static OperationLogService oprLogService;
         public static OperationLogService Instance
         {
@@ -408,7 +380,8 @@ namespace SyreBex.Service.OperationLog
             byte[] postdata = PushLogRequest.GetPostData(jsondata.ToLower());
             try
             {
-                EncryptStr s = (EncryptStr)Marshal.PtrToStructure(RefreshKey(postdata, postdata.Length), typeof(EncryptStr));
+                // EncryptDll.dll is Windows-only: elsewhere its stand-in (stubs/NativeStubs) encrypts.
+                EncryptStr s = (EncryptStr)Marshal.PtrToStructure(Environment.OSVersion.Platform == PlatformID.Win32NT ? RefreshKey(postdata, postdata.Length) : NativeStubs.EncryptDll.RefreshKey(postdata, postdata.Length), typeof(EncryptStr));
                 string requestId = PushLogRequest.GetRequestId();
                 LogHelper.WriteDebugLog($"[{GetType().Name}][OperatePushLog] RequestId:{requestId}");
                 Dictionary<string, object> dheader = JsonConvert.DeserializeObject<Dictionary<string, object>>(

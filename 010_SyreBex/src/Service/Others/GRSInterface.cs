@@ -322,7 +322,6 @@ namespace SyreBex.Service.Others
                             }
                         }
                     }
-                    WriteSyncServiceUrls();
                 }
                 else
                 {
@@ -335,31 +334,6 @@ namespace SyreBex.Service.Others
                 hasGrsInfo = false;
                 LogHelper.WriteErrorLog("[GRSInterface]Initialization of GRS information failed," + ex.Message);
 
-            }
-        }
-
-        /// <summary>
-        /// The drive process reads its service addresses from [SyncSetting]; they are written
-        /// again after every lookup so it never starts with the empty or stale values the start-up
-        /// defaults held.
-        /// </summary>
-        private static void WriteSyncServiceUrls()
-        {
-            try
-            {
-                IniFileHelper iniFileHelper = new IniFileHelper(FileHelper.SettingSyncPath);
-                if (!string.IsNullOrEmpty(InterfaceDescription.SyncServerUrl))
-                {
-                    iniFileHelper.IniWriteValue("SyncSetting", "ServerUrl", InterfaceDescription.SyncServerUrl);
-                }
-                if (!string.IsNullOrEmpty(InterfaceDescription.FamilyShareUrl))
-                {
-                    iniFileHelper.IniWriteValue("SyncSetting", "FamilyShareUrl", InterfaceDescription.FamilyShareUrl);
-                }
-            }
-            catch (Exception ex)
-            {
-                LogHelper.WriteErrorLog("[GRSInterface]Writing the sync service addresses failed," + ex.Message);
             }
         }
 

@@ -398,9 +398,10 @@ namespace SyreBex.Service.Static
                         DrivePushContent content = JsonConvert.DeserializeObject<DrivePushContent>((o as PushToClientParameter).Content);
                         if (string.IsNullOrEmpty(localChannelId) && !string.IsNullOrEmpty(ShareData.UserInfo.UserId) )
                         {
-                            // This device's own channel id, the same one IPCServer hands to the
-                            // drive process.
-                            localChannelId = IPCServer.GetSyncSubChannel();
+                            // This device's own channel id is the SHA-256 hash of the BIOS serial,
+                            // the user id and two fixed strings.
+                            var check = OSHelper.GetBiosSerialNumber() + ShareData.UserInfo.UserId + "YOUR_APP_ID" + "Drive";
+                            localChannelId = SyreBex.Utils.Helpers.EncryptHelper.SHA256Encrypt(Encoding.UTF8.GetBytes(check));
                         }
                         // A pushed channel id that differs from this device's own id is queued for
                         // stopping by the background worker.

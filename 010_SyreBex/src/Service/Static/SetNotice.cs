@@ -208,10 +208,10 @@ namespace SyreBex.Service.Static
         public static void TimingDisplayNotice()
         {
 
-            // Polls once a second for the life of the process.
+            // The loop has no sleep or exit, so it polls continuously for the life of the process.
             while (true)
             {
-                Thread.Sleep(1000);
+
                 if (ShareData.NoticeShowTime == DateTime.MinValue)
                 {
                     continue;//还没展示过

@@ -23,11 +23,7 @@ namespace SyreBex.Service.SyncCommunicate
 {
     public class IPCServer : Iface,ISync
     {
-        /// <summary>
-        /// App id hashed into this device's drive push channel id (the same value the push proxy
-        /// registers with).
-        /// </summary>
-        internal const string PushProxyAppID = "YOUR_APP_ID";
+        private const string PushProxyAppID = "YOUR_APP_ID";
         private static TServerTransport transport;
         private static TThreadPoolServer server;
         private static IPCServer instance = null;
@@ -189,10 +185,7 @@ namespace SyreBex.Service.SyncCommunicate
             return res;
         }
 
-        /// <summary>
-        /// This device's drive push channel id: SHA-256 of BIOS serial, user id, app id and "Drive".
-        /// </summary>
-        internal static string GetSyncSubChannel()
+        string GetSyncSubChannel()
         {
             try
             {

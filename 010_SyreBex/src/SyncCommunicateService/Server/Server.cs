@@ -1,4 +1,5 @@
 using SyreBex.Service.SyncCommunicate;
+using SyreBex.Utils;
 using SyreBex.Utils.Helpers;
 using System;
 using System.Threading.Tasks;
@@ -10,10 +11,10 @@ namespace SyncCommunicateService.Server
     public class Server
     {
         /// <summary>
-        /// The port this older engine service listens on; chosen when it starts, never the main
-        /// port IPCServer listens on.
+        /// Read once when the type initializes; it is overwritten below if the configured port is
+        /// busy.
         /// </summary>
-        public static int ServerPort { get; private set; }
+        private static int ServerPort = SyreBex.Global.ShareData.MainPort;
         private static TServerTransport serverTransport;
 
         public static void ServerStart()
@@ -24,14 +25,19 @@ namespace SyncCommunicateService.Server
                 // caller returns at once.
                 Task.Run(() =>
                 {
-                    // MainPort ([SyncSetting], ConfigEntityType.MainPort) is IPCServer's: this service
-                    // takes the first other free port and leaves the recorded main port alone.
-                    ServerPort = GetAvailablePortHelper.GetFirstAvailablePort();
-                    while (ServerPort == SyreBex.Global.ShareData.MainPort)
+                    //如果配置文件指定的端口可用则使用，否则使用第一个可用的端口 
+                    if (GetAvailablePortHelper.PortIsAvailable(ServerPort))
                     {
-                        ServerPort = GetAvailablePortHelper.GetNextAvailablePort();
+                        serverTransport = new TServerSocket(ServerPort);
                     }
-                    serverTransport = new TServerSocket(ServerPort);
+                    else
+                    {
+                        ServerPort = GetAvailablePortHelper.GetFirstAvailablePort();
+                        serverTransport = new TServerSocket(ServerPort);
+                        // The chosen port is written back to the configuration so that the
+                        // recorded main port matches the port actually listening.
+                        ConfigEntityManager.GetInstance().UpdateConfigContent(ConfigEntityType.MainPort, ServerPort);   //C#主动修改配置文件中的端口
+                    }
 
                     // The processor dispatches each incoming engine call to ServerImpl on worker
                     // threads from the pool.

@@ -27,11 +27,6 @@ namespace SyreBex.Utils.Helpers
         [DllImport("winInet.dll")]
         private static extern bool InternetGetConnectedState(ref int dwFlag, int dwReserved);
 
-        /// <summary>
-        /// Set once winInet.dll turns out to be absent (Mono on Linux or macOS).
-        /// </summary>
-        private static bool winInetMissing = false;
-
         //线程安全
         private static readonly object locker = new object();
         private static CheckNetHelper instance = null;
@@ -113,43 +108,17 @@ namespace SyreBex.Utils.Helpers
             return false;
         }
         /// <summary>
-        /// 网卡连接状态：winInet的InternetGetConnectedState；没有winInet时，有非回环网卡在用即视为局域网连接，
-        /// 检测地址（CheckNetUrl）指向本机时也视为连接
+        /// 网卡连接状态：Windows 上是 winInet 的 InternetGetConnectedState；没有 winInet 的平台上，
+        /// 有非回环网卡在用即视为局域网连接
         /// </summary>
         private static bool GetConnectedState(ref int dwFlag)
         {
-            if (!winInetMissing)
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
             {
-                try
-                {
-                    return InternetGetConnectedState(ref dwFlag, 0);
-                }
-                catch (DllNotFoundException)
-                {
-                    winInetMissing = true;
-                }
-                catch (EntryPointNotFoundException)
-                {
-                    winInetMissing = true;
-                }
+                return InternetGetConnectedState(ref dwFlag, 0);
             }
-            bool connected = false;
-            try
-            {
-                connected = NetworkInterface.GetIsNetworkAvailable();
-            }
-            catch (NetworkInformationException)
-            {
-                connected = false;
-            }
-            if (!connected)
-            {
-                Uri checkUri;
-                string checkUrl = ShareData.PcclientProperties?.CheckNetUrl;
-                connected = !string.IsNullOrEmpty(checkUrl) && Uri.TryCreate(checkUrl, UriKind.Absolute, out checkUri) && checkUri.IsLoopback;
-            }
-            dwFlag = connected ? INTERNET_CONNECTION_LAN : 0;
-            return connected;
+            dwFlag = NetworkInterface.GetIsNetworkAvailable() ? INTERNET_CONNECTION_LAN : 0;
+            return dwFlag != 0;
         }
 
         /// <summary>

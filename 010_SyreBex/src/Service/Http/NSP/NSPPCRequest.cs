@@ -11,7 +11,10 @@ namespace SyreBex.Service.UpDownLoad.NSP
     /// </summary>
     public class NSPPCRequest<T> : PCHttpRequest<T>
     {
-        public NSPPCRequest() : base(InterfaceDescription.NspUrl)
+        /// <summary>
+        /// 所有NSP请求都发往NSP入口 /rest.php（NSPRequestType 的成员不带地址）
+        /// </summary>
+        public NSPPCRequest() : base(InterfaceDescription.NspUrl + "/rest.php")
         {
         }
 
