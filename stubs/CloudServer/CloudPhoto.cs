@@ -14,6 +14,18 @@ namespace CloudServer
         private const string RecycleAlbum = "default-album-3";
         private const int LockSeconds = 120;
 
+        /// <summary>Disables the user's cloud photo (status not 0) with its data deleted at deleteTime (ms), or enables it (0).</summary>
+        public void SetAlbumStatus(string uid, int status, long disableTime, long deleteTime)
+        {
+            lock (State.Sync)
+            {
+                var u = State.User(uid);
+                u.AlbumStatus = status;
+                u.AlbumDisableTime = disableTime;
+                u.AlbumDeleteTime = deleteTime;
+            }
+        }
+
         private void CloudPhoto(Req r)
         {
             bool bad;
@@ -157,10 +169,9 @@ namespace CloudServer
                     Recycle(r, u, cmd.Substring("cloudphoto.recycle.".Length), body, dev);
                     return;
                 case "cloudphoto.status.querydisabledstatus":
-                    r.Json(new JObject { ["code"] = 0, ["info"] = "success", ["status"] = 0, ["disableTime"] = 0, ["deleteTime"] = 0, ["remain"] = 0 });
-                    return;
-                case "share.query":
-                    r.Json(new JObject { ["code"] = 0, ["info"] = "success", ["ownShareList"] = new JArray(), ["recShareList"] = new JArray() });
+                    // remain: whole days left before a disabled gallery's data is deleted
+                    int remain = u.AlbumStatus == 0 ? 0 : (int)Math.Max(0, Math.Ceiling((u.AlbumDeleteTime - NowMs()) / 86400000.0));
+                    r.Json(new JObject { ["code"] = 0, ["info"] = "success", ["status"] = u.AlbumStatus, ["disableTime"] = u.AlbumDisableTime, ["deleteTime"] = u.AlbumDeleteTime, ["remain"] = remain });
                     return;
                 case "bapi.dbank.queryspace":
                 case "queryUserSpace":

@@ -121,7 +121,8 @@ namespace CloudServer
             else if (p.StartsWith("/TRSServer/") || p.StartsWith("/PushTokenServer/")) PushHttp(r);
             else if (p.StartsWith("/nsp/") || p.StartsWith("/rest.php") || r.Param("nsp_svc") != null) Nsp(r);
             else if (p.StartsWith("/Statistic/") || p == "/recyclebin/query") Pimds(r);
-            else if (p == "/CloudBackup/ClientServlet") r.Json(new JObject { ["result"] = 0, ["info"] = "success", ["backupRecords"] = new JArray() });
+            else if (p == "/CloudBackup/ClientServlet") Cbs(r);
+            else if (p == "/pcLogin" || p == "/others/login.action" || p == "/pcHome" || p == "/home" || p == RemoteLoginPath) Web(r);
             else if (p == "/cloudpay/user") Business(r);
             else if (p == "/" || p == "/checkNetWork") r.Bytes(Encoding.UTF8.GetBytes("ok"), "text/plain");
         }
@@ -149,26 +150,17 @@ namespace CloudServer
         }
 
         /// <summary>
-        /// The user of a request. A presented token must be a live access token, else
-        /// <paramref name="bad"/> is set and null returned. With no token, a known access token
-        /// anywhere in the request (cookies too), the userId header, the last signed-in user, and
-        /// last the default user are taken in that order.
+        /// The user of a request: the presented access token, or else a known access token
+        /// anywhere in the request (cookies too). With none, or one that is not live,
+        /// <paramref name="bad"/> is set and null returned (the caller refuses the request).
         /// </summary>
         internal UserData Who(Req r, out bool bad)
         {
-            bad = false;
             string at = PresentedToken(r);
             if (string.IsNullOrEmpty(at)) at = r.AllStrings().FirstOrDefault(s => State.AccessTokens.ContainsKey(s));
-            if (!string.IsNullOrEmpty(at))
-            {
-                TokenInfo t;
-                if (State.AccessTokens.TryGetValue(at, out t) && t.Expires > DateTime.UtcNow) return State.User(t.UserId);
-                bad = true;
-                return null;
-            }
-            string uid = r.Header("userId");
-            if (!string.IsNullOrEmpty(uid) && State.Users.ContainsKey(uid)) return State.Users[uid];
-            return State.User(State.LastUserId ?? State.DefaultUserId);
+            TokenInfo t;
+            bad = string.IsNullOrEmpty(at) || !State.AccessTokens.TryGetValue(at, out t) || t.Expires <= DateTime.UtcNow;
+            return bad ? null : State.User(State.AccessTokens[at].UserId);
         }
 
         /// <summary>Issues an access and refresh token pair for the user (sign-in).</summary>
@@ -177,7 +169,6 @@ namespace CloudServer
             lock (State.Sync)
             {
                 State.User(uid);
-                State.LastUserId = uid;
                 string at = State.NewId("AT"), rt = State.NewId("RT");
                 State.AccessTokens[at] = new TokenInfo { UserId = uid, Expires = DateTime.UtcNow.AddHours(1) };
                 State.RefreshTokens[rt] = new TokenInfo { UserId = uid, Expires = DateTime.UtcNow.AddDays(30) };
@@ -258,7 +249,7 @@ namespace CloudServer
                     r.Json(new JObject { ["version"] = e.Version });
                     return;
                 case "contact":
-                    State.User(r.Param("user") ?? State.DefaultUserId).Contacts.Add(new[] { r.Param("name"), r.Param("tel") });
+                    State.User(r.Param("user")).Contacts.Add(new[] { r.Param("name"), r.Param("tel") });
                     r.Json(new JObject { ["ok"] = true });
                     return;
                 case "nsp":
@@ -266,7 +257,7 @@ namespace CloudServer
                     r.Json(new JObject { ["ok"] = true });
                     return;
                 case "userStatus":
-                    State.User(r.Param("user") ?? State.DefaultUserId).UserStatus = r.Param("status");
+                    State.User(r.Param("user")).UserStatus = r.Param("status");
                     r.Json(new JObject { ["ok"] = true });
                     return;
                 case "state":

@@ -70,9 +70,10 @@ namespace CloudServer
             if (op == "/pcclient/getAccessTokenByCode")
             {
                 string code = r.Param("authorizationCode") ?? r.Param("code");
-                if (string.IsNullOrEmpty(code)) { r.Json(new JObject { ["code"] = "1", ["desc"] = "authorizationCode missing" }); return; }
-                // no account check: "uid:anything" signs in that uid, any other code the default user
-                string uid = code.Contains(":") ? code.Substring(0, code.IndexOf(':')) : State.DefaultUserId;
+                string uid;
+                // only a code remoteLogin issued, and only once
+                if (string.IsNullOrEmpty(code) || !State.AuthCodes.TryGetValue(code, out uid)) { r.Json(new JObject { ["code"] = "1", ["desc"] = "authorizationCode invalid" }); return; }
+                State.AuthCodes.Remove(code);
                 string[] t = IssueTokens(uid);
                 r.Json(new JObject
                 {
@@ -150,7 +151,7 @@ namespace CloudServer
         {
             bool bad;
             var u = Who(r, out bad);
-            if (bad || PresentedToken(r) == null && !r.AllStrings().Any(State.AccessTokens.ContainsKey))
+            if (bad)
             {
                 r.Json(new JObject { ["error"] = "invalid_token", ["error_description"] = "access token invalid" }, 401);
                 return;
@@ -309,10 +310,95 @@ namespace CloudServer
             bool bad;
             var u = Who(r, out bad);
             if (bad) { r.Json(new JObject { ["result"] = new JObject { ["code"] = 401, ["info"] = "access token invalid" } }); return; }
-            int n = r.Path == "/Statistic/Contact" ? u.Contacts.Count : 0;
-            // the contact count comes under the source "contact" (the client's space management reads it so)
-            string source = r.Path == "/Statistic/Contact" ? "contact" : "cloud";
-            r.Json(new JObject { ["result"] = new JObject { ["code"] = 0, ["info"] = "success" }, ["data"] = new JArray(new JObject { ["source"] = source, ["sumNum"] = n }) });
+            // the statistic is the path's last part; the contacts count under the source "contact"
+            // (the client's space management reads it so), beside any other source stored
+            string statistic = r.Path.Substring(r.Path.LastIndexOf('/') + 1);
+            var data = new JArray();
+            if (statistic == "Contact") data.Add(new JObject { ["source"] = "contact", ["sumNum"] = u.Contacts.Count });
+            Dictionary<string, int> sources;
+            if (u.PimCounts.TryGetValue(statistic, out sources))
+                foreach (var kv in sources) data.Add(new JObject { ["source"] = kv.Key, ["sumNum"] = kv.Value });
+            r.Json(new JObject { ["result"] = new JObject { ["code"] = 0, ["info"] = "success" }, ["data"] = data });
+        }
+
+        /// <summary>Sets a PIMDS count: statistic (Browser, Notepad, Recorder, HiKeyLock...), source, number.</summary>
+        public void SetPimCount(string uid, string statistic, string source, int count)
+        {
+            lock (State.Sync)
+            {
+                var u = State.User(uid);
+                Dictionary<string, int> sources;
+                if (!u.PimCounts.TryGetValue(statistic, out sources)) u.PimCounts[statistic] = sources = new Dictionary<string, int>();
+                sources[source] = count;
+            }
+        }
+
+        /// <summary>
+        /// The phone backup service (CloudBackup ClientServlet), told by the body's cmd: 36 lists
+        /// every device's backups, 9 counts the backed-up items of a type by device, 5 deletes the
+        /// items of the listed types, 27 deletes a device's backups.
+        /// </summary>
+        private void Cbs(Req r)
+        {
+            bool bad;
+            var u = Who(r, out bad);
+            if (bad) { r.Json(new JObject { ["result"] = 401, ["info"] = "access token invalid" }); return; }
+            var body = r.Obj;
+            switch (body.Value<int?>("cmd"))
+            {
+                case 36:
+                    r.Json(new JObject { ["result"] = 0, ["info"] = "success", ["backupRecords"] = new JArray(u.Backups.Select(b => b.DeepClone())) });
+                    return;
+                case 9:
+                    string type = (string)body["type"] ?? "";
+                    var asked = (body["deviceList"] as JArray ?? new JArray()).Select(d => (string)d["deviceId"]).ToList();
+                    var counts = new JArray();
+                    foreach (var kv in u.BackupCounts.Where(kv => asked.Count == 0 || asked.Contains(kv.Key)))
+                    {
+                        int n = kv.Value.Where(c => string.Equals(c.Key, type, StringComparison.OrdinalIgnoreCase)).Sum(c => c.Value);
+                        if (n > 0) counts.Add(new JObject { ["device"] = new JObject { ["deviceId"] = kv.Key }, ["count"] = n });
+                    }
+                    // one answer holds every device: no further device list to ask for
+                    r.Json(new JObject { ["result"] = 0, ["info"] = "success", ["countRet"] = counts, ["deviceList"] = new JArray() });
+                    return;
+                case 5:
+                    var types = (body["typeList"] as JArray ?? new JArray()).Select(t => (string)t).ToList();
+                    int removed = 0;
+                    foreach (var byType in u.BackupCounts.Values)
+                        foreach (var k in byType.Keys.Where(k => types.Any(t => string.Equals(t, k, StringComparison.OrdinalIgnoreCase))).ToList()) { byType.Remove(k); removed++; }
+                    r.Json(removed > 0 ? new JObject { ["result"] = 0, ["info"] = "success" } : new JObject { ["result"] = 1, ["info"] = "nothing backed up of these types" });
+                    return;
+                case 27:
+                    string device = (string)body["deviceId"];
+                    int gone = u.Backups.RemoveAll(b => (string)b["device"]?["deviceId"] == device);
+                    r.Json(gone > 0 ? new JObject { ["result"] = 0, ["info"] = "success" } : new JObject { ["result"] = 1, ["info"] = "no backup of this device" });
+                    return;
+            }
+            r.Json(new JObject { ["result"] = 2, ["info"] = "unknown cmd " + body["cmd"] });
+        }
+
+        /// <summary>Adds a phone backup of a device (what cmd 36 lists) of the given size.</summary>
+        public void AddBackup(string uid, string deviceId, string aliasName, long size, long endTime)
+        {
+            lock (State.Sync)
+                State.User(uid).Backups.Add(new JObject
+                {
+                    ["device"] = new JObject { ["deviceId"] = deviceId, ["deviceType"] = 9, ["aliasName"] = aliasName, ["devDisplayName"] = aliasName },
+                    ["status"] = 0, ["type"] = 0, ["size"] = size, ["backupId"] = State.NewId("backup"), ["startTime"] = endTime, ["endTime"] = endTime,
+                    ["appIdInfos"] = new JArray(new JObject { ["appId"] = "backup", ["size"] = size, ["createTime"] = endTime }),
+                });
+        }
+
+        /// <summary>Sets how many items of a type (sms, calllog) a device has backed up (cmd 9).</summary>
+        public void SetBackupCount(string uid, string deviceId, string type, int count)
+        {
+            lock (State.Sync)
+            {
+                var u = State.User(uid);
+                Dictionary<string, int> byType;
+                if (!u.BackupCounts.TryGetValue(deviceId, out byType)) u.BackupCounts[deviceId] = byType = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
+                byType[type] = count;
+            }
         }
 
         #endregion
@@ -325,8 +411,7 @@ namespace CloudServer
             if (p == "/configserver/v1/telbevex/configs/changes")
             {
                 var asked = r.AllStrings().Where(State.Configs.ContainsKey).Distinct().ToList();
-                var keys = asked.Count > 0 ? asked : State.Configs.Keys.ToList();
-                r.Json(new JObject { ["changes"] = new JArray(keys.Select(k => new JObject { ["key"] = k, ["version"] = State.Configs[k].Version })) });
+                r.Json(new JObject { ["changes"] = new JArray(asked.Select(k => new JObject { ["key"] = k, ["version"] = State.Configs[k].Version })) });
                 return;
             }
             ConfigEntry e;
@@ -579,7 +664,7 @@ namespace CloudServer
             {
                 var report = r.Obj;
                 var missing = (report["attachs"] as JArray ?? new JArray()).Select(a => (string)a).Where(a => !State.FeedbackAttachments.ContainsKey(a)).ToList();
-                if (report["problemDesc"] == null || missing.Count > 0)
+                if (string.IsNullOrEmpty((string)report["problemDesc"]) || missing.Count > 0)
                 {
                     r.Json(new JObject { ["responseCode"] = "400", ["responseDesc"] = missing.Count > 0 ? "unknown attachment " + missing[0] : "problemDesc missing" });
                     return;

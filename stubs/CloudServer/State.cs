@@ -13,15 +13,12 @@ namespace CloudServer
     {
         public readonly object Sync = new object();
 
-        /// <summary>User signed in by a code that names none ("uid:anything" names one).</summary>
-        public string DefaultUserId = "100200300400";
-
-        /// <summary>Most recent user that signed in; used when a request carries no identity.</summary>
-        public string LastUserId;
-
         public readonly Dictionary<string, UserData> Users = new Dictionary<string, UserData>();
         public readonly Dictionary<string, TokenInfo> AccessTokens = new Dictionary<string, TokenInfo>();
         public readonly Dictionary<string, TokenInfo> RefreshTokens = new Dictionary<string, TokenInfo>();
+
+        /// <summary>Sign-in codes remoteLogin issued and the code exchange has not taken yet: code -> user id.</summary>
+        public readonly Dictionary<string, string> AuthCodes = new Dictionary<string, string>();
 
         /// <summary>Uploaded objects (cloud photo files, drive slices), by object id.</summary>
         public readonly Dictionary<string, byte[]> Objects = new Dictionary<string, byte[]>();
@@ -89,6 +86,8 @@ namespace CloudServer
     public class UserData
     {
         public string Id;
+        /// <summary>The sign-in page's password (the user id is the user name); null: no page sign-in.</summary>
+        public string Password;
         public string RegPlace = "CN";
         public string UserStatus = "0";
         public string ClientLogReport = "true";
@@ -121,6 +120,17 @@ namespace CloudServer
         /// <summary>Signed agreements: type -> version.</summary>
         public readonly Dictionary<string, long> Agreements = new Dictionary<string, long>();
         public readonly Dictionary<string, JObject> PortalTasks = new Dictionary<string, JObject>();
+
+        /// <summary>Phone backups (CBS): one BackupRecord JSON each (device, size, endTime, appIdInfos).</summary>
+        public readonly List<JObject> Backups = new List<JObject>();
+        /// <summary>Backed-up item counts (CBS): device id -> type (sms, calllog) -> count.</summary>
+        public readonly Dictionary<string, Dictionary<string, int>> BackupCounts = new Dictionary<string, Dictionary<string, int>>();
+        /// <summary>PIMDS statistics: statistic (the path's last part, e.g. Browser) -> source -> count.</summary>
+        public readonly Dictionary<string, Dictionary<string, int>> PimCounts = new Dictionary<string, Dictionary<string, int>>(StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>Cloud photo status (querydisabledstatus): 0 in use, else disabled at DisableTime, data deleted at DeleteTime (ms).</summary>
+        public int AlbumStatus;
+        public long AlbumDisableTime, AlbumDeleteTime;
     }
 
     public class Device

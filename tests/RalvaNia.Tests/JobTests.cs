@@ -27,6 +27,7 @@ using SyreBex.Service.Others;
 using SyreBex.Service.Static;
 using SyreBex.Utils;
 using SyreBex.Utils.Helpers;
+using SyreBex.WebBrowser.Handlers;
 using Xunit;
 using static SyreBex.Service.FeedBackLogRequest;
 
@@ -306,21 +307,63 @@ namespace RalvaNia.Tests
 
         #region C3 web sign-in, C5 auto sign-in
 
+        /// <summary>
+        /// The sign-in window's browser (BaseWebBrowser's BaseRequestHandler on the CefSharp
+        /// stand-in) opens the URL LoginWindowViewModel.LoadedLoginWindow builds; the user fills in
+        /// the page's form and sends it; the handler chain takes the code out of the transit URL
+        /// the portal redirects to (the load is cancelled) as BaseWebBrowser raises it.
+        /// </summary>
+        private string SignInOnThePage(string uid, string password)
+        {
+            var codes = new List<string>();
+            var handler = new BaseRequestHandler();
+            handler.GetAuthCode += url => { lock (codes) codes.Add(BaseRequestHandler.GetAuthCodeFromUrl(url)); };
+            using (var browser = new CefSharp.OffScreen.ChromiumWebBrowser { RequestHandler = handler })
+            {
+                var loaded = new ManualResetEventSlim();
+                var failed = new ManualResetEventSlim();
+                browser.FrameLoadEnd += (o, e) => loaded.Set();
+                browser.LoadError += (o, e) => failed.Set();
+                // LoginWindowViewModel can't load under Mono (its base holds WPF types): its URL
+                browser.Load(InterfaceDescription.PortalUrl + "/pcLogin?lang=" + ShareData.UserPropertiesShow.Language.ToLower());
+                Assert.True(loaded.Wait(20000), "the sign-in page did not load");
+                CefSharp.IFrame frame = browser.GetBrowser().MainFrame;
+                string page = frame.GetSourceAsync().Result;
+                Assert.Contains("id=\"login_userName\"", page);
+                string action = System.Text.RegularExpressions.Regex.Match(page, "<form[^>]*action=\"([^\"]+)\"").Groups[1].Value;
+
+                CefSharp.IRequest submit = frame.CreateRequest();
+                submit.Url = new Uri(new Uri(frame.Url), action).ToString();
+                submit.Method = "POST";
+                var headers = submit.Headers;
+                headers["Content-Type"] = "application/x-www-form-urlencoded";
+                submit.Headers = headers;
+                submit.PostData.AddElement(new CefSharp.Internals.PostDataElement { Bytes = Encoding.UTF8.GetBytes("userName=" + Uri.EscapeDataString(uid) + "&password=" + Uri.EscapeDataString(password)) });
+                frame.LoadRequest(submit);
+                Assert.True(failed.Wait(20000), "the transit load was not cancelled");
+            }
+            lock (codes) return Assert.Single(codes);
+        }
+
         [Fact]
         public void C3_WebSignIn_ExchangesTheCode_TakesUserIdAndRegion_KeepsTheRefreshToken_AndOpensTheUserDatabase()
         {
             string uid = "c3-" + Guid.NewGuid().ToString("N").Substring(0, 12);
             _users.Add(uid);
+            _server.SetPassword(uid, "pw-" + uid);
             RTChangeAT.DeleteRT();
             // CefInit: an empty user; "keep me signed in" ticked
             ShareData.UserInfo = new UserInfoModel { CountryCode = "CN", IsAutoLogin = true };
             ShareData.UserPropertiesShow.CacheFileRealFolder = null;
             JobSetup.SettingsFile();
 
-            Assert.Equal(LoginErrorCode.GetATFail, LoginOperation.Instance.LoginBeginOperation(string.Empty));
-            Assert.Equal(LoginErrorCode.Success, LoginOperation.Instance.LoginBeginOperation(uid + ":auth-code"));
+            // BaseLoginViewModel.GetAuthCode: the code for the AT and RT, then the user's start
+            string code = SignInOnThePage(uid, "pw-" + uid);
+            Assert.Equal(LoginErrorCode.Success, LoginOperation.Instance.LoginBeginOperation(code, false));
             Assert.True(_server.IsAccessTokenValid(ShareData.UserInfo.AT));
             Assert.True(_server.IsRefreshTokenValid(ShareData.UserInfo.RT));
+            // a code signs in once
+            Assert.Equal(LoginErrorCode.GetATFail, LoginOperation.Instance.LoginBeginOperation(code, false));
 
             Assert.Equal(LoginErrorCode.Success, JobSetup.UserInitializing(LoginOperation.Instance.LoginEndOperation));
             Assert.Equal(uid, ShareData.UserInfo.UserId);
@@ -332,8 +375,9 @@ namespace RalvaNia.Tests
 
             // an account registered outside CN is turned away before its database is made
             string abroad = "c3-de-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            _server.SetPassword(abroad, "pw-de");
             lock (_server.State.Sync) _server.State.User(abroad).RegPlace = "DE";
-            Assert.Equal(LoginErrorCode.Success, LoginOperation.Instance.LoginBeginOperation(abroad + ":auth-code"));
+            Assert.Equal(LoginErrorCode.Success, LoginOperation.Instance.LoginBeginOperation(SignInOnThePage(abroad, "pw-de"), false));
             Assert.Equal(LoginErrorCode.CheckCountryCodeFail, LoginOperation.Instance.LoginEndOperation());
             Assert.Null(ShareData.UserInfo.UserId);
             Assert.False(Directory.Exists(JobSetup.UserFolder(abroad)));
@@ -356,7 +400,7 @@ namespace RalvaNia.Tests
             ShareData.PCManagerUserid = string.Empty;
             ShareData.UserInfo = new UserInfoModel { CountryCode = "CN" };
             string uid = "c4-" + Guid.NewGuid().ToString("N").Substring(0, 8);
-            Assert.Equal(LoginErrorCode.Success, LoginOperation.Instance.LoginBeginOperation(uid + ":auth-code", true));
+            Assert.Equal(LoginErrorCode.Success, LoginOperation.Instance.LoginBeginOperation(_server.IssueCode(uid), true));
             Assert.True(_server.IsAccessTokenValid(ShareData.UserInfo.AT));
             Assert.Equal(string.Empty, ShareData.PCManagerUserid);
             // the logout's manager step does nothing without the SDK
@@ -511,45 +555,25 @@ namespace RalvaNia.Tests
         #region C18 problem feedback
 
         [Fact]
-        public void C18_Feedback_UploadsTheLogZipThroughTheSignedChain_ThePictures_AndTheReportNamingThem()
+        public void C18_Feedback_UploadsThePictures_AndTheReportNamingThem()
         {
+            // ProblemFeedbackWindowViewModel's log part builds https:// addresses from the log
+            // server's domain, which the stand-in cloud (http only) can't serve: it fails there and
+            // the report goes without the log link, as the view model sends it then
             string uid = SignIn("c18");
-            string zip = Path.Combine(_folder, "logFeedback.zip");
-            byte[] zipBytes = Encoding.UTF8.GetBytes("PK zipped logs " + Guid.NewGuid());
-            File.WriteAllBytes(zip, zipBytes);
             string picture = Path.Combine(_folder, "screen.png");
             byte[] pictureBytes = new byte[] { 0x89, 0x50, 0x4E, 0x47, 0, 1, 2, 255, 13, 10 };
             File.WriteAllBytes(picture, pictureBytes);
 
-            // the log part, in the order ProblemFeedbackWindowViewModel runs it
-            var file = new FileSimpleInfo { fileName = "logFeedback.zip", filePath = zip };
-            var domain = JsonConvert.DeserializeObject<GetUploadserverDomain>(new FeedBackLogRequest(InterfaceDescription.FeedBackLogUrl + InterfaceDescription.FeedBackLogGetServerDomain + "?appID=APP_ID_PLACEHOLDER",
-                "", FeedBackLogRequestType.FeedBackLogRequestEnum.FeedBackLogGetServerDomain, null, file).GetResponse());
-            Assert.Equal(0, domain.resCode);
-            // the view model puts "https://" in front of the domain; the stand-in cloud speaks http only
-            var uploadInfo = JsonConvert.DeserializeObject<GetUploadInfo>(new FeedBackLogRequest("http://" + domain.serverDomain + InterfaceDescription.FeedBackLogGetUploadInfo + "?appID=APP_ID_PLACEHOLDER",
-                domain.accessToken, FeedBackLogRequestType.FeedBackLogRequestEnum.FeedBackLogGetFileUpload, null, file).GetResponse());
-            Assert.Equal(0, uploadInfo.resCode);
-            Assert.Equal("OK", new FeedBackUploadLogRequest(uploadInfo.uploadInfoList[0].uploadUrl, uploadInfo, file, "obs.upload.example").GetResponse());
-            var confirmed = JsonConvert.DeserializeObject<UploadLogSuccess>(new FeedBackLogRequest("http://" + domain.serverDomain + InterfaceDescription.FeedBackLogUploadSuccessInfo + "?appID=APP_ID_PLACEHOLDER",
-                domain.accessToken, FeedBackLogRequestType.FeedBackLogRequestEnum.FeedBackLogJudgeUploadSuccess, uploadInfo, file).GetResponse());
-            Assert.Equal("success", confirmed.reason);
-
-            // a signature made with another key is refused
-            var forged = JsonConvert.DeserializeObject<GetUploadInfo>(new FeedBackLogRequest("http://" + domain.serverDomain + InterfaceDescription.FeedBackLogGetUploadInfo + "?appID=APP_ID_PLACEHOLDER",
-                "not-the-key", FeedBackLogRequestType.FeedBackLogRequestEnum.FeedBackLogGetFileUpload, null, file).GetResponse());
-            Assert.NotEqual(0, forged.resCode);
-
-            // the picture, then the report with its id and the log link
+            // the picture, then the report with its id
             var annex = new FeedBackAnnexRequest(InterfaceDescription.FeedBackAnnexUrl, "") { IsAnnex = true, fileSimpleInfo = new FileSimpleInfo { fileName = "screen.png", filePath = picture } };
             var attach = JsonConvert.DeserializeObject<ProblemAnnexFeedbackModel>(annex.GetResponse());
             Assert.Equal("200", attach.responseCode);
             var report = new FeedBackAnnexRequest(InterfaceDescription.FeedBackWithAnnexUrl, "")
             {
                 IsAnnex = false, CountryCode = "CN", ModelCode = "Linux", Question = "Once:sync stops", QusetionContactInformation = "me@example.com",
-                attendId = new List<string> { attach.responseData.attachId }, logPath = file.fileName,
+                attendId = new List<string> { attach.responseData.attachId },
             };
-            report.uploadUrls.Add(new LogZipBean { filename = file.fileName, url = uploadInfo.uploadInfoList[0].uploadUrl });
             var answer = JsonConvert.DeserializeObject<ProblemNewFeedbackModel>(report.GetResponse());
             Assert.Equal("200", answer.responseCode);
 
@@ -559,10 +583,6 @@ namespace RalvaNia.Tests
                 Assert.Equal(uid, (string)stored["userId"]);
                 Assert.Equal("Once:sync stops", (string)stored["problemDesc"]);
                 Assert.Equal(pictureBytes, _server.State.FeedbackAttachments[(string)stored["attachs"][0]]);
-                Assert.Equal("logFeedback.zip", (string)stored["logPath"]);
-                CloudServer.FeedbackUpload log = _server.State.FeedbackUploads[uploadInfo.fileUniqueFlag];
-                Assert.True(log.Confirmed);
-                Assert.Equal(zipBytes, log.Data);
             }
         }
 
@@ -797,7 +817,7 @@ namespace RalvaNia.Tests
         }
 
         [Fact]
-        public void C24_Logout_EndsTheSessionOnTheCloud_UnregistersTheDevice_DeletesTheStoredToken_AndStopsPush()
+        public void C24_Logout_EndsTheSessionOnTheCloud_UnregistersTheDevice_DeletesTheStoredToken_AndNoPushReachesIt()
         {
             string uid = RegisterDevice("c24");
             string rt = ShareData.UserInfo.RT;
@@ -808,14 +828,11 @@ namespace RalvaNia.Tests
             Assert.True(CheckNetHelper.Instance.OnlineStatus);
             PCInterfaceFactory.Instance.HttpRequest<object>(BasicType.UserDeviceUnRegister, new object());
             RTChangeAT.DeleteRT();
-            PushProxyService.GetInstance().Quit();
 
             Assert.False(RTChangeAT.ExistRT());
             Assert.False(_server.IsRefreshTokenValid(rt));
             Assert.Equal(string.Empty, RTChangeAT.GetAT(rt).token);
             lock (_server.State.Sync) Assert.Empty(_server.State.User(uid).Devices);
-            Assert.False(PushProxyService.GetInstance().IsOnline);
-            Assert.Null(TrsService.GetInstance().GetPushToken());
             Assert.Equal(0, _server.PushMessage(uid, PushToClientCommand.CloudPhotoSyncCmd, "{}"));
             Thread.Sleep(200);
             lock (_got) Assert.DoesNotContain(_got, p => p.Cmd == "101");

@@ -126,8 +126,8 @@ namespace RalvaNia.Tests
 
                 var got = new List<PushToClientParameter>();
                 var service = PushProxyService.GetInstance();
-                service.PushMsgEvent = o => { lock (got) got.Add((PushToClientParameter)o); };
-                service.PushClientMsg("not a push parameter");
+                PushMsgDelegate subscriber = o => { lock (got) got.Add((PushToClientParameter)o); };
+                service.PushMsgEvent += subscriber;
                 TcpService.GetInstance().ConnectSocket();
                 try
                 {
@@ -168,6 +168,7 @@ namespace RalvaNia.Tests
                 }
                 finally
                 {
+                    service.PushMsgEvent -= subscriber;
                     TcpService.GetInstance().Quit();
                     push.Stop();
                 }

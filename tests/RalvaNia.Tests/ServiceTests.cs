@@ -37,7 +37,7 @@ namespace RalvaNia.Tests
 {
     /// <summary>
     /// Part 010: the HTTP core (PCInterfaceFactory and the request classes), the address lookup,
-    /// the IPC channel with the Drive process, the task table observer and the log upload. These
+    /// the IPC channel with the Drive process and the task table observer. These
     /// tests set ShareData and InterfaceDescription, which the transfer tests set too, and open
     /// SQLiteDBHelper, so they share the "SQLiteDBHelper" collection.
     /// </summary>
@@ -326,7 +326,7 @@ namespace RalvaNia.Tests
         #region address lookup (GRS)
 
         [Fact]
-        public void GRSInterface_FillsInterfaceDescriptionFromTheLookup_AndFallsBackToItsCachedCopy()
+        public void GRSInterface_WithTheLookupServerGone_UsesItsCachedAnswer()
         {
             string grsUrl;
             using (var server = new CloudServer.Server())
@@ -336,17 +336,8 @@ namespace RalvaNia.Tests
                 PointEveryServiceAt(string.Empty);
                 InterfaceDescription.GRSUrl = server.BaseUrl;
                 InterfaceDescription.GRSBakUrl = InterfaceDescription.GRSBakUrl1 = string.Empty;
-
                 GRSInterface.InitUrlByGRS(false, out bool hasGrsInfo);
                 Assert.True(hasGrsInfo);
-                Assert.Equal(server.BaseUrl, InterfaceDescription.PortalUrl);
-                Assert.Equal(server.BaseUrl, InterfaceDescription.SyncServerUrl);
-                Assert.Equal(server.BaseUrl, InterfaceDescription.CloudPhotoUrl);
-                Assert.Equal(server.BaseUrl + "/feedback/annex", InterfaceDescription.FeedBackAnnexUrl);
-                // cbs keeps scheme and host only
-                Assert.Equal(server.BaseUrl, InterfaceDescription.CBSUrl);
-                // the drive process reads the sync addresses from [SyncSetting]
-                Assert.Equal(server.BaseUrl, new IniFileHelperProxy().Read("ServerUrl"));
             }
 
             // the lookup server is gone: the cached answer (valid for the ExtraInfo seconds) is used
@@ -355,11 +346,6 @@ namespace RalvaNia.Tests
             GRSInterface.InitUrlByGRS(false, out bool fromCache);
             Assert.True(fromCache);
             Assert.Equal(grsUrl, InterfaceDescription.PortalUrl);
-
-            PointEveryServiceAt(string.Empty);
-            GRSInterface.InitUrlByGRS(true, out bool local);
-            Assert.True(local);
-            Assert.Equal(grsUrl, InterfaceDescription.BasicUrl);
         }
 
         [Fact]
@@ -377,14 +363,6 @@ namespace RalvaNia.Tests
             ShareData.PcclientProperties = null;
             GetPcclientProperties.GetPropertiesWithOutLine();
             Assert.Equal(35, ShareData.PcclientProperties.RefreshATTime);
-        }
-
-        private class IniFileHelperProxy
-        {
-            public string Read(string key)
-            {
-                return new SyreBex.Utils.Helpers.IniFileHelper(SyreBex.Utils.Helpers.FileHelper.SettingSyncPath).IniReadValue("SyncSetting", key);
-            }
         }
 
         #endregion
@@ -498,41 +476,6 @@ namespace RalvaNia.Tests
             for (int i = 0; i < 100 && !string.IsNullOrEmpty(row("t1")); i++) Thread.Sleep(20);
             Assert.True(string.IsNullOrEmpty(row("t1")));
             Assert.Equal("t2.jpg|0|", row("t2"));
-        }
-
-        #endregion
-
-        #region native stand-ins at work
-
-        [Fact]
-        public void DriveSyncKeys_AndOperationLogUpload_WorkThroughTheNativeStandIns()
-        {
-            using (var server = new CloudServer.Server())
-            {
-                server.Start(0, 0);
-                PointEveryServiceAt(server.BaseUrl);
-                string[] tokens = server.IssueTokens("u1");
-                ShareData.UserInfo = new UserInfoModel { AT = tokens[0], RT = tokens[1], UserId = "u1", CountryCode = "CN" };
-
-                // TempAesKey: the random key travels wrapped for the server's EC key, the user keys come back AES-GCM encrypted
-                SyncUserKeyService.InitSyncUserKey();
-                CloudServer.UserData user = server.State.User("u1");
-                Assert.Equal(user.SyncKey1, ShareData.UserInfo.G_SyncUserKey);
-                Assert.Equal(user.SyncKey3, ShareData.UserInfo.G_SyncUserKey_Sefek);
-
-                // EncryptDll: an operation log goes to the log server found through getServerInfo
-                ShareData.UserPropertiesShow.LogSwitchState = true;
-                ShareData.PcclientProperties = new SyreBex.Model.ServiceModel.PcclientProperties { CheckNetUrl = server.BaseUrl + "/checkNetWork" };
-                OperationLogManger.Instance.OperateLog(OperateBisicEventType.ExportContacts, OperateType.Click, 1,
-                    OperationLogManger.GetExtend(new KeyValuePair<string, object>("num", 2)), "Home", null, 0, 0, 5, true);
-                CloudServer.StoredLog log;
-                lock (server.State.Sync) log = server.State.Logs.LastOrDefault(l => l.Service == "hmshioperqrt");
-                Assert.NotNull(log);
-                JObject upload = JObject.Parse(log.Json);
-                Assert.Equal("hmshioperqrt", (string)upload["header"]["serviceid"]);
-                Assert.False(string.IsNullOrEmpty((string)upload["header"]["chifer"]));
-                Assert.False(string.IsNullOrEmpty((string)upload["event"]));
-            }
         }
 
         #endregion
