@@ -2,7 +2,8 @@
 // address lookup (GRS), account resource, portal (sign-in code/token exchange, refresh,
 // properties, tasks, logout, contacts export), user id and info, the Basic user foundation
 // service (devices, user register, sysConfInit/Refresh), space quota, OM config and update,
-// agreements, NSP files, PIM statistics, business, operation/BI log upload and feedback.
+// agreements, NSP files, PIM statistics, phone backups (CBS), business, operation/BI log upload
+// and feedback.
 using System;
 using System.Collections.Generic;
 using System.IO;
