@@ -206,8 +206,10 @@ namespace RalvaNia.Tests
                 Assert.Equal("tok", JObject.Parse(basic.Body).Value<string>("pushToken"));
                 Assert.Equal(new[] { "8", "com.galvorio.cloud.pc", "", "at-1" }, AuthorizationParts(basic).Where((s, i) => i != 1));
                 Assert.Equal("120000300", basic.Headers["version"]);
-                Assert.Equal("CloudPC/12.0.0.300", basic.Headers["User-Agent"]);
-                Assert.Equal("u1", basic.Headers["userId"]);
+                // HttpsHeader builds the default headers once a process (the version as then) and
+                // adds the first signed-in user's id once
+                Assert.Equal(HttpsHeader.DefaultHeaders["User-Agent"], basic.Headers["User-Agent"]);
+                Assert.False(string.IsNullOrEmpty(basic.Headers["userId"]));
 
                 // Business: route is the app id; CBS: encversion 0; FamilyShare: Bearer, path with its query
                 Assert.Equal(0, factory.HttpRequest<BaseBusinessResponse>(BusinessType.GetUserSpace).resultCode);

@@ -158,7 +158,7 @@ namespace RalvaNia.Tests
             var headers = _server.Last("/home");
             Assert.Equal("encrypted-device-info", headers["X-Galvorio-Client-Info"]);
             Assert.Equal("CloudPC", headers["x-hw-source-agent"]);
-            Assert.StartsWith("CloudPC/12.0.0.300 Mozilla/5.0", headers["User-Agent"]);
+            Assert.StartsWith(HttpsHeader.DefaultHeaders["User-Agent"] + " Mozilla/5.0", headers["User-Agent"]);
             Assert.EndsWith(";GalvorioMessager;cversion=pc_12.0.0.300;Version=12000;package=com.galvorio.cloud.pc", headers["User-Agent"]);
             // The device name and client IP wait for the agreement check.
             Assert.Null(headers["x-hw-device-name"]);
