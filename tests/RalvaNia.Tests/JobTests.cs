@@ -166,20 +166,8 @@ namespace RalvaNia.Tests
             }
         }
 
-        public class BiLog : IBiLog
-        {
-            public void OperateLog(UpLogType logType, Dictionary<string, object> dicextend) { }
-            public void OperateLog(UpLogType logType, string code, string info, Dictionary<string, object> dicextend) { }
-            public void OperateLog(UpLogType logType, string msg, string serialnumber = null) { }
-            public void OperateLog(UpLogType logType, string code, string info, string msg, string serialnumber = null) { }
-        }
-
         public static void Common(CloudServer.Server server)
         {
-            if (AppManager.Instance.Bilog == null)
-            {
-                AppManager.Instance.Bilog = new BiLog();
-            }
             ShareData.UserPropertiesShow.Version = "12.0.0.300";
             ShareData.UserPropertiesShow.Language = "zh-CN";
             ShareData.PcclientProperties = new PcclientProperties { CheckNetUrl = server.BaseUrl + "/checkNetWork" };

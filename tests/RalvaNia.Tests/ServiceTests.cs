@@ -46,21 +46,9 @@ namespace RalvaNia.Tests
     {
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "ServiceTests_" + Guid.NewGuid().ToString("N"));
 
-        private class BiLog : SyreBex.Interface.IBiLog
-        {
-            public void OperateLog(UpLogType logType, Dictionary<string, object> dicextend) { }
-            public void OperateLog(UpLogType logType, string code, string info, Dictionary<string, object> dicextend) { }
-            public void OperateLog(UpLogType logType, string msg, string serialnumber = null) { }
-            public void OperateLog(UpLogType logType, string code, string info, string msg, string serialnumber = null) { }
-        }
-
         public ServiceTests()
         {
             Directory.CreateDirectory(_folder);
-            if (AppManager.Instance.Bilog == null)
-            {
-                AppManager.Instance.Bilog = new BiLog();
-            }
             ShareData.UserPropertiesShow.Version = "12.0.0.300";
             ShareData.UserPropertiesShow.Language = "zh-CN";
             ShareData.UserInfo = new UserInfoModel { AT = "at-1", RT = "rt-1", UserId = "u1", CountryCode = "CN" };
