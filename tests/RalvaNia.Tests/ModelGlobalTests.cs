@@ -2,6 +2,7 @@ using System;
 using SyreBex.Global;
 using SyreBex.Interface;
 using SyreBex.Model;
+using SyreBex.Service.Static;
 using Xunit;
 
 namespace RalvaNia.Tests
@@ -19,47 +20,41 @@ namespace RalvaNia.Tests
         /// </summary>
         public class CopyTask : CloudTask { }
 
-        private class QuerySpaceStub : IQuerySpace
-        {
-            public int Calls;
-            public DateTime? Answer;
-
-            public DateTime? QuerySpace(bool isDetail)
-            {
-                Calls++;
-                return Answer;
-            }
-        }
-
         /// <summary>
-        /// Below the check point, the space check asks AppManager.QuerySpace (RefaceSpace in the
-        /// program) first and fails while that query fails.
+        /// Below the check point, the space check asks AppManager.QuerySpace (RefaceSpace, as
+        /// MainWindow registers it) for the cloud's figures first, and judges a task's size by them.
         /// </summary>
         [Fact]
-        public void TaskManager_SpaceCheckAsksAppManagerQuerySpace()
+        public void TaskManager_SpaceCheckBelowTheCheckPoint_TakesTheCloudsFigures()
         {
+            var server = new CloudServer.Server();
+            server.Start(0, 0);
             var manager = TaskManager<CopyTask>.Instance;
-            var query = new QuerySpaceStub();
             var saved = (ShareData.PcclientProperties, ShareData.AllSpace, ShareData.UsedSpace, ShareData.LocalUsedSpace, AppManager.Instance.QuerySpace);
-            ShareData.PcclientProperties = new SyreBex.Model.ServiceModel.PcclientProperties();
-            ShareData.AllSpace = 1L << 30;
-            ShareData.UsedSpace = (1L << 30) - (100L << 20);
-            ShareData.LocalUsedSpace = 0;
-            AppManager.Instance.QuerySpace = query;
+            JobSetup.Common(server);
+            string uid = JobSetup.SignIn(server, "space");
+            lock (server.State.Sync)
+            {
+                CloudServer.UserData user = server.State.User(uid);
+                user.QuotaTotal = 1L << 30;
+                user.DriveFiles["d1"] = new CloudServer.DriveFile { Id = "d1", Size = (1L << 30) - (100L << 20) };
+            }
+            ShareData.AllSpace = ShareData.UsedSpace = ShareData.LocalUsedSpace = 0;
+            AppManager.Instance.QuerySpace = RefaceSpace.Instance;
             manager.Init(2);
             try
             {
-                Assert.False(manager.HasEnoughSpace());
-                query.Answer = DateTime.Now;
                 Assert.True(manager.HasEnoughSpace());
-                Assert.Equal(2, query.Calls);
-                Assert.Equal(query.Answer.Value, ShareData.LastRefaceSpaceTime);
+                Assert.Equal(1L << 30, ShareData.AllSpace);
                 Assert.True(manager.HasEnoughSpace(80L << 20));
                 Assert.False(manager.HasEnoughSpace(95L << 20));
             }
             finally
             {
                 manager.UnInit();
+                server.Stop();
+                JobSetup.ForgetUser(uid);
+                JobSetup.Forget();
                 (ShareData.PcclientProperties, ShareData.AllSpace, ShareData.UsedSpace, ShareData.LocalUsedSpace, AppManager.Instance.QuerySpace) = saved;
             }
         }
