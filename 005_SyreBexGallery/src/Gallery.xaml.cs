@@ -110,7 +110,8 @@ namespace SyreBex.Gallery
             this.DataContext = this._viewModel;
             this._syncMode = syncMode;
             this.InitAlbums();
-            // The "all photos" album (Pictures) is selected by default, as InitAlbums does.
+            // The "all" album is selected by default. If the list is not filled yet, the selection
+            // is null.
             this._viewModel.SelectedAlbum = this._viewModel.AlbumInfoList.FirstOrDefault(t => t.AlbumId.Equals(DefaultSystemAlbumType.Pictures.ToString()));
             Messenger.Instance().Register("InitializeButtonStatusCommand", InitializeButtonStatus);
         }
@@ -1117,16 +1118,7 @@ namespace SyreBex.Gallery
                                     // The target album is copied to a local before the await,
                                     // because later drag events can change dropGalleryAlbum.
                                     var needUploadAlbum = this.dropGalleryAlbum; // 最终需要的目标相册
-                                    // A system album takes no files itself: the user picks an album,
-                                    // as for a drop on the photo grid.
-                                    if (SyreBex.Common.GlobalConstDescription.CANNOTUPLOADSYSTEMALBUMIDS.Contains(needUploadAlbum.AlbumId))
-                                    {
-                                        this.SelectAlbumsWindowUpload(dragCorrectUploadFiles);
-                                    }
-                                    else
-                                    {
-                                        await this.AddToLocal(dragCorrectUploadFiles, needUploadAlbum.AlbumId);
-                                    }
+                                    await this.AddToLocal(dragCorrectUploadFiles, needUploadAlbum.AlbumId);
                                 }
                             }
                         }

@@ -32,6 +32,7 @@ namespace SyreBex.Gallery
 
         private AlbumDetailDisplay _detailDisplay;
 
+        private Window _popup;
         private AdornerLayer _AdornerLayer;
         private bool bIsDraging = false;
         private List<GalleryFile> _dragAlbumItemModels;
@@ -458,12 +459,13 @@ namespace SyreBex.Gallery
             {
                 PopupDialogHelper.MessageError(Application.Current.MainWindow, FindResource("GetVersionFaild") as string);
             }
-            // Both popup types show a modal message box, which is closed by the time it returns, so
-            // no window stays open for ClosePopup.
-            return null;
+            // Both popup types show a message box and return the _popup field, which this method
+            // never assigns.
+            return _popup;
         }
         public void ClosePopup()
         {
+            _popup.Close();
         }
         #region 拖拽功能
         

@@ -73,9 +73,7 @@ namespace SyreBex.Gallery
         /// </summary>
         private void SliderPosition_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
-            // The view model moves the slider too (the detail page's zoom); only a change made here
-            // with the pointer on the control is applied.
-            if (_viewModel != null && IsMouseOver)
+            if (_viewModel != null)
             {
                 _viewModel.ChangeSliderValueCommand.Execute(NeedSaveValue);
             }

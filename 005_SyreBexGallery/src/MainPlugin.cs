@@ -143,10 +143,11 @@ namespace SyreBex.Gallery
                             //重置全部 GalleryFile Offset 为 0
                             SQLiteDBHelper.Instance.ExecuteNonQuery("UPDATE GalleryFile SET Offset = 0;");
 
-                            // Both are awaited, so the record is in place before the gallery opens.
-                            await SQLiteDBHelper.Instance.ExecuteNonQueryAsync("DELETE FROM AlbumLocalVersion");
+                            // These two async calls are not awaited, so the delete and the insert
+                            // may still be running when this method returns true.
+                            SQLiteDBHelper.Instance.ExecuteNonQueryAsync("DELETE FROM AlbumLocalVersion");
 
-                            await SQLiteDBHelper.Instance.FastExecuteItemAsync<AlbumLocalVersion>(@"INSERT OR REPLACE INTO AlbumLocalVersion (
+                            SQLiteDBHelper.Instance.FastExecuteItemAsync<AlbumLocalVersion>(@"INSERT OR REPLACE INTO AlbumLocalVersion (
                                             SyncToken,
                                             BriefingTime,
                                             RecyCursor,

@@ -493,7 +493,7 @@ namespace SyreBex.Gallery.ViewModel
             if(SelectedAlbumItem != null)
             {
                 OperationLogManger.Instance.OperateSwitchPageLog(OperateSwitchPageEventType.PICTURE_DETAIL, OperateType.CLOSE,OperateSwitchPageEventType.GALLERY_DETAIL.ToString(),1,OperationLogManger.GetExtend(
-                   new KeyValuePair<string, object>("id", SelectedAlbumItem.UniqueId)),0,OprTypeDelayedFlag.NoDelayed);
+                   new KeyValuePair<string, object>("id", SelectedAlbumItem.UniqueId)),0,OprTypeDelayedFlag.NOT_DELAY);
             }
         }
 
@@ -505,7 +505,7 @@ namespace SyreBex.Gallery.ViewModel
         {
             if (Visibility == Visibility.Visible)
             {
-                OperationLogManger.Instance.OperateSwitchPageLog(OperateSwitchPageEventType.PICTURE_DETAIL, OperateType.ESC,OperateSwitchPageEventType.GALLERY_DETAIL.ToString(), 1, null, 0,OprTypeDelayedFlag.Delayed);
+                OperationLogManger.Instance.OperateSwitchPageLog(OperateSwitchPageEventType.PICTURE_DETAIL, OperateType.ESC,OperateSwitchPageEventType.GALLERY_DETAIL.ToString(), 1, null, 0,OprTypeDelayedFlag.DELAY);
                 CloseCommand.Execute(null);
             }
         }

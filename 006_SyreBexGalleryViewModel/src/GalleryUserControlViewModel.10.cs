@@ -101,7 +101,7 @@ namespace SyreBex.Gallery.ViewModel
                         LogHelper.WriteTraceLog(ModuleType.GalleryApp, UpLogType.Gallery_Common_LoadSettings, GetType().Name, "BriefingResult", briefingResult.ToString());
                         // Only success finishes the full download, and only an explicit failure
                         // arms the version polling. Any other result does neither.
-                        if (briefingResult == BriefingResult.BriefingSuccess)
+                        if (briefingResult == BriefingResult.BriefingSucceed)
                         {
                             AllDownCompleted();
                         }
@@ -139,17 +139,17 @@ namespace SyreBex.Gallery.ViewModel
                 var samegallery = originalSource.FirstOrDefault(x => object.Equals(x.UniqueId, firstfile.UniqueId));
                 if (samegallery != null)
                 {
-                    // originalSource is changed on the application's dispatcher thread. The call is
+                    // originalSource is changed on the window's dispatcher thread. The call is
                     // made inline when already on that thread, and through a synchronous Invoke
                     // otherwise.
-                    if (Application.Current.Dispatcher.Thread == Thread.CurrentThread)
+                    if (Wnd.Dispatcher.Thread == Thread.CurrentThread)
                     {
                         this.originalSource.Remove(samegallery);
                         CallToRefreshAlbumCover(samegallery, NotifyCollectionChangedAction.Remove);
                     }
                     else
                     {
-                        Application.Current.Dispatcher.Invoke(() =>
+                        Wnd.Dispatcher.Invoke(() =>
                         {
                             this.originalSource.Remove(samegallery);
                             CallToRefreshAlbumCover(samegallery, NotifyCollectionChangedAction.Remove);
@@ -159,6 +159,11 @@ namespace SyreBex.Gallery.ViewModel
                 }
             }
         }
+
+        /// <summary>
+        /// 界面线程所在的对象
+        /// </summary>
+        private static DispatcherObject Wnd => Application.Current;
 
         /// <summary>
         /// 选中列表去掉已不在显示列表中的项
@@ -218,8 +223,8 @@ namespace SyreBex.Gallery.ViewModel
                     }
                     else
                     {
-                        // Members of a burst group are not reinserted; they show through their cover.
-                        if (!Equals(galleryFile.ContinuousType, ContinuousShootingType.Item))
+                        // Bottom items of a continuous shot are not reinserted.
+                        if (!Equals(galleryFile.ContinuousType, ContinuousShootingType.Bottom))
                         {
                             InsertDs(galleryFile, originalSource.IndexOf(galleryFile), displaySource, false, true);
                         }
@@ -229,9 +234,9 @@ namespace SyreBex.Gallery.ViewModel
                         //相册日期需要处理
                         FilterSelectedItems();
 
-                        // Once the item is gone, any date header with the same date text is
+                        // Once the item is gone, any DateNOHead entry with the same date text is
                         // removed from the display.
-                        var deletehead = displaySource.FirstOrDefault(x => x.GalleryItemType == GalleryItemType.Picture && x.DateText == galleryFile.DateText);
+                        var deletehead = displaySource.FirstOrDefault(x => x.GalleryItemType == GalleryItemType.DateNOHead && x.DateText == galleryFile.DateText);
 
                         if (deletehead != null)
                         {
@@ -281,7 +286,7 @@ namespace SyreBex.Gallery.ViewModel
                     //相册日期需要处理
                     FilterSelectedItems();
 
-                    var deletehead = displaySource.FirstOrDefault(x => x.GalleryItemType == GalleryItemType.Picture && x.DateText == galleryFile.DateText);
+                    var deletehead = displaySource.FirstOrDefault(x => x.GalleryItemType == GalleryItemType.DateNOHead && x.DateText == galleryFile.DateText);
 
                     if (deletehead != null)
                     {

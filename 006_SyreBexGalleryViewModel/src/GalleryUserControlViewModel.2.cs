@@ -27,7 +27,7 @@ namespace SyreBex.Gallery.ViewModel
         #region Common Fun
 
         /// <summary>
-        /// Keeps source newest-first, with a date header item (Picture) placed before the first
+        /// Keeps source newest-first, with a DescriptionBar header item placed before the first
         /// item of each DateText group. A DateGroupCountDictionary count above 1 is taken to mean
         /// the model's date group is already shown, so it already has a header. A count of 1 or a
         /// missing key means a new header is added.
@@ -41,7 +41,7 @@ namespace SyreBex.Gallery.ViewModel
                 {
                     DispatcherHelper.RunSync(() =>
                     {
-                        source.Add(new GalleryFile { GalleryItemType = GalleryItemType.Picture, DateText = model.DateText });//占位图片
+                        source.Add(new GalleryFile { GalleryItemType = GalleryItemType.DescriptionBar, DateText = model.DateText });//占位图片
                         source.Add(model);
                     });
                 }
@@ -60,7 +60,7 @@ namespace SyreBex.Gallery.ViewModel
                     {
                         DispatcherHelper.RunSync(() =>
                         {
-                            source.Add(new GalleryFile { GalleryItemType = GalleryItemType.Picture, DateText = model.DateText });//占位图片
+                            source.Add(new GalleryFile { GalleryItemType = GalleryItemType.DescriptionBar, DateText = model.DateText });//占位图片
                             source.Add(model);
                         });
                     }
@@ -102,7 +102,7 @@ namespace SyreBex.Gallery.ViewModel
                             DispatcherHelper.RunSync(() =>
                             {
                                 source.Insert(i - 1, model);
-                                source.Insert(i - 1, new GalleryFile { GalleryItemType = GalleryItemType.Picture, DateText = model.DateText });//占位符
+                                source.Insert(i - 1, new GalleryFile { GalleryItemType = GalleryItemType.DescriptionBar, DateText = model.DateText });//占位符
                             });
                             break;
                         }
@@ -132,7 +132,7 @@ namespace SyreBex.Gallery.ViewModel
                 {
                     DispatcherHelper.RunSync(() =>
                     {
-                        source.Add(new GalleryFile { GalleryItemType = GalleryItemType.Picture, DateText = model.DateText });//占位图片
+                        source.Add(new GalleryFile { GalleryItemType = GalleryItemType.DescriptionBar, DateText = model.DateText });//占位图片
                         source.Add(model);
                     });
                 }
@@ -153,7 +153,7 @@ namespace SyreBex.Gallery.ViewModel
                         {
                             DispatcherHelper.RunSync(() =>
                             {
-                                source.Add(new GalleryFile { GalleryItemType = GalleryItemType.Picture, DateText = model.DateText });//占位图片
+                                source.Add(new GalleryFile { GalleryItemType = GalleryItemType.DescriptionBar, DateText = model.DateText });//占位图片
                                 source.Add(model);
                             });
                         }
@@ -184,7 +184,7 @@ namespace SyreBex.Gallery.ViewModel
                                 DispatcherHelper.RunSync(() =>
                                 {
                                     source.Insert(i - 1, model);
-                                    source.Insert(i - 1, new GalleryFile { GalleryItemType = GalleryItemType.Picture, DateText = model.DateText });//占位符
+                                    source.Insert(i - 1, new GalleryFile { GalleryItemType = GalleryItemType.DescriptionBar, DateText = model.DateText });//占位符
                                 });
                                 break;
                             }
@@ -317,7 +317,7 @@ namespace SyreBex.Gallery.ViewModel
                 {
                     DispatcherHelper.RunSync(() =>
                     {
-                        var realTimeModel = source.FirstOrDefault(x => x.GalleryItemType == GalleryItemType.Picture && x.DateText == model.DateText);
+                        var realTimeModel = source.FirstOrDefault(x => x.GalleryItemType == GalleryItemType.DescriptionBar && x.DateText == model.DateText);
                         if (realTimeModel != null)
                         {
                             source.Remove(realTimeModel);
@@ -479,7 +479,7 @@ namespace SyreBex.Gallery.ViewModel
                         {
                             DisplaySource = displaySourceTemp;
                             // The first element is passed to the cover action, and with the header
-                            // layout used above that element can be a date header.
+                            // layout used above that element can be a DescriptionBar.
                             ChangeAlbumRefreshAlbumCoverImageAction?.Invoke(displaySourceTemp[0]);
                         }
                         else

@@ -719,7 +719,7 @@ namespace SyreBex.Gallery.ViewModel
         private void AlbumDisplay()
         {
             LogHelper.WriteBeginTraceLog(ModuleType.Gallery, UpLogType.GalleryDisplayAlbum, GetType().Name, nameof(AlbumDisplay), Pairing.PairedWith("currentShowAblumId", currentShowAblumId));
-            // Date grouping is used only for the Pictures album. Every other album id, including the
+            // Date grouping is used only for the date album. Every other album id, including the
             // recycle album, takes one of the flat branches below.
             IsDateGroupType = DefaultSystemAlbumType.Pictures.ToString().Equals(currentShowAblumId);
             if (IsDateGroupType)
@@ -738,7 +738,7 @@ namespace SyreBex.Gallery.ViewModel
                 // branches add items one at a time with AddItem.
                 ItemSourceOccupy(displaySourceTemp);
             }
-            else if (GlobalConstDescription.DEFAULEALBUM_RECENTLYDELETED.Equals(currentShowAblumId))
+            else if ("default-album-3".Equals(currentShowAblumId))
             {
                 bool hasCloudDelete = false;
                 // GetServerTime can fail. In that case isTimeConvert is false and nothing is
@@ -767,7 +767,7 @@ namespace SyreBex.Gallery.ViewModel
                     }
                     else
                     {
-                        AddItem(GalleryItemType.Image, item, displaySourceTemp, 0);
+                        AddItem(GalleryItemType.ContentItem, item, displaySourceTemp, 0);
                     }
                 }
                 // The UPDATE applies the same cutoff as the loop. It covers every row past the
@@ -781,34 +781,36 @@ namespace SyreBex.Gallery.ViewModel
             else if (DefaultSystemAlbumType.Video.ToString().Equals(currentShowAblumId) || DefaultSystemAlbumType.Image.ToString().Equals(currentShowAblumId))
             {
                 IOrderedEnumerable<GalleryFile> items;
+                // Media type 2 is treated as video and 1 as photo. An item with any other value
+                // appears in neither album.
                 if (DefaultSystemAlbumType.Video.ToString().Equals(currentShowAblumId))
                 {
                     //视频
-                    items = originalSource.Where(x => !x.IsRecycle && FileType.Video.Equals(x.FileType)).OrderByDescending(x => x.CreateTime);
+                    items = originalSource.Where(x => !x.IsRecycle && x.MediaType == 2).OrderByDescending(x => x.SortTime);
                 }
                 else
                 {
                     //图像
-                    items = originalSource.Where(x => !x.IsRecycle && !FileType.Video.Equals(x.FileType)).OrderByDescending(x => x.CreateTime);
+                    items = originalSource.Where(x => !x.IsRecycle && x.MediaType == 1).OrderByDescending(x => x.SortTime);
                 }
                 foreach (var item in items)
                 {
                     item.IsSelected = false;
                     item.IsTotalSelected = false;
-                    AddItem(GalleryItemType.Image, item, displaySourceTemp, 0);
+                    AddItem(GalleryItemType.ContentItem, item, displaySourceTemp, 0);
                 }
             }
             else if (DefaultSystemAlbumType.RecentlyUpload.ToString().Equals(currentShowAblumId))
             {
-                //近三个月上传
+                //近三个月
 
                 var datetime = DateTime.Now.AddDays(-90);
                 var time = TimeHelper.ConvertDateTimeToLong(datetime);
-                foreach (var item in originalSource.Where(x => !x.IsRecycle && x.FirstUpdateTime >= time).OrderByDescending(x => x.FirstUpdateTime))
+                foreach (var item in originalSource.Where(x => !x.IsRecycle && x.SortTime >= time).OrderByDescending(x => x.SortTime))
                 {
                     item.IsSelected = false;
                     item.IsTotalSelected = false;
-                    AddItem(GalleryItemType.Image, item, displaySourceTemp, 0);
+                    AddItem(GalleryItemType.ContentItem, item, displaySourceTemp, 0);
                 }
             }
             else
@@ -823,7 +825,7 @@ namespace SyreBex.Gallery.ViewModel
                     {
                         if (!item.IsRecycle && item.IsFavorite)
                         {
-                            AddItem(GalleryItemType.Image, item, displaySourceTemp, 0);
+                            AddItem(GalleryItemType.ContentItem, item, displaySourceTemp, 0);
                         }
                     }
                     else
@@ -832,7 +834,7 @@ namespace SyreBex.Gallery.ViewModel
                         // bin. An unknown id produces an empty list, not an error.
                         if (!item.IsRecycle && Equals(item.AlbumId, currentShowAblumId))
                         {
-                            AddItem(GalleryItemType.Image, item, displaySourceTemp, 0);
+                            AddItem(GalleryItemType.ContentItem, item, displaySourceTemp, 0);
                         }
                     }
                 }

@@ -261,7 +261,7 @@ namespace SyreBex.Gallery.ViewModel
                     LastBriefingTime = TimeHelper.ConvertDateTimeToInt(DateTime.Now);
                     Thread briefThread = new Thread(new ThreadStart(() =>
                     {
-                        if (BriefingHelper.Instance.BeginBriefing(BriefingType.RefreshUI) == BriefingResult.BriefingSuccess)
+                        if (BriefingHelper.Instance.BeginBriefing(BriefingType.RefreshUI) == BriefingResult.Success)
                         {
                             long briefingTime = TimeHelper.ConvertDateTimeToLong(DateTime.Now);
                             LastBriefingTime = briefingTime;
@@ -584,10 +584,10 @@ namespace SyreBex.Gallery.ViewModel
                         {
                             dicContinuous[onlyGalleryFile.Guid].UniqueId = onlyGalleryFile.UniqueId;
                             dicContinuous[onlyGalleryFile.Guid].ServerAlbumId = onlyGalleryFile.AlbumId;
-                            // For a burst cover (grouped or not) the uploaded file is the cover. Every member
+                            // For ToN and T0N groups the uploaded file is the cover. Every member
                             // whose CoverUniqueId still holds the old Guid is repointed to the new
                             // UniqueId, and those rows are updated together.
-                            if (ContinuousShootingType.Parent.Equals(dicContinuous[onlyGalleryFile.Guid].ContinuousType) || ContinuousShootingType.BURST_COVER.Equals(dicContinuous[onlyGalleryFile.Guid].ContinuousType))
+                            if (ContinuousShootingType.ToN.Equals(dicContinuous[onlyGalleryFile.Guid].ContinuousType) || ContinuousShootingType.T0N.Equals(dicContinuous[onlyGalleryFile.Guid].ContinuousType))
                             {
                                 dicContinuous[onlyGalleryFile.Guid].CoverUniqueId = onlyGalleryFile.UniqueId;
                                 var dic = dicContinuous.Where(x => onlyGalleryFile.Guid.Equals(x.Value.CoverUniqueId)).ToDictionary(k => k.Key, value => value.Value);
@@ -608,7 +608,7 @@ namespace SyreBex.Gallery.ViewModel
                                 {
                                     dicContinuous[onlyGalleryFile.Guid].SyncState = false;//把封面文件的状态改了
                                 }
-                                SQLiteDBHelper.Instance.ExecuteUpdateListAsync(@"UPDATE GalleryFile SET CoverUniqueId=@CoverUniqueId where UniqueId=@UniqueId;", SaveManager.Instance.GalleryFileTrans.UpdateContinuousParameter(new Dictionary<string, GalleryFile> { { onlyGalleryFile.UniqueId, dicContinuous[onlyGalleryFile.Guid] } }));
+                                SQLiteDBHelper.Instance.ExecuteNonQueryAsync(string.Format(@"UPDATE GalleryFile SET CoverUniqueId=@CoverUniqueId where UniqueId=@UniqueId;", onlyGalleryFile.UniqueId, onlyGalleryFile.UniqueId));
                             }
                             else
                             {
@@ -648,7 +648,7 @@ namespace SyreBex.Gallery.ViewModel
             else
             {
                 dicContinuous[coverid].SyncState = false;
-                dicContinuous[coverid].GalleryState = GalleryState.Sync;
+                dicContinuous[coverid].GalleryState = GalleryState.Normal;
             }
         }
         /// <summary>
@@ -670,7 +670,7 @@ namespace SyreBex.Gallery.ViewModel
                             x.FileId = onlyGalleryFile.FileId;
                             if (x.GalleryState == GalleryState.Downloading)
                             {
-                                x.GalleryState = GalleryState.Sync;
+                                x.GalleryState = GalleryState.Normal;
                             }
                         });
                     }
@@ -688,14 +688,14 @@ namespace SyreBex.Gallery.ViewModel
             // album.
             if (currentShowAblumId != null && currentShowAblumId.Equals("default-album-3"))
             {
-                DeleteOrRestoreGalleryFiles(GalleryOperateType.DeleteDirect);
+                DeleteOrRestoreGalleryFiles(GalleryOperateType.CompleteDelete);
                 return;
             }
-            DeleteOrRestoreGalleryFiles(GalleryOperateType.Delete);
+            DeleteOrRestoreGalleryFiles(GalleryOperateType.RecycleAndDelete);
         }
         private void Recover()
         {
-            DeleteOrRestoreGalleryFiles(GalleryOperateType.Recover);
+            DeleteOrRestoreGalleryFiles(GalleryOperateType.FileRestore);
         }
         private void AlbumMove()
         {

@@ -35,6 +35,8 @@ namespace SyreBex.Gallery.ViewModel
         {
             BiLogManager.Instance.OperateLog(UpLog.GalleryDatePicker);
             LogHelper.WriteBeginTraceLog(ModuleType.Gallery, UpLog.GallerySelectAll, GetType().Name, "ShowDatePicker");
+            // The dictionary is static and shared by every instance; while it is null the picker
+            // is not shown at all.
             if (DateGroupCountDictionary != null)
             {
                 // Keys are day numbers such as 20240315; integer division by 100 groups them by
@@ -95,7 +97,7 @@ namespace SyreBex.Gallery.ViewModel
                     {
                         // Once an item in a date is cleared, the date header can no longer be
                         // fully selected, so its IsTotalSelected is turned off.
-                        dateFile = DisplaySource.FirstOrDefault(x => x.GalleryItemType == GalleryItemType.Picture && x.DateText == i.DateText);
+                        dateFile = DisplaySource.FirstOrDefault(x => x.GalleryItemType == GalleryItemType.PhotoSetFile && x.DateText == i.DateText);
                     }
                     if (dateFile != null)
                     {
@@ -114,11 +116,11 @@ namespace SyreBex.Gallery.ViewModel
         {
             // The date header is marked fully selected only when no plain item of that date is
             // left unselected.
-            if (DisplaySource.Any(x => !x.IsSelected && x.DateText == date && x.GalleryItemType == GalleryItemType.Image))
+            if (DisplaySource.Any(x => !x.IsSelected && x.DateText == date && x.GalleryItemType == GalleryItemType.Item))
             {
                 return;
             }
-            GalleryFile dateFile = DisplaySource.FirstOrDefault(x => x.GalleryItemType == GalleryItemType.Picture && x.DateText == date);
+            GalleryFile dateFile = DisplaySource.FirstOrDefault(x => x.GalleryItemType == GalleryItemType.PhotoSetFile && x.DateText == date);
             if (dateFile != null)
             {
                 dateFile.IsTotalSelected = true;
@@ -152,7 +154,7 @@ namespace SyreBex.Gallery.ViewModel
                         if (SelectDisplayAlbumItemModelList.Count > 0)
                         {
                             // The cancel is logged only when something was actually selected.
-                            OperationLogManger.Instance.OperateBisicLog(OperateBisicEventType.GalleryCancelAllSelect, OperateType.FrontEndOperate, 1, OperationLogManger.GetExtend(Pairing.PairedWith("total", AppManager.Instance.Gallery.GetOriginalSource().Count)), 0, OprTypeDelayedFlag.Delayed);
+                            OperationLogManger.Instance.OperateBisicLog(OperateBisicEventType.GalleryCancelAllSelect, OperateType.FrontEndOperate, 1, OperationLogManger.GetExtend(Pairing.PairedWith("total", AppManager.Instance.Gallery.GetOriginalSource().Count)), 0, OprTypeDelayedFlag.NotImportant);
                         }
                         SelectDisplayAlbumItemModelList.Clear();
                     }
@@ -183,7 +185,7 @@ namespace SyreBex.Gallery.ViewModel
                 if (selectItem[0].IsTotalSelected)
                 {
                     //全不选
-                    OperationLogManger.Instance.OperateBisicLog(OperateBisicEventType.GalleryCancelGroupPressImage, OperateType.FrontEndOperate, 1, OperationLogManger.GetExtend(Pairing.PairedWith("date", date), Pairing.PairedWith("total", AppManager.Instance.Gallery.GetOriginalSource().Count)), 0, OprTypeDelayedFlag.NoDelayed);
+                    OperationLogManger.Instance.OperateBisicLog(OperateBisicEventType.GalleryCancelGroupPressImage, OperateType.FrontEndOperate, 1, OperationLogManger.GetExtend(Pairing.PairedWith("date", date), Pairing.PairedWith("total", AppManager.Instance.Gallery.GetOriginalSource().Count)), 0, OprTypeDelayedFlag.Important);
                     BiLogManager.Instance.OperateLog(UpLog.GalleryBatchRemoveSelect, new Dictionary<string, object>() { ["date"] = date });
 
                     foreach (GalleryFile i in DisplaySource.Where(x => x.DateText == date).ToList())
@@ -205,7 +207,7 @@ namespace SyreBex.Gallery.ViewModel
                 else
                 {
                     //全选
-                    OperationLogManger.Instance.OperateBisicLog(OperateBisicEventType.GalleryPressGroupImage, OperateType.FrontEndOperate, 1, OperationLogManger.GetExtend(Pairing.PairedWith("date", date), Pairing.PairedWith("total", AppManager.Instance.Gallery.GetOriginalSource().Count)), 0, OprTypeDelayedFlag.NoDelayed);
+                    OperationLogManger.Instance.OperateBisicLog(OperateBisicEventType.GalleryPressGroupImage, OperateType.FrontEndOperate, 1, OperationLogManger.GetExtend(Pairing.PairedWith("date", date), Pairing.PairedWith("total", AppManager.Instance.Gallery.GetOriginalSource().Count)), 0, OprTypeDelayedFlag.Important);
                     BiLogManager.Instance.OperateLog(UpLog.GallerySelectAll, new Dictionary<string, object>() { ["date"] = date });
                     var DateItem = DisplaySource.Where(x => x.DateText == date).ToList();
 
@@ -218,7 +220,7 @@ namespace SyreBex.Gallery.ViewModel
                         foreach (GalleryFile i in DateItem)
                         {
                             i.IsSelected = true;
-                            if (Equals(i.GalleryItemType, GalleryItemType.Image))
+                            if (Equals(i.GalleryItemType, GalleryItemType.Item))
                             {
                                 SelectDisplayAlbumItemModelList.Add(i);
                             }
@@ -235,7 +237,7 @@ namespace SyreBex.Gallery.ViewModel
                                 i.IsSelected = true;
                                 // Contains check keeps an item from being listed twice when the
                                 // date is selected again in multi-select mode.
-                                if (Equals(i.GalleryItemType, GalleryItemType.Image) && !SelectDisplayAlbumItemModelList.Contains(i))
+                                if (Equals(i.GalleryItemType, GalleryItemType.Item) && !SelectDisplayAlbumItemModelList.Contains(i))
                                 {
                                     SelectDisplayAlbumItemModelList.Add(i);
                                 }
@@ -498,14 +500,14 @@ namespace SyreBex.Gallery.ViewModel
                         GetType().Name,
                         "BriefingResult", result.ToString());
 
-                    // Only a successful briefing marks the full download as complete; any other
-                    // result except a failed briefing leaves the local state as it was, so the
-                    // next run repeats the full download.
-                    if (BriefingResult.BriefingSuccess == result)
+                    // Only a None result marks the full download as complete; any other result
+                    // except RequestFailed leaves the local state as it was, so the next run
+                    // repeats the full download.
+                    if (BriefingResult.None == result)
                     {
                         AllDownCompleted();
                     }
-                    else if (BriefingResult.BriefingFailed == result)
+                    else if (BriefingResult.RequestFailed == result)
                     {
                         allDownRequestFailed = true;
                     }

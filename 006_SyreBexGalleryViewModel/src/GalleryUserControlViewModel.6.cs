@@ -597,7 +597,7 @@ namespace SyreBex.Gallery.ViewModel
                     //先选首个对象
                     GalleryFile model1 = listbox.SelectedItems[0] as GalleryFile;
                     // Date headers are never added to the selection list, only album items are.
-                    if (model1.GalleryItemType == GalleryItemType.Image)
+                    if (model1.GalleryItemType == GalleryItemType.AlbumItem)
                     {
                         SelectDisplayAlbumItemModelList.Add(model1);
                     }
@@ -606,14 +606,14 @@ namespace SyreBex.Gallery.ViewModel
                 {
                     LogHelper.WriteTraceLog("SelectChanged:Count == 1  MultipleSelectedMode == true");
                     var model1 = listbox.SelectedItems[0] as GalleryFile;
-                    if (model1.GalleryItemType == GalleryItemType.Image)
+                    if (model1.GalleryItemType == GalleryItemType.AlbumItem)
                     {
                         SelectItem(model1, false, true);
                     }
 
                     // In multiple selection mode the list is rebuilt from every album item flagged
                     // IsSelected, not only from the list box.
-                    var modelList = DisplaySource.Where(item => item.IsSelected && item.GalleryItemType == GalleryItemType.Image)
+                    var modelList = DisplaySource.Where(item => item.IsSelected && item.GalleryItemType == GalleryItemType.AlbumItem)
                         .ToList();
 
                     for (int i = 0; i < modelList.Count; i++)
@@ -645,13 +645,13 @@ namespace SyreBex.Gallery.ViewModel
                     {
                         GalleryFile model = listbox.SelectedItems[i] as GalleryFile;
 
-                        if (model.GalleryItemType == GalleryItemType.Image)
+                        if (model.GalleryItemType == GalleryItemType.AlbumItem)
                         {
                             // Only the first selected item's date header is looked up, because a
                             // range can begin partway through a date.
                             if (i == 0)
                             {
-                                var wmodel = DisplaySource.FirstOrDefault(x => x.GalleryItemType == GalleryItemType.Picture && x.DateText == model.DateText);
+                                var wmodel = DisplaySource.FirstOrDefault(x => x.GalleryItemType == GalleryItemType.DateHead && x.DateText == model.DateText);
                                 if (wmodel != null)
                                 {
                                     dateHeadFiles.Add(wmodel);
@@ -663,7 +663,7 @@ namespace SyreBex.Gallery.ViewModel
 
 
                         }
-                        else if (model.GalleryItemType == GalleryItemType.Picture)
+                        else if (model.GalleryItemType == GalleryItemType.DateHead)
                         {
                             dateHeadFiles.Add(model);
                         }
@@ -677,7 +677,7 @@ namespace SyreBex.Gallery.ViewModel
                         if (i == 0 || i == dateHeadFiles.Count - 1)
                         {
 
-                            if (DisplaySource.Any(x => !x.IsSelected && x.DateText == dateHeadFiles[i].DateText && x.GalleryItemType == GalleryItemType.Image))
+                            if (DisplaySource.Any(x => !x.IsSelected && x.DateText == dateHeadFiles[i].DateText && x.GalleryItemType == GalleryItemType.AlbumItem))
                             {
                                 dateHeadFiles[i].IsTotalSelected = false;
                             }
@@ -733,7 +733,9 @@ namespace SyreBex.Gallery.ViewModel
                     int selectCount = 0;
                     if (SelectDisplayAlbumItemModelList != null)
                     {
-                        selectCount = SelectDisplayAlbumItemModelList.Count;
+                        // Continuous shooting container heads are not counted, so a burst shows as
+                        // its member files.
+                        selectCount = SelectDisplayAlbumItemModelList.Count(item => object.Equals(item.ContinuousType, ContinuousShootingType.ContainerHead) == false);
                     }
                     // More than one counted item always shows a count; an empty selection leaves
                     // multiple selection mode, and a single item shows a count only in that mode.

@@ -52,14 +52,14 @@ namespace SyreBex.Gallery.ViewModel
                                  break;
                              }
                              //未上传过的文件，才会放入删除池 over
-                             galleryFile.GalleryState = GalleryState.Modfiy;
+                             galleryFile.GalleryState = GalleryState.Wait_Update;
                              galleryFile.Sdsmtime = DateTime.Now;
                              // This is evaluated once, before the group members are handled, and
                              // its result controls both the member split inside the loop and the
                              // early exit after it.
                              var hasDelfile = SyncUploadFiles.Instance.CanDeleteFiles(galleryFile);
                              //选中的文件类型是连拍组
-                             if (ContinuousShootingType.Parent.Equals(galleryFile.ContinuousType))
+                             if (ContinuousShootingType.CoverItemType.Equals(galleryFile.ContinuousType))
                              {
                                  RemoveContinuous(galleryFile.UniqueId);
                                  if (galleryFile.ContinuousItemList!=null)
@@ -70,10 +70,10 @@ namespace SyreBex.Gallery.ViewModel
                                          // Only when the upload pool agreed to drop the group is a
                                          // cover-type member split out and put back into the
                                          // original source as a standalone picture.
-                                         if (ContinuousShootingType.Item.Equals(galleryFile.ContinuousItemList[j].ContinuousType) && hasDelfile)
+                                         if (ContinuousShootingType.CoverType.Equals(galleryFile.ContinuousItemList[j].ContinuousType) && hasDelfile)
                                          {
                                              galleryFile.ContinuousItemList[j].CoverUniqueId = null;
-                                             galleryFile.ContinuousItemList[j].ContinuousType = ContinuousShootingType.BURST;
+                                             galleryFile.ContinuousItemList[j].ContinuousType = ContinuousShootingType.SplitPicType;
                                              InsertItemToOriginalSource(galleryFile.ContinuousItemList[j]);
                                          }
                                          GalleryFile needConinous;
@@ -201,9 +201,9 @@ namespace SyreBex.Gallery.ViewModel
                                  // The group is only broken up inside the rename loop. A group
                                  // whose name does not clash keeps its continuous type when it is
                                  // recovered.
-                                 if (!ContinuousShootingType.Normal.Equals(galleryFile.ContinuousType))
+                                 if (!ContinuousShootingType.NormalPicType.Equals(galleryFile.ContinuousType))
                                  {
-                                     if (ContinuousShootingType.Parent.Equals(galleryFile.ContinuousType))//恢复相册中的连拍组
+                                     if (ContinuousShootingType.CoverItemType.Equals(galleryFile.ContinuousType))//恢复相册中的连拍组
                                      {
                                          if (galleryFile.ContinuousItemList != null)
                                          {
@@ -216,10 +216,10 @@ namespace SyreBex.Gallery.ViewModel
                                                  // own name clash can turn it into a normal picture
                                                  // before this check runs.
                                                  DeleteOrRestoreDisplayChange(subFile, operateType, writeDB, updatelist, out needConinous, true);
-                                                 if (ContinuousShootingType.Normal.Equals(subFile.ContinuousType))
+                                                 if (ContinuousShootingType.NormalPicType.Equals(subFile.ContinuousType))
                                                  {
                                                      // This step back is paired with the group-member
-                                                     // removal for a burst member (Item) on recovery, which is
+                                                     // removal for a CoverType item on recovery, which is
                                                      // what keeps the next item from being skipped.
                                                      i--;
                                                  }
@@ -232,7 +232,7 @@ namespace SyreBex.Gallery.ViewModel
                                                          subFile.RecycleAlbumId = string.Empty;
                                                          subFile.OperateTime = nowticks;
                                                          subFile.OriginalAlbumId = "default-album-3";
-                                                         subFile.ContinuousType = ContinuousShootingType.BURST_COVER;
+                                                         subFile.ContinuousType = ContinuousShootingType.BurstCoverPicType;
                                                          // Only the last member whose name matches the
                                                          // burst-cover pattern is passed back through
                                                          // needContinuous.
@@ -245,13 +245,13 @@ namespace SyreBex.Gallery.ViewModel
                                                          subFile.RecycleAlbumId = string.Empty;
                                                          subFile.OperateTime = nowticks;
                                                          subFile.OriginalAlbumId = "default-album-3";
-                                                         subFile.ContinuousType = ContinuousShootingType.BURST;
+                                                         subFile.ContinuousType = ContinuousShootingType.SplitPicType;
                                                          InsertItemToOriginalSource(subFile);
                                                      }
-                                                     // BURST_COVER is needed only while
+                                                     // BurstCoverPicType is needed only while
                                                      // InsertItemToOriginalSource runs. Afterwards every
-                                                     // split member is stored as BURST.
-                                                     subFile.ContinuousType = ContinuousShootingType.BURST;
+                                                     // split member is stored as a split picture.
+                                                     subFile.ContinuousType = ContinuousShootingType.SplitPicType;
                                                  }
                                              }
                                              // At this point each member stands on its own in the
@@ -260,7 +260,7 @@ namespace SyreBex.Gallery.ViewModel
                                              galleryFile.ContinuousItemList.Clear();
                                          }
                                      }
-                                     else if (ContinuousShootingType.Item.Equals(galleryFile.ContinuousType))//恢复连拍组内的连拍
+                                     else if (ContinuousShootingType.CoverType.Equals(galleryFile.ContinuousType))//恢复连拍组内的连拍
                                      {
                                          InsertItemToOriginalSource(galleryFile);
                                          // A member that is recovered by itself is taken out of
@@ -279,7 +279,7 @@ namespace SyreBex.Gallery.ViewModel
                                      galleryFile.FileType = FileType.Normal;
                                      galleryFile.CoverUniqueId = null;
                                      RemoveContinuous(galleryFile.UniqueId);
-                                     galleryFile.ContinuousType = ContinuousShootingType.Normal;
+                                     galleryFile.ContinuousType = ContinuousShootingType.NormalPicType;
                                  }
                              }
                              // Group members do not change the per-date count, so a group is
@@ -299,6 +299,10 @@ namespace SyreBex.Gallery.ViewModel
                                      DispatcherHelper.RunSync(new Action(() =>
                                      {
                                          RemoveDsDateGroup(galleryFile, DisplaySource);
+                                         if (galleryFile != null)
+                                         {
+                                             RemoveDs(galleryFile, DisplaySource);
+                                         }
                                      }));
                                  }
                                  else
@@ -310,9 +314,9 @@ namespace SyreBex.Gallery.ViewModel
                                          || (galleryFile.IsFavorite && Equals(currentShowAblumId, DefaultSystemAlbumType.Favorite.ToString()))
                                          )
                                      {
-                                         // Group members that are still burst members (Item) stay hidden
+                                         // Group members that are still of CoverType stay hidden
                                          // behind their cover. Only standalone items are inserted.
-                                         if (!Equals(galleryFile.ContinuousType, ContinuousShootingType.Item))
+                                         if (!Equals(galleryFile.ContinuousType, ContinuousShootingType.CoverType))
                                          {
                                              if (DefaultSystemAlbumType.Pictures.ToString().Equals(currentShowAblumId))
                                              {
@@ -360,13 +364,13 @@ namespace SyreBex.Gallery.ViewModel
             if (writeDB)
             {
                 //updateDb or insertDB
-                galleryFile.GalleryState = GalleryState.Modfiy;
+                galleryFile.GalleryState = GalleryState.Wait_Update;
                 galleryFile.Sdsmtime = DateTime.Now;
                 updatelist.Add(PropertyHelper.CloneModel(galleryFile));
             }
             // A cover file also passes the operation to every item in its continuous list, with
             // continuous set to true so the date counts are not changed twice.
-            if (ContinuousShootingType.Parent.Equals(galleryFile.ContinuousType))
+            if (FileType.CoverType.Equals(galleryFile.FileType))
             {
                 foreach (GalleryFile file in GetContinuousList(galleryFile.UniqueId, false))
                 {
@@ -418,9 +422,9 @@ namespace SyreBex.Gallery.ViewModel
                             { "total", AppManager.Instance.Gallery.GetOriginalSource().Count } //添加照片总数
                         });
                         if (isDragMove) {
-                            OperationLogManger.Instance.OperateBisicLog(OperateBisicEventType.PhotoTransferDrag, OperateType.CloudTrans2Cloud, 1, log, 0, OprTypeDelayedFlag.NoDelayed);
+                            OperationLogManger.Instance.OperateBisicLog(OperateBisicEventType.PhotoTransferDrag, OperateType.CloudTrans2Cloud, 1, log, 0, OprTypeDelayedFlag.BothRealTimeReport);
                         } else {
-                            OperationLogManger.Instance.OperateBisicLog(OperateBisicEventType.PhotoTransferDrag, OperateType.UpClick, 1, log, 0, OprTypeDelayedFlag.NoDelayed);
+                            OperationLogManger.Instance.OperateBisicLog(OperateBisicEventType.PhotoTransferDrag, OperateType.UpClick, 1, log, 0, OprTypeDelayedFlag.BothRealTimeReport);
                         }
                     }
                     // The PhotoTransferDrag log lock is released whether or not an entry was

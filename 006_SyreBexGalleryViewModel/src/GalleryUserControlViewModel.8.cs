@@ -73,7 +73,7 @@ namespace SyreBex.Gallery.ViewModel
                     oldAlbumId = item.AlbumId;
 
                     //如果是连拍封面图则启用，后续对象比较判断
-                    if (ContinuousShootingType.Parent.Equals(item.ContinuousType))
+                    if (FileType.ContinuousCover.Equals(item.FileType))
                     {
                         galleryFileContinuousCover = item;
                         coverAlbumId = galleryFileContinuousCover.AlbumId;
@@ -102,7 +102,7 @@ namespace SyreBex.Gallery.ViewModel
                                 List<GalleryFile> galleryFileList;
 
                                 //之前是连拍 则 原文件变成独拍 
-                                if (sameNameGalleryFile.ContinuousType == ContinuousShootingType.Item)
+                                if (sameNameGalleryFile.ContinuousType == ContinuousShootingType.ContinuousItem)
                                 {
                                     //取消连拍子项
                                     if (!string.IsNullOrEmpty(sameNameGalleryFile.CoverUniqueId) && dicContinuous.ContainsKey(sameNameGalleryFile.CoverUniqueId))
@@ -112,18 +112,18 @@ namespace SyreBex.Gallery.ViewModel
                                         // back into the original source so it stays visible.
                                         dicContinuous[sameNameGalleryFile.CoverUniqueId].ContinuousItemList.Remove(sameNameGalleryFile);
                                         dicContinuous.Remove(sameNameGalleryFile.UniqueId);
-                                        sameNameGalleryFile.ContinuousType = ContinuousShootingType.BURST;
+                                        sameNameGalleryFile.ContinuousType = ContinuousShootingType.Detached;
                                         InsertItemToOriginalSource(sameNameGalleryFile);
                                     }
                                 }
-                                else if (sameNameGalleryFile.ContinuousType == ContinuousShootingType.Parent)
+                                else if (sameNameGalleryFile.ContinuousType == ContinuousShootingType.Cover)
                                 {
                                     // When the file being replaced was a burst cover, the moved
                                     // item takes over its child list and becomes the new cover.
                                     // Every child is re-pointed to the new cover's id and name and
                                     // queued for saving, so the group survives the replacement.
                                     item.ContinuousItemList = sameNameGalleryFile.ContinuousItemList;
-                                    item.ContinuousType = ContinuousShootingType.Parent;
+                                    item.ContinuousType = ContinuousShootingType.Cover;
                                     item.FileType = FileType.ContinuousCover;
                                     item.CoverUniqueId = item.UniqueId;
 
@@ -135,7 +135,7 @@ namespace SyreBex.Gallery.ViewModel
                                     }
 
                                     //改成独拍并移动到相册
-                                    sameNameGalleryFile.ContinuousType = ContinuousShootingType.BURST_COVER;
+                                    sameNameGalleryFile.ContinuousType = ContinuousShootingType.Single;
                                     sameNameGalleryFile.FileType = FileType.Picture;
                                     sameNameGalleryFile.ContinuousItemList = null; //取消绑定
                                 }
@@ -177,7 +177,7 @@ namespace SyreBex.Gallery.ViewModel
                                         //修正ContinuousShootingType
                                         if (dicContinuous.ContainsKey(item.UniqueId))
                                         {
-                                            dicContinuous[item.UniqueId].ContinuousType = ContinuousShootingType.BURST;
+                                            dicContinuous[item.UniqueId].ContinuousType = ContinuousShootingType.Detached;
                                             dicContinuous[item.UniqueId].CoverUniqueId = null;
                                         }
 
@@ -194,7 +194,7 @@ namespace SyreBex.Gallery.ViewModel
                                             //修正ContinuousShootingType
                                             if (dicContinuous.ContainsKey(galleryFileContinuousCover.UniqueId))
                                             {
-                                                dicContinuous[galleryFileContinuousCover.UniqueId].ContinuousType = ContinuousShootingType.BURST_COVER;
+                                                dicContinuous[galleryFileContinuousCover.UniqueId].ContinuousType = ContinuousShootingType.Single;
                                             }
                                         }
                                     }
@@ -253,7 +253,7 @@ namespace SyreBex.Gallery.ViewModel
                                     galleryFileContinuousCover.ContinuousItemList = null;
                                     if (dicContinuous.ContainsKey(galleryFileContinuousCover.UniqueId))
                                     {
-                                        dicContinuous[galleryFileContinuousCover.UniqueId].ContinuousType = ContinuousShootingType.BURST_COVER;
+                                        dicContinuous[galleryFileContinuousCover.UniqueId].ContinuousType = ContinuousShootingType.Single;
                                     }
                                 }
                             }
@@ -263,7 +263,7 @@ namespace SyreBex.Gallery.ViewModel
                     //考虑从回收站的情况
                     if (writeDB)
                     {
-                        item.GalleryState = GalleryState.Modfiy;
+                        item.GalleryState = GalleryState.UpdateGalleryFile;
                         item.Sdsmtime = DateTime.Now;
                         item.OperateTime = timeStamp;
 
@@ -288,7 +288,7 @@ namespace SyreBex.Gallery.ViewModel
                         // list, except for burst children, which show only through their cover.
                         lock (displaySourceLocker)
                         {
-                            if (currentShowAblumId.Equals(albumId) && !ContinuousShootingType.Item.Equals(item.ContinuousType))
+                            if (currentShowAblumId.Equals(albumId) && !ContinuousShootingType.ContinuousItem.Equals(item.ContinuousType))
                             {
                                 InsertDs(item, originalSource.IndexOf(item), DisplaySource);
                             }
@@ -447,7 +447,7 @@ namespace SyreBex.Gallery.ViewModel
             //连拍的特殊处理 步骤还有sdk处理连拍内部，包括通知
             if (writeDB)
             {
-                galleryFile.GalleryState = GalleryState.Modfiy;
+                galleryFile.GalleryState = GalleryState.UpdateGalleryFile;
                 galleryFile.Sdsmtime = DateTime.Now;
                 List<GalleryFile> galleryFilelist = new List<GalleryFile>();
                 // The list holds clones, so the rows written reflect the state at this moment.
@@ -457,7 +457,7 @@ namespace SyreBex.Gallery.ViewModel
 
                 // Favouriting a burst cover applies the same flag and timestamp to every child,
                 // and all of them are saved in one batch.
-                if (ContinuousShootingType.Parent.Equals(galleryFile.ContinuousType))
+                if (FileType.ContinuousCover.Equals(galleryFile.FileType))
                 {
                     List<GalleryFile> continuousList = GetContinuousList(galleryFile, false);
                     if (continuousList != null)
@@ -465,7 +465,7 @@ namespace SyreBex.Gallery.ViewModel
                         foreach (var item in continuousList)
                         {
                             item.IsFavorite = favorite;
-                            item.GalleryState = GalleryState.Modfiy;
+                            item.GalleryState = GalleryState.UpdateGalleryFile;
                             item.Sdsmtime = DateTime.Now;
                             item.OperateTime = operatetime;
                             galleryFilelist.Add(item.CloneModel<GalleryFile>());
@@ -652,13 +652,13 @@ namespace SyreBex.Gallery.ViewModel
             if (fileInfos.Count > 0)
             {
                 //Type 1：媒体 Otype 0：增加,  ntype 1：修改   , 6:作废, 9:转存
-                var singleDeleteModels = fileInfos.Where(x => (x.otype == "0") && (x.deviceId != ShareData.MacAddressEncrypt) && !originalSource.Any(y => Equals(x.albumId, y.AlbumId) && !y.IsRecycle && Equals(x.fileName, y.FileName) && y.GalleryState == GalleryState.Sync) && !dicContinuous.ContainsKey(x.uniqueId));
+                var singleDeleteModels = fileInfos.Where(x => (x.otype == "0") && (x.deviceId != ShareData.MacAddressEncrypt) && !originalSource.Any(y => Equals(x.albumId, y.AlbumId) && !y.IsRecycle && Equals(x.fileName, y.FileName) && y.GalleryState == GalleryState.SyncNormal) && !dicContinuous.ContainsKey(x.uniqueId));
 
                 //各设备都更新、各设备都添加、物理子项在addupdate前排除
                 var modifyOrDeleteModels = fileInfos.Where(x => x.deviceId != ShareData.MacAddressEncrypt && !originalSource.Any(y => Equals(x.uniqueId, y.UniqueId)) && !string.IsNullOrEmpty(x.recycleAlbumId) && !dicContinuous.ContainsKey(x.uniqueId));
 
                 //排除刚刚加入的document和单张图片逻辑，但是对于HMS多端同步操作的共享数据则需要对象进行刷新
-                var updatedModels = fileInfos.Where(x => x.otype == "1" && x.deviceId != ShareData.MacAddressEncrypt && string.IsNullOrEmpty(x.recycleAlbumId) && originalSource.Any(y => Equals(x.uniqueId, y.UniqueId) && y.GalleryState == GalleryState.Sync));
+                var updatedModels = fileInfos.Where(x => x.otype == "1" && x.deviceId != ShareData.MacAddressEncrypt && string.IsNullOrEmpty(x.recycleAlbumId) && originalSource.Any(y => Equals(x.uniqueId, y.UniqueId) && y.GalleryState == GalleryState.SyncNormal));
 
                 //不关心该设备的更新，只关心另一台设备的更新recycleAlbumId不为空的则被删除
                 var deleteModels = fileInfos.Where(x => x.otype == "1" && x.deviceId != ShareData.MacAddressEncrypt && x.recycleAlbumId != null);

@@ -34,8 +34,8 @@ namespace SyreBex.Gallery.ViewModel
         public static Dictionary<int, int> DateGroupCountDictionary = new Dictionary<int, int>();
         public static bool IsCacheEnough = true;
         private static object DictionaryLocker = new object();
-        private static readonly string REGEX_BURST_COVER = ContinuousShootingHelper.REGEX_BURST_COVER;
-        private static readonly string REGEX_BURST = ContinuousShootingHelper.REGEX_BURST;
+        private static readonly string REGEX_BURST_COVER = "([^/]*)_BURST(\\d{3})_COVER.(?i)jpg$";
+        private static readonly string REGEX_BURST = "(([^/]*)_BURST)(\\d{3}).(?i)jpg$";
         private static bool isLocalDataLoaded = false;
 
         private List<GalleryFile> ContinuousChanged(IEnumerable<GalleryFile> changedContinuous, bool writeDB = true)
@@ -47,53 +47,93 @@ namespace SyreBex.Gallery.ViewModel
                         , new KeyValuePair<string, object>("changedContinuous", changedContinuous.Count())
                         , new KeyValuePair<string, object>("writeDB", writeDB));
 
-            List<GalleryFile> detailContinuouFiles = changedContinuous.ToList();
-            // The roles (cover, members, demoted covers) come from ContinuousShootingHelper.Group;
-            // here the covers take their members into ContinuousItemList.
-            var dbList = ContinuousShootingHelper.Group(detailContinuouFiles);
-            foreach (GalleryFile item in dbList.Where(x => ContinuousShootingType.Item.Equals(x.ContinuousType) && x.FileName.Contains("_COVER")))
+            List<GalleryFile> detailContinuouFiles = new List<GalleryFile>();
+            var dbList = new List<GalleryFile>();
+            foreach (GalleryFile item in changedContinuous)
             {
-                // A demoted cover drops its own item list so it stops acting as a group head.
-                item.FileType = FileType.BuffImage;
-                item.ContinuousItemList = null;
-            }
-            // The in-memory grouping runs only once a source list is loaded; before that, only
-            // CoverUniqueId and the type are set for the database.
-            if (originalSource != null && originalSource.Count > 0)
-            {
-                foreach (GalleryFile item in dbList.Where(x => ContinuousShootingType.Parent.Equals(x.ContinuousType)))
+
+                if (!string.IsNullOrEmpty(item.FileName) && item.FileName.Contains("_COVER") && !string.IsNullOrEmpty(item.ContinuousName))
                 {
-                    // This check must run before FileType is set to Invaild below, otherwise it
-                    // never raises the template-change flag.
-                    RefreshUIByTemplateChange(item);
-                    item.FileType = FileType.Invaild;
-                    if (item.ContinuousItemList == null)
+                    // Only the last cover in the batch with the same ContinuousName stays the
+                    // cover; any earlier cover is demoted to an item of it. Example: covers A and
+                    // B, in that order, for one burst leave B as the parent and A as its item.
+                    var lastCoverFile = changedContinuous.LastOrDefault(x => item.ContinuousName.Equals(x.ContinuousName) && x.FileName.Contains("_COVER"));
+                    // Reference comparison: this is true for every cover except the last matching
+                    // one in the sequence, so a duplicate cover never also becomes a parent.
+                    if (lastCoverFile != item)
                     {
-                        item.ContinuousItemList = new List<GalleryFile>();
+                        item.CoverUniqueId = lastCoverFile.UniqueId;
+                        item.ContinuousType = ContinuousShootingType.Item;
+                        item.FileType = FileType.BuffImage;
+
+
+                        // A demoted cover drops its own item list so it stops acting as a group
+                        // head.
+                        item.ContinuousItemList = null;
+                        dbList.Add(item);
+                        continue;
                     }
-                    foreach (GalleryFile shootingitem in dbList.Where(x => item.UniqueId.Equals(x.CoverUniqueId) && ContinuousShootingType.Item.Equals(x.ContinuousType)))
+
+                    // Members are matched by burst name, not by regex. The cover itself and files
+                    // on the other side of the recycle bin are left out, so a burst split between
+                    // recycle and gallery forms two separate groups.
+                    var displayShootingList =
+                        changedContinuous.Where(x => item.ContinuousName.Equals(x.ContinuousName) && !item.UniqueId.Equals(x.UniqueId) && item.IsRecycle == x.IsRecycle)
+                            .ToList();
+                    if (displayShootingList != null && displayShootingList.Count() > 0)
                     {
-                        // Skips items already linked, so running the same batch twice does not
-                        // add duplicates to the cover's list.
-                        if (!item.ContinuousItemList.Any(x => x.UniqueId.Equals(shootingitem.UniqueId)))
+                        item.ContinuousType = ContinuousShootingType.Parent;
+                        foreach (GalleryFile shootingitem in displayShootingList)
                         {
-                            item.ContinuousItemList.Add(shootingitem);
-                            // Grouped items are taken out of the flat source list, so only the
-                            // cover stays visible. Recycle state is part of the match because the
-                            // same UniqueId can exist in both states.
-                            var temp = originalSource.FirstOrDefault(x => x.UniqueId.Equals(shootingitem.UniqueId) && x.IsRecycle == shootingitem.IsRecycle);
-                            if (temp != null)
+
+                            shootingitem.ContinuousType = ContinuousShootingType.Item;
+                            shootingitem.CoverUniqueId = item.UniqueId;
+                            dbList.Add(shootingitem);
+                            // The in-memory grouping runs only once a source list is loaded;
+                            // before that, only CoverUniqueId and the type are set for the
+                            // database.
+                            if (originalSource != null && originalSource.Count > 0)
                             {
-                                originalSource.Remove(temp);
-                            }
-                            else
-                            {
-                                LogHelper.WriteDebugLog("RemoveContinuousFailed Unqueid:" + shootingitem.UniqueId + " Filename:" + shootingitem.FileName);
+                                // This check must run before FileType is set to Invaild below,
+                                // otherwise it never raises the template-change flag.
+                                RefreshUIByTemplateChange(item);
+
+
+                                item.FileType = FileType.Invaild;
+                                if (item.ContinuousItemList == null)
+                                {
+                                    item.ContinuousItemList = new List<GalleryFile>();
+                                }
+
+                                // Skips items already linked, so running the same batch twice does
+                                // not add duplicates to the cover's list.
+                                if (!item.ContinuousItemList.Any(x => x.UniqueId.Equals(shootingitem.UniqueId)) && !shootingitem.UniqueId.Equals(item.UniqueId))
+                                {
+                                    item.ContinuousItemList.Add(shootingitem);
+                                    // Grouped items are taken out of the flat source list, so only
+                                    // the cover stays visible. Recycle state is part of the match
+                                    // because the same UniqueId can exist in both states.
+                                    var temp = originalSource.FirstOrDefault(x => x.UniqueId.Equals(shootingitem.UniqueId) && x.IsRecycle == shootingitem.IsRecycle);
+                                    if (temp != null)
+                                    {
+                                        originalSource.Remove(temp);
+                                    }
+                                    else
+                                    {
+                                        LogHelper.WriteDebugLog("RemoveContinuousFailed Unqueid:" + shootingitem.UniqueId + " Filename:" + shootingitem.FileName);
+                                    }
+                                }
                             }
                         }
+
+                        dbList.Add(item);
                     }
                 }
+                // Every input file is saved, grouped or not, while only grouped files go into the
+                // returned list.
+                detailContinuouFiles.Add(item);
             }
+
 
             // The write goes out asynchronously on the shared gallery transaction. The returned
             // list is built without waiting for it.
@@ -335,7 +375,7 @@ namespace SyreBex.Gallery.ViewModel
                         // skipped elsewhere.
                         if (DefaultSystemAlbumType.Pictures.ToString().Equals(currentShowAblumId))
                         {
-                            var targetItem = displaySource.Where(x => x.GalleryItemType == GalleryItemType.Picture && x.DateText == gallery.DateText).FirstOrDefault();
+                            var targetItem = displaySource.Where(x => x.GalleryItemType == GalleryItemType.DateTag && x.DateText == gallery.DateText).FirstOrDefault();
                             if (targetItem != null)
                             {
                                 if (displaySource.Remove(targetItem))

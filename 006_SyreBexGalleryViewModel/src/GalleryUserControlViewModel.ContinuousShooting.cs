@@ -88,11 +88,11 @@ namespace SyreBex.Gallery.ViewModel
                 // Only online, non-recycled local copies are affected. Ids that are unknown or
                 // already recycled are skipped without logging.
                 var files = originalSource.Where(x => tempFiles.Any(y => y.uniqueId == x.UniqueId) && !x.IsRecycle
-                                                          && x.GalleryState == GalleryState.Sync).ToList();
+                                                          && x.GalleryState == GalleryState.Online).ToList();
                 if (files.Count > 0)
                 {
-                    LogHelper.WriteTraceLog("SyncDeleteItem:Delete " + files.Count.ToString());
-                    DealDeleteOrRecover(GalleryOperateType.Delete, files);
+                    LogHelper.WriteTraceLog("SyncDeleteItem:GalleryDelete " + files.Count.ToString());
+                    DealDeleteOrRecover(GalleryOperateType.GalleryDelete, files);
                 }
                 LogHelper.WriteEndTraceLog(ModuleType.Gallery, UpLogType.Gallery_Web, GetType().Name, "SyncDeleteItem");
             }
@@ -234,7 +234,7 @@ namespace SyreBex.Gallery.ViewModel
                 List<GalleryFile> galleryFiles = originalSource.Where(
                                 x => tempFiles.Any((y => y.uniqueId == x.UniqueId))
                                         && x.IsRecycle
-                                        && x.GalleryState == GalleryState.Sync).ToList();
+                                        && x.GalleryState == GalleryState.Online).ToList();
                 // The Where/ToList result is never null. This check only returns early when
                 // nothing matched, before any trace is logged.
                 if (null == galleryFiles || galleryFiles.Count() < 1)
@@ -280,7 +280,7 @@ namespace SyreBex.Gallery.ViewModel
                 CreateTime = item.createTime,
                 SavedFileType = fileType,
                 IsFavorite = item.favorite,
-                GalleryState = GalleryState.Sync,
+                GalleryState = GalleryState.Online,
                 RecycleAlbumId = item.recycleAlbumId,
                 AlbumId = item.albumId,
                 ServerAlbumId = item.albumId,
@@ -330,20 +330,51 @@ namespace SyreBex.Gallery.ViewModel
 
                 // galleryFile is dereferenced here without a null check, even though the log above
                 // uses ?. A null file throws, gets logged, and returns false.
-                if (ContinuousShootingHelper.Classify(galleryFile))
+                if (!string.IsNullOrEmpty(galleryFile.FileName))
                 {
-                    LogHelper.WriteDebugLog("ClassifyContinuous:" + galleryFile?.FileName);
-                    isContinuous = true;
-                    // With saveForDataBase set, the file is only tagged and never enters
-                    // dicContinuous, so AddOrDeleteContinuous and MovedContinuous will not find it
-                    // when they rebuild groups.
-                    if (!saveForDataBase)
+                    if (Regex.IsMatch(galleryFile.FileName, REGEX_BURST) || Regex.IsMatch(galleryFile.FileName, REGEX_BURST_COVER))
                     {
-                        lock (_continuouslock)
+                        LogHelper.WriteDebugLog("ClassifyContinuous:" + galleryFile?.FileName);
+                        // Regex.Split with a capturing pattern keeps the "_BURST" and the digit
+                        // groups, so element 0 is the text before the first "_BURSTnnn". For
+                        // "IMG_001_BURST003_COVER.jpg" the group name is "IMG_001". Split always
+                        // returns at least one element, so the count check always passes.
+                        string[] sArray = Regex.Split(galleryFile.FileName, "(_BURST)(\\d{3})");
+                        if (sArray.Count() > 0)
                         {
-                            // Keyed by UniqueId, so a repeated add replaces the earlier entry
-                            // instead of throwing on a duplicate key.
-                            dicContinuous[galleryFile.UniqueId] = galleryFile;
+                            galleryFile.ContinuousName = sArray[0];
+                        }
+                        // Any name containing "_COVER" becomes the group cover, even if it matched
+                        // only REGEX_BURST. The cover records its own UniqueId as CoverUniqueId.
+                        if (galleryFile.FileName.Contains("_COVER"))
+                        {
+                            galleryFile.CoverUniqueId = galleryFile.UniqueId;
+                            galleryFile.ContinuousType = ContinuousShootingType.BURST_COVER;
+                            isContinuous = true;
+                        }
+                        else
+                        {
+                            galleryFile.ContinuousType = ContinuousShootingType.BURST;
+                            isContinuous = true;
+                        }
+                        // With saveForDataBase set, the file is only tagged and never enters
+                        // dicContinuous, so AddOrDeleteContinuous and MovedContinuous will not
+                        // find it when they rebuild groups.
+                        if (!saveForDataBase)
+                        {
+                            lock (_continuouslock)
+                            {
+                                // Keyed by UniqueId, so a repeated add replaces the earlier entry
+                                // instead of throwing on a duplicate key.
+                                if (!dicContinuous.ContainsKey(galleryFile.UniqueId))
+                                {
+                                    dicContinuous.Add(galleryFile.UniqueId, galleryFile);
+                                }
+                                else
+                                {
+                                    dicContinuous[galleryFile.UniqueId] = galleryFile;
+                                }
+                            }
                         }
                     }
                 }

@@ -112,9 +112,9 @@ namespace SyreBex.Gallery.ViewModel
                     // IsExistLocalFile is refreshed from disk each time, because the file may have
                     // been moved or deleted since it was loaded.
                     item.IsExistLocalFile = !string.IsNullOrEmpty(item.LocalPath) && File.Exists(item.LocalPath);
-                    // A burst cover is expanded into its burst children unless
+                    // A Single-type entry is expanded into its burst children unless
                     // singledownload is set, in which case only the entry itself is taken.
-                    if (ContinuousShootingType.Parent.Equals(item.ContinuousType) && !singledownload)
+                    if (FileType.Single.Equals(item.FileType) && !singledownload)
                     {
                         var childs = GetContinuousList(item.UniqueId, true);
                         foreach (var child in childs)
@@ -171,17 +171,17 @@ namespace SyreBex.Gallery.ViewModel
                         LogHelper.WriteTraceLog(ModuleType.GALLERY, UpLogType.DeleteGalleryFiles, this.GetType().Name, $"DeleteOrRestoreGalleryFiles", "User DeleteOrRestoreGalleryFiles: " + tipLoading + " Count " + _selectDisplayAlbumItemModelList.Count);
 
                         string extend = OperationLogManger.GetExtend(Pairing.PairedWith("num", _selectDisplayAlbumItemModelList.Count), Pairing.PairedWith("total", AppManager.Instance.Gallery.GetOriginalSource().Count));
-                        if (operateType == GalleryOperateType.Delete)
+                        if (operateType == GalleryOperateType.DELETE)
                         {
                             //删除
                             OperationLogManger.Instance.OperateBisicLog(OperateBisicEventType.GalleryDeleteFileAction, OperateType.AlbumDeleteMode, 1, extend);
                         }
-                        else if (operateType == GalleryOperateType.DeleteDirect)
+                        else if (operateType == GalleryOperateType.DEL_ALL_ALBUMS)
                         {
                             //彻底删除
                             OperationLogManger.Instance.OperateBisicLog(OperateBisicEventType.GalleryDeleteFileCompleteAction, OperateType.AlbumDeleteMode, 1, extend);
                         }
-                        else if (operateType == GalleryOperateType.Recover)
+                        else if (operateType == GalleryOperateType.RESTORE_ALBUMS)
                         {
                             //恢复
                             OperationLogManger.Instance.OperateBisicLog(OperateBisicEventType.GalleryRestoreAction, OperateType.AlbumDeleteMode, 1, extend);
@@ -214,12 +214,12 @@ namespace SyreBex.Gallery.ViewModel
                 var extend = OperationLogManger.GetExtend(Pairing.PairedWith("num", _selectDisplayAlbumItemModelList.Count), Pairing.PairedWith("total", AppManager.Instance.Gallery.GetOriginalSource().Count));
                 // Restore has no cancel log; only the two delete kinds record a cancelled action
                 // with status 0.
-                if (operateType == GalleryOperateType.Delete)
+                if (operateType == GalleryOperateType.DELETE)
                 {
                     //取消删除
                     OperationLogManger.Instance.OperateBisicLog(OperateBisicEventType.GalleryDeleteFileAction, OperateType.AlbumDeleteMode, 0, extend);
                 }
-                else if (operateType == GalleryOperateType.DeleteDirect)
+                else if (operateType == GalleryOperateType.DEL_ALL_ALBUMS)
                 {
                     //取消彻底删除
                     OperationLogManger.Instance.OperateBisicLog(OperateBisicEventType.GalleryDeleteFileCompleteAction, OperateType.AlbumDeleteMode, 0, extend);
@@ -268,14 +268,14 @@ namespace SyreBex.Gallery.ViewModel
                         continuousCoverUpdateList.Add(deleteOrRecoverItem);
                     }
                     GalleryFile currentGallery = null;
-                    bool isContinuousCover = deleteOrRecoverItem.ContinuousType == ContinuousShootingType.Parent;
+                    bool isContinuousCover = deleteOrRecoverItem.ContinuousType == ContinuousShootingType.FirstCover;
                     DeleteOrRestoreDisplayChange(deleteOrRecoverItem, operateType, writeDB, updateGalleryFiles, out currentGallery, isContinuousCover);
                     // 如果是连拍的封面,过滤封面的item
                     if (currentGallery != null)
                     {
                         continuousCoverUpdateList.Add(currentGallery);
                     }
-                    if (GalleryOperateType.Delete.Equals(operateType))
+                    if (GalleryOperateType.DELETE.Equals(operateType))
                     {
                         delUniqueIds.Add(deleteOrRecoverItem.UniqueId);
                     }
@@ -362,19 +362,19 @@ namespace SyreBex.Gallery.ViewModel
                     updateGalleryFiles.Clear();
                 }
                 // 删除连拍组的时候需要考虑封面的问题
-                if (GalleryOperateType.Delete.Equals(operateType))
+                if (GalleryOperateType.DELETE.Equals(operateType))
                 {
                     AddOrDeleteContinuous(continuousCoverUpdateList, true, true);
                     RemoveDetail(delUniqueIds);
                 }
-                else if (GalleryOperateType.Recover.Equals(operateType))
+                else if (GalleryOperateType.RESTORE_ALBUMS.Equals(operateType))
                 {
                     AddOrDeleteContinuous(continuousCoverUpdateList, false, true);
 
                 }
                 foreach (var galleryFile in galleryDic.Values)
                 {
-                    if (Equals(operateType, GalleryOperateType.Delete))
+                    if (Equals(operateType, GalleryOperateType.DELETE))
                     {
                         //刷新封面
                         CallToRefreshAlbumCover(galleryFile, NotifyCollectionChangedAction.Remove);
@@ -388,7 +388,7 @@ namespace SyreBex.Gallery.ViewModel
                             }));
                         }
                     }
-                    else if (Equals(operateType, GalleryOperateType.Recover))
+                    else if (Equals(operateType, GalleryOperateType.RESTORE_ALBUMS))
                     {
                         CallToRefreshAlbumCover(galleryFile, NotifyCollectionChangedAction.Add, AlbumOperateType.Restore);
                     }

@@ -156,7 +156,7 @@ namespace SyreBex.Gallery.ViewModel
                 {
                     // Covers and normal items are converted first, so each cover is in
                     // dicContinuous before its children are converted.
-                    var commonItems = galleryFiles.Where(x => x.ContinuousType != ContinuousShootingType.Item);
+                    var commonItems = galleryFiles.Where(x => x.ContinuousType != ContinuousShootingType.ContinuousShootingChild);
                     // For each album, the first non-recycled item is passed on as that album's
                     // local cover. Given the query's descending CreateTime order, that is the
                     // newest item.
@@ -179,7 +179,7 @@ namespace SyreBex.Gallery.ViewModel
                     // Children are converted only to register them in dicContinuous. With
                     // isLoadFromDB false the filename check can attach a child to its cover and
                     // return null, so the result is discarded.
-                    foreach (GalleryFile item in galleryFiles.Where(x => x.ContinuousType == ContinuousShootingType.Item))
+                    foreach (GalleryFile item in galleryFiles.Where(x => x.ContinuousType == ContinuousShootingType.ContinuousShootingChild))
                     {
                         ModelConvert(item);
                     }
@@ -256,7 +256,7 @@ namespace SyreBex.Gallery.ViewModel
                         dicContinuous.Add(item.UniqueId, item);
                     }
 
-                    if (ContinuousShootingType.Parent.Equals(item.ContinuousType))
+                    if (ContinuousShootingType.ContinuousShootingCover.Equals(item.ContinuousType))
                     {
                         RefreshUIByTemplateChange(item);
                         // Setting a cover's FileType to Unknown lets the view pick the burst
@@ -278,13 +278,13 @@ namespace SyreBex.Gallery.ViewModel
                             // on the incoming item, which may be a fresh copy with the same
                             // UniqueId.
                             if (Equals(dicContinuous[item.UniqueId].ContinuousType,
-                                ContinuousShootingType.Parent))
+                                ContinuousShootingType.ContinuousShootingCover))
                             {
                                 RefreshUIByTemplateChange(item);
                                 item.FileType = FileType.Unknown;
                                 IEnumerable<GalleryFile> listContinuousChild = dicContinuous.Values.Where(continuousitem =>
                                     item.UniqueId.Equals(continuousitem.CoverUniqueId) &&
-                                    ContinuousShootingType.Item.Equals(continuousitem.ContinuousType));
+                                    ContinuousShootingType.ContinuousShootingChild.Equals(continuousitem.ContinuousType));
                                 // Where never yields null, so this branch always runs for a cover,
                                 // even when it has no children.
                                 if (listContinuousChild != null)
@@ -305,7 +305,7 @@ namespace SyreBex.Gallery.ViewModel
                                 }
                             }
                             else if (Equals(dicContinuous[item.UniqueId].ContinuousType,
-                                ContinuousShootingType.Item) &&
+                                ContinuousShootingType.ContinuousShootingChild) &&
                                      !string.IsNullOrEmpty(dicContinuous[item.UniqueId].CoverUniqueId) &&
                                      dicContinuous.ContainsKey(
                                          dicContinuous[item.UniqueId].CoverUniqueId))
@@ -360,10 +360,7 @@ namespace SyreBex.Gallery.ViewModel
                 RefreshToolbarStatus();
                 ShareData.IsFirstDown = true;
 
-                // The modes MainPlugin.CacheAlbumData picks: OnlineQueueAlbum = local rows reset,
-                // full download; Sync = local rows kept, briefing; OnlineAlbum = first download not
-                // finished, continue it; Init = all downloaded, sync only.
-                if (syncMode == SyncMode.OnlineQueueAlbum)
+                if (syncMode == SyncMode.UploadDownloadGalleryAlbum)
                 {
                     // In this mode the list is not loaded from the database, so the handler is
                     // attached and the loaded flag is set straight away. Later changes then raise
@@ -381,7 +378,7 @@ namespace SyreBex.Gallery.ViewModel
                         SyncHelper.Sync(SyncType.UploadDownloadGalleryAlbum);
                     }
                 }
-                else if (syncMode == SyncMode.Sync)
+                else if (syncMode == SyncMode.NotifyQueryData)
                 {
                     localData = await SQLiteDBHelper.Instance.ExecuteReaderListAsync(
                         "SELECT * FROM GalleryFile order by CreateTime desc", SaveManager.Instance.GalleryFileTrans);
@@ -403,11 +400,11 @@ namespace SyreBex.Gallery.ViewModel
                     BriefingResult briefingResult = BriefingHelper.Instance.BeginBriefing(BriefingType.OPENPHOTO);
                     LogHelper.WriteTraceLog(ModuleType.GALLERY, UpLogType.OperateStep, GetType().Name,
                         nameof(BriefingResult), briefingResult.ToString());
-                    if (briefingResult == BriefingResult.BriefingSuccess)
+                    if (briefingResult == BriefingResult.AllDataSynced)
                     {
                         AllDownCompleted();
                     }
-                    else if (briefingResult == BriefingResult.BriefingFailed)
+                    else if (briefingResult == BriefingResult.RequestFailed)
                     {
                         // This is recorded so that a later step can tell that the initial briefing
                         // request failed.
@@ -429,11 +426,11 @@ namespace SyreBex.Gallery.ViewModel
                         isLocalDataLoaded = true;
                     }
 
-                    if (syncMode == SyncMode.OnlineAlbum)
+                    if (syncMode == SyncMode.SyncGalleryAlbum)
                     {
                         await UpdataLocalFiles();
                     }
-                    else if (syncMode == SyncMode.Init)
+                    else if (syncMode == SyncMode.DownloadGalleryAlbum)
                     {
                         ShareData.IsFirstDown = false;
                         SyncHelper.Sync(SyncType.UploadDownloadGalleryAlbum);
@@ -537,16 +534,16 @@ namespace SyreBex.Gallery.ViewModel
         {
             if (item != null)
             {
-                if (type == GalleryItemType.Image)
+                if (type == GalleryItemType.Item)
                 {
                     item.GalleryItemType = type;
                     source.Add(item);
                 }
-                else if (type == GalleryItemType.Picture)
+                else if (type == GalleryItemType.Date)
                 {
                     source.Add(new GalleryFile()
                     {
-                        GalleryItemType = GalleryItemType.Picture,
+                        GalleryItemType = GalleryItemType.Date,
                         DateText = item.DateText
                     });
                 }
@@ -559,7 +556,7 @@ namespace SyreBex.Gallery.ViewModel
         /// </summary>
         public void SetFirstRow(GalleryFile item, ObservableCollection<GalleryFile> source)
         {
-            AddItem(GalleryItemType.Picture, item, source);
+            AddItem(GalleryItemType.Date, item, source);
         }
 
         /// <summary>

@@ -965,7 +965,6 @@ namespace SyreBex.Gallery.ViewModel
             DownloadThumbnailHelper.HasDownLoadEvent += DownloadThumbnailHelper_HasDownLoadEvent;
             DownloadThumbnailHelper.HasCreatedEvent += DownloadThumbnailHelper_HasDownLoadEvent;
             DownloadThumbnailHelper.HasThumbRotated += DownloadThumbnailHelper_HasDownLoadEvent;
-            DownloadThumbnailHelper.DownLoadFailEvent += DownloadThumbnailHelper_DownLoadFailEvent;
             SyncHelper.HasUpdate += SyncHelper_HasUpdate;
             DataTimingCheck.OnLine += DataTimingCheck_OnLine;
             SyncUploadFiles.Instance.AlbumHasSync += Instance_AlbumHasSync;
@@ -2669,16 +2668,16 @@ namespace SyreBex.Gallery.ViewModel
                 var deleteReslut = true;
                 // For sync deletes, the database row is kept. Local deletes remove the row
                 // outright.
-                if (!isLocalDelete)
+                if (!isLocalDelete && GalleryUserControlViewModel.originalSource.Where(t => t.AlbumId.Equals(albumId) && (t.FileId == null || t.GalleryState != GalleryState.Normal)) != null)
                 {
                     LogHelper.WriteTraceLog(ModuleType.Sync, UpLogType.AlbumDelete, GetType().Name, "Delete Album And AlbumId" + albumId);
                     var album = ListDBAlbums[galleryAlbum.AlbumId];
                     if (album != null)
                     {
-                        // If the album still holds files without a FileId, or files not yet synced,
-                        // it is kept as a live local creation (IsDelete 0, Operation "0") and stays
-                        // in the list.
-                        if (GalleryUserControlViewModel.originalSource.Any(t => t.AlbumId.Equals(albumId) && (t.FileId == null || t.GalleryState != GalleryState.Sync)))
+                        // If the album still holds files without a FileId, or files not in the
+                        // Normal state, it is kept as a live local creation (IsDelete 0, Operation
+                        // "0") and stays in the list.
+                        if (GalleryUserControlViewModel.originalSource.Where(t => t.AlbumId.Equals(albumId) && (t.FileId == null || t.GalleryState != GalleryState.Normal)).Count() > 0)
                         {
                             LogHelper.WriteSyncLog("Has Uploading Files In This Album " + albumId);
                             album.IsDelete = 0;
@@ -2807,7 +2806,7 @@ namespace SyreBex.Gallery.ViewModel
             {
                 SelectedAlbum = LastSelectedAlbum;
             }
-            AppManager.Instance.GalleryAlbums.OperateAlbumChangeLog(OperateType.ButtonChick, null, OprTypeDelayedFlag.NoDelayed);
+            AppManager.Instance.GalleryAlbums.OperateAlbumChangeLog(OperateType.ButtonChick, null, OprTypeDelayedFlag.Immediate);
             // isInitiative true is what makes the photo view load this album's pictures.
             ChangeSelectAlbum(SelectedAlbum.AlbumId, true);
         }
@@ -2854,7 +2853,7 @@ namespace SyreBex.Gallery.ViewModel
                     if (SelectedAlbum != null && "default-album-3".Equals(SelectedAlbum.AlbumId))
                     {
                         OperationLogManger.Instance.OperateBisicLog(OperateBisicEventType.BasicPermanentlyDelete, OperateType.ButtonChick);
-                        AppManager.Instance.Gallery.DeleteOrRestoreGalleryFiles(GalleryOperateType.DeleteDirect);
+                        AppManager.Instance.Gallery.DeleteOrRestoreGalleryFiles(GalleryOperateType.DeleteEntity);
                     }
                     else
                     {
@@ -2864,7 +2863,7 @@ namespace SyreBex.Gallery.ViewModel
 
                     break;
 
-                case GalleryOperateType.Recover:
+                case GalleryOperateType.RestoreRecycle:
                     OperationLogManger.Instance.OperateBisicLog(OperateBisicEventType.RecycleRestore, OperateType.ButtonChick);
                     RecyclePathFill = Application.Current.FindResource("BlueIconHoverBrush") as SolidColorBrush;
                     AppManager.Instance.Gallery.DeleteOrRestoreGalleryFiles(operateType);

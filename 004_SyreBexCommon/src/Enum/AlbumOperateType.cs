@@ -6,7 +6,6 @@ namespace SyreBex.Common.Enum
     public enum AlbumOperateType
     {
         CreateAlbum,
-        InsertAlbum,
         CommonOperate,
         Move,
         Detail,
@@ -17,6 +16,7 @@ namespace SyreBex.Common.Enum
         Normal,
         Add,
         Rename,
-        Sync
+        Sync,
+        InsertAlbum = Add
     }
 }

@@ -5,7 +5,6 @@ namespace SyreBex.Common.Enum
     /// </summary>
     public enum GalleryOperateType
     {
-        GalleryDelete,
         Recover,
         Delete,
         SyncDelete,
@@ -26,6 +25,7 @@ namespace SyreBex.Common.Enum
         RESTORE_ALBUMS = Recover,
         FileRestore = Recover,
         RestoreRecycle = Recover,
+        GalleryDelete = Delete,
         #endregion
     }
 }

@@ -34,10 +34,6 @@ namespace SyreBex.Common.Enum
         /// </summary>
         Upload,
         /// <summary>
-        /// 下载
-        /// </summary>
-        Download,
-        /// <summary>
         /// 华为云盘上传
         /// </summary>
         UploadCloudDrive,
@@ -48,21 +44,28 @@ namespace SyreBex.Common.Enum
 
         #region 调用方使用的取值
         OrignDownload,
-        DownloadCloudDisk,
         DriveCloudDiskUpload,
         FamilyAlbumDownload,
         FamilyAlbumUpload,
-        下载文件,
-        下载云相册文件,
-        下载云盘文件,
         云盘文件外链,
         Album,
         CollectionUpload,
         FilesUpload,
-        FILE,
         DriverUpload,
         AckUpload,
         GalleryOrDriverUpload,
+        #endregion
+
+        #region 同义的取值 (下载地址按 DownloadViewModel.GetServerPath 的类型取得)
+        /// <summary>
+        /// 下载 (门户的云相册照片下载)
+        /// </summary>
+        Download = GalleryDownload,
+        FILE = GalleryDownload,
+        下载云相册文件 = GalleryDownload,
+        DownloadCloudDisk = CloudDiskDownload,
+        下载云盘文件 = CloudDiskDownload,
+        下载文件 = DriveCloudDiskDownload,
         #endregion
     }
 }

@@ -407,25 +407,19 @@ namespace SyreBex.Gallery.ViewModel.Sync
 
         
 
-        /// <summary>
-        /// The one push handler; a later GetPush replaces it.
-        /// </summary>
-        private static PushMsgDelegate _pushHandler;
-
         public void GetPush(Action<SyncType> processingMethod)
         {
             PushProxyService pushProxyService = PushProxyService.GetInstance();
-            pushProxyService.PushMsgEvent -= _pushHandler;
-            _pushHandler = (o) =>
+            pushProxyService.PushMsgEvent += (o) =>
             {
                 PushToClientParameter pushToClient = o as PushToClientParameter;
-                // Only push command "101" starts an album sync.
-                if (pushToClient != null && "101".Equals(pushToClient.Cmd))
+                // Only push command "101" starts an album sync. Each call adds another handler, so
+                // calling this twice makes every push fire twice.
+                if (pushToClient.Cmd.Equals("101"))
                 {
                     processingMethod.Invoke(SyncType.AlbumUpdated);
                 }
             };
-            pushProxyService.PushMsgEvent += _pushHandler;
         }
 
         public string[] GetRecycleAblumIds()
@@ -1024,8 +1018,9 @@ namespace SyreBex.Gallery.ViewModel.Sync
 
                 }
             }
-            // Files of an album that already exists in the cloud under another id move to that id.
-            SQLiteDBHelper.Instance.ExecuteUpdateListAsync("UPDATE GalleryFile Set AlbumId = @ExistAlbumId WHERE AlbumId = @AlbumId;",
+            // This statement uses @AlbumId on both sides, so the parameters built from failedRet
+            // decide which files are updated.
+            SQLiteDBHelper.Instance.ExecuteUpdateListAsync("UPDATE GalleryFile Set AlbumId = @AlbumId WHERE AlbumId = @AlbumId;",
                 SaveManager.Instance.GalleryFileTrans.UpdateFileAlbumParameter(failedRet));
         }
 

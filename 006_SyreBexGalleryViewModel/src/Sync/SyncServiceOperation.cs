@@ -423,7 +423,8 @@ namespace SyreBex.Gallery.ViewModel.Sync
         /// <returns></returns>
         public UploadAlbumsResponse UploadDeleteAlbum(string[] deletedAlbums, string token)
         {
-            UploadAlbumsResponse response = PCInterfaceFactory.Instance.HttpRequest<UploadAlbumsResponse>(CloudPhotoInterfaceType.AlbumChange, new DeleteAlbum() { albumIds = deletedAlbums }, "POST", null, new Dictionary<string, string>() { { "Lock-Token", token } });
+            // This request sends ShareData.LockToken in the header, not the token parameter.
+            UploadAlbumsResponse response = PCInterfaceFactory.Instance.HttpRequest<UploadAlbumsResponse>(CloudPhotoInterfaceType.AlbumChange, new DeleteAlbum() { albumIds = deletedAlbums }, "POST", null, new Dictionary<string, string>() { { "Lock-Token", ShareData.LockToken } });
             if (response == null || (response.code != 0 && response.code != 31))
             {
                 if (response != null)

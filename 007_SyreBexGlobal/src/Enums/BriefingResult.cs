@@ -6,11 +6,6 @@ namespace SyreBex.Global.Enums
     public enum BriefingResult
     {
         /// <summary>
-        /// 无结果
-        /// </summary>
-        None,
-
-        /// <summary>
         /// 正在执行简报
         /// </summary>
         InExecute,
@@ -35,29 +30,28 @@ namespace SyreBex.Global.Enums
         /// </summary>
         BriefingFailed,
 
+        #region 调用方使用的同义取值
         /// <summary>
-        /// 请求失败
+        /// 简报成功，数据已全部同步（调用方所用的名字）
         /// </summary>
-        RequestFailed,
-
-        /// <summary>
-        /// 数据已全部同步
-        /// </summary>
-        AllDataSynced,
+        None = BriefingSuccess,
+        AllDataSynced = BriefingSuccess,
+        BriefingSucceed = BriefingSuccess,
 
         /// <summary>
         /// 版本查询成功（LockOperation.UpdataSuccess）
         /// </summary>
-        Success,
+        Success = BriefingSuccess,
+
+        /// <summary>
+        /// 请求失败
+        /// </summary>
+        RequestFailed = BriefingFailed,
 
         /// <summary>
         /// 版本查询失败（LockOperation.UpdataSuccess）
         /// </summary>
-        Fail,
-
-        /// <summary>
-        /// 同 BriefingSuccess
-        /// </summary>
-        BriefingSucceed = BriefingSuccess
+        Fail = BriefingFailed,
+        #endregion
     }
 }

@@ -92,16 +92,6 @@ namespace SyreBex.Model.SqlTable.Gallery
         private int dateText = 0;
 
         /// <summary>
-        /// 日期分组键：即 DateText（DateGroupCountDictionary 的键）。Settable because
-        /// PropertyHelper.CloneModel copies every property.
-        /// </summary>
-        public int GroupTimeKey
-        {
-            get { return DateText; }
-            set { DateText = value; }
-        }
-
-        /// <summary>
         /// The list starts null, not empty, so readers must check for null.
         /// </summary>
         public List<GalleryFile> ContinuousItemList
@@ -156,6 +146,25 @@ namespace SyreBex.Model.SqlTable.Gallery
             set { SetProperty(ref firstUpdateTime, value); }
         }
         private long firstUpdateTime;
+
+        /// <summary>
+        /// 排序时间：即拍摄时间 CreateTime。Settable because PropertyHelper.CloneModel copies
+        /// every property.
+        /// </summary>
+        public long SortTime
+        {
+            get { return CreateTime; }
+            set { CreateTime = value; }
+        }
+
+        /// <summary>
+        /// 媒体类型：2 视频，1 图片，由 FileType 得出；CloneModel 复制 FileType，所以设置不改变它。
+        /// </summary>
+        public int MediaType
+        {
+            get { return FileType.Video.Equals(FileType) ? 2 : 1; }
+            set { }
+        }
 
         public string ThumbFileId { get; set; }
 
