@@ -65,6 +65,7 @@ namespace SyreBex.Common.Enum
         下载云相册文件 = GalleryDownload,
         DownloadCloudDisk = CloudDiskDownload,
         下载云盘文件 = CloudDiskDownload,
+        // DownloadViewModel's name for the drive download TransferWindowViewModel queues
         下载文件 = DriveCloudDiskDownload,
         #endregion
     }

@@ -883,6 +883,7 @@ namespace SyreBex.Common.Enum
         GetDataMigratingVersion =60013,
 
         #region 调用方使用的取值
+        // OpenSyncDisk/Success (0)、IPC/PCOperateLogin (1)、ChannelStop/PCOperateLogout (2) 同值出自第一次提交本身，照原样保留
         UpLogTypeBi = 60014,
         DeviceRegister,
         DeviceUnRegister,
@@ -1089,9 +1090,7 @@ namespace SyreBex.Common.Enum
         HideWindow,
         ShowWindow,
         Login,
-        Database = DataBase,
         EXPORT_CONTACT,
-        Unknown = UnKnown,
         Bottom_ScrollUp,
         CopySyncDiskDocument,
         None,
@@ -1115,6 +1114,26 @@ namespace SyreBex.Common.Enum
         GalleryCancelAllBtnClick,
         GalleryRefreshGallery,
         GallerySelectAll,
+        // BaseCloudTaskListViewModel 以 task.TaskType.ToString() 解析 UpLogType: 每个 TaskType 名都要有同名成员
+        Upload,
+        OrignDownload,
+        DownloadCloudDisk,
+        DriveCloudDiskUpload,
+        FamilyAlbumDownload,
+        FamilyAlbumUpload,
+        下载文件,
+        下载云相册文件,
+        下载云盘文件,
+        云盘文件外链,
+        Album,
+        CollectionUpload,
+        FilesUpload,
+        FILE,
+        DriverUpload,
+        AckUpload,
+        GalleryOrDriverUpload,
+        Database = DataBase,
+        Unknown = UnKnown,
         #endregion
     }
 }
