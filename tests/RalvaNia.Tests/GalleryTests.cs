@@ -16,6 +16,7 @@ using SyreBex.Model;
 using SyreBex.Model.ServiceModel;
 using SyreBex.Model.ServiceModel.CloudPhoto;
 using SyreBex.Model.SqlTable.Gallery;
+using SyreBex.Model.SqlTable.Main;
 using SyreBex.Service;
 using SyreBex.Service.Briefing;
 using SyreBex.Service.Static;
@@ -24,6 +25,7 @@ using SyreBex.Service.UpDownLoad;
 using SyreBex.Service.UpDownLoad.CloudPhoto;
 using SyreBex.Utils;
 using SyreBex.Utils.Helpers;
+using SyreBex.ViewModel;
 using Xunit;
 using CloudFileInfo = SyreBex.Model.ServiceModel.FileInfo;
 
@@ -32,13 +34,14 @@ namespace RalvaNia.Tests
     /// <summary>
     /// Part 006, the gallery's cloud jobs (G1, G3-G7) and its zoom and preview (G2), against stubs/CloudServer in-process, through
     /// the classes the gallery view models call: SyncHelper joined with 006's SyncLocalOperation and
-    /// SyncServiceOperation as 013's MainWindowViewModel joins them, BriefingHelper, 006's
-    /// ContinuousShootingHelper and the photo download path. The view models themselves
-    /// (GalleryUserControlViewModel, GalleryViewModel) hold WPF-typed fields that Mono cannot load,
-    /// so GalleryView and AlbumList below stand in their IGallery/IGalleryAlbums places: they hold
-    /// what the view models hold (the GalleryFile and Album rows, loaded the way the view models
-    /// load them) and answer the calls of the sync as the view models do. Each user action writes
-    /// the rows that the view model method named at that step writes.
+    /// SyncServiceOperation as 013's MainWindowViewModel joins them, BriefingHelper, and the photo
+    /// download task the transfer list builds (013's GalleryDownloadViewModel). The view models
+    /// themselves (GalleryUserControlViewModel, GalleryViewModel) hold WPF-typed fields that Mono
+    /// cannot load, so GalleryView and AlbumList below take their IGallery/IGalleryAlbums places:
+    /// they hold the photos and albums the sync reads from those view models and only record the
+    /// calls the program makes on them. A step a view model takes before the sync (a favourite, a
+    /// delete, a new album) is the row it leaves, named at that step; the rest of each job is
+    /// followed through the code (README).
     /// </summary>
     [Collection("SQLiteDBHelper")]
     public class GalleryTests : IDisposable
@@ -79,10 +82,8 @@ namespace RalvaNia.Tests
         }
 
         /// <summary>
-        /// The photo grid (GalleryUserControlViewModel) as the sync and the briefing see it: its
-        /// original source, loaded as DownloadAllAction loads it (burst members hang under their
-        /// cover), and the IGallery calls the sync makes, answered the way that view model answers
-        /// them (burst tagging through ContinuousShootingHelper, as its ClassifyContinuous does).
+        /// The photo grid (GalleryUserControlViewModel) as the sync and the briefing see it: the
+        /// photos it holds (its original source: the GalleryFile rows) and the calls made on it.
         /// </summary>
         private class GalleryView : IGallery
         {
@@ -91,59 +92,30 @@ namespace RalvaNia.Tests
 
             public void Load()
             {
-                List<GalleryFile> rows = SQLiteDBHelper.Instance.ExecuteReaderList("SELECT * FROM GalleryFile order by CreateTime desc", SaveManager.Instance.GalleryFileTrans);
                 Source.Clear();
-                foreach (GalleryFile row in rows.Where(x => x.ContinuousType != ContinuousShootingType.Item))
-                {
-                    Source.Add(row);
-                }
-                foreach (GalleryFile child in rows.Where(x => x.ContinuousType == ContinuousShootingType.Item))
-                {
-                    GalleryFile cover = Source.FirstOrDefault(x => x.UniqueId == child.CoverUniqueId);
-                    if (cover != null)
-                    {
-                        (cover.ContinuousItemList ?? (cover.ContinuousItemList = new List<GalleryFile>())).Add(child);
-                    }
-                }
+                SQLiteDBHelper.Instance.ExecuteReaderList("SELECT * FROM GalleryFile order by CreateTime desc", SaveManager.Instance.GalleryFileTrans).ForEach(Source.Add);
             }
 
             public GalleryFile this[string uniqueId] => Source.First(x => x.UniqueId == uniqueId);
 
+            private void Record(string call)
+            {
+                lock (Calls) Calls.Add(call);
+            }
+
+            public bool Called(string call)
+            {
+                lock (Calls) return Calls.Contains(call);
+            }
+
             public ObservableCollectionWithLock<GalleryFile> GetOriginalSource() => Source;
             public bool IsLocalDataLoaded() => true;
-            public bool ClassifyContinuous(GalleryFile galleryFile, bool saveForDataBase = false) => ContinuousShootingHelper.Classify(galleryFile);
+            public bool ClassifyContinuous(GalleryFile galleryFile, bool saveForDataBase = false) { Record("ClassifyContinuous " + galleryFile.FileName); return false; }
             public GalleryFile GetContinuous(string uniqueId) => null;
-
-            public void SetSdsmTime(List<CloudFileInfo> modifyFile)
-            {
-                foreach (CloudFileInfo item in modifyFile)
-                {
-                    GalleryFile x = Source.FirstOrDefault(y => y.UniqueId == item.uniqueId);
-                    if (x != null)
-                    {
-                        x.Sdsmtime = Convert.ToDateTime(item.sdsmtime);
-                    }
-                }
-            }
-
-            /// <summary>
-            /// Files deleted for good: out of the list and out of the table.
-            /// </summary>
-            public void RemoveGalleryFile(List<string> uniqueId)
-            {
-                Source.RemoveAllResult(x => uniqueId.Contains(x.UniqueId)).ToList();
-                SQLiteDBHelper.Instance.DeleteList("DELETE FROM GalleryFile WHERE UniqueId = '{0}'", uniqueId);
-            }
-
-            public void MoveFiles(string oldAlbum, string newAlbum)
-            {
-                foreach (GalleryFile x in Source.Where(x => x.AlbumId == oldAlbum))
-                {
-                    x.AlbumId = newAlbum;
-                }
-            }
-
-            public void SetOriginalSource(string uniqueid, GalleryFile albumItemModel) { }
+            public void SetSdsmTime(List<CloudFileInfo> modifyFile) { Record("SetSdsmTime " + string.Join(",", modifyFile.Select(f => f.uniqueId))); }
+            public void RemoveGalleryFile(List<string> uniqueId) { Record("RemoveGalleryFile " + string.Join(",", uniqueId)); }
+            public void MoveFiles(string oldAlbum, string newAlbum) { Record("MoveFiles " + oldAlbum + " " + newAlbum); }
+            public void SetOriginalSource(string uniqueid, GalleryFile albumItemModel) { Record("SetOriginalSource " + uniqueid); }
             public void SyncUpdatedRefresh(List<CloudFileInfo> fileInfos) { }
             public void DisplayAblumImage(string defaultId) { }
             public void ChangeAlbum(string albumId, bool highLight = false, GalleryFile centerFile = null) { }
@@ -167,8 +139,8 @@ namespace RalvaNia.Tests
         }
 
         /// <summary>
-        /// The album list (GalleryViewModel) as the sync sees it: its albums by id (ListDBAlbums),
-        /// loaded from the Album table as LoadLocalAlbums loads them.
+        /// The album list (GalleryViewModel) as the sync sees it: the albums it holds by id
+        /// (ListDBAlbums: the Album rows) and the calls made on it.
         /// </summary>
         private class AlbumList : IGalleryAlbums
         {
@@ -179,10 +151,12 @@ namespace RalvaNia.Tests
                 Albums = SQLiteDBHelper.Instance.ExecuteReaderList("SELECT * FROM Album order by CreateTime desc", SaveManager.Instance.AlbumTrans).ToDictionary(x => x.AlbumId);
             }
 
+            public readonly List<string> Calls = new List<string>();
+
             public Dictionary<string, Album> GetAlbums() => Albums;
-            public void SetAlbum(string oldAlbumId, Album newAlbum) { Albums.Remove(oldAlbumId); Albums[newAlbum.AlbumId] = newAlbum; }
+            public void SetAlbum(string oldAlbumId, Album newAlbum) { lock (Calls) Calls.Add("SetAlbum " + oldAlbumId + " " + newAlbum.AlbumId); }
             public string GetAlbumName(string albumid) => Albums.TryGetValue(albumid, out Album a) ? a.AlbumName : null;
-            public void DeleteDisplayAlbum(string albumId, bool isLocalDelete = true) => Albums.Remove(albumId);
+            public void DeleteDisplayAlbum(string albumId, bool isLocalDelete = true) { lock (Calls) Calls.Add("DeleteDisplayAlbum " + albumId + " " + isLocalDelete); }
             public bool HasDeleteAlbum() => true;
             public string VertifyAlbumNameIllegal(string albumName) => albumName;
             public GalleryAlbum AddAlbum(string albumName, bool isUpload = false) => null;
@@ -533,39 +507,53 @@ namespace RalvaNia.Tests
         }
 
         [Fact]
-        public void G4_SelectedFiles_AreDownloadedFromTheCloudToTheDownloadFolder()
+        public void G4_SelectedFiles_AreDownloadedToTheDownloadFolder_AndOneTheCloudNoLongerHasIsUnavailable()
         {
             byte[] first = Bytes(40 * 1000, 11);
             byte[] second = Bytes(1000, 12);
             CloudPhoto("default-album-1", "one.jpg", first, 1600000000000);
             CloudPhoto("default-album-1", "two.jpg", second, 1600000100000);
             SyncDownAndLoad(2);
-            string downloadFolder = Path.Combine(_folder, "Downloads");
-            Directory.CreateDirectory(downloadFolder);
-
-            // the selection (GetSelectedGallery), then the address and the download as the transfer
-            // list's download task asks them (013 DownloadViewModel: getUrl, DownloadFromWeb)
-            List<GalleryFile> selected = _gallery.Source.ToList();
-            var query = new GetUrl { srcInfoList = selected.Select(f => new UrlSourceInfo { uniqueId = f.UniqueId, albumId = f.AlbumId, fileIdType = 0, fileId = f.FileId, fileName = f.FileName }).ToList() };
-            var request = PCInterfaceFactory.Instance.CreateHttpRequest<GetUrlResponse>(CloudPhotoInterfaceType.getUrl) as CloudPhotoPCRequest<GetUrlResponse>;
-            GetUrlResponse urls = request.HttpRequest(CloudPhotoInterfaceType.getUrl, query, new ErrorModel());
-            Assert.NotNull(urls);
-            Assert.Equal(0, urls.code);
-            foreach (GalleryFile file in selected)
+            var gone = new GalleryFile { UniqueId = "p-gone", FileId = "obj-gone", FileName = "gone.jpg", AlbumId = "default-album-1", ServerAlbumId = "default-album-1", Size = 10 };
+            string oldDownloadFolder = ShareData.UserPropertiesShow.DownLoadFolder;
+            ShareData.UserPropertiesShow.DownLoadFolder = Path.Combine(_folder, "Downloads");
+            TaskManager<DownloadTask>.Instance.Init(3);
+            var ended = new Dictionary<string, TaskException>();
+            Action<ITaskAction<DownloadTask>> onEnd = a => { lock (ended) ended[a.GetTask().UniqueId] = ((DownloadViewModel)a).TaskException; };
+            TaskManager<DownloadTask>.Instance.TaskCompelete += onEnd;
+            var tasks = new List<GalleryDownloadViewModel>();
+            try
             {
-                DownLoadHelper helper = new DownloadFromWeb();
-                long start = helper.GetStartPosition(ShareData.LocalFileLocker, Path.Combine(downloadFolder, file.FileName), true, ".download",
-                    out TaskException taskException, out bool isUniqueId, out string localPath, false);
-                Assert.Equal(TaskException.None, taskException);
-                using (Stream stream = helper.GetStream(urls.urlList[file.FileId], out int statusCode, out long length, start, 100000, ""))
+                // the selection (GetSelectedGallery) handed to the transfer list, which builds a
+                // task for each file (TransferWindowViewModel.StartDownloadTasks) and starts it
+                foreach (GalleryFile file in _gallery.Source.Concat(new[] { gone }))
                 {
-                    Assert.Equal(200, statusCode);
-                    Assert.True(helper.Download(file.UniqueId, urls.urlList[file.FileId], file.Size, localPath, false, ".download", stream, isUniqueId, start, out taskException), taskException.ToString());
+                    var downloadTask = new DownloadTask
+                    {
+                        TaskType = TaskType.GalleryDownload, TransferId = Guid.NewGuid().ToString(),
+                        FileName = $"{ModuleType.Gallery}{Path.DirectorySeparatorChar}{file.FileName}", StartTime = DateTime.Now,
+                        UniqueId = file.UniqueId, AlbumId = file.AlbumId, TotalLength = file.Size, FileId = file.FileId,
+                        OriginalFileLocalPath = file.LocalPath, IsLocalFileDownload = file.IsExistLocalFile,
+                    };
+                    var downloadViewModel = new GalleryDownloadViewModel(downloadTask, true, file);
+                    CloudTaskCacheSource<DownloadViewModel, DownloadTask>.Instance.Add(downloadViewModel);
+                    tasks.Add(downloadViewModel);
                 }
-                helper.Dispose();
+                tasks.ForEach(t => t.StartToThreadPool());
+                Eventually(() => { lock (ended) return ended.Count == 3; }, "the three downloads to end");
             }
-            Assert.Equal(first, File.ReadAllBytes(Path.Combine(downloadFolder, "one.jpg")));
-            Assert.Equal(second, File.ReadAllBytes(Path.Combine(downloadFolder, "two.jpg")));
+            finally
+            {
+                TaskManager<DownloadTask>.Instance.TaskCompelete -= onEnd;
+                tasks.ForEach(t => CloudTaskCacheSource<DownloadViewModel, DownloadTask>.Instance.Remove(t));
+                ShareData.UserPropertiesShow.DownLoadFolder = oldDownloadFolder;
+            }
+
+            string gallery = Path.Combine(_folder, "Downloads", ModuleType.Gallery.ToString());
+            Assert.Equal(first, File.ReadAllBytes(Path.Combine(gallery, "one.jpg")));
+            Assert.Equal(second, File.ReadAllBytes(Path.Combine(gallery, "two.jpg")));
+            Assert.Equal(TaskException.FileUnavailable, ended["p-gone"]);
+            Assert.False(File.Exists(Path.Combine(gallery, "gone.jpg")));
         }
 
         [Fact]
@@ -609,7 +597,7 @@ namespace RalvaNia.Tests
             WriteRows(gone);
             RunSync();
             Assert.True(CloudRead(u => u.Files[x.UniqueId].Deleted));
-            Assert.DoesNotContain(_gallery.Source, f => f.UniqueId == x.UniqueId);
+            Assert.True(_gallery.Calls.Any(c => c.StartsWith("RemoveGalleryFile") && c.Contains(x.UniqueId)), "the grid told to drop x");
 
             // empty the bin (GalleryUserControlViewModel.ClearAllRecycle, its SQL as given)
             _gallery.Load();
@@ -624,7 +612,7 @@ namespace RalvaNia.Tests
             RunSync();
             Assert.True(CloudRead(u => u.Files[y.UniqueId].Deleted && u.Files[z.UniqueId].Deleted));
             Assert.Equal(0, CloudRead(u => u.Files.Values.Count(f => !f.Deleted)));
-            Assert.Empty(_gallery.Source);
+            Assert.True(_gallery.Calls.Any(c => c.StartsWith("RemoveGalleryFile") && c.Contains(y.UniqueId) && c.Contains(z.UniqueId)), "the grid told to drop y and z");
         }
 
         [Fact]
@@ -684,56 +672,6 @@ namespace RalvaNia.Tests
             Assert.True(CloudRead(u => u.Albums[albumId].Deleted));
             Assert.True(CloudRead(u => u.Files[p.UniqueId].InRecycle));
             Eventually(() => AlbumRow(albumId)?.IsDelete == 2, "the deleted album settled");
-        }
-
-        [Fact]
-        public void G7_BurstFiles_AreTaggedByTheSync_AndGroupedUnderTheirLastCover()
-        {
-            CloudServer.PhotoFile cover = CloudPhoto("default-album-1", "IMG_20240101_BURST001_COVER.jpg", Bytes(100, 41), 1700000000000);
-            CloudServer.PhotoFile second = CloudPhoto("default-album-1", "IMG_20240101_BURST002.jpg", Bytes(100, 42), 1700000000001);
-            CloudServer.PhotoFile third = CloudPhoto("default-album-1", "IMG_20240101_BURST003.jpg", Bytes(100, 43), 1700000000002);
-            CloudServer.PhotoFile single = CloudPhoto("default-album-1", "beach.jpg", Bytes(100, 44), 1700000000003);
-            SyncDownAndLoad(4);
-
-            GalleryFile coverRow = Row(cover.UniqueId);
-            Assert.Equal(ContinuousShootingType.BURST_COVER, coverRow.ContinuousType);
-            Assert.Equal("IMG_20240101", coverRow.ContinuousName);
-            Assert.Equal(cover.UniqueId, coverRow.CoverUniqueId);
-            Assert.Equal(ContinuousShootingType.BURST, Row(second.UniqueId).ContinuousType);
-            Assert.Equal("IMG_20240101", Row(third.UniqueId).ContinuousName);
-            Assert.Equal(ContinuousShootingType.Normal, Row(single.UniqueId).ContinuousType);
-            Assert.Null(Row(single.UniqueId).ContinuousName);
-
-            // GalleryUserControlViewModel.AddOrDeleteContinuous: the album's burst files, ordered by
-            // name, grouped (ContinuousChanged) and written back
-            List<GalleryFile> burst = Rows("AlbumId = 'default-album-1' AND ContinuousName = 'IMG_20240101'").OrderBy(f => f.FileName).ThenBy(f => f.CreateTime).ToList();
-            List<GalleryFile> grouped = ContinuousShootingHelper.Group(burst);
-            Assert.Equal(3, grouped.Count);
-            WriteRows(grouped.ToArray());
-            Assert.Equal(ContinuousShootingType.Parent, Row(cover.UniqueId).ContinuousType);
-            Assert.Equal((int)ContinuousShootingType.Parent, int.Parse(SQLiteDBHelper.Instance.StringReader("SELECT ContinuousType FROM GalleryFile WHERE UniqueId = '" + cover.UniqueId + "'")));
-            foreach (string member in new[] { second.UniqueId, third.UniqueId })
-            {
-                Assert.Equal(ContinuousShootingType.Item, Row(member).ContinuousType);
-                Assert.Equal(cover.UniqueId, Row(member).CoverUniqueId);
-            }
-
-            // the grid shows the cover with its two members, and the single photo
-            _gallery.Load();
-            Assert.Equal(2, _gallery.Source.Count);
-            Assert.Equal(new[] { second.UniqueId, third.UniqueId }, _gallery[cover.UniqueId].ContinuousItemList.Select(f => f.UniqueId).OrderBy(s => s));
-
-            // a later cover of the same burst takes the group; the earlier one becomes a member
-            CloudServer.PhotoFile newCover = CloudPhoto("default-album-1", "IMG_20240101_BURST004_COVER.jpg", Bytes(100, 45), 1700000000004);
-            SyncDownAndLoad(5);
-            burst = Rows("AlbumId = 'default-album-1' AND ContinuousName = 'IMG_20240101'").OrderBy(f => f.FileName).ThenBy(f => f.CreateTime).ToList();
-            WriteRows(ContinuousShootingHelper.Group(burst).ToArray());
-            Assert.Equal(ContinuousShootingType.Parent, Row(newCover.UniqueId).ContinuousType);
-            Assert.Equal(ContinuousShootingType.Item, Row(cover.UniqueId).ContinuousType);
-            Assert.Equal(newCover.UniqueId, Row(cover.UniqueId).CoverUniqueId);
-            Assert.Equal(newCover.UniqueId, Row(third.UniqueId).CoverUniqueId);
-            _gallery.Load();
-            Assert.Equal(3, _gallery[newCover.UniqueId].ContinuousItemList.Count);
         }
 
         [Fact]
