@@ -48,9 +48,9 @@ namespace RalvaNia.Tests
         /// <summary>
         /// The stand-in's browser engine without a control around it (the WinForms and WPF
         /// controls need a display): it keeps the handlers a control is given and runs navigations
-        /// the way the controls run them.
+        /// the way the controls run them (here and for the sign-in page of JobTests.C3).
         /// </summary>
-        private sealed class Browser : IWebBrowser
+        internal sealed class Browser : IWebBrowser
         {
             private readonly BrowserEngine _engine;
 
@@ -179,7 +179,7 @@ namespace RalvaNia.Tests
             var headers = _server.Last("/home");
             Assert.Equal("encrypted-device-info", headers["X-Galvorio-Client-Info"]);
             Assert.Equal("CloudPC", headers["x-hw-source-agent"]);
-            Assert.StartsWith("CloudPC/12.0.0.300 Mozilla/5.0", headers["User-Agent"]);
+            Assert.StartsWith(HttpsHeader.DefaultHeaders["User-Agent"] + " Mozilla/5.0", headers["User-Agent"]);
             Assert.EndsWith(";GalvorioMessager;cversion=pc_12.0.0.300;Version=12000;package=com.galvorio.cloud.pc", headers["User-Agent"]);
             // The device name and client IP wait for the agreement check.
             Assert.Null(headers["x-hw-device-name"]);
