@@ -375,13 +375,16 @@ namespace RalvaNia.Tests
         /// <summary>
         /// A recording the portal asks to download (with the default download folder set, no
         /// folder dialog) is queued under the recording module's folder: the task's file name is
-        /// ModuleType.Sound's name, then the recording's name and extension.
+        /// ModuleType.Sound's name, then the recording's name and extension; the transfer list's
+        /// DownloadViewModel then finds its address on the cloud disk and fetches it.
         /// </summary>
         [Fact]
-        public void C8_ARecordingDownloadFromThePortal_IsQueuedInTheSoundFolder()
+        public void C8_ARecordingDownloadFromThePortal_IsQueuedInTheSoundFolder_AndFetchedFromTheCloudDisk()
         {
+            _uid = JobSetup.SignIn(_server, "c8rec");
             ITransferManager oldTransfer = AppManager.Instance.TransferManager;
             int oldDefaultFolder = ShareData.UserPropertiesShow.IsDefaultDownLoadFolder;
+            string oldDownloadFolder = ShareData.UserPropertiesShow.DownLoadFolder;
             var transfers = new TransferWindow();
             AppManager.Instance.TransferManager = transfers;
             ShareData.UserPropertiesShow.IsDefaultDownLoadFolder = (int)IsDefaultDownLoadFolderEnum.YES;
@@ -392,11 +395,23 @@ namespace RalvaNia.Tests
                 var task = Assert.IsType<DownloadTask>(Assert.Single(transfers.Downloads));
                 Assert.Equal("Sound" + Path.DirectorySeparatorChar + "call 1.amr", task.FileName);
                 Assert.Equal("/Hicloud/devA/media/recording/r1.amr", task.RelativePath);
+
+                byte[] recording = RandomBytes(400, 8);
+                _server.AddNspFile(task.RelativePath, recording);
+                ShareData.UserPropertiesShow.DownLoadFolder = _folder;
+                TaskManager<DownloadTask>.Instance.Init(ShareData.PcclientProperties.DownloadThreadCount);
+                var download = new SyreBex.ViewModel.DownloadViewModel(task, true);
+                download.StartToThreadPool();
+                Assert.True(JobSetup.Wait(() => task.TaskStatus == TaskStatus.Successed || task.TaskStatus == TaskStatus.Error));
+                Assert.True(task.TaskStatus == TaskStatus.Successed, download.TaskException + " " + download.TaskMessage);
+                Assert.Equal(recording, File.ReadAllBytes(task.LocalPath));
             }
             finally
             {
+                TaskManager<DownloadTask>.Instance.UnInit();
                 AppManager.Instance.TransferManager = oldTransfer;
                 ShareData.UserPropertiesShow.IsDefaultDownLoadFolder = oldDefaultFolder;
+                ShareData.UserPropertiesShow.DownLoadFolder = oldDownloadFolder;
             }
         }
 

@@ -15,13 +15,13 @@ namespace SyreBex.Common.Enum
         Unknown,
         BuffImage,
         Invaild,
-        CoverType,
         Hidden,
         General,
         NONE,
         video = Video,
         IMAGE = Image,
         IMG = Image,
-        UNKOWN = Unknown
+        UNKOWN = Unknown,
+        CoverType = ContinuousCover
     }
 }

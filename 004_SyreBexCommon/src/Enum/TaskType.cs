@@ -43,7 +43,6 @@ namespace SyreBex.Common.Enum
         DriveCloudDiskDownload,
 
         #region 调用方使用的取值
-        OrignDownload,
         DriveCloudDiskUpload,
         FamilyAlbumDownload,
         FamilyAlbumUpload,
@@ -65,6 +64,8 @@ namespace SyreBex.Common.Enum
         下载云相册文件 = GalleryDownload,
         DownloadCloudDisk = CloudDiskDownload,
         下载云盘文件 = CloudDiskDownload,
+        // SoundRecording's recordings: a cloud disk path, looked up as GetSoundUrl looks it up
+        OrignDownload = CloudDiskDownload,
         // DownloadViewModel's name for the drive download TransferWindowViewModel queues
         下载文件 = DriveCloudDiskDownload,
         #endregion
