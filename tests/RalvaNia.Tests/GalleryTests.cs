@@ -73,14 +73,6 @@ namespace RalvaNia.Tests
 
         #region stand-ins for the view models and the app
 
-        private class BiLog : IBiLog
-        {
-            public void OperateLog(UpLogType logType, Dictionary<string, object> dicextend) { }
-            public void OperateLog(UpLogType logType, string code, string info, Dictionary<string, object> dicextend) { }
-            public void OperateLog(UpLogType logType, string msg, string serialnumber = null) { }
-            public void OperateLog(UpLogType logType, string code, string info, string msg, string serialnumber = null) { }
-        }
-
         /// <summary>
         /// The photo grid (GalleryUserControlViewModel) as the sync and the briefing see it: the
         /// photos it holds (its original source: the GalleryFile rows) and the calls made on it.
@@ -213,10 +205,6 @@ namespace RalvaNia.Tests
         {
             Directory.CreateDirectory(_folder);
             _server.Start(0, 0);
-            if (AppManager.Instance.Bilog == null)
-            {
-                AppManager.Instance.Bilog = new BiLog();
-            }
             ShareData.UserPropertiesShow.Version = "12.0.0.300";
             ShareData.UserPropertiesShow.Language = "zh-CN";
             ShareData.PcclientProperties = new PcclientProperties { CheckNetUrl = _server.BaseUrl + "/checkNetWork" };
