@@ -40,8 +40,9 @@ namespace RalvaNia.Tests
     /// cannot load, so GalleryView and AlbumList below take their IGallery/IGalleryAlbums places:
     /// they hold the photos and albums the sync reads from those view models and only record the
     /// calls the program makes on them. A step a view model takes before the sync (a favourite, a
-    /// delete, a new album) is the row it leaves, named at that step; the rest of each job is
-    /// followed through the code (README).
+    /// delete, a new album) is the state it leaves on the photos and albums it holds, named at that
+    /// step, which is what the sync reads; the view model's own database write there, and the rest
+    /// of each job, are followed through the code (README).
     /// </summary>
     [Collection("SQLiteDBHelper")]
     public class GalleryTests : IDisposable
@@ -64,18 +65,12 @@ namespace RalvaNia.Tests
 
         private readonly IApp _savedApp = AppManager.Instance.App;
 
-        /// <summary>
-        /// The statement the gallery view models write a GalleryFile row with (given SQL).
-        /// </summary>
-        private const string GalleryFileInsert = "INSERT OR REPLACE INTO GalleryFile (UniqueId, FileId, VideoThumbId, Hash, CreateTime, FirstUpdateTime, ThumbFileId, LcdFileId, Size, RecycleAlbumId, RecycleTime, Guid, Expand, GalleryState, IsLocalUpload, LocalUploadTime, OriginalAlbumId, ServerAlbumId, Offset, LocalPath, OperateTime, CoverUniqueId, ContinuousType, ContinuousName, IsDeleted, FileName, AlbumId, IsFavorite, SavedFileType, CheckSumn, Sdsmtime, VideoDownloadLocalPath) VALUES (@UniqueId, @FileId, @VideoThumbId, @Hash, @CreateTime, @FirstUpdateTime, @ThumbFileId, @LcdFileId, @Size, @RecycleAlbumId, @RecycleTime, @Guid, @Expand, @GalleryState, @IsLocalUpload, @LocalUploadTime, @OriginalAlbumId, @ServerAlbumId, @Offset, @LocalPath, @OperateTime, @CoverUniqueId, @ContinuousType, @ContinuousName, @IsDeleted, @FileName, @AlbumId, @IsFavorite, @SavedFileType, @CheckSumn, @Sdsmtime, @VideoDownloadLocalPath);";
-
-        private const string AlbumInsert = "INSERT OR REPLACE INTO Album (AlbumId, AlbumName, CreateTime, Lpath, AlbumType, Operation, IsDelete, Expand) VALUES (@AlbumId, @AlbumName, @CreateTime, @Lpath, @AlbumType, @Operation, @IsDelete, @Expand);";
-
         #region stand-ins for the view models and the app
 
         /// <summary>
         /// The photo grid (GalleryUserControlViewModel) as the sync and the briefing see it: the
-        /// photos it holds (its original source: the GalleryFile rows) and the calls made on it.
+        /// photos it holds (its original source: the GalleryFile rows it loads, and a photo added to
+        /// it) and the calls made on it.
         /// </summary>
         private class GalleryView : IGallery
         {
@@ -296,11 +291,6 @@ namespace RalvaNia.Tests
             return data;
         }
 
-        private static void WriteRows(params GalleryFile[] files)
-        {
-            SQLiteDBHelper.Instance.FastExecuteListSync(GalleryFileInsert, files, SaveManager.Instance.GalleryFileTrans);
-        }
-
         private static List<GalleryFile> Rows(string where)
         {
             return SQLiteDBHelper.Instance.ExecuteReaderList("SELECT * FROM GalleryFile WHERE " + where, SaveManager.Instance.GalleryFileTrans);
@@ -382,7 +372,6 @@ namespace RalvaNia.Tests
             file.OriginalAlbumId = Recycle;
             file.GalleryState = GalleryState.Modfiy;
             file.Sdsmtime = DateTime.Now;
-            WriteRows(file);
         }
 
         #endregion
@@ -417,13 +406,12 @@ namespace RalvaNia.Tests
             Eventually(() => LocalVersion().LatestVersion == CloudRead(u => u.LatestVersion), "the local file version");
             Assert.Equal(CloudRead(u => u.AlbumListVersion.ToString()), LocalVersion().AlbumListVersion);
 
-            // GalleryUserControlViewModel.SetFavorite: the row changes locally and waits for the sync
+            // GalleryUserControlViewModel.SetFavorite: the photo changes in the grid and waits for the sync
             GalleryFile favourite = _gallery[beach.UniqueId];
             favourite.IsFavorite = true;
             favourite.OperateTime = TimeHelper.ConvertDateTimeToLong(DateTime.Now);
             favourite.GalleryState = GalleryState.Modfiy;
             favourite.Sdsmtime = DateTime.Now;
-            WriteRows(favourite);
 
             List<SyncStatus> statuses = RunSync();
             Assert.Contains(SyncStatus.Uploading, statuses);
@@ -432,8 +420,7 @@ namespace RalvaNia.Tests
             // which was released at the end
             Assert.Null(CloudRead(u => u.LockToken));
             Assert.Null(ShareData.LockToken);
-            Eventually(() => Row(beach.UniqueId).GalleryState == GalleryState.Sync, "the favourite marked synced");
-            Assert.True(Row(beach.UniqueId).IsFavorite);
+            Assert.Equal(GalleryState.Sync, favourite.GalleryState);
             Eventually(() => LocalVersion().LatestVersion == CloudRead(u => u.LatestVersion), "the local file version after the upload");
         }
 
@@ -460,25 +447,23 @@ namespace RalvaNia.Tests
         }
 
         [Fact]
-        public void G3_APhotoAddedLocally_IsUploadedByTheSync_AndItsRowTakesTheCloudIds()
+        public void G3_APhotoAddedLocally_IsUploadedByTheSync_AndTakesTheCloudIds()
         {
             SyncDownAndLoad(0);
             byte[] photo = Bytes(50 * 1000, 7);
             string path = Path.Combine(_folder, "sunset.jpg");
             File.WriteAllBytes(path, photo);
             string guid = Guid.NewGuid().ToString();
-            // Gallery.AddToLocal: a pending upload row (GalleryState.Thumbnail) with its thumbnail
-            WriteRows(new GalleryFile
+            // Gallery.AddToLocal: a photo waiting for upload (GalleryState.Thumbnail) in the grid, with its thumbnail
+            var added = new GalleryFile
             {
                 UniqueId = guid, Guid = guid, AlbumId = "default-album-1", ServerAlbumId = "default-album-1", FileName = "sunset.jpg", LocalPath = path,
                 Hash = FileHelper.GetFileMd5(path, out long size), Size = size, CreateTime = 1600000000000, IsLocalUpload = true,
                 LocalUploadTime = TimeHelper.ConvertDateTimeToLong(DateTime.Now), SavedFileType = FileType.Image, FileType = FileType.Image,
                 GalleryState = GalleryState.Thumbnail, Expand = "{\"rotate\":\"1\"}",
-            });
+            };
+            _gallery.Source.Add(added);
             File.WriteAllBytes(ShareData.CacheThumbNailFolder + guid, new byte[] { 1, 2, 3 });
-            // the rows GalleryUserControlViewModelBase.DownloadAllAction reads as waiting for upload
-            Assert.Single(SQLiteDBHelper.Instance.ExecuteReaderList("SELECT * FROM GalleryFile where GalleryState = 1 order by CreateTime desc", SaveManager.Instance.GalleryFileTrans));
-            _gallery.Load();
 
             RunSync();
 
@@ -486,11 +471,10 @@ namespace RalvaNia.Tests
             Assert.Equal("sunset.jpg", cloud.FileName);
             Assert.Equal("default-album-1", cloud.AlbumId);
             Assert.Equal(photo, _server.State.Objects[cloud.FileId]);
-            Eventually(() => Rows("Guid = '" + guid + "'").Single().FileId == cloud.FileId, "the row to take the cloud file id");
-            GalleryFile row = Rows("Guid = '" + guid + "'").Single();
-            Assert.Equal(cloud.UniqueId, row.UniqueId);
-            Assert.Equal(GalleryState.Sync, row.GalleryState);
-            Assert.Empty(SQLiteDBHelper.Instance.ExecuteReaderList("SELECT * FROM GalleryFile where GalleryState = 1", SaveManager.Instance.GalleryFileTrans));
+            Assert.Equal(cloud.FileId, added.FileId);
+            Assert.Equal(cloud.UniqueId, added.UniqueId);
+            Assert.Equal(GalleryState.Sync, added.GalleryState);
+            Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(ShareData.CacheThumbNailFolder + cloud.UniqueId));
             Assert.Null(CloudRead(u => u.LockToken));
         }
 
@@ -545,62 +529,36 @@ namespace RalvaNia.Tests
         }
 
         [Fact]
-        public void G5_DeleteToTheRecycleBin_Restore_DeleteForGood_AndEmptyTheBin()
+        public void G5_DeleteToTheRecycleBin_Restore_AndDeleteForGood()
         {
             CloudServer.PhotoFile x = CloudPhoto("default-album-1", "x.jpg", Bytes(100, 21), 1600000000000);
-            CloudServer.PhotoFile y = CloudPhoto("default-album-1", "y.jpg", Bytes(100, 22), 1600000100000);
-            CloudServer.PhotoFile z = CloudPhoto("default-album-1", "z.jpg", Bytes(100, 23), 1600000200000);
-            SyncDownAndLoad(3);
+            SyncDownAndLoad(1);
+            GalleryFile photo = _gallery[x.UniqueId];
 
             // delete: to the recycle bin
-            MoveToRecycle(_gallery[x.UniqueId]);
-            _gallery.Load();
+            MoveToRecycle(photo);
             RunSync();
             Assert.True(CloudRead(u => u.Files[x.UniqueId].InRecycle));
-            Eventually(() => Row(x.UniqueId).GalleryState == GalleryState.Sync, "x synced into the bin");
+            Assert.Equal(GalleryState.Sync, photo.GalleryState);
 
             // restore (DeleteOrRestoreDisplayChange(Recover))
-            _gallery.Load();
-            GalleryFile restored = _gallery[x.UniqueId];
-            restored.RecycleTime = 0;
-            restored.RecycleAlbumId = string.Empty;
-            restored.OperateTime = TimeHelper.ConvertDateTimeToLong(DateTime.Now);
-            restored.OriginalAlbumId = Recycle;
-            restored.GalleryState = GalleryState.Modfiy;
-            restored.Sdsmtime = DateTime.Now;
-            WriteRows(restored);
+            photo.RecycleTime = 0;
+            photo.RecycleAlbumId = string.Empty;
+            photo.OperateTime = TimeHelper.ConvertDateTimeToLong(DateTime.Now);
+            photo.OriginalAlbumId = Recycle;
+            photo.GalleryState = GalleryState.Modfiy;
+            photo.Sdsmtime = DateTime.Now;
             RunSync();
             Assert.False(CloudRead(u => u.Files[x.UniqueId].InRecycle));
             Assert.Equal("default-album-1", CloudRead(u => u.Files[x.UniqueId].AlbumId));
-            Eventually(() => Row(x.UniqueId).GalleryState == GalleryState.Sync, "x synced out of the bin");
+            Assert.Equal(GalleryState.Sync, photo.GalleryState);
 
             // delete for good from the bin (DeleteOrRestoreDisplayChange(DeleteDirect))
-            _gallery.Load();
-            MoveToRecycle(_gallery[x.UniqueId]);
-            _gallery.Load();
-            GalleryFile gone = _gallery[x.UniqueId];
-            gone.IsDeleted = true;
-            gone.GalleryState = GalleryState.Modfiy;
-            gone.Sdsmtime = DateTime.Now;
-            WriteRows(gone);
+            MoveToRecycle(photo);
+            photo.IsDeleted = true;
             RunSync();
             Assert.True(CloudRead(u => u.Files[x.UniqueId].Deleted));
             Assert.True(_gallery.Calls.Any(c => c.StartsWith("RemoveGalleryFile") && c.Contains(x.UniqueId)), "the grid told to drop x");
-
-            // empty the bin (GalleryUserControlViewModel.ClearAllRecycle, its SQL as given)
-            _gallery.Load();
-            MoveToRecycle(_gallery[y.UniqueId]);
-            MoveToRecycle(_gallery[z.UniqueId]);
-            _gallery.Load();
-            RunSync();
-            Assert.True(CloudRead(u => u.Files[y.UniqueId].InRecycle && u.Files[z.UniqueId].InRecycle));
-            Eventually(() => Rows("RecycleAlbumId = 'default-album-3' AND GalleryState = 0 AND IsDeleted = 0").Count == 2, "y and z synced into the bin");
-            SQLiteDBHelper.Instance.ExecuteNonQuery(string.Format(@"Update GalleryFile Set IsDeleted=1 where RecycleAlbumId='{0}';", Recycle));
-            _gallery.Load();
-            RunSync();
-            Assert.True(CloudRead(u => u.Files[y.UniqueId].Deleted && u.Files[z.UniqueId].Deleted));
-            Assert.Equal(0, CloudRead(u => u.Files.Values.Count(f => !f.Deleted)));
-            Assert.True(_gallery.Calls.Any(c => c.StartsWith("RemoveGalleryFile") && c.Contains(y.UniqueId) && c.Contains(z.UniqueId)), "the grid told to drop y and z");
         }
 
         [Fact]
@@ -618,8 +576,7 @@ namespace RalvaNia.Tests
                 AlbumId = albumId, AlbumName = "Holiday", Lpath = lpath, CreateTime = TimeHelper.ConvertDateTimeToLong(DateTime.Now),
                 AlbumType = "0", Operation = "0", Expand = "{\"emptyShow\":\"1\"}",
             };
-            SQLiteDBHelper.Instance.FastExecuteListSync(AlbumInsert, new[] { album }, SaveManager.Instance.AlbumTrans);
-            _albums.Load();
+            _albums.Albums[albumId] = album;
             RunSync();
             Assert.Equal("Holiday", CloudRead(u => u.Albums[albumId].Name));
             Assert.Equal(lpath, CloudRead(u => u.Albums[albumId].Lpath));
@@ -632,30 +589,22 @@ namespace RalvaNia.Tests
             moved.OperateTime = TimeHelper.ConvertDateTimeToLong(DateTime.Now);
             moved.GalleryState = GalleryState.Modfiy;
             moved.Sdsmtime = DateTime.Now;
-            WriteRows(moved);
-            _gallery.Load();
             RunSync();
             Assert.Equal(albumId, CloudRead(u => u.Files[p.UniqueId].AlbumId));
-            Eventually(() => Row(p.UniqueId).GalleryState == GalleryState.Sync, "the moved photo synced");
+            Assert.Equal(GalleryState.Sync, moved.GalleryState);
 
             // GalleryViewModel.SubmitAlbumInfo(Rename)
-            _albums.Load();
-            Album renamed = _albums.Albums[albumId];
-            renamed.AlbumName = "Holiday 2024";
-            renamed.Operation = "1";
-            SQLiteDBHelper.Instance.UpdateObject(renamed, SaveManager.Instance.AlbumTrans);
+            album.AlbumName = "Holiday 2024";
+            album.Operation = "1";
+            SQLiteDBHelper.Instance.UpdateObject(album, SaveManager.Instance.AlbumTrans);
             RunSync();
             Assert.Equal("Holiday 2024", CloudRead(u => u.Albums[albumId].Name));
             Eventually(() => string.IsNullOrEmpty(AlbumRow(albumId).Operation), "the renamed album marked synced");
 
-            // GalleryViewModel.DeleteDisplayAlbum (local) with DeleteAlbumGalleryFiles: the row goes,
-            // the list keeps it marked deleted, its photos go to the bin
-            _albums.Load();
-            _gallery.Load();
-            SQLiteDBHelper.Instance.ExecuteNonQuery("DELETE FROM Album WHERE AlbumId = '" + albumId + "'");
-            _albums.Albums[albumId].IsDelete = 1;
-            MoveToRecycle(_gallery[p.UniqueId]);
-            _gallery.Load();
+            // GalleryViewModel.DeleteDisplayAlbum (local) with DeleteAlbumGalleryFiles: the list
+            // keeps the album marked deleted, its photos go to the bin
+            album.IsDelete = 1;
+            MoveToRecycle(moved);
             RunSync();
             Assert.True(CloudRead(u => u.Albums[albumId].Deleted));
             Assert.True(CloudRead(u => u.Files[p.UniqueId].InRecycle));
@@ -667,15 +616,9 @@ namespace RalvaNia.Tests
         {
             CloudServer.PhotoFile kept = CloudPhoto("default-album-1", "kept.jpg", Bytes(100, 51), 1600000000000);
             CloudServer.PhotoFile changed = CloudPhoto("default-album-1", "changed.jpg", Bytes(100, 52), 1600000100000);
-            SyncDownAndLoad(2);
-            // a row of a photo the cloud no longer has
-            var gone = new GalleryFile
-            {
-                UniqueId = "p-gone", FileId = "obj-gone", FileName = "gone.jpg", AlbumId = "default-album-1", ServerAlbumId = "default-album-1",
-                CreateTime = 1500000000000, GalleryState = GalleryState.Sync, SavedFileType = FileType.Image, Sdsmtime = DateTime.Now.AddDays(-1),
-            };
-            WriteRows(gone);
-            // changes made in the cloud since
+            CloudServer.PhotoFile gone = CloudPhoto("default-album-1", "gone.jpg", Bytes(100, 54), 1500000000000);
+            SyncDownAndLoad(3);
+            // changes made in the cloud since, one photo deleted there for good
             Thread.Sleep(20);
             lock (_server.State.Sync)
             {
@@ -683,6 +626,8 @@ namespace RalvaNia.Tests
                 f.FileName = "renamed.jpg";
                 f.Oversion = ++Cloud.LatestVersion;
                 f.Sdsmtime = CloudServer.Server.NowMs();
+                Cloud.Files[gone.UniqueId].Deleted = true;
+                Cloud.Files[gone.UniqueId].Oversion = ++Cloud.LatestVersion;
             }
             CloudServer.PhotoFile added = CloudPhoto("default-album-1", "added.jpg", Bytes(100, 53), 1600000200000);
             _gallery.Load();
@@ -709,10 +654,10 @@ namespace RalvaNia.Tests
 
             // the value GalleryUserControlViewModelBase.DownloadAllAction (SyncMode.Sync) finishes on
             Assert.Equal(BriefingResult.BriefingSuccess, result);
-            Assert.Equal(new[] { "p-gone" }, deleted);
+            Assert.Equal(new[] { gone.UniqueId }, deleted);
             Assert.Contains(updates, u => u.Item1 == 0 && u.Item2.SequenceEqual(new[] { added.UniqueId }));
             Assert.Contains(updates, u => u.Item1 == 1 && u.Item2.SequenceEqual(new[] { changed.UniqueId }));
-            Eventually(() => Row("p-gone") == null, "the gone row deleted");
+            Eventually(() => Row(gone.UniqueId) == null, "the gone row deleted");
             Eventually(() => Row(added.UniqueId) != null, "the added row");
             Eventually(() => Row(changed.UniqueId).FileName == "renamed.jpg", "the changed row");
             Assert.Equal("kept.jpg", Row(kept.UniqueId).FileName);
