@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
-using System.Net.NetworkInformation;
 using System.Runtime.InteropServices;
 using SyreBex.Common.Enum;
 using SyreBex.Global;
@@ -86,7 +85,7 @@ namespace SyreBex.Utils.Helpers
             int dwFlag = 0;
             // The offline trace is written only on the transition from online. Repeated offline
             // polls don't add a log line each time.
-            if (!GetConnectedState(ref dwFlag))
+            if (!(Environment.OSVersion.Platform == PlatformID.Win32NT ? InternetGetConnectedState(ref dwFlag, 0) : NativeStubs.WinInet.InternetGetConnectedState(ref dwFlag, 0)))
             {
                 if (onlineStatus)
                 {
@@ -107,20 +106,6 @@ namespace SyreBex.Utils.Helpers
             }
             return false;
         }
-        /// <summary>
-        /// 网卡连接状态：Windows 上是 winInet 的 InternetGetConnectedState；没有 winInet 的平台上，
-        /// 有非回环网卡在用即视为局域网连接
-        /// </summary>
-        private static bool GetConnectedState(ref int dwFlag)
-        {
-            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
-            {
-                return InternetGetConnectedState(ref dwFlag, 0);
-            }
-            dwFlag = NetworkInterface.GetIsNetworkAvailable() ? INTERNET_CONNECTION_LAN : 0;
-            return dwFlag != 0;
-        }
-
         /// <summary>
         /// 检测Http通信状态
         /// 上传日志
