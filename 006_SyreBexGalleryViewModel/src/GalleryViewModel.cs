@@ -32,6 +32,7 @@ namespace SyreBex.Gallery.ViewModel
     using System.Windows.Controls;
     using System.Windows.Media;
     using System.Windows.Media.Imaging;
+    using RelayCommand = SyreBex.Common.Mvvm.RelayCommand;
 
     /// <summary>
     /// GalleryListWindow视图模型
