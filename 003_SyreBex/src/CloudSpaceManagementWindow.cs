@@ -411,7 +411,7 @@ namespace SyreBex
                     }
                 }
 
-                this.viewModel.Model.ItemSource[index] = this.viewModel.GetItemSpace(type);
+                this.viewModel.Model.ItemSource[index] = this.viewModel.GetItemSpace(type, new List<CloudSpaceItem>());
                 List<CloudSpaceItem> itemlist = this.viewModel.Model.ItemSource.ToList();
                 itemlist.Sort(new SpaceCompare());
                 // The refreshed item may have a new size, so the list is re-sorted with

@@ -47,6 +47,7 @@ using SyreBex.ViewModel;
 using SyreBex.WebBrowser;
 using IWshRuntimeLibrary;
 using File = System.IO.File;
+using FileInfo = System.IO.FileInfo;
 using MessageBox = System.Windows.MessageBox;
 using OpenFileDialog = System.Windows.Forms.OpenFileDialog;
 using SyreBex.Service.Sync;
@@ -2443,7 +2444,7 @@ this.GetType().Name, "RefreshSystemDiskSpace");
                     (_popup.DataContext as TipsViewModel).LinkString = Application.Current.FindResource("Export_Sucess_End").ToString();
                     (_popup.DataContext as TipsViewModel).FilePath = param[0].ToString();
                     BiLogManager.Instance
-                            .OperateLog(UpLogType.EXPORT_CONTACT, new Dictionary<string, object>() { { "size", new System.IO.FileInfo(param[0].ToString()).Length.ToString() } }
+                            .OperateLog(UpLogType.EXPORT_CONTACT, new Dictionary<string, object>() { { "size", new FileInfo(param[0].ToString()).Length.ToString() } }
                             );
                     break;
                 case PopupType.PopupEnum.TipsFailed:

@@ -542,29 +542,31 @@ namespace RalvaNia.Tests
 
             // CloudSpaceManagementWindow's view model. Its constructors build the bound model,
             // whose Visibility fields (PresentationCore) can't load here; GetItemSpace and
-            // DeleteMessage, which the window calls, read none of what they build.
+            // DeleteMessage, which the window calls, read none of what they build but the
+            // lock GetItemSpace takes around the list it adds the item to.
             var vm = (CloudSpaceManagementViewModel)FormatterServices.GetUninitializedObject(typeof(CloudSpaceManagementViewModel));
+            typeof(CloudSpaceManagementViewModel).GetField("SyncObj", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(vm, new object());
 
             // PICTURE: the cloud photos and their recycle bin
-            CloudSpaceItem pictures = vm.GetItemSpace(CloudSpaceType.PICTURE);
+            CloudSpaceItem pictures = vm.GetItemSpace(CloudSpaceType.PICTURE, new List<CloudSpaceItem>());
             Assert.Equal(4600, pictures.Size);
             Assert.Equal(600, pictures.RecySize);
             // ADDRESSBOOK: the contact count; NOTES: the size of the note folder
-            Assert.Equal("2", vm.GetItemSpace(CloudSpaceType.ADDRESSBOOK).Number);
-            Assert.Equal(50, vm.GetItemSpace(CloudSpaceType.NOTES).Size);
+            Assert.Equal("2", vm.GetItemSpace(CloudSpaceType.ADDRESSBOOK, new List<CloudSpaceItem>()).Number);
+            Assert.Equal(50, vm.GetItemSpace(CloudSpaceType.NOTES, new List<CloudSpaceItem>()).Size);
             // MEDIA_RECODE: the recording folders of every device under /Hicloud
-            CloudSpaceItem recordings = vm.GetItemSpace(CloudSpaceType.MEDIA_RECODE);
+            CloudSpaceItem recordings = vm.GetItemSpace(CloudSpaceType.MEDIA_RECODE, new List<CloudSpaceItem>());
             Assert.Equal(650, recordings.Size);
             Assert.Equal("2", recordings.Number);
             // HARASSMENT_INTERCEPTION: the phone manager files in each device's sysdata
-            Assert.Equal(2000, vm.GetItemSpace(CloudSpaceType.HARASSMENT_INTERCEPTION).Size);
+            Assert.Equal(2000, vm.GetItemSpace(CloudSpaceType.HARASSMENT_INTERCEPTION, new List<CloudSpaceItem>()).Size);
 
             // deleting it removes those files only, and the type has no space left
             Assert.Equal(DeleteResult.OK, vm.DeleteMessage(CloudSpaceType.HARASSMENT_INTERCEPTION));
-            Assert.Null(vm.GetItemSpace(CloudSpaceType.HARASSMENT_INTERCEPTION));
+            Assert.Null(vm.GetItemSpace(CloudSpaceType.HARASSMENT_INTERCEPTION, new List<CloudSpaceItem>()));
             Assert.True(_server.State.NspFiles.ContainsKey("/Hicloud/devA/sysdata/settings.db"));
             Assert.True(_server.State.NspFiles.ContainsKey("/Hicloud/devA/media/recording/r1.amr"));
-            Assert.Equal(650, vm.GetItemSpace(CloudSpaceType.MEDIA_RECODE).Size);
+            Assert.Equal(650, vm.GetItemSpace(CloudSpaceType.MEDIA_RECODE, new List<CloudSpaceItem>()).Size);
 
             // a second delete finds nothing to delete
             Assert.Equal(DeleteResult.NOK, vm.DeleteMessage(CloudSpaceType.HARASSMENT_INTERCEPTION));

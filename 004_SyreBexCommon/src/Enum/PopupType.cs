@@ -19,7 +19,10 @@ namespace SyreBex.Common.Enum
             ReLogin,
             OpenRecycleBin,
             OpenPurchaseSpaceWindow,
-            AccountErrorPopup
+            AccountErrorPopup,
+            Loading = WaitBox,
+            Complete = TipsSucess,
+            Error = TipsFailed
         }
     }
 }

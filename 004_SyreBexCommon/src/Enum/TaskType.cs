@@ -34,6 +34,10 @@ namespace SyreBex.Common.Enum
         /// </summary>
         Upload,
         /// <summary>
+        /// 下载
+        /// </summary>
+        Download,
+        /// <summary>
         /// 华为云盘上传
         /// </summary>
         UploadCloudDrive,
@@ -56,10 +60,6 @@ namespace SyreBex.Common.Enum
         #endregion
 
         #region 同义的取值 (下载地址按 DownloadViewModel.GetServerPath 的类型取得)
-        /// <summary>
-        /// 下载 (门户的云相册照片下载)
-        /// </summary>
-        Download = GalleryDownload,
         FILE = GalleryDownload,
         下载云相册文件 = GalleryDownload,
         DownloadCloudDisk = CloudDiskDownload,

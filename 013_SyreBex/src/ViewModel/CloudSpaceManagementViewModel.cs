@@ -377,9 +377,9 @@ namespace SyreBex.ViewModel
         }
 
         /// <summary>
-        /// 获取每一项对应的数据；给出 lstItems 时结果也加入其中
+        /// 获取每一项对应的数据
         /// </summary>
-        public CloudSpaceItem GetItemSpace(CloudSpaceType st, List<CloudSpaceItem> lstItems = null)
+        public CloudSpaceItem GetItemSpace(CloudSpaceType st, List<CloudSpaceItem> lstItems)
         {
             CloudSpaceItem retItemSpace = null;
             NSPFolders notesFolder = null;
@@ -719,7 +719,7 @@ namespace SyreBex.ViewModel
                     break;
             }
 
-            if (retItemSpace != null && lstItems != null)
+            if (retItemSpace != null)
             {
                 lock (SyncObj)
                 {

@@ -864,7 +864,7 @@ namespace SyreBex.ViewModel
             st.Reset();
             st.Start();
             AddTaskMessage("开始获取下载地址");
-            if (this.Task.TaskType == TaskType.下载云相册文件)
+            if (this.Task.TaskType == TaskType.下载云相册文件 || this.Task.TaskType == TaskType.Download)
             {
                 return GetPathFromAlbumFile(out ret);
             }

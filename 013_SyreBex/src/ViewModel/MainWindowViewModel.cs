@@ -1301,7 +1301,7 @@ namespace SyreBex.ViewModel
             // after the delegate has finished.
             asyncDl = new AsyncDelegate(() =>
              {
-                 ExportLoadingAction?.Invoke(PopupType.PopupEnum.WaitBox, folderPath);
+                 ExportLoadingAction?.Invoke(PopupType.PopupEnum.Loading, folderPath);
                  // The session cookies in DicCookies are passed along, so the export request
                  // carries the portal login.
                  downloadResult = contactsHelper.Download(InterfaceDescription.PortalUrl + "/contact/exportContacts?traceId=" + InterfaceTraceID.CreateTraceID(PortalInferfaceType.InterfaceType_ExportContacts),
@@ -1312,14 +1312,14 @@ namespace SyreBex.ViewModel
             {
                 if (downloadResult)
                 {
-                    ExportLoadingAction?.Invoke(PopupType.PopupEnum.TipsSucess, folderPath);
+                    ExportLoadingAction?.Invoke(PopupType.PopupEnum.Complete, folderPath);
                     OperationLogManger.Instance.OperateBisicLog(OperateBisicEventType.ExportContacts,
                            OperateType.Success,
                            extend: OperationLogManger.GetExtend(Pairing.PairedWith("num", ExportContactsHelper.GetContactNumFormVcfFile(folderPath))));
                 }
                 else
                 {
-                    ExportLoadingAction?.Invoke(PopupType.PopupEnum.TipsFailed, folderPath);
+                    ExportLoadingAction?.Invoke(PopupType.PopupEnum.Error, folderPath);
                 }
             });
             asyncDl.BeginInvoke(callback, null);
