@@ -1445,7 +1445,7 @@ namespace SyreBex.ViewModel
             {
                 if (transferTask == null || transferTask.Count == 0)
                 {
-                    if (taskType == TaskType.GalleryDownload || taskType == TaskType.Download)
+                    if (taskType == TaskType.GalleryDownload)
                     {
                         NotifyAddEmptyTasksError();
                     }
