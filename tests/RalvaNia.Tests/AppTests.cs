@@ -244,7 +244,7 @@ namespace RalvaNia.Tests
             Func<int, bool> saidCount = n => { lock (said) { return said.Count >= n; } };
 
             string wav = Path.Combine(_folder, "record.wav");
-            WriteWave(wav);
+            File.WriteAllBytes(wav, ViewModelTests.Wave());
             var player = new SoundPlayManager();
 
             // Nothing playing: pause and delete say nothing, end does nothing.
@@ -341,28 +341,6 @@ namespace RalvaNia.Tests
             else
             {
                 File.WriteAllText(path, text);
-            }
-        }
-
-        /// <summary>A short silent PCM WAV (8 kHz, 16 bit, mono).</summary>
-        private static void WriteWave(string path)
-        {
-            const int samples = 800;
-            using (var writer = new BinaryWriter(File.Create(path)))
-            {
-                writer.Write("RIFF".ToCharArray());
-                writer.Write(36 + samples * 2);
-                writer.Write("WAVEfmt ".ToCharArray());
-                writer.Write(16);
-                writer.Write((short)1);
-                writer.Write((short)1);
-                writer.Write(8000);
-                writer.Write(16000);
-                writer.Write((short)2);
-                writer.Write((short)16);
-                writer.Write("data".ToCharArray());
-                writer.Write(samples * 2);
-                writer.Write(new byte[samples * 2]);
             }
         }
 

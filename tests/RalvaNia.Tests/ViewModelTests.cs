@@ -283,8 +283,8 @@ namespace RalvaNia.Tests
             public void CloseUpPage(string param) { Calls.Add("CloseUpPage " + param); }
         }
 
-        /// <summary>A short silent recording (8 kHz, 16 bit, mono).</summary>
-        private static byte[] Wave()
+        /// <summary>A short silent recording (8 kHz, 16 bit, mono; also AppTests' sound file).</summary>
+        internal static byte[] Wave()
         {
             const int samples = 800;
             using (var stream = new MemoryStream())
