@@ -619,6 +619,10 @@ namespace InstallCloud
 
         private void UninstallCompleted()
         {
+            if (File.Exists(DesktopShortcutPath))
+            {
+                File.Delete(DesktopShortcutPath);
+            }
             UninstallProgressUI = false;
             UninstallSuccessUI = true;
             if (IsSilent)
@@ -703,6 +707,11 @@ namespace InstallCloud
             return lang == "zh-CN" ? "zh-CN" : "en-US";
         }
 
+        private static string DesktopShortcutPath
+        {
+            get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory), InstallConfig.SoftName + ".lnk"); }
+        }
+
         /// <summary>
         /// 创建桌面快捷方式
         /// </summary>
@@ -711,7 +720,7 @@ namespace InstallCloud
             try
             {
                 string exePath = Path.Combine(installDirectory, InstallConfig.ProcessName + ".exe");
-                string lnkPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory), InstallConfig.SoftName + ".lnk");
+                string lnkPath = DesktopShortcutPath;
                 IWshShell shell = new WshShell();
                 IWshShortcut shortcut = (IWshShortcut)shell.CreateShortcut(lnkPath);
                 shortcut.TargetPath = exePath;

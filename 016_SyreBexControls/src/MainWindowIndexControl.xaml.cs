@@ -23,14 +23,6 @@ namespace SyreBex.Controls
         }
 
         /// <summary>
-        /// 空间查询完成
-        /// </summary>
-        public void LoadingCapacityCompleted()
-        {
-            capacity.LoadingCapacityCompleted();
-        }
-
-        /// <summary>
         /// 点击用量条打开云空间窗口（主界面注册的 OpenCloudStorageCommand）
         /// </summary>
         private void Capacity_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)

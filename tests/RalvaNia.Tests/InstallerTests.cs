@@ -176,9 +176,11 @@ namespace RalvaNia.Tests
         {
             string chosen = Path.Combine(root, "Apps");
             string exe = Path.Combine(chosen, InstallConfig.InstallDirName, ExeName);
+            string lnk = Path.Combine(Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory)).FullName, InstallConfig.SoftName + ".lnk");
             BurnEngine install = NewEngine(chosen);
             Assert.Equal(0, Run(install, LaunchAction.Install, ""));
             Assert.True(System.IO.File.Exists(exe));
+            Assert.True(System.IO.File.Exists(lnk));
 
             BurnEngine uninstall = NewEngine(chosen);
             int exitCode = Run(uninstall, LaunchAction.Uninstall, "");
@@ -188,6 +190,7 @@ namespace RalvaNia.Tests
             Assert.Contains("DetectPackageComplete: RalvaNiaMsi Present", Log(uninstall));
             Assert.False(System.IO.File.Exists(exe));
             Assert.False(Directory.Exists(Path.GetDirectoryName(exe)));
+            Assert.False(System.IO.File.Exists(lnk));
             Assert.False(uninstall.IsRegistered);
             Assert.Equal("OnApplyComplete", uninstall.Callbacks.Last());
         }

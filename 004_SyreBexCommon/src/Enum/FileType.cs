@@ -10,11 +10,9 @@ namespace SyreBex.Common.Enum
         Photo,
         ContinuousCover,
         Picture,
-        Single,
         Normal,
         Unknown,
         BuffImage,
-        Invaild,
         Hidden,
         General,
         NONE,
@@ -22,6 +20,8 @@ namespace SyreBex.Common.Enum
         IMAGE = Image,
         IMG = Image,
         UNKOWN = Unknown,
-        CoverType = ContinuousCover
+        CoverType = ContinuousCover,
+        Invaild = ContinuousCover,
+        Single = ContinuousCover
     }
 }

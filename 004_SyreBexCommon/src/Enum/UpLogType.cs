@@ -1116,24 +1116,26 @@ namespace SyreBex.Common.Enum
         GallerySelectAll,
         // BaseCloudTaskListViewModel 以 task.TaskType.ToString() 解析 UpLogType: 每个 TaskType 名都要有同名成员
         Upload,
-        OrignDownload,
-        DownloadCloudDisk,
         DriveCloudDiskUpload,
         FamilyAlbumDownload,
         FamilyAlbumUpload,
-        下载文件,
-        下载云相册文件,
-        下载云盘文件,
         云盘文件外链,
         Album,
         CollectionUpload,
         FilesUpload,
-        FILE,
         DriverUpload,
         AckUpload,
         GalleryOrDriverUpload,
         Database = DataBase,
         Unknown = UnKnown,
+        OrignDownload = CloudDiskDownload,
+        DownloadCloudDisk = CloudDiskDownload,
+        下载云盘文件 = CloudDiskDownload,
+        下载文件 = DriveCloudDiskDownload,
+        [BaseCmdType(BaseType = BaseCmd.Gallery)]
+        下载云相册文件 = GalleryDownload,
+        [BaseCmdType(BaseType = BaseCmd.Gallery)]
+        FILE = GalleryDownload,
         #endregion
     }
 }
