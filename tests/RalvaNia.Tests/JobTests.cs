@@ -18,7 +18,6 @@ using SyreBex.Common.Mvvm;
 using SyreBex.Global;
 using SyreBex.Interface;
 using SyreBex.Model;
-using SyreBex.Model.FamilyShare;
 using SyreBex.Model.ServiceModel;
 using SyreBex.Model.SqlTable.Main;
 using SyreBex.Service;
@@ -303,10 +302,10 @@ namespace RalvaNia.Tests
         /// the page's form and sends it; the handler chain takes the code out of the transit URL
         /// the portal redirects to (the load is cancelled) as BaseWebBrowser raises it.
         /// </summary>
-        private string SignInOnThePage(string uid, string password)
+        private string SignInOnThePage(string uid, string password, BaseRequestHandler handler = null)
         {
             var codes = new List<string>();
-            var handler = new BaseRequestHandler();
+            handler = handler ?? new BaseRequestHandler();
             handler.GetAuthCode += url => { lock (codes) codes.Add(BaseRequestHandler.GetAuthCodeFromUrl(url)); };
             using (var browser = new WebBrowserTests.Browser { RequestHandler = handler })
             {
@@ -348,7 +347,17 @@ namespace RalvaNia.Tests
             JobSetup.SettingsFile();
 
             // BaseLoginViewModel.GetAuthCode: the code for the AT and RT, then the user's start
-            string code = SignInOnThePage(uid, "pw-" + uid);
+            var handler = new BaseRequestHandler();
+            int beginLogin = 0;
+            handler.BeginLogin += () => beginLogin++;
+            ShareData.OnBeforeBrowseFlag = false;
+            string code = SignInOnThePage(uid, "pw-" + uid, handler);
+            // the page's navigation is flagged for WinformWebBrowser's check, the form's POST raises BeginLogin
+            Assert.True(ShareData.OnBeforeBrowseFlag);
+            Assert.Equal(1, beginLogin);
+            // the code comes out of the transit URL unescaped; a URL without one gives none
+            Assert.Equal("ab+c=", BaseRequestHandler.GetAuthCodeFromUrl(InterfaceDescription.PortalUrl + "/pcHomeTransit?code=ab%2Bc%3D&state=1"));
+            Assert.Null(BaseRequestHandler.GetAuthCodeFromUrl(InterfaceDescription.PortalUrl + "/pcHomeTransit"));
             Assert.Equal(LoginErrorCode.Success, LoginOperation.Instance.LoginBeginOperation(code, false));
             Assert.True(_server.IsAccessTokenValid(ShareData.UserInfo.AT));
             Assert.True(_server.IsRefreshTokenValid(ShareData.UserInfo.RT));
@@ -528,10 +537,6 @@ namespace RalvaNia.Tests
             Assert.Equal(3500, ShareData.UserSpaceFromServer.gallery);
             Assert.Equal(20000, ShareData.UserSpaceFromServer.collection);
             Assert.Equal(0, ShareData.UserSpaceFromServer.backup);
-
-            // the drive's use as the space management window asks for it (GetItemSpace, MEDIA_COLLECT); its other
-            // per-type requests are in ViewModelTests
-            Assert.Equal(20000, PCInterfaceFactory.Instance.HttpRequest<GetSpaceFromUrl>(FamilyShareType.GET_SPACE).used);
 
             // an expired session gives no figures (the quota stays as it was)
             _server.ExpireAccessTokens(uid);

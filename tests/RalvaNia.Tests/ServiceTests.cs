@@ -18,6 +18,7 @@ using SyreBex.Model.Business;
 using SyreBex.Model.CBS;
 using SyreBex.Model.FamilyShare;
 using SyreBex.Model.PIMDS;
+using SyreBex.Model.SQLiteTableTrans;
 using SyreBex.Model.ServiceModel.CloudPhoto;
 using SyreBex.Model.ServiceModel.Portal;
 using SyreBex.Model.SqlTable.Main;
@@ -32,6 +33,9 @@ using Thrift.Protocol;
 using Thrift.Server;
 using Thrift.Transport;
 using Xunit;
+
+// The jobs share the per-user settings, database and push singletons: test classes run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace RalvaNia.Tests
 {
@@ -440,32 +444,30 @@ namespace RalvaNia.Tests
         public void TaskObserber_UpdatesAndDeletesOnlyTheTaskItNames()
         {
             SQLiteDBHelper.Instance.InitialSQLite($"Data Source={Path.Combine(_folder, "tasks.dat")};Pooling=true;FailIfMissing=false;Password=pwd;Journal Mode=WAL");
-            SQLiteDBHelper.Instance.ExecuteNonQuery(@"CREATE TABLE IF NOT EXISTS DownloadTask (FileName VARCHAR, RelativePath VARCHAR, AlbumId VARCHAR, FileId VARCHAR,
-                UniqueId VARCHAR, TotalLength INTEGER, Speed INTEGER, OldPosition INTEGER, Position INTEGER, LocalPath VARCHAR, OriginalFileLocalPath VARCHAR,
-                TaskStatus INTEGER, TaskType INTEGER, StartTime DATETIME, EndTime DATETIME, RealTime FLOAT, IsFastUpload INTEGER, TransferId VARCHAR,
-                IsLocalFileDownload INTEGER, Id INTEGER PRIMARY KEY AUTOINCREMENT NOT NULL);");
-            foreach (string id in new[] { "t1", "t2" })
-            {
-                SQLiteDBHelper.Instance.ExecuteNonQuery($"INSERT INTO DownloadTask (FileName, TransferId, TaskType, Position, TotalLength) VALUES ('{id}.jpg', '{id}', {(int)TaskType.DownloadCloudDisk}, 0, 100)");
-            }
+            // the transfer list's table and rows, as the program makes and adds them
+            var trans = new DownloadTaskTrans();
+            SQLiteDBHelper.Instance.ExecuteNonQuery(DownloadTaskTrans.CrteateSQL);
+            SQLiteDBHelper.Instance.FastExecuteListSync(DownloadTaskTrans.InsertSQL, new[] { "t1", "t2" }.Select(id =>
+                new DownloadTask { FileName = id + ".jpg", TransferId = id, TaskType = TaskType.DownloadCloudDisk, TotalLength = 100 }), trans);
 
             var task = new DownloadTask { FileName = "t1's.jpg", TransferId = "t1", TaskType = TaskType.DownloadCloudDisk, TotalLength = 100, Position = 60,
                 StartTime = new DateTime(2024, 5, 6, 15, 4, 5) };
             TaskObserber.Operate(task, new CloudTask.SqliteEventArgs(UpLogType.SERVICE_CLOUD_TASK_OBSERVE_UPDATE));
-            Func<string, string> row = id => SQLiteDBHelper.Instance.StringReader($"SELECT FileName || '|' || Position || '|' || IFNULL(StartTime, '') FROM DownloadTask WHERE TransferId = '{id}'");
-            for (int i = 0; i < 100 && !row("t1").StartsWith("t1's.jpg"); i++) Thread.Sleep(20);
-            Assert.Equal("t1's.jpg|60|2024-05-06 15:04:05.0000", row("t1"));
-            Assert.Equal("t2.jpg|0|", row("t2"));
+            Func<string, DownloadTask> row = id => SQLiteDBHelper.Instance.ExecuteReaderList(DownloadTaskTrans.SelectALL, trans).SingleOrDefault(t => t.TransferId == id);
+            for (int i = 0; i < 100 && row("t1").Position != 60; i++) Thread.Sleep(20);
+            Assert.Equal("t1's.jpg", row("t1").FileName);
+            Assert.Equal(new DateTime(2024, 5, 6, 15, 4, 5), row("t1").StartTime);
+            Assert.Equal("t2.jpg", row("t2").FileName);
 
             // the callers' PAUSE is an update, DELETE removes the named task only
             task.Position = 70;
             TaskObserber.Operate(task, new CloudTask.SqliteEventArgs(UpLogType.PAUSE));
-            for (int i = 0; i < 100 && !row("t1").Contains("|70|"); i++) Thread.Sleep(20);
-            Assert.Contains("|70|", row("t1"));
+            for (int i = 0; i < 100 && row("t1").Position != 70; i++) Thread.Sleep(20);
+            Assert.Equal(70, row("t1").Position);
             TaskObserber.Operate(task, new CloudTask.SqliteEventArgs(UpLogType.DELETE));
-            for (int i = 0; i < 100 && !string.IsNullOrEmpty(row("t1")); i++) Thread.Sleep(20);
-            Assert.True(string.IsNullOrEmpty(row("t1")));
-            Assert.Equal("t2.jpg|0|", row("t2"));
+            for (int i = 0; i < 100 && row("t1") != null; i++) Thread.Sleep(20);
+            Assert.Null(row("t1"));
+            Assert.Equal(0, row("t2").Position);
         }
 
         #endregion

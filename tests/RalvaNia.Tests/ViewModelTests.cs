@@ -530,6 +530,7 @@ namespace RalvaNia.Tests
                 CloudServer.UserData user = _server.State.User(_uid);
                 user.Files["p1"] = new CloudServer.PhotoFile { UniqueId = "p1", FileId = "p1", Size = 4000 };
                 user.Files["p2"] = new CloudServer.PhotoFile { UniqueId = "p2", FileId = "p2", Size = 600, InRecycle = true };
+                user.DriveFiles["d1"] = new CloudServer.DriveFile { Id = "d1", Size = 20000 };
             }
             _server.AddContact(_uid, "Li", "10086");
             _server.AddContact(_uid, "Wang", "10010");
@@ -551,6 +552,8 @@ namespace RalvaNia.Tests
             CloudSpaceItem pictures = vm.GetItemSpace(CloudSpaceType.PICTURE, new List<CloudSpaceItem>());
             Assert.Equal(4600, pictures.Size);
             Assert.Equal(600, pictures.RecySize);
+            // MEDIA_COLLECT: the drive's use
+            Assert.Equal(20000, vm.GetItemSpace(CloudSpaceType.MEDIA_COLLECT, new List<CloudSpaceItem>()).Size);
             // ADDRESSBOOK: the contact count; NOTES: the size of the note folder
             Assert.Equal("2", vm.GetItemSpace(CloudSpaceType.ADDRESSBOOK, new List<CloudSpaceItem>()).Number);
             Assert.Equal(50, vm.GetItemSpace(CloudSpaceType.NOTES, new List<CloudSpaceItem>()).Size);

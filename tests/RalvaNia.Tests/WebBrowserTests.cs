@@ -206,29 +206,6 @@ namespace RalvaNia.Tests
         }
 
         [Fact]
-        public void RequestHandler_SignInTransitIsCancelled_AndItsCodeIsRaised()
-        {
-            var handler = new BaseRequestHandler();
-            var urls = new List<string>();
-            int beginLogin = 0;
-            handler.GetAuthCode += urls.Add;
-            handler.BeginLogin += () => beginLogin++;
-            _browser.RequestHandler = handler;
-            ShareData.OnBeforeBrowseFlag = false;
-
-            // The sign-in POST answers with a redirect to the transit URL.
-            var failed = Assert.IsType<LoadErrorEventArgs>(Load(_server.Root + "/CAS/IDM_W/ajaxHandler/remoteLogin"));
-
-            Assert.Equal(CefErrorCode.Aborted, failed.ErrorCode);
-            Assert.True(ShareData.OnBeforeBrowseFlag);
-            Assert.Equal(1, beginLogin);
-            Assert.Equal(_server.Root + "/pcHomeTransit?code=ab%2Bc%3D&state=1", Assert.Single(urls));
-            Assert.Null(_server.Last("/pcHomeTransit"));
-            Assert.Equal("ab+c=", BaseRequestHandler.GetAuthCodeFromUrl(urls[0]));
-            Assert.Null(BaseRequestHandler.GetAuthCodeFromUrl(_server.Root + "/pcHomeTransit"));
-        }
-
-        [Fact]
         public void ThirdPartRequestHandler_RaisesTheCodeOfItsTransitOnly()
         {
             var handler = new ThirdPartRequestHandler();
