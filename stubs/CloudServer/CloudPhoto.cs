@@ -147,7 +147,7 @@ namespace CloudServer
                     {
                         PhotoFile f;
                         string uid = ((string)a["uniqueId"] ?? "").Split('_')[0];
-                        if (u.Files.TryGetValue(uid, out f) && !f.Deleted) web[uid] = ObjectUrl(f.FileId, null, null);
+                        if (u.Files.TryGetValue(uid, out f) && !f.Deleted) web[uid] = BaseUrl + "/photo/objects/" + f.FileId + "/" + Uri.EscapeDataString(f.FileName) + "?fileId=" + f.FileId;
                     }
                     r.Json(new JObject { ["code"] = 0, ["info"] = "success", ["urlList"] = web });
                     return;
@@ -495,7 +495,7 @@ namespace CloudServer
             });
         }
 
-        /// <summary>PUT /photo/upload/{objectId} stores bytes; GET /photo/objects/{objectId} serves them.</summary>
+        /// <summary>PUT /photo/upload/{objectId} stores bytes; GET /photo/objects/{objectId}[/{fileName}] serves them.</summary>
         private void PhotoObject(Req r)
         {
             if (r.Path.StartsWith("/photo/upload/") && (r.Method == "PUT" || r.Method == "POST"))
@@ -506,7 +506,7 @@ namespace CloudServer
                 return;
             }
             byte[] data;
-            if (r.Path.StartsWith("/photo/objects/") && State.Objects.TryGetValue(r.Path.Substring("/photo/objects/".Length), out data)) SendRange(r, data, "application/octet-stream");
+            if (r.Path.StartsWith("/photo/objects/") && State.Objects.TryGetValue(r.Path.Substring("/photo/objects/".Length).Split('/')[0], out data)) SendRange(r, data, "application/octet-stream");
             else r.Status(404);
         }
 

@@ -256,6 +256,10 @@ namespace CloudServer
                     State.NspFiles[r.Param("path")] = r.Body;
                     r.Json(new JObject { ["ok"] = true });
                     return;
+                case "account":
+                    SetPassword(r.Param("user"), r.Param("password"));
+                    r.Json(new JObject { ["ok"] = true });
+                    return;
                 case "userStatus":
                     State.User(r.Param("user")).UserStatus = r.Param("status");
                     r.Json(new JObject { ["ok"] = true });

@@ -1,9 +1,10 @@
 // Stand-in replacement of the cloud services (CloudServer) for running and testing the client:
 // the portal's web pages the embedded browser loads. The sign-in page (/pcLogin or
 // /others/login.action without a live access token), its form POST /CAS/IDM_W/ajaxHandler/remoteLogin
-// (account check, a one-time code, 302 to /pcHomeTransit?code=...), the token sign-in (/pcLogin or
-// /others/login.action with a live access token -> /pcHome holding {accessToken, refreshToken}),
-// and the portal page /home (its views are told by the URL fragment, which the browser keeps).
+// (account check, a one-time code, 302 to /pcHomeTransit?code=...), the token sign-in (/pcLogin
+// with a live access token -> /pcHomeTransit?code=... as remoteLogin gives it; /others/login.action
+// with one -> /pcHome holding {accessToken, refreshToken}), and the portal page /home (its views are
+// told by the URL fragment, which the browser keeps).
 using System;
 using System.Net;
 using System.Text;
@@ -22,9 +23,9 @@ namespace CloudServer
             {
                 case "/pcLogin":
                 case "/others/login.action":
-                    Who(r, out bad);
-                    if (bad) { SignInPage(r, 200); return; }
-                    Redirect(r, "/pcHome");
+                    UserData signedIn = Who(r, out bad);
+                    if (bad) { SignInPage(r, false); return; }
+                    Redirect(r, r.Path == "/pcLogin" ? "/pcHomeTransit?code=" + Uri.EscapeDataString(IssueCode(signedIn.Id)) : "/pcHome");
                     return;
                 case "/pcHome":
                     UserData u = Who(r, out bad);
@@ -42,7 +43,7 @@ namespace CloudServer
                     string password = r.Param("password");
                     if (!State.Users.TryGetValue(name, out account) || account.Password == null || account.Password != password)
                     {
-                        SignInPage(r, 401);
+                        SignInPage(r, true);
                         return;
                     }
                     Redirect(r, "/pcHomeTransit?code=" + Uri.EscapeDataString(IssueCode(account.Id)));
@@ -52,9 +53,9 @@ namespace CloudServer
 
         /// <summary>
         /// The sign-in form: the user name field, the "keep me signed in" toggle (span.on) the
-        /// client reads, and the page's language from the query.
+        /// client reads, and the page's language from the query; after a refused account, its error line.
         /// </summary>
-        private static void SignInPage(Req r, int status)
+        private static void SignInPage(Req r, bool refused)
         {
             string lang;
             r.Query.TryGetValue("lang", out lang);
@@ -64,8 +65,9 @@ namespace CloudServer
                 + "<input id=\"login_password\" name=\"password\" type=\"password\"/>"
                 + "<span class=\"on\" id=\"autoLogin\"></span>"
                 + "<input type=\"hidden\" name=\"lang\" value=\"" + WebUtility.HtmlEncode(lang ?? "") + "\"/>"
-                + (status == 401 ? "<p class=\"error\">account or password wrong</p>" : "")
-                + "</form></body></html>", status);
+                + "<input type=\"submit\" value=\"sign in\"/>"
+                + (refused ? "<p class=\"error\">account or password wrong</p>" : "")
+                + "</form></body></html>", 200);
         }
 
         private static void Page(Req r, string html, int status)

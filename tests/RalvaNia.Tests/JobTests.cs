@@ -305,15 +305,10 @@ namespace RalvaNia.Tests
         /// </summary>
         private string SignInOnThePage(string uid, string password)
         {
-            var codes = new List<string>();
-            var handler = new BaseRequestHandler();
-            handler.GetAuthCode += url => { lock (codes) codes.Add(BaseRequestHandler.GetAuthCodeFromUrl(url)); };
-            using (var browser = new WebBrowserTests.Browser { RequestHandler = handler })
+            return CodeFromThePortal(browser =>
             {
                 var loaded = new ManualResetEventSlim();
-                var failed = new ManualResetEventSlim();
                 browser.FrameLoadEnd += (o, e) => loaded.Set();
-                browser.LoadError += (o, e) => failed.Set();
                 // LoginWindowViewModel can't load under Mono (its base holds WPF types): its URL
                 browser.Load(InterfaceDescription.PortalUrl + "/pcLogin?lang=" + ShareData.UserPropertiesShow.Language.ToLower());
                 Assert.True(loaded.Wait(20000), "the sign-in page did not load");
@@ -330,6 +325,23 @@ namespace RalvaNia.Tests
                 submit.Headers = headers;
                 submit.PostData.Elements.Add(new CefSharp.Internals.PostDataElement { Bytes = Encoding.UTF8.GetBytes("userName=" + Uri.EscapeDataString(uid) + "&password=" + Uri.EscapeDataString(password)) });
                 frame.LoadRequest(submit);
+            });
+        }
+
+        /// <summary>
+        /// Runs the loads through the browser with BaseWebBrowser's request handler and gives the
+        /// one code it raises from the transit URL (whose load is cancelled).
+        /// </summary>
+        private static string CodeFromThePortal(Action<WebBrowserTests.Browser> load)
+        {
+            var codes = new List<string>();
+            var handler = new BaseRequestHandler();
+            handler.GetAuthCode += url => { lock (codes) codes.Add(BaseRequestHandler.GetAuthCodeFromUrl(url)); };
+            using (var browser = new WebBrowserTests.Browser { RequestHandler = handler })
+            {
+                var failed = new ManualResetEventSlim();
+                browser.LoadError += (o, e) => failed.Set();
+                load(browser);
                 Assert.True(failed.Wait(20000), "the transit load was not cancelled");
             }
             lock (codes) return Assert.Single(codes);
@@ -401,7 +413,7 @@ namespace RalvaNia.Tests
         [Fact]
         public void C5_AutoSignIn_TheStoredRefreshTokenGivesAnAccessToken_UntilItIsRevokedOrDeleted()
         {
-            SignIn("c5");
+            string uid = SignIn("c5");
             string rt = ShareData.UserInfo.RT;
             RTChangeAT.EncryptSaveRT(rt);
             Assert.True(RTChangeAT.ExistRT());
@@ -414,6 +426,21 @@ namespace RalvaNia.Tests
             Assert.True(_server.IsAccessTokenValid(answer.token));
             Assert.Equal(rt, ShareData.UserInfo.RT);
             Assert.True(RTChangeAT.ExistRT());
+
+            // AutoLoginWindow: LoginControl.AutoLogin loads /pcLogin with that AT; the code from the transit URL signs in
+            ShareData.UserInfo.AT = answer.token;
+            string code = CodeFromThePortal(browser =>
+            {
+                CefSharp.IRequest request = browser.GetBrowser().MainFrame.CreateRequest(false);
+                request.Url = InterfaceDescription.PortalUrl + "/pcLogin";
+                request.Method = "GET";
+                var headers = request.Headers;
+                headers["Authorization"] = HttpsHeader.GetAuthorizationHeader();
+                request.Headers = headers;
+                browser.GetBrowser().MainFrame.LoadRequest(request);
+            });
+            Assert.Equal(LoginErrorCode.Success, LoginOperation.Instance.LoginBeginOperation(code, false));
+            lock (_server.State.Sync) Assert.Equal(uid, _server.State.AccessTokens[ShareData.UserInfo.AT].UserId);
 
             // revoked on the server: no AT (the auto sign-in window then reports DecryptATFailed)
             lock (_server.State.Sync) _server.State.RefreshTokens.Remove(rt);

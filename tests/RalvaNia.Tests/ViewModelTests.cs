@@ -376,12 +376,15 @@ namespace RalvaNia.Tests
         /// A recording the portal asks to download (with the default download folder set, no
         /// folder dialog) is queued under the recording module's folder: the task's file name is
         /// ModuleType.Sound's name, then the recording's name and extension; the transfer list's
-        /// DownloadViewModel then finds its address on the cloud disk and fetches it.
+        /// DownloadViewModel then finds its address on the cloud disk and fetches it. Photos the
+        /// portal asks to download are queued under the gallery's folder with the names their
+        /// cloud addresses carry, and fetched from the cloud; one the cloud doesn't have is left out.
         /// </summary>
         [Fact]
         public void C8_ARecordingDownloadFromThePortal_IsQueuedInTheSoundFolder_AndFetchedFromTheCloudDisk()
         {
             _uid = JobSetup.SignIn(_server, "c8rec");
+            IApp oldApp = AppManager.Instance.App;
             ITransferManager oldTransfer = AppManager.Instance.TransferManager;
             int oldDefaultFolder = ShareData.UserPropertiesShow.IsDefaultDownLoadFolder;
             string oldDownloadFolder = ShareData.UserPropertiesShow.DownLoadFolder;
@@ -405,10 +408,43 @@ namespace RalvaNia.Tests
                 Assert.True(JobSetup.Wait(() => task.TaskStatus == TaskStatus.Successed || task.TaskStatus == TaskStatus.Error));
                 Assert.True(task.TaskStatus == TaskStatus.Successed, download.TaskException + " " + download.TaskMessage);
                 Assert.Equal(recording, File.ReadAllBytes(task.LocalPath));
+
+                // two photos on the cloud and an id it doesn't know, sent as the portal sends them (objects without an array)
+                byte[][] photos = { RandomBytes(300, 81), RandomBytes(500, 82) };
+                var ids = new List<string>();
+                lock (_server.State.Sync)
+                {
+                    foreach (byte[] photo in photos)
+                    {
+                        string fileId = _server.State.NewId("obj");
+                        _server.State.Objects[fileId] = photo;
+                        var f = new CloudServer.PhotoFile { UniqueId = _server.State.NewId("p"), FileId = fileId, FileName = "beach " + ids.Count + ".jpg", AlbumId = "default-album-1", Size = photo.Length };
+                        _server.State.User(_uid).Files[f.UniqueId] = f;
+                        ids.Add(f.UniqueId);
+                    }
+                }
+                AppManager.Instance.App = new JobTests.AppWindow();
+                new SyreBex.Portal.Business.Gallery().Download(string.Join(",", ids.Concat(new[] { "p-unknown" }).Select((id, i) =>
+                    "{\"albumId\":\"default-album-1\",\"uniqueId\":\"" + id + "\",\"fileSize\":" + (i < 2 ? photos[i].Length : 100) + "}")));
+                Assert.True(JobSetup.Wait(() => transfers.Downloads.Count > 1), "no photo was queued");
+                var queued = transfers.Downloads.Skip(1).Cast<DownloadTask>().ToList();
+                Assert.Equal(ids, queued.Select(t => t.UniqueId));
+                foreach (DownloadTask photoTask in queued)
+                {
+                    new SyreBex.ViewModel.DownloadViewModel(photoTask, true).StartToThreadPool();
+                }
+                Assert.True(JobSetup.Wait(() => queued.All(t => t.TaskStatus == TaskStatus.Successed || t.TaskStatus == TaskStatus.Error)));
+                for (int i = 0; i < photos.Length; i++)
+                {
+                    Assert.Equal(TaskStatus.Successed, queued[i].TaskStatus);
+                    Assert.Equal("Gallery" + Path.DirectorySeparatorChar + "beach " + i + ".jpg", queued[i].FileName);
+                    Assert.Equal(photos[i], File.ReadAllBytes(queued[i].LocalPath));
+                }
             }
             finally
             {
                 TaskManager<DownloadTask>.Instance.UnInit();
+                AppManager.Instance.App = oldApp;
                 AppManager.Instance.TransferManager = oldTransfer;
                 ShareData.UserPropertiesShow.IsDefaultDownLoadFolder = oldDefaultFolder;
                 ShareData.UserPropertiesShow.DownLoadFolder = oldDownloadFolder;
