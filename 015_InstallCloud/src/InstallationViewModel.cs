@@ -707,6 +707,9 @@ namespace InstallCloud
             return lang == "zh-CN" ? "zh-CN" : "en-US";
         }
 
+        /// <summary>
+        /// 桌面快捷方式：安装时创建，卸载时删除
+        /// </summary>
         private static string DesktopShortcutPath
         {
             get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory), InstallConfig.SoftName + ".lnk"); }
