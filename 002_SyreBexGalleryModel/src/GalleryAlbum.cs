@@ -68,6 +68,7 @@ namespace SyreBex.Gallery.Model
                 if (columnName == "AlbumTitle")
                 {
                     string album_isvalidated = "";
+                    IsValidated = true;
                     if (string.IsNullOrEmpty(AlbumTitle))
                     {
                         return null; //返回null,则表示没有失败
@@ -85,8 +86,8 @@ namespace SyreBex.Gallery.Model
                             // The notice text comes from the application resources, so this throws
                             // if Application.Current is null or the key is missing.
                             album_isvalidated = (Application.Current.FindResource("AddAlbum_Notice") as string) + " \" . \\ / : * ? < > | [ ] { }";
-                            // IsValidated is only ever set to false here; nothing in this indexer
-                            // sets it back to true once the title is corrected.
+                            // IsValidated is reset to true at the start of each check and only set
+                            // to false here.
                             IsValidated = false;
                             break;
                         }
