@@ -114,7 +114,14 @@ namespace SyreBex
         private void ActiveCloudDiskNotifyWindow()
         {
             if (_cloudDiskNotifyWindow == null)
+            {
                 _cloudDiskNotifyWindow = new CloudDiskNotifyWindow();
+                _cloudDiskNotifyWindow.Closed += (s, e) =>
+                {
+                    if (ReferenceEquals(_cloudDiskNotifyWindow, s))
+                        _cloudDiskNotifyWindow = null;
+                };
+            }
             else
             {
                 if (!_cloudDiskNotifyWindow.IsVisible)
