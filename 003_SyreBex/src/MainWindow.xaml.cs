@@ -1946,10 +1946,13 @@ this.GetType().Name, "RefreshSystemDiskSpace");
         {
             LogHelper.WriteBeginTraceLog(ModuleType.Standard, UpLogType.OperateCloudAlbum,
                 this.GetType().Name, "ForceExitApplication", "Exit:Start");
-	                if (Visibility == Visibility.Hidden)
+            Dispatcher.Invoke(new Action(() =>
+            {
+                if (Visibility == Visibility.Hidden)
                 {
                     App.ActiveWindow();
-	                }
+                }
+            }));
             // ForceExitSet is async void, so this returns at its first await. The caller kills the
             // process later.
             ForceExitSet();
