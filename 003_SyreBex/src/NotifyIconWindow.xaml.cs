@@ -339,7 +339,7 @@ namespace SyreBex
             BiLogManager.Instance.OperateLog(UpLogType.ManagerLog);
             // Before sync migration is done, an open but inactive setup window is shown modally
             // again instead of building a new one, unless the sync-disk open step is done.
-            if (!ShareData.hasSyncMigrateDone && setUpWindow != null && setUpWindow.IsActive == false)
+            if (!ShareData.hasSyncMigrateDone && setUpWindow != null && setUpWindow.IsActive == false && PresentationSource.FromVisual(setUpWindow) != null)
             {
                 if (!ShareData.hasOpenSyncDiskDone)
                 {
