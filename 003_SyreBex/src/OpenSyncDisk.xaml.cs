@@ -249,6 +249,7 @@ namespace SyreBex
         private void OpenLater()
         {
             isClickClose = true;
+            isOpen = true;
             CloseThisForm();
         }
         #endregion
@@ -542,7 +543,7 @@ namespace SyreBex
         /// <param name="e"></param>
         private void Window_Closing(object sender, CancelEventArgs e)
         {
-            // isOpen is set only by SaveDataInfo, so a close started by the save path does not run
+            // isOpen is set by SaveDataInfo and OpenLater, so a close started by either path does not run
             // CloseThisForm a second time. It is reset here so later closes go through the normal
             // path. This runs only while isFirstLogin is still 0.
             if (!isOpen && ShareData.UserPropertiesShow.isFirstLogin == 0)
