@@ -140,7 +140,9 @@ namespace SyreBex
             foreach (UIElement item in spAddPic.Children)
             {
                 ProblemPictureControl pro = item as ProblemPictureControl;
-                if (pro != null && pro.ImageSource == image)
+                FileSimpleInfo added;
+                if (pro != null && (pro.ImageSource == image ||
+                    (removeDictionary.TryGetValue(pro.ImageSource, out added) && added != null && added.filePath == image)))
                 {
                     result = false;
                     break;
