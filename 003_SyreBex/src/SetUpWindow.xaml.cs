@@ -535,10 +535,17 @@ namespace SyreBex
             if (openFileDialog.ShowDialog() == WindowsFormApp.DialogResult.OK)
             {
                 string rootDir = System.IO.Path.GetPathRoot(openFileDialog.SelectedPath);
-                // GetPathRoot already returns "C:\", so the appended ":\\" gives "C:\:\". The
+                // GetPathRoot already returns "C:\", so it is passed to DriveInfo as is. The
                 // DriveInfo and the free value are not used by any check below.
-                DriveInfo driveInfo = new DriveInfo(rootDir + ":\\");
-                long free = driveInfo.TotalFreeSpace;
+                try
+                {
+                    DriveInfo driveInfo = new DriveInfo(rootDir);
+                    long free = driveInfo.TotalFreeSpace;
+                }
+                catch (Exception ex)
+                {
+                    LogHelper.WriteErrorLog(ex.Message);
+                }
                 // && binds tighter than ||, so equality alone is enough to refuse the folder.
                 // Contains is a plain substring test, so a folder such as "D:\Sync2" also matches
                 // when the sync folder is "D:\Sync".
