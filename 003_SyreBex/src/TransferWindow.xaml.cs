@@ -831,7 +831,7 @@ namespace SyreBex
                                             // folder's own name removed, so "\sub\deep" gives
                                             // serverpath + "/a\sub\".
                                             string dicKey = serverpath + "/" + folderName +
-                                                            tempPath.Replace(Path.GetFileName(eachFile), "");
+                                                            tempPath.Substring(0, tempPath.Length - Path.GetFileName(eachFile).Length);
                                             if (!newFolder.ContainsKey(dicKey))
                                             {
                                                 newFolder.Add(dicKey, new List<string>() {Path.GetFileName(eachFile)});
@@ -1176,7 +1176,7 @@ namespace SyreBex
                                     // drag-drop walk.
                                     tempPath = eachFile.Replace(openDirDialog.SelectedPath, "");
                                     string dicKey = serverpath + "/" + folderName +
-                                                    tempPath.Replace(Path.GetFileName(eachFile), "");
+                                                    tempPath.Substring(0, tempPath.Length - Path.GetFileName(eachFile).Length);
                                     if (!newFolder.ContainsKey(dicKey))
                                     {
                                         newFolder.Add(dicKey, new List<string>() { Path.GetFileName(eachFile) });
@@ -1454,6 +1454,8 @@ namespace SyreBex
                     if (dlg.FileNames.Length > ShareData.PcclientProperties.UploadMaxCount)
                     {
                         MessageBoxHelper.MessageError(this, string.Format(this.FindResource("Upload_Warning_OverCount") as string, string.Format("{0:N0}", ShareData.PcclientProperties.UploadMaxCount)), this.FindResource("FullPrompt_Btn") as string, "", Visibility.Collapsed, Visibility.Collapsed, false);
+                        ret = false;
+                        return;
                     }
                     ret = true;
                 }
@@ -1761,8 +1763,8 @@ namespace SyreBex
             {
                 DataGrid dg = sender as DataGrid;
 
-                // An empty selection leaves the previous SelectedCompletedTasks in place, so
-                // Delete can act on items no longer selected.
+                // An empty selection clears SelectedCompletedTasks, so Delete acts only on the
+                // current selection.
                 if (dg != null && dg.SelectedItems.Count > 0)
                 {
                     List<TransferTaskCompleteViewModel> items = new List<TransferTaskCompleteViewModel>();
@@ -1773,6 +1775,10 @@ namespace SyreBex
                         items.Add(task);
                     }
                     SelectedCompletedTasks = items;
+                }
+                else if (dg != null)
+                {
+                    SelectedCompletedTasks = null;
                 }
             }
             catch (Exception ex)
