@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
@@ -32,6 +33,63 @@ namespace SyreBex.Common
         {
         }
 
+        protected override void InsertItem(int index, T item)
+        {
+            RunOnCreator(() => base.InsertItem(index, item));
+        }
+
+        protected override void RemoveItem(int index)
+        {
+            RunOnCreator(() => base.RemoveItem(index));
+        }
+
+        protected override void SetItem(int index, T item)
+        {
+            RunOnCreator(() => base.SetItem(index, item));
+        }
+
+        protected override void MoveItem(int oldIndex, int newIndex)
+        {
+            RunOnCreator(() => base.MoveItem(oldIndex, newIndex));
+        }
+
+        protected override void ClearItems()
+        {
+            RunOnCreator(() => base.ClearItems());
+        }
+
+        /// <summary>
+        /// True while a change sent to the creator thread runs there, so its events are raised inline.
+        /// </summary>
+        private bool _changingOnCreator;
+
+        /// <summary>
+        /// Runs a change on the creator thread and waits for it, so the list and its events stay in step.
+        /// </summary>
+        private void RunOnCreator(Action action)
+        {
+            if (SynchronizationContext.Current == _synchronizationContext)
+            {
+                action();
+            }
+            else
+            {
+                _synchronizationContext.Send(_ =>
+                {
+                    bool changing = _changingOnCreator;
+                    _changingOnCreator = true;
+                    try
+                    {
+                        action();
+                    }
+                    finally
+                    {
+                        _changingOnCreator = changing;
+                    }
+                }, null);
+            }
+        }
+
         /// <summary>
         /// 分发线程，将事件发送到主线程处理
         /// 错误：“不同线程无法访问”
@@ -39,9 +97,9 @@ namespace SyreBex.Common
         /// <param name="e"></param>
         protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e)
         {
-            // Reference comparison: only the thread whose context was captured raises the event
-            // inline. Every other thread posts it, and Post does not wait for the handlers.
-            if (SynchronizationContext.Current == _synchronizationContext)
+            // A change sent to the creator thread, or made where the captured context is current,
+            // raises the event inline. Every other thread posts it, and Post does not wait for the handlers.
+            if (_changingOnCreator || SynchronizationContext.Current == _synchronizationContext)
             {
                 // Execute the CollectionChanged event on the current thread
                 RaiseCollectionChanged(e);
@@ -70,7 +128,7 @@ namespace SyreBex.Common
         {
             // Same dispatch rule as OnCollectionChanged, so Count and Item[] notifications also
             // reach the creator thread.
-            if (SynchronizationContext.Current == _synchronizationContext)
+            if (_changingOnCreator || SynchronizationContext.Current == _synchronizationContext)
             {
                 // Execute the PropertyChanged event on the current thread
                 RaisePropertyChanged(e);
