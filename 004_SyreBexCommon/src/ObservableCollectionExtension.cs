@@ -166,14 +166,19 @@ namespace SyreBex.Common
 
             _suppressNotification = true;
 
-            foreach (T item in list)
+            try
             {
-                // Remove deletes only the first equal occurrence and ignores absent items. A value
-                // listed twice removes two occurrences.
-                Remove(item);
+                foreach (T item in list)
+                {
+                    // Remove deletes only the first equal occurrence and ignores absent items. A value
+                    // listed twice removes two occurrences.
+                    Remove(item);
+                }
             }
-
-            _suppressNotification = false;
+            finally
+            {
+                _suppressNotification = false;
+            }
             this.OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
         }
 
