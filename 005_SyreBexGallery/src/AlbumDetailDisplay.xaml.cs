@@ -141,6 +141,11 @@ namespace SyreBex.Gallery
         private readonly AutoResetEvent queueWaitHandle = new AutoResetEvent(false);
 
         /// <summary>
+        /// 控件是否已销毁
+        /// </summary>
+        private volatile bool isDisposed;
+
+        /// <summary>
         /// 提示隐藏计时器
         /// </summary>
         private DispatcherTimer toastHiddenTimer = new DispatcherTimer();
@@ -908,6 +913,10 @@ namespace SyreBex.Gallery
                     {
                         try
                         {
+                            if (isDisposed)
+                            {
+                                break;
+                            }
                             // Once the cache is reported as not enough, the loop exits for good,
                             // and later Set calls have no effect.
                             if (!GalleryUserControlViewModel.IsCacheEnough)
@@ -1362,7 +1371,7 @@ namespace SyreBex.Gallery
                         }
                         else
                         {
-                            this.SetImageViewerSource(createImg(ShareData.CacheLcdThumbNailFolder + obj, false));
+                            this.SetImageViewerSource(createImg(ShareData.CacheLcdThumbNailFolder + obj, true));
                         }
 
                         loading.Visibility = Visibility.Collapsed;
@@ -1834,6 +1843,8 @@ namespace SyreBex.Gallery
             _viewmodel.RemoveDetailItem -= new Action<GalleryFile, Boolean>(RemoveDetailItem);
             this.RemoveDetail -= new Action<List<string>>(this.RemoveDetailItem);
             Messenger.Instance().Notify("CloseVideo");
+            isDisposed = true;
+            queueWaitHandle.Set();
         }
 
         /// <summary>
