@@ -76,6 +76,10 @@ namespace SyreBex.Gallery
         private IDataObject dragDataTemple;
         private String[] dragFilesTemple;
 
+        [DllImport("gdi32.dll")]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        private static extern bool DeleteObject(IntPtr hObject);
+
         #endregion field
 
         #region property
@@ -497,6 +501,10 @@ namespace SyreBex.Gallery
                                                                       try
                                                                       {
                                                                           img = SyreBex.Service.UpDownLoad.WindowsThumbnailProvider.GetThumbnail(item, 1920, 1920, SyreBex.Service.UpDownLoad.ThumbnailOptions.ScaleUp);
+                                                                          if (img != null)
+                                                                          {
+                                                                              img.Dispose();
+                                                                          }
                                                                       }
                                                                       catch (Exception ecx)
                                                                       {
@@ -1257,7 +1265,7 @@ namespace SyreBex.Gallery
                     {
                         if (destAlbum == null || SyreBex.Common.GlobalConstDescription.CANNOTUPLOADSYSTEMALBUMIDS.Contains(destAlbum.AlbumId))
                         {
-                            if (SyreBex.Common.GlobalConstDescription.CANNOTUPLOADSYSTEMALBUMIDS.Contains(this._viewModel.SelectedAlbum.AlbumId))
+                            if (this._viewModel.SelectedAlbum != null && SyreBex.Common.GlobalConstDescription.CANNOTUPLOADSYSTEMALBUMIDS.Contains(this._viewModel.SelectedAlbum.AlbumId))
                             {
                                 this._viewModel.GalleryAllowDrop = false;
                             }
@@ -1278,7 +1286,17 @@ namespace SyreBex.Gallery
                             100,
                             SyreBex.Service.UpDownLoad.ThumbnailOptions.None);
 
-                    BitmapSource source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(firstIcon.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                    IntPtr hBitmap = firstIcon.GetHbitmap();
+                    BitmapSource source;
+                    try
+                    {
+                        source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                    }
+                    finally
+                    {
+                        DeleteObject(hBitmap);
+                        firstIcon.Dispose();
+                    }
 
                     customDragElementImage.Source = source;
 
