@@ -411,7 +411,8 @@ namespace SyreBex.Gallery
                 }
                 ObservableCollection<GalleryFile> items = new ObservableCollection<GalleryFile>(continuousList);
                 AlbumDetailDisplay albumDetaiDisplayContinuous = new AlbumDetailDisplay(model, items, CurrentGalleryStatus.ContinuousShooting);
-                // This adds to the existing RemoveDetail subscribers without clearing them first.
+                // Existing RemoveDetail subscribers are cleared before the burst preview subscribes.
+                viewModel.RemoveDetailItem = null;
                 viewModel.RemoveDetailItem += albumDetaiDisplayContinuous.RemoveDetail;
                 albumDetaiDisplayContinuous.PreviousPage += PreviousPage;
 
