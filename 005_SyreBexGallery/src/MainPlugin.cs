@@ -143,11 +143,11 @@ namespace SyreBex.Gallery
                             //重置全部 GalleryFile Offset 为 0
                             SQLiteDBHelper.Instance.ExecuteNonQuery("UPDATE GalleryFile SET Offset = 0;");
 
-                            // These two async calls are not awaited, so the delete and the insert
-                            // may still be running when this method returns true.
-                            SQLiteDBHelper.Instance.ExecuteNonQueryAsync("DELETE FROM AlbumLocalVersion");
+                            // The delete and the insert are awaited in order, so the new row exists
+                            // before this method returns true.
+                            await SQLiteDBHelper.Instance.ExecuteNonQueryAsync("DELETE FROM AlbumLocalVersion");
 
-                            SQLiteDBHelper.Instance.FastExecuteItemAsync<AlbumLocalVersion>(@"INSERT OR REPLACE INTO AlbumLocalVersion (
+                            await SQLiteDBHelper.Instance.FastExecuteItemAsync<AlbumLocalVersion>(@"INSERT OR REPLACE INTO AlbumLocalVersion (
                                             SyncToken,
                                             BriefingTime,
                                             RecyCursor,
