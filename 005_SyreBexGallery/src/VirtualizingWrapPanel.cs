@@ -480,10 +480,11 @@ namespace SyreBex.Gallery
 
         /// <summary>
         /// The two background loops start here and run until ShareData.TaskCancelToken is
-        /// cancelled. Each Loaded event starts another pair.
+        /// cancelled. Only the first Loaded event starts them.
         /// </summary>
         private void VirtualizingWrapPanel_Loaded(object sender, RoutedEventArgs e)
         {
+            Loaded -= VirtualizingWrapPanel_Loaded;
             // The panel draws its own scrolling through the transform, so the owner's scrollbar is
             // hidden. MeasureOverride sets the visibility again on every pass.
             ScrollOwner.VerticalScrollBarVisibility = ScrollBarVisibility.Hidden;
@@ -657,14 +658,15 @@ namespace SyreBex.Gallery
                 {
                     try
                     {
-                        // This is a substring match, so every matching key sets the offset and the
-                        // last match wins. Only non-matching groups add to the running heights.
+                        // This is a substring match, and the first matching key sets the offset.
+                        // Only earlier non-matching groups add to the running heights.
                         if (keysConInt[index].ToString().Contains(obj.ToString()))
                         {
                             // This is the sum of all earlier headers and rows, plus this group's
                             // own header height.
                             var target = originHeight + beforeHeight + dateItemHeight;
                             SetVerticalOffset(target);
+                            break;
                         }
                         else
                         {
@@ -1040,6 +1042,7 @@ namespace SyreBex.Gallery
 
                         // This is the top of the current group's header.
                         heightRecord = tmepHeight + dateItemHeight * index;
+                        beforeMonthItemCount = index;
                         tmepHeight = tmepHeight + GetRowCount(count, childrenPerRow) * ChildHeight;
                         var div = (index + 1) * dateItemHeight + tmepHeight;
                         if (scrollOffsetY <= div)
@@ -1826,9 +1829,9 @@ namespace SyreBex.Gallery
 
         protected override void BringIndexIntoView(int index)
         {
-            // The check is against realized children, but the index is treated as an item index
+            // The check is against the item count, and the index is treated as an item index
             // when computing the row.
-            if (index < 0 || index >= this.Children.Count)
+            if (index < 0 || index >= GetItemCount(this))
             {
                 throw new ArgumentOutOfRangeException();
             }
