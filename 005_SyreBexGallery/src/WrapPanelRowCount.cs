@@ -59,7 +59,7 @@ namespace SyreBex.Gallery
                             {
                                 if (descriptionVisible)
                                 {
-                                    return (actualWidth / itemWidth+24);
+                                    return (actualWidth / (itemWidth+24));
                                 }
 
                                 return (actualWidth/itemWidth);
