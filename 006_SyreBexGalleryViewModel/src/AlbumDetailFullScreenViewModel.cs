@@ -269,7 +269,7 @@ namespace SyreBex.Gallery.ViewModel
                 // The larger LCD preview is still missing, so the placeholder and shadow stay
                 // shown over the thumbnail.
                 HasLcd = Visibility.Visible;
-                bkgImageVisible = Visibility.Collapsed;
+                BkgImageVisible = Visibility.Collapsed;
                 ShadowVisibility = Visibility.Visible;
             }
             LogHelper.WriteEndTraceLog(ModuleType.Gallery, UpLogType.CLIENTLOG_GALLERY_MODULE_MOREPHOTO_FULLSCREEN, GetType().Name, "ShowThumbNail");
