@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data.SQLite;
 using System.Globalization;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -38,7 +39,7 @@ namespace SyreBex.Gallery.ViewModel
         /// </summary>
         private bool SyncUploadFiles_HasThisFile(string uniqueId)
         {
-            var oldfile = originalSource.Where(x => x.UniqueId.Equals(uniqueId));
+            var oldfile = originalSource.Where(x => x.UniqueId != null && x.UniqueId.Equals(uniqueId));
             return oldfile.Count() > 0;
         }
         /// <summary>
@@ -608,7 +609,7 @@ namespace SyreBex.Gallery.ViewModel
                                 {
                                     dicContinuous[onlyGalleryFile.Guid].SyncState = false;//把封面文件的状态改了
                                 }
-                                SQLiteDBHelper.Instance.ExecuteNonQueryAsync(string.Format(@"UPDATE GalleryFile SET CoverUniqueId=@CoverUniqueId where UniqueId=@UniqueId;", onlyGalleryFile.UniqueId, onlyGalleryFile.UniqueId));
+                                SQLiteDBHelper.Instance.ExecuteUpdateAsync(@"UPDATE GalleryFile SET CoverUniqueId=@CoverUniqueId where UniqueId=@UniqueId;", new[] { new SQLiteParameter("@CoverUniqueId", onlyGalleryFile.UniqueId), new SQLiteParameter("@UniqueId", onlyGalleryFile.UniqueId) });
                             }
                             else
                             {
