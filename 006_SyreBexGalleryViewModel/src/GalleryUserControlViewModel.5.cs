@@ -377,7 +377,7 @@ namespace SyreBex.Gallery.ViewModel
         }
 
         /// <summary>
-        /// 将数据插入到OriginalSource(升序)
+        /// 将数据插入到OriginalSource(降序)
         /// </summary>
         /// <param name="model">需要插入的对象</param>
         private void InsertItemToOriginalSource(GalleryFile model)
@@ -390,18 +390,18 @@ namespace SyreBex.Gallery.ViewModel
                 LogHelper.WriteDebugLog($"InsertItem-Add:{model.DateText}");
                 return;
             }
-            // Appends whenever the new time falls between the first and last element's times,
-            // which keeps ascending order only if the list is ascending; the loop below instead
-            // looks for a descending neighbour pair.
-            if (model.CreateTime >= originalSource[0].CreateTime && model.CreateTime <= originalSource[originalSource.Count - 1].CreateTime)
+            // The list is in descending CreateTime order (as SourceOperationSort keeps it).
+            // Appends whenever the new time is not newer than the last element's time; the loop
+            // below looks for a descending neighbour pair.
+            if (model.CreateTime <= originalSource[originalSource.Count - 1].CreateTime)
             {
                 //如果插入到尾部
                 originalSource.Add(model);
                 LogHelper.WriteDebugLog($"InsertItem-Add:{model.DateText}");
                 return;
             }
-            // If no neighbour pair brackets the time, for example a time outside the range of a
-            // descending list, the model is never added.
+            // If no neighbour pair brackets the time, the time is newer than the first element
+            // and the model is inserted at the head.
             for (int i = 0; i < originalSource.Count - 1; i++)
             {
                 if(originalSource[i].CreateTime>=model.CreateTime && originalSource[i+1].CreateTime <= model.CreateTime)
@@ -411,6 +411,8 @@ namespace SyreBex.Gallery.ViewModel
                     return;
                 }
             }
+            originalSource.Insert(0, model);
+            LogHelper.WriteDebugLog($"InsertItem-Insert:{model.DateText}");
         }
 
         private bool VersionChanged(long lastVersion)
