@@ -78,10 +78,10 @@ namespace SyreBex.Gallery.ViewModel
                                          }
                                          GalleryFile needConinous;
                                          // Each member goes through the same Delete path with the
-                                         // parent's writeDB and continuous values, so its own
-                                         // FileId decides whether it goes to the upload pool or to
-                                         // the recycle bin.
-                                         DeleteOrRestoreDisplayChange(galleryFile.ContinuousItemList[j], operateType, writeDB, updatelist, out needConinous,continuous);
+                                         // parent's writeDB value and continuous set to true, so its
+                                         // own FileId decides whether it goes to the upload pool or
+                                         // to the recycle bin.
+                                         DeleteOrRestoreDisplayChange(galleryFile.ContinuousItemList[j], operateType, writeDB, updatelist, out needConinous,true);
                                      }
                                  }
                              }
@@ -156,7 +156,7 @@ namespace SyreBex.Gallery.ViewModel
                                      {
                                          DispatcherHelper.RunSync(new Action(() =>
                                          {
-                                             InsertDs(deletehead, -1, DisplaySource);
+                                             RemoveDs(deletehead, DisplaySource);
                                          }));
                                      }
                                  }
