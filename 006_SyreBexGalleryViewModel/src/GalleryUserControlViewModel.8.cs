@@ -271,7 +271,7 @@ namespace SyreBex.Gallery.ViewModel
                         //如果被移动的实体是OriginalAlbumId，记录Originallbumd，更新OperateTIme，优先从DB读取
                         if (string.IsNullOrEmpty(item.OriginalAlbumId))
                         {
-                            item.OriginalAlbumId = item.AlbumId;
+                            item.OriginalAlbumId = oldAlbumId;
                         }
 
                         //加入一次设置，确保sync的json文件是这个文件Id
@@ -661,7 +661,7 @@ namespace SyreBex.Gallery.ViewModel
                 var updatedModels = fileInfos.Where(x => x.otype == "1" && x.deviceId != ShareData.MacAddressEncrypt && string.IsNullOrEmpty(x.recycleAlbumId) && originalSource.Any(y => Equals(x.uniqueId, y.UniqueId) && y.GalleryState == GalleryState.SyncNormal));
 
                 //不关心该设备的更新，只关心另一台设备的更新recycleAlbumId不为空的则被删除
-                var deleteModels = fileInfos.Where(x => x.otype == "1" && x.deviceId != ShareData.MacAddressEncrypt && x.recycleAlbumId != null);
+                var deleteModels = fileInfos.Where(x => x.otype == "1" && x.deviceId != ShareData.MacAddressEncrypt && !string.IsNullOrEmpty(x.recycleAlbumId));
 
                 //type 2 操作：更新, otype 2 albumId字段发生更新 ,各设备都能操作
                 var modifyAlbumModels = fileInfos.Where(x => x.otype == "2" && x.deviceId != ShareData.MacAddressEncrypt);
