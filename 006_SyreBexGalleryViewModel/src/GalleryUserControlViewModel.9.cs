@@ -71,6 +71,7 @@ namespace SyreBex.Gallery.ViewModel
                         // head.
                         item.ContinuousItemList = null;
                         dbList.Add(item);
+                        detailContinuouFiles.Add(item);
                         continue;
                     }
 
