@@ -146,10 +146,13 @@ namespace SyreBex.Gallery.ViewModel
                 Dictionary<string, List<GalleryFile>> syncMoved = new Dictionary<string, List<GalleryFile>>();
                 foreach (FileInfo item in tempFiles)
                 {
-                    // FirstOrDefault returns null for an id that is not held locally. The next
-                    // line then throws, and the catch abandons the rest of the batch, including
-                    // any album moves already collected.
+                    // FirstOrDefault returns null for an id that is not held locally. Such an
+                    // entry is skipped so the rest of the batch is still applied.
                     GalleryFile file = originalSource.FirstOrDefault(x => Object.Equals(x.UniqueId, item.uniqueId));
+                    if (file == null)
+                    {
+                        continue;
+                    }
 
                     // The server's LCD and thumbnail ids always overwrite the local ones, even
                     // when they have not changed.
