@@ -344,7 +344,7 @@ namespace SyreBex.Gallery.ViewModel
 
         /// <summary>
         /// async void: exceptions are handled inside the method because the caller cannot await it.
-        /// LoadingVisibility stays Visible if an exception is caught.
+        /// LoadingVisibility is set back to Collapsed if an exception is caught.
         /// </summary>
         public async void DownloadAllAction(SyncMode syncMode)
         {
@@ -449,6 +449,7 @@ namespace SyreBex.Gallery.ViewModel
             {
                 BiLogManager.Instance.OperateLog(UpLogType.Error,ex.Message, null);
                 LogHelper.WriteErrorLog(ex.Message);
+                LoadingVisibility = Visibility.Collapsed;
                 // This is a text match on the SQLite message. A database-full failure also stops
                 // the sync task and shows a message window.
                 if (ex.Message.Contains("full"))
@@ -463,6 +464,7 @@ namespace SyreBex.Gallery.ViewModel
                     {"DownloadAllAction", ex.Message}
                 });
                 LogHelper.WriteErrorLog(ex.Message);
+                LoadingVisibility = Visibility.Collapsed;
             }
         }
 
