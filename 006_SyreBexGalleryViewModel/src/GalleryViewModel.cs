@@ -1062,6 +1062,7 @@ namespace SyreBex.Gallery.ViewModel
             // "more albums" header goes at index 2, and user albums follow it.
             pictureGalleryAlbum = AssignAlbumInfo(Application.Current.FindResource("Album_Pictures").ToString(), DefaultSystemAlbumType.Pictures.ToString(), 2, string.Empty);
             AlbumInfoList = new ObservableCollection<GalleryAlbum> { pictureGalleryAlbum };
+            systemGalleryTypeItem = null;
 
             RecentlyUploadGalleryAlbum = AssignAlbumInfo(Application.Current.FindResource("Album_RecentlyUpload").ToString(), DefaultSystemAlbumType.RecentlyUpload.ToString(), 2, string.Empty);
             AlbumInfoList.Add(RecentlyUploadGalleryAlbum);
@@ -2577,10 +2578,11 @@ namespace SyreBex.Gallery.ViewModel
                 _albumOperateType = AlbumOperateType.Delete;
             }
 
-            if (_albumOperateType == AlbumOperateType.Add)
+            if (oldAlbumOperateType == AlbumOperateType.Add)
             {
                 //正在创建相册
-                AlbumInfoList.Remove(AddAlbumItem);
+                CancelInsertAlbum(AddAlbumItem);
+                oldAlbumOperateType = AlbumOperateType.Normal;
                 return;
             }
 
@@ -2650,6 +2652,7 @@ namespace SyreBex.Gallery.ViewModel
                 BiLogManager.Instance.OperateLog(UpLogType.GalleryAlbumDelete, new Dictionary<string, object> {
                             { "CommiteDeleteAlbum",ex.Message}
                         });
+                AppManager.Instance.App.CloseWaitingWindow();
             }
         }
         /// <summary>
@@ -3434,7 +3437,7 @@ namespace SyreBex.Gallery.ViewModel
                 // The system header has an empty id and item type 0. ChangeLang relies on both to
                 // recognise it.
                 systemGalleryTypeItem = AssignAlbumInfo(Application.Current.FindResource("GalleryWindowLeft_SysAlbum").ToString(), string.Empty, 0, string.Empty, null, string.Empty, Visibility.Collapsed);
-                DispatcherHelper.RunAsync(new Action(() =>
+                DispatcherHelper.RunSync(new Action(() =>
                 {
                     var lastItemIndex = 0;
                     //移动相册的listbox中系统相册分割线要在相册之后
