@@ -211,11 +211,14 @@ namespace SyreBex.Gallery.ViewModel
         /// </summary>
         private void RefreshAlbumList(GalleryAlbum photoAlbum)
         {
-            // Writes the backing field directly, so no change notification is raised and a bound
-            // view does not update its selection from this call. The new GalleryAlbum is replaced
-            // on the next line.
+            // Adds the album to the list and selects it through the property, so a bound view
+            // updates both. The new GalleryAlbum is replaced below.
             this._selectedAlbum = new GalleryAlbum();
-            this._selectedAlbum = photoAlbum;
+            if (photoAlbum != null && this.ListGalleryAlbum != null && !this.ListGalleryAlbum.Contains(photoAlbum))
+            {
+                this.ListGalleryAlbum.Add(photoAlbum);
+            }
+            this.SelectedAlbum = photoAlbum;
         }
     }
 }
