@@ -308,7 +308,7 @@ namespace SyreBex.Model.SQLiteTableTrans
             // The bool becomes 1 or 0, and Id fills {19} as the row key.
             return string.Format(UpdateSQL, EscapeSql(version.FileName), EscapeSql(version.RelativePath), EscapeSql(version.AlbumId), EscapeSql(version.FileId), EscapeSql(version.UniqueId), version.TotalLength, version.Speed,
                                             version.OldPosition, version.Position, EscapeSql(version.LocalPath), EscapeSql(version.OriginalFileLocalPath), (int)version.TaskStatus, (int)version.TaskType,
-                                            version.StartTime.ToString("yyyy-MM-dd HH:mm:ss.ffff"), version.EndTime.ToString("yyyy-MM-dd HH:mm:ss.ffff"), version.RealTime, version.IsFastUpload, EscapeSql(version.TransferId),
+                                            version.StartTime.ToString("yyyy-MM-dd HH:mm:ss.ffff"), version.EndTime.ToString("yyyy-MM-dd HH:mm:ss.ffff"), version.RealTime.ToString(System.Globalization.CultureInfo.InvariantCulture), version.IsFastUpload, EscapeSql(version.TransferId),
                                             Convert.ToInt32(version.IsLocalFileDownload), version.Id);
         }
 
