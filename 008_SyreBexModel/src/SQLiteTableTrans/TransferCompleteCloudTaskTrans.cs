@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using SyreBex.Common.Enum;
 using SyreBex.Utils;
 using System.Data;
@@ -280,8 +281,8 @@ namespace SyreBex.Model.SQLiteTableTrans
             // inside them. A null string is formatted by String.Format as empty, so the column
             // becomes '' rather than NULL. Dates are written as text with four fractional digits,
             // so finer ticks are dropped. The enums are cast to int, and the bool becomes 1 or 0
-            // through Convert.ToInt32. Numbers use String.Format's default culture formatting.
-            return String.Format(UpdateSQL, EscapeSqlText(version.FileName), EscapeSqlText(version.RelativePath), EscapeSqlText(version.AlbumId), EscapeSqlText(version.FileId), EscapeSqlText(version.UniqueId), version.TotalLength, version.Speed, version.OldPosition, version.Position, EscapeSqlText(version.LocalPath), EscapeSqlText(version.OriginalFileLocalPath), (int)version.TaskStatus, (int)version.TaskType, version.StartTime.ToString("yyyy-MM-dd HH:mm:ss.ffff"), version.EndTime.ToString("yyyy-MM-dd HH:mm:ss.ffff"), version.RealTime, version.IsFastUpload, EscapeSqlText(version.TransferId), Convert.ToInt32(version.IsLocalFileDownload), version.Id);
+            // through Convert.ToInt32. Numbers are formatted with the invariant culture.
+            return String.Format(CultureInfo.InvariantCulture, UpdateSQL, EscapeSqlText(version.FileName), EscapeSqlText(version.RelativePath), EscapeSqlText(version.AlbumId), EscapeSqlText(version.FileId), EscapeSqlText(version.UniqueId), version.TotalLength, version.Speed, version.OldPosition, version.Position, EscapeSqlText(version.LocalPath), EscapeSqlText(version.OriginalFileLocalPath), (int)version.TaskStatus, (int)version.TaskType, version.StartTime.ToString("yyyy-MM-dd HH:mm:ss.ffff"), version.EndTime.ToString("yyyy-MM-dd HH:mm:ss.ffff"), version.RealTime, version.IsFastUpload, EscapeSqlText(version.TransferId), Convert.ToInt32(version.IsLocalFileDownload), version.Id);
         }
 
         /// <summary>
