@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using SyreBex.Common.Enum;
 using SyreBex.Utils;
 using System.Data;
@@ -301,8 +302,8 @@ namespace SyreBex.Model.SQLiteTableTrans
             // Text is quote-doubled by EscapeSqlText and then wrapped in quotes by UpdateSQL. A
             // null string is formatted as empty, which stores '' rather than NULL. Times keep four
             // fractional digits. Enums go in as int, and the bool as 1 or 0. Numbers are formatted
-            // by String.Format's default culture.
-            return String.Format(UpdateSQL, EscapeSqlText(version.FileName), EscapeSqlText(version.RelativePath), EscapeSqlText(version.AlbumId), EscapeSqlText(version.FileId), EscapeSqlText(version.UniqueId), version.TotalLength, version.Speed, version.OldPosition, version.Position, EscapeSqlText(version.LocalPath), EscapeSqlText(version.OriginalFileLocalPath), (int)version.TaskStatus, (int)version.TaskType, version.StartTime.ToString("yyyy-MM-dd HH:mm:ss.ffff"), version.EndTime.ToString("yyyy-MM-dd HH:mm:ss.ffff"), version.RealTime, version.IsFastUpload, EscapeSqlText(version.TransferId), Convert.ToInt32(version.IsLocalFileDownload), version.Id);
+            // with the invariant culture.
+            return String.Format(CultureInfo.InvariantCulture, UpdateSQL, EscapeSqlText(version.FileName), EscapeSqlText(version.RelativePath), EscapeSqlText(version.AlbumId), EscapeSqlText(version.FileId), EscapeSqlText(version.UniqueId), version.TotalLength, version.Speed, version.OldPosition, version.Position, EscapeSqlText(version.LocalPath), EscapeSqlText(version.OriginalFileLocalPath), (int)version.TaskStatus, (int)version.TaskType, version.StartTime.ToString("yyyy-MM-dd HH:mm:ss.ffff"), version.EndTime.ToString("yyyy-MM-dd HH:mm:ss.ffff"), version.RealTime, version.IsFastUpload, EscapeSqlText(version.TransferId), Convert.ToInt32(version.IsLocalFileDownload), version.Id);
         }
 
         public SQLiteParameter[] DeleteSQLParameter(int taskType, string transferId)
