@@ -127,7 +127,7 @@ namespace SyreBex.Model.SQLiteTableTrans
                                            Logversion,
                                            TraceEndFlag,
                                            Id
-                                      FROM UserLog where IsMaintenanceLog = 1 order by Id Asc limit {0};";
+                                      FROM UserLog where IsMaintenanceLog = 0 order by Id Asc limit {0};";
 
         #endregion
 
@@ -237,6 +237,11 @@ namespace SyreBex.Model.SQLiteTableTrans
                 // Id names the row being updated, so it goes in the WHERE clause and not in the
                 // SET list.
                 if (item.Name.Equals("Id"))
+                {
+                    continue;
+                }
+
+                if (!item.PropertyType.Name.Equals(typeof(System.String).Name) && !item.PropertyType.Name.Equals(typeof(System.Int32).Name))
                 {
                     continue;
                 }
