@@ -19,9 +19,9 @@ namespace SyreBex.Model.UpdateModels
             {
                 SetProperty(ref _updateVersion, value);
                 // The width is 7 per character, so "10.1.0" (6 characters) gives 42. This line
-                // writes the backing field directly, so bindings on UpdateVersionWidth get no
-                // notification from it. A null version is stored first and then throws here.
-                _updateVersionWidth = _updateVersion.Length * 7;
+                // goes through the property, so bindings on UpdateVersionWidth are notified.
+                // A null version gives a width of 0.
+                UpdateVersionWidth = (_updateVersion == null ? 0 : _updateVersion.Length) * 7;
             }
         }
 
