@@ -162,6 +162,7 @@ namespace PushProxy
             int typeSize = Marshal.SizeOf(strcutType);
 
             int size = bytes.Length;
+            if (size < typeSize) { LogUtils.Info(String.Format("(BytesToStruct)：TypeSize={0} vs memory size={1}", typeSize, size)); return null; }
 
             IntPtr buffer = Marshal.AllocHGlobal(size);
             try
