@@ -359,15 +359,15 @@ namespace PushProxy
 
                         if (count > 0)
                         {
-                            //持续监听
-                            Recieve();
-
                             //有效数据区域
                             byte[] recData = new byte[count];
                             Array.Copy(data, recData, count);
 
                             //广播
                             OnReceive(recData);
+
+                            //持续监听
+                            Recieve();
                         }
                         else
                         {
@@ -396,10 +396,13 @@ namespace PushProxy
             try
             {
                LogUtils.Info("socket close",true);
-                if (clientSocket != null && clientSocket.Connected)
+                isConnected = false;
+                if (clientSocket != null)
                 {
-                    isConnected = false;
-                    clientSocket.Shutdown(SocketShutdown.Both);
+                    if (clientSocket.Connected)
+                    {
+                        clientSocket.Shutdown(SocketShutdown.Both);
+                    }
                     clientSocket.Close();
                 }
 
