@@ -54,7 +54,10 @@ namespace SyreBex.Global
 
             req.Method = "POST";
 
-            req.Host = _host;
+            if (!string.IsNullOrEmpty(_host))
+            {
+                req.Host = _host;
+            }
 
             req.Headers.Add(HttpRequestHeader.AcceptLanguage, "zh-cn");
            
