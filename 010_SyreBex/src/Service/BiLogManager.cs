@@ -197,9 +197,10 @@ namespace SyreBex.Service
         }
         public void OperateNetLog(string action, string code, string info, string traceId, double userTime, string extend = null, string serialnumber = null)
         {
-            //当用户没有加入体验计划、网络离线同意底线隐私不能记录日志（底线数据隐私接口（基础服务接口，包括登录、联系我们））
+            //当用户没有加入体验计划时，除网络离线同意底线隐私外不能记录日志（底线数据隐私接口（基础服务接口，包括登录、联系我们））
             if (ShareData.UserPropertiesShow != null
-                && !ShareData.UserPropertiesShow.IsJoinUserExperiencePlan)
+                && !ShareData.UserPropertiesShow.IsJoinUserExperiencePlan
+                && !UpLogType.AgreeUserPrivacyNetworkError.ToString().Equals(action))
             {
                 return;
             }
