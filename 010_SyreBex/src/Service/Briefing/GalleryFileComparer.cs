@@ -26,9 +26,9 @@ namespace SyreBex.Service.Briefing
 		/// </summary>
 		public int GetHashCode(GalleryFile obj)
 		{
-			// The hash comes from the object itself rather than from UniqueId, so set operations
-			// such as Distinct only merge files whose own hash codes also collide.
-			return obj.GetHashCode();
+			// The hash comes from UniqueId, matching Equals, so set operations
+			// such as Distinct merge files that share the same UniqueId.
+			return EqualityComparer<object>.Default.GetHashCode(obj.UniqueId);
 		}
 
 		#endregion
