@@ -29,9 +29,9 @@ namespace SyreBex.Service
                 
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(filePathOrUrl);
                 request.KeepAlive = false;
-                // HttpWebRequest rejects a timeout below -1, so a zero timeout gives no time for
-                // the request.
-                request.Timeout = timeout;
+                // HttpWebRequest rejects a timeout below -1; a zero timeout keeps the request's
+                // default.
+                if (timeout != 0) request.Timeout = timeout;
                 request.ServicePoint.ConnectionLimit = 1000;
                 request.AllowWriteStreamBuffering = false;
                 // Clearing first means only the caller's headers plus the range are sent.
@@ -42,15 +42,14 @@ namespace SyreBex.Service
                 {
                     foreach (KeyValuePair<string, string> keyValuePair in headers)
                     {
-                        switch (keyValuePair.Key)
+                        switch (keyValuePair.Key.ToLowerInvariant())
                         {
                             // These names are restricted on WebHeaderCollection and must go
-                            // through properties. The match is case-sensitive, so "User-Agent"
-                            // falls to Headers.Add and throws.
-                            case "Content-Type":
+                            // through properties. The match ignores case.
+                            case "content-type":
                                 request.ContentType = keyValuePair.Value;
                                 break;
-                            case "Host":
+                            case "host":
                                 request.Host = keyValuePair.Value;
                                 break;
                             case "user-agent":
