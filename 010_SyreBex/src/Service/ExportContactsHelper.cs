@@ -22,7 +22,8 @@ namespace SyreBex.Service
                 HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(url);
                 request.Method = "GET";
                 request.Accept = "application/json, text/plain, */*";
-                request.Headers.Add(HttpRequestHeader.AcceptEncoding, "gzip, deflate, br");
+                request.Headers.Add(HttpRequestHeader.AcceptEncoding, "gzip, deflate");
+                request.AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate;
                 request.Headers.Add(HttpRequestHeader.AcceptLanguage, "zh-CN");
                 request.Headers.Add("Cache-Control", "application/json, text/plain, */*");
                 request.KeepAlive = true;
