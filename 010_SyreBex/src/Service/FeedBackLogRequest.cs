@@ -400,10 +400,11 @@ namespace SyreBex.Service
                             reqStream.Write(jsonByte, 0, jsonByte.Length);
                         }
 
-                        HttpWebResponse response = (HttpWebResponse)httpRequest.GetResponse();
-
-                        // 获得应答情况，如果是OK
-                        resultCode = response.StatusCode;
+                        using (HttpWebResponse response = (HttpWebResponse)httpRequest.GetResponse())
+                        {
+                            // 获得应答情况，如果是OK
+                            resultCode = response.StatusCode;
+                        }
                         nTryTimes++;
                     }
                     // The status name is returned, for example "OK".
