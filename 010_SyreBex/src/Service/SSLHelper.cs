@@ -115,26 +115,34 @@ namespace SyreBex.Service
             HttpWebRequest req = (HttpWebRequest)sender;
             try
             {
+                if ((sslPolicyErrors & SslPolicyErrors.RemoteCertificateNameMismatch) != 0)
+                {
+                    LogHelper.WriteErrorLog("[certificate] name mismatch host:" + req.Host);
+                    return false;
+                }
                 X509Certificate2 certificate2 = new X509Certificate2(certificate);
                 if (customChain.ChainPolicy.ExtraStore.Contains(certificate2))
                 {
                     LogHelper.WriteNetLog("[certificate] host:" + req.Host);
                     return true;
                 }
-                if (!customChain.Build(certificate2))
+                lock (customChain)
                 {
-                    LogHelper.WriteErrorLog("[certificate] build fail:" + req.Host);
-                    BiLogManager.Instance.OperateLog(UpLogType.CLOUD_CERTIFICATEEEROR,
-                            new Dictionary<string, object>() { { "msg", "[certificate] build fail:" + req.Host } });
-                    return false;
-                }
-                for (int i = 0; i < customChain.ChainElements.Count; i++)
-                {
-                    for (int j = 0; j < customChain.ChainPolicy.ExtraStore.Count; j++)
+                    if (!customChain.Build(certificate2))
                     {
-                        if (customChain.ChainElements[i].Certificate.Thumbprint == customChain.ChainPolicy.ExtraStore[j].Thumbprint)
+                        LogHelper.WriteErrorLog("[certificate] build fail:" + req.Host);
+                        BiLogManager.Instance.OperateLog(UpLogType.CLOUD_CERTIFICATEEEROR,
+                                new Dictionary<string, object>() { { "msg", "[certificate] build fail:" + req.Host } });
+                        return false;
+                    }
+                    for (int i = 0; i < customChain.ChainElements.Count; i++)
+                    {
+                        for (int j = 0; j < customChain.ChainPolicy.ExtraStore.Count; j++)
                         {
-                            return true;
+                            if (customChain.ChainElements[i].Certificate.Thumbprint == customChain.ChainPolicy.ExtraStore[j].Thumbprint)
+                            {
+                                return true;
+                            }
                         }
                     }
                 }
