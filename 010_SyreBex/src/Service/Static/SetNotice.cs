@@ -46,9 +46,9 @@ namespace SyreBex.Service.Static
                     return;
                 }
                 GetUserRegisterResponse status = PCInterfaceFactory.Instance.HttpRequest<GetUserRegisterResponse>(BasicType.GetUserRegister, "{\"params\": [\"userStatus\"]}", "POST");
-                // Requires a non-empty resultMap; if the map lacks the "userStatus" key the
-                // indexer throws on this thread and nothing catches it.
-                if (status != null && status.result == 0 && status.resultMap.Count > 0)
+                // Requires a non-empty resultMap that holds the "userStatus" key; otherwise the
+                // response is ignored.
+                if (status != null && status.result == 0 && status.resultMap != null && status.resultMap.Count > 0 && status.resultMap.ContainsKey("userStatus"))
                 {
                     ShareData.UserStatus = status.resultMap["userStatus"];
                     LogHelper.WriteTraceLog(ModuleType.PCUI, UpLogType.RefaceStatus_Get_UserStatus, "SetNotice", nameof(RefaceStatus), "Get UserStatus Is " + ShareData.UserStatus); ;
@@ -208,10 +208,10 @@ namespace SyreBex.Service.Static
         public static void TimingDisplayNotice()
         {
 
-            // The loop has no sleep or exit, so it polls continuously for the life of the process.
+            // The loop has no exit; it polls once a second for the life of the process.
             while (true)
             {
-
+                Thread.Sleep(1000);
                 if (ShareData.NoticeShowTime == DateTime.MinValue)
                 {
                     continue;//还没展示过
@@ -224,9 +224,13 @@ namespace SyreBex.Service.Static
                     {
                         if (ShareData.NoticeShowCount < ShareData.NoticeConfig.notice.times)
                         {
+                            int countBefore = ShareData.NoticeShowCount;
                             ShowNotice();
-                            LogHelper.WriteTraceLog(ModuleType.PCUI, UpLogType.TimingDisplayNotice_ShowFLG, "SetNotice", nameof(TimingDisplayNotice), "Show Notice ");
-                            BiLogManager.Instance.OperateLog(UpLogType.TimingDisplayNotice_ShowFLG, "Show Notice");
+                            if (ShareData.NoticeShowCount > countBefore)
+                            {
+                                LogHelper.WriteTraceLog(ModuleType.PCUI, UpLogType.TimingDisplayNotice_ShowFLG, "SetNotice", nameof(TimingDisplayNotice), "Show Notice ");
+                                BiLogManager.Instance.OperateLog(UpLogType.TimingDisplayNotice_ShowFLG, "Show Notice");
+                            }
                         }
                     }
                 }
