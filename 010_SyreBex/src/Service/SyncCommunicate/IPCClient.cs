@@ -27,19 +27,22 @@ namespace SyreBex.Service.SyncCommunicate
         private static TSocket tSocket;
         public static void ResetClient()
         {
-            ShareData.IsSyreBexConnectToDrive = false;
+            lock (locker)
+            {
+                ShareData.IsSyreBexConnectToDrive = false;
 
-            if (client != null)
-            {
-                client.Dispose();
-                client = null;
+                if (client != null)
+                {
+                    client.Dispose();
+                    client = null;
+                }
+                if (tSocket != null)
+                {
+                    tSocket.Close();
+                    tSocket = null;
+                }
+                instance = null;
             }
-            if (tSocket != null)
-            {
-                tSocket.Close();
-                tSocket = null;
-            }
-            instance = null;
         }
 
         public static IPCClient GetInstance()
@@ -60,29 +63,32 @@ namespace SyreBex.Service.SyncCommunicate
 
         public void StartConnectAndListen()
         {
-            string ip = "127.0.0.1";
-            int port = ShareData.SyncPort;
-            tSocket = new TSocket(ip, port);
-            TProtocol protocol = new TBinaryProtocol(tSocket);
-            try
+            lock (locker)
             {
-                if (client == null)
+                string ip = "127.0.0.1";
+                int port = ShareData.SyncPort;
+                tSocket = new TSocket(ip, port);
+                TProtocol protocol = new TBinaryProtocol(tSocket);
+                try
                 {
-                    client = new Client(protocol);
-                    tSocket.Open();
-                    LogHelper.WriteSyncLog("Build connect SyreBex as Client,and Drive as Server Success！Port:" + port.ToString());
+                    if (client == null)
+                    {
+                        client = new Client(protocol);
+                        tSocket.Open();
+                        LogHelper.WriteSyncLog("Build connect SyreBex as Client,and Drive as Server Success！Port:" + port.ToString());
+                    }
+                    ShareData.IsSyreBexConnectToDrive = true;
                 }
-                ShareData.IsSyreBexConnectToDrive = true;
-            }
-            catch (Exception e)
-            {
-                tSocket.Close();
-                client.Dispose();
-                client = null;
-                tSocket = null;
-                ShareData.IsSyreBexConnectToDrive = false;
-                LogHelper.WriteSyncLog("Build connect SyreBex as Client,and Drive as Server Error！Port:" + port.ToString());
-                LogHelper.WriteErrorLog(e.Message);
+                catch (Exception e)
+                {
+                    tSocket.Close();
+                    client.Dispose();
+                    client = null;
+                    tSocket = null;
+                    ShareData.IsSyreBexConnectToDrive = false;
+                    LogHelper.WriteSyncLog("Build connect SyreBex as Client,and Drive as Server Error！Port:" + port.ToString());
+                    LogHelper.WriteErrorLog(e.Message);
+                }
             }
 
         }
@@ -131,7 +137,7 @@ namespace SyreBex.Service.SyncCommunicate
                             try
                             {
                                 LogHelper.WriteBeginTraceLog(ModuleType.None, UpLogType.BugFix, GetType().Name, "PushMessageCommand", command.ToString());
-                                res = client.PushMessageCommand(command, message);
+                                lock (locker) res = client.PushMessageCommand(command, message);
                                 LogHelper.WriteEndTraceLog(ModuleType.None, UpLogType.BugFix, GetType().Name, "PushMessageCommand", res.ToString());
                                 break;
                             }
@@ -227,7 +233,7 @@ namespace SyreBex.Service.SyncCommunicate
                     try
                     {
                         LogHelper.WriteBeginTraceLog(ModuleType.None, UpLogType.BugFix, GetType().Name, "PushStatusCommand", command.ToString());
-                        client.PushStatusCommand(command, status);
+                        lock (locker) client.PushStatusCommand(command, status);
                         LogHelper.WriteEndTraceLog(ModuleType.None, UpLogType.BugFix, GetType().Name, "PushMessageCommand", "True");
                         return true;
                     }
@@ -288,7 +294,7 @@ namespace SyreBex.Service.SyncCommunicate
                     try
                     {
                         LogHelper.WriteBeginTraceLog(ModuleType.None, UpLogType.BugFix, GetType().Name, "TransferMessageCommand", command.ToString());
-                        client.TransferMessageCommand(command, message);
+                        lock (locker) client.TransferMessageCommand(command, message);
                         LogHelper.WriteEndTraceLog(ModuleType.None, UpLogType.BugFix, GetType().Name, "TransferMessageCommand", "True");
                         break;
                     }
@@ -329,7 +335,7 @@ namespace SyreBex.Service.SyncCommunicate
                     try
                     {
                         LogHelper.WriteBeginTraceLog(ModuleType.None, UpLogType.BugFix, GetType().Name, "TransferStatusCommand", command.ToString());
-                        client.TransferStatusCommand(command, status);
+                        lock (locker) client.TransferStatusCommand(command, status);
                         LogHelper.WriteEndTraceLog(ModuleType.None, UpLogType.BugFix, GetType().Name, "TransferStatusCommand", "True");
                         break;
                     }
