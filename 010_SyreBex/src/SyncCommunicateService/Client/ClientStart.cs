@@ -31,12 +31,12 @@ namespace SyncCommunicateService.Client
 
                 Task.Run(() =>
                 {
-                    // This call runs on a pool thread, so PushAT returns before the token is
-                    // delivered, and the open, call and close all happen there.
+                    // This call runs on a pool thread and PushAT waits for it, so the open, call
+                    // and close finish before PushAT returns.
                     transport.Open();
                     client.PushAT(at);
                     transport.Close();
-                });
+                }).Wait();
             }
             catch (Exception ex)
             {
