@@ -25,6 +25,8 @@ namespace SyncCommunicateService.Server
                 // caller returns at once.
                 Task.Run(() =>
                 {
+                    try
+                    {
                     //如果配置文件指定的端口可用则使用，否则使用第一个可用的端口 
                     if (GetAvailablePortHelper.PortIsAvailable(ServerPort))
                     {
@@ -44,7 +46,11 @@ namespace SyncCommunicateService.Server
                     TServer server = new TThreadPoolServer(new Client.Processor(new ServerImpl()), serverTransport);
                     Console.WriteLine(@"Port {0} is receiving message from client.....", ServerPort);
                     server.Serve();
-
+                    }
+                    catch (Exception ex)
+                    {
+                        LogHelper.WriteErrorLog(ex.Message);
+                    }
                 });
             }
             catch (Exception ex)
