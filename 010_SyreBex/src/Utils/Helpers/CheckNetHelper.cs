@@ -183,10 +183,15 @@ namespace SyreBex.Utils.Helpers
                 {
                     flag = true;
                 }
+                HttpWResp.Close();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                WebException webEx = ex as WebException;
+                if (webEx != null && webEx.Response != null)
+                {
+                    webEx.Response.Close();
+                }
                 flag = false;
             }
             
