@@ -351,6 +351,8 @@ namespace SyreBex.Utils.Extensions
                 object val = obj;
                 for (int i = 0; i < pName.Length; i++)
                 {
+                    if (val == null)
+                        return null;
                     var prop = val.GetType().GetProperty(pName[i]);
                     if (prop != null)
                         val = prop.GetValue(val, null);
@@ -384,6 +386,8 @@ namespace SyreBex.Utils.Extensions
                     object val = obj;
                     for (int i = 0; i < pName.Length; i++)
                     {
+                        if (val == null)
+                            return null;
                         var prop = val.GetType().GetProperty(pName[i]);
                         if (prop != null)
                             val = prop.GetValue(val, null);
@@ -451,6 +455,8 @@ namespace SyreBex.Utils.Extensions
                 {
                     // bindingAttr must include Instance or Static together with Public or
                     // NonPublic. Otherwise no property is found and the result is null.
+                    if (val == null)
+                        return null;
                     var prop = val.GetType().GetProperty(pName[i], bindingAttr);
                     if (prop != null)
                         val = prop.GetValue(val, null);
