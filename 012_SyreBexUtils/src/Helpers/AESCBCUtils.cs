@@ -95,9 +95,8 @@ namespace SyreBex.Utils.Helpers
         }
 
         /// <summary>
-        /// Null or empty arguments raise ArgumentNullException. The decrypted bytes are read as
-        /// text by StreamReader and then re-encoded with the ANSI code page, so binary plaintext
-        /// does not round-trip.
+        /// Null or empty arguments raise ArgumentNullException. The decrypted bytes are returned
+        /// as they are, so binary plaintext round-trips.
         /// </summary>
         public static byte[] DecryptBytesFromBytes(byte[] cipherText, byte[] Key, byte[] IV)
         {
@@ -114,8 +113,8 @@ namespace SyreBex.Utils.Helpers
             {
                 throw new ArgumentNullException("IV");
             }
-            // Declare the string used to hold the decrypted text.
-            string plaintext = null;
+            // Declare the array used to hold the decrypted bytes.
+            byte[] plaintext = null;
 
             // Create an RijndaelManaged object
             // with the specified key and IV.
@@ -133,21 +132,20 @@ namespace SyreBex.Utils.Helpers
                     using (CryptoStream csDecrypt = new CryptoStream(msDecrypt, decryptor, CryptoStreamMode.Read))
                     {
 
-                        using (StreamReader srDecrypt = new StreamReader(csDecrypt))
+                        using (MemoryStream msPlain = new MemoryStream())
                         {
 
                             // Read the decrypted bytes from the decrypting stream
-                            // and place them in a string.
-                            plaintext = srDecrypt.ReadToEnd();
+                            // and place them in an array.
+                            csDecrypt.CopyTo(msPlain);
+                            plaintext = msPlain.ToArray();
                         }
                     }
                 }
 
             }
 
-            // This uses the Default encoding while StreamReader decoded with UTF-8 detection, so
-            // non-ASCII text may not be restored byte for byte.
-            return Encoding.Default.GetBytes(plaintext);
+            return plaintext;
         }
 
         /// <summary>
