@@ -15,9 +15,9 @@ namespace SyreBex.Utils.Helpers
         /// </summary>
         public static void GetCRC32Table()
         {
-            // The table is rebuilt on every GetCRC32Str call, and the static field is shared
-            // between threads.
-            Crc32Table = new ulong[256];
+            // The table is rebuilt on every GetCRC32Str call; it is filled in a local array and
+            // only then shared, so another thread never reads a half-filled table.
+            ulong[] table = new ulong[256];
             int i, j;
             ulong dwCrc;
 
@@ -36,8 +36,9 @@ namespace SyreBex.Utils.Helpers
                         dwCrc >>= 1;
                     }
                 }
-                Crc32Table[i] = dwCrc;
+                table[i] = dwCrc;
             }
+            Crc32Table = table;
         }
 
 
