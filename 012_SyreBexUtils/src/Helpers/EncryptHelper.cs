@@ -151,6 +151,7 @@ namespace SyreBex.Utils.Helpers
                 // last header byte followed by X and Y.
                 clientKeydata[i] = shanghaijianNeedKey[i + 7];
             }
+            clientKeydata[0] = 0x04; // uncompressed point marker
 
             // The server key is expected as Base64 of a 91-byte ASN.1 key (ASN1_PUBKEY_SIZE); the
             // raw X||Y values start at byte 27.
