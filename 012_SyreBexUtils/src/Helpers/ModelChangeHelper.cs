@@ -26,7 +26,7 @@ namespace SyreBex.Utils.Helpers
                     {
                         // A null entry sets the property to null, or to its default for value
                         // types; other values must convert through Convert.ChangeType.
-                        var p = dic[propertyinfos[i].Name] == null ? null : Convert.ChangeType(dic[propertyinfos[i].Name], propertyinfos[i].PropertyType);
+                        var p = dic[propertyinfos[i].Name] == null ? null : Convert.ChangeType(dic[propertyinfos[i].Name], Nullable.GetUnderlyingType(propertyinfos[i].PropertyType) ?? propertyinfos[i].PropertyType);
                         propertyinfos[i].SetValue(model, p, null);
                     }
                 }
@@ -110,7 +110,8 @@ namespace SyreBex.Utils.Helpers
                         {
                             // Enums are parsed from the cell's text, so the column may hold a name
                             // or a number; DBNull becomes null.
-                            var m = typeof(Enum).IsAssignableFrom(pro.PropertyType) ? (row.IsNull(column) ? null : Enum.Parse(pro.PropertyType, row[column.ColumnName].ToString())) : (row.IsNull(column) ? null : Convert.ChangeType(row[column.ColumnName], pro.PropertyType));
+                            var t = Nullable.GetUnderlyingType(pro.PropertyType) ?? pro.PropertyType;
+                            var m = typeof(Enum).IsAssignableFrom(t) ? (row.IsNull(column) ? null : Enum.Parse(t, row[column.ColumnName].ToString())) : (row.IsNull(column) ? null : Convert.ChangeType(row[column.ColumnName], t));
                             pro.SetValue(item, m, null);
                         }
                         catch (Exception ex)
