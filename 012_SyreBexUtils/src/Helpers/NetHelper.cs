@@ -68,6 +68,7 @@ namespace SyreBex.Utils.Helpers
 
                     if (tmpPnpInstanceID.Length > 3 && tmpPnpInstanceID.Substring(0, 3) == "PCI")
                     {
+                        MacAddressString = string.Empty;
                         // Bytes are written with {0:X} and no padding, so 00-1A-0B comes out as
                         // "0-1A-B".
                         foreach (byte b in netCard.GetPhysicalAddress().GetAddressBytes())
@@ -256,7 +257,17 @@ namespace SyreBex.Utils.Helpers
 
         public static bool InSameSubNet(string maskAddress, string address1, string address2)
         {
-            return IPAddress.Parse(address1).Equals(IPAddress.Parse(address2));
+            byte[] mask = IPAddress.Parse(maskAddress).GetAddressBytes();
+            byte[] bytes1 = IPAddress.Parse(address1).GetAddressBytes();
+            byte[] bytes2 = IPAddress.Parse(address2).GetAddressBytes();
+            if (bytes1.Length != bytes2.Length || mask.Length != bytes1.Length)
+                return false;
+            for (int i = 0; i < mask.Length; i++)
+            {
+                if ((bytes1[i] & mask[i]) != (bytes2[i] & mask[i]))
+                    return false;
+            }
+            return true;
         }
 
         /// <summary>
@@ -268,12 +279,15 @@ namespace SyreBex.Utils.Helpers
         {
             // Each dot-separated part must be all digits and at most 255.
             string[] str = input.Split('.');
+            if (str.Length != 4)
+                return false;
             Regex reg = new Regex(@"^\d+$");//可以大于int类型的
             for (int i = 0; i < str.Length; i++)
             {
                 if (!reg.IsMatch(str[i]))
                     return false;
-                if (Convert.ToUInt16(str[i]) > 255)
+                uint part;
+                if (!uint.TryParse(str[i], out part) || part > 255)
                     return false;
             }
             return true;
@@ -290,16 +304,14 @@ namespace SyreBex.Utils.Helpers
                 return false;//不允许出现两个::
             if (isMatchC == 0)
             {
-                // Without "::", exactly eight groups are needed; only lowercase hex matches, so
-                // "FE80" is rejected.
-                Regex reg2 = new Regex(@"^([\da-f]{1,4}:){7}[\da-f]{1,4}$");
+                // Without "::", exactly eight groups are needed; hex digits match in either case.
+                Regex reg2 = new Regex(@"^([\da-f]{1,4}:){7}[\da-f]{1,4}$", RegexOptions.IgnoreCase);
                 return reg2.IsMatch(input);
             }
             else
             {
-                // With "::", up to five groups may appear on each side, and at least one group
-                // must follow the "::".
-                Regex reg1 = new Regex(@"^([\da-f]{1,4}:){0,5}::([\da-f]{1,4}:){0,5}[\da-f]{1,4}$");
+                // With "::", groups may appear on either side, and either side may be empty.
+                Regex reg1 = new Regex(@"^(([\da-f]{1,4}:){0,6}[\da-f]{1,4})?::(([\da-f]{1,4}:){0,6}[\da-f]{1,4})?$", RegexOptions.IgnoreCase);
                 return reg1.IsMatch(input);
             }
         }
@@ -408,7 +420,7 @@ namespace SyreBex.Utils.Helpers
                         key = queryString.Substring(startIndex, i - startIndex);
                     }
                     result[key] = value;
-                    if ((i == (count - 1)) && (queryString[i] == '&'))
+                    if ((i == (count - 1)) && (queryString[i] == '&') && (index < 0))
                     {
                         result[key] = string.Empty;
                     }
