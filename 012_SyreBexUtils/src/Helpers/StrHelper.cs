@@ -25,10 +25,9 @@ namespace SyreBex.Utils.Helpers
             string leftString = "";
             string rightString = "";
 
-            if (face != null)
+            GlyphTypeface glyphTypeface;
+            if (face != null && face.TryGetGlyphTypeface(out glyphTypeface))
             {
-                GlyphTypeface glyphTypeface;
-                face.TryGetGlyphTypeface(out glyphTypeface);
 
                 // 基础元素 "更改位置"
                 string changePositionStr = Application.Current.FindResource("ChangePosition") as string;
