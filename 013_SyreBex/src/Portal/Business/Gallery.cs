@@ -179,11 +179,14 @@ namespace SyreBex.Portal.Business
                                     //获取任务ID
                                     string transId = Guid.NewGuid().ToString();
                                     // The file name is the decoded text between the last '/' and
-                                    // the last '?'; a URL with no '?' gives a negative length and
-                                    // throws, which the batch catch logs, dropping the rest of
-                                    // that batch.
+                                    // the last '?', or the end of the URL when no '?' follows the
+                                    // last '/'.
                                     int startIndex = url.LastIndexOf('/');
                                     int endIndex = url.LastIndexOf('?');
+                                    if (endIndex <= startIndex)
+                                    {
+                                        endIndex = url.Length;
+                                    }
                                     task.TaskType = TaskType.Download;
                                     task.TransferId = transId;
                                     task.FileName = ModuleType.Gallery.ToString() + System.IO.Path.DirectorySeparatorChar
