@@ -110,9 +110,9 @@ namespace SyreBex.Portal.Business
                         task.TaskType = TaskType.OrignDownload;
                         task.TransferId = transId;
                         // The extension is taken from the last '.' of the server path; a path
-                        // without '.' makes Substring(-1) throw.
+                        // without '.' gives an empty extension.
                         int k1 = sound.fullpath.LastIndexOf(".");
-                        string exten = sound.fullpath.Substring(k1);
+                        string exten = k1 >= 0 ? sound.fullpath.Substring(k1) : string.Empty;
                         task.FileName = ModuleType.Sound.ToString() + System.IO.Path.DirectorySeparatorChar + ToLocalFileName(sound.name+exten);
                         task.StartTime = DateTime.Now;
                         task.RelativePath = sound.fullpath;
