@@ -70,14 +70,14 @@ namespace SyreBex.ViewModel.Base.Proxy
         {
             try
             {
-                // Skip and Take are lazy, so the enumeration runs after the lock is released, when
-                // the consumer iterates Items.
+                // Skip and Take are lazy, so the page is copied to a list while the lock is held,
+                // before the consumer iterates Items.
                 lock (CloudTaskCacheSource<T, V>.Instance.Locker)
                 {
                     return new PagedSourceItemsPacket<T>()
                     {
                         LoadedAt = DateTime.Now,
-                        Items = CloudTaskCacheSource<T, V>.Instance.Skip(pageoffset).Take(count)
+                        Items = CloudTaskCacheSource<T, V>.Instance.Skip(pageoffset).Take(count).ToList()
                     };
                 }
 
@@ -99,7 +99,7 @@ namespace SyreBex.ViewModel.Base.Proxy
                         return new PagedSourceItemsPacket<T>()
                         {
                             LoadedAt = DateTime.Now,
-                            Items = CloudTaskCacheSource<T, V>.Instance.Skip(pageoffset).Take(count)
+                            Items = CloudTaskCacheSource<T, V>.Instance.Skip(pageoffset).Take(count).ToList()
                         };
                     }
                 });
