@@ -116,8 +116,8 @@ namespace SyreBex.ViewModel
 						string errorCode = Application.Current.FindResource("ErrorCodeNotice").ToString() + e.ErrorCode.ToString();
 						// Codes that parse as HttpStatusCode get the login notice and the rest get
 						// the network notice; 908 is forced into the network branch. Enum.TryParse
-						// accepts any integer, so this test passes for every code except 908.
-						if (Enum.TryParse(e.ErrorCode + string.Empty, out HttpStatusCode statusCode) && e.ErrorCode != 908)
+						// accepts any integer, so the parsed value must also be a defined status.
+						if (Enum.TryParse(e.ErrorCode + string.Empty, out HttpStatusCode statusCode) && Enum.IsDefined(typeof(HttpStatusCode), statusCode) && e.ErrorCode != 908)
 						{
 							Model.Error_Notice = Application.Current.FindResource("LoginSkipErrorNotice").ToString() + errorCode;
 						}
