@@ -737,6 +737,7 @@ namespace SyreBex.ViewModel
         private async void GetCloudInfo()
         {
             List<CloudSpaceItem> lstItems = new List<CloudSpaceItem>();
+            var targetSource = Model.ItemSource;
             dynamic item = null;
             await Task.Factory.ContinueWhenAll(new Task[]{Task.Run(() =>
             {
@@ -755,6 +756,11 @@ namespace SyreBex.ViewModel
               }, (tasks) =>
               {
               });
+
+            if (targetSource != Model.ItemSource)
+            {
+                return;
+            }
 
             // item is the anonymous object from GetBackUpData, read through dynamic. It is null
             // only if that task threw, and then this line throws.
