@@ -607,6 +607,7 @@ namespace SyreBex.ViewModel
 
                                             this.Task.ServerPath = null;
                                         }
+                                        break;
                                     }
                                 }
                                 else
@@ -623,6 +624,7 @@ namespace SyreBex.ViewModel
                                     }
 
                                     this.Task.ServerPath = null;
+                                    break;
                                 }
                             }
                             if (isRetry)
@@ -654,7 +656,7 @@ namespace SyreBex.ViewModel
                             }
                             // Breaking here, when the loop did not complete, leaves the method
                             // returning Error. No Excepted call is made for slice-address or
-                            // stream failures that ran to the end of the loop.
+                            // stream failures that ended the loop.
                             break;
                         }
                         else if (driveDownloadAddressResponse.downloadURL != null)
