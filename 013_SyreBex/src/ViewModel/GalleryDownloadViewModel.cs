@@ -22,6 +22,10 @@ namespace SyreBex.ViewModel
 
         public override string GetServerPath(out bool ret)
         {
+            if (downloadGalleryFile == null)
+            {
+                return base.GetServerPath(out ret);
+            }
             // Starts with the server album id, because a rename can leave the task's album id
             // different from the original data.
             this.Task.AlbumId = downloadGalleryFile.ServerAlbumId; //避免重命名导致原始数据相册ID不一致问题
@@ -31,7 +35,8 @@ namespace SyreBex.ViewModel
              if (ret && string.IsNullOrEmpty(path))
             {
                 this.Task.AlbumId = downloadGalleryFile.AlbumId; //若3000也为空
-                if (ret && string.IsNullOrEmpty(base.GetServerPath(out ret)))
+                path = base.GetServerPath(out ret);
+                if (ret && string.IsNullOrEmpty(path))
                 {
                     this.Task.AlbumId = downloadGalleryFile.AlbumId;//若3000也为空
                     path = base.GetServerPath(out ret);
