@@ -422,8 +422,8 @@ namespace SyreBex.ViewModel
         public ObservableCollection<DeviceModel> Devices
         {
             get { return _devices; }
-            // The change notification is raised as "DeviceModel", not "Devices".
-            set { _devices = value; OnPropertyChanged("DeviceModel"); }
+            // The change notification is raised as "Devices".
+            set { _devices = value; OnPropertyChanged("Devices"); }
         }
         /// <summary>
         /// 缩略栏整体滚动条可见性属性
