@@ -108,8 +108,15 @@ namespace SyreBex.ViewModel
                 {
                     var doc = new XmlDocument();
                     doc.XmlResolver = null;
-                    doc.LoadXml(e.Html);
-                    var root = doc.SelectSingleNode("html");
+                    XmlNode root = null;
+                    try
+                    {
+                        doc.LoadXml(e.Html);
+                        root = doc.SelectSingleNode("html");
+                    }
+                    catch (XmlException)
+                    {
+                    }
                     if (root == null)
                     {
                         await ReLogin(e.Url);
