@@ -816,18 +816,27 @@ namespace SyreBex.ViewModel
                     }
                 }
                 // The sync work runs in the background without being awaited. The code after it
-                // runs at once, so the comparisons further down against ShareData can run before
-                // or after the clone that replaces ShareData.UserPropertiesShow.
+                // runs at once, so the switch state from before the clone that replaces
+                // ShareData.UserPropertiesShow is captured first.
                 if (!ShareData.isAllDiskNotEnough)
                 {
+                    bool wasSyncSwitchOpen = ShareData.UserPropertiesShow.IsSyncSwitchOpen;
+                    // With sync off, a folder changed in this dialog is dropped and the
+                    // original is kept.
+                    if (!userPropertiesShow.IsSyncSwitchOpen && ShareData.OriginSyncFolder != userPropertiesShow.SyncCloudFolder)
+                    {
+                        SyncCloudFolder = ShareData.OriginSyncFolder;
+                    }
                     Task.Run(() =>
                     {
                         RefreshMigrateStatus(true);
+                        try
+                        {
                         if (userPropertiesShow.IsSyncSwitchOpen)
                         {
                             // The monitor starts only when the switch changes from off to on, not
                             // on every save with sync on.
-                            if (ShareData.UserPropertiesShow.IsSyncSwitchOpen != userPropertiesShow.IsSyncSwitchOpen)
+                            if (wasSyncSwitchOpen != userPropertiesShow.IsSyncSwitchOpen)
                             {
                                 MonitorHelper.Instance.SetSyncRoot(SyncCloudFolder);
                                 MonitorHelper.Instance.InitTimer();
@@ -841,7 +850,7 @@ namespace SyreBex.ViewModel
                             // The move applies only when sync was already on before this save;
                             // when it is first turned on, the folder chosen while opening is used
                             // as it is.
-                            if (ShareData.OriginSyncFolder != SyncCloudFolder && ShareData.UserPropertiesShow.IsSyncSwitchOpen)
+                            if (ShareData.OriginSyncFolder != SyncCloudFolder && wasSyncSwitchOpen)
                             {
                                 LogHelper.WriteTraceLog(ModuleType.USERINFO, UpLogType.SettingLogType, "ConfirmSaveSetUpInfo", $"Modify SyncFolder Path");
                                 // Monitoring stops and the explorer windows are handled before the
@@ -872,7 +881,7 @@ namespace SyreBex.ViewModel
                         }
                         else
                         {
-                            if (ShareData.UserPropertiesShow.IsSyncSwitchOpen != userPropertiesShow.IsSyncSwitchOpen)
+                            if (wasSyncSwitchOpen != userPropertiesShow.IsSyncSwitchOpen)
                             {
                                 OperationLogManger.Instance.OperateBisicLog(OperateBisicEventType.SYNCDISK, OperateType.UNSELECT, new Dictionary<string, object>
                                 {
@@ -886,16 +895,18 @@ namespace SyreBex.ViewModel
                                 LogHelper.WriteTraceLog(ModuleType.USERINFO, UpLogType.SettingLogType, this.GetType().Name, $"Stop SyncDisk Process Monitor");
                                 LogHelper.WriteTraceLog(ModuleType.MAIN, UpLogType.MainLogType, "ConfirmSaveSetUpInfo", $"Close SyncDisk");
                             }
-                            // With sync off, a folder changed in this dialog is dropped and the
-                            // original is kept.
-                            if (ShareData.OriginSyncFolder != userPropertiesShow.SyncCloudFolder)
-                            {
-                                SyncCloudFolder = ShareData.OriginSyncFolder;
-                            }
                         }
-                        //sleep for a second
-                        Thread.Sleep(1000);
-                        RefreshMigrateStatus(false);
+                        }
+                        catch (Exception ex)
+                        {
+                            LogHelper.WriteErrorLog(ex.Message);
+                        }
+                        finally
+                        {
+                            //sleep for a second
+                            Thread.Sleep(1000);
+                            RefreshMigrateStatus(false);
+                        }
                     });
                 }
                 // confirm using default download folder
