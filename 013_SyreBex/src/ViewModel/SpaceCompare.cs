@@ -6,7 +6,7 @@ namespace SyreBex.ViewModel
 {
 	/// <summary>
 	/// Orders the recycle bin first, then spaces with a positive Size by Size descending, then the
-	/// rest by parsed Number descending; ties never return 0, so the ordering is not symmetric.
+	/// rest by parsed Number descending; ties return 0.
 	/// </summary>
 	public class SpaceCompare : IComparer<CloudSpaceItem>
 	{
@@ -18,10 +18,11 @@ namespace SyreBex.ViewModel
 
 		public int NumCompare(CloudSpaceItem x, CloudSpaceItem y)
 		{
-			if (x.Icon == CloudSpaceType.RecycleBin) return -1;
+			if (x.Icon == CloudSpaceType.RecycleBin) return y.Icon == CloudSpaceType.RecycleBin ? 0 : -1;
 			if (y.Icon == CloudSpaceType.RecycleBin) return 1;
 			else if (x.Size > 0 && y.Size > 0)
 			{
+				if (x.Size == y.Size) return 0;
 				if ((x.Size - y.Size) <= 0) return 1;
 				return -1;
 			}
@@ -33,6 +34,7 @@ namespace SyreBex.ViewModel
 			{
 				return 1;
 			}
+			else if (int.Parse(x.Number) == int.Parse(y.Number)) return 0;
 			else if ((int.Parse(x.Number) - int.Parse(y.Number)) <= 0) return 1;
 			else return -1;
 		}
