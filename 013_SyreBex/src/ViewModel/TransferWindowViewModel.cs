@@ -568,8 +568,9 @@ namespace SyreBex.ViewModel
                             tempList.Add(downloadViewModel);
                         }
                     });
+                });
 
-                    SQLiteDBHelper.Instance.FastExecuteListAsync(@"INSERT INTO TransferCompleteCloudTask (
+                    SQLiteDBHelper.Instance.FastExecuteListAsync(@"INSERT INTO DownloadTask (
                                             FileName,
                                             RelativePath,
                                             AlbumId,
@@ -611,7 +612,6 @@ namespace SyreBex.ViewModel
                                             @TransferId,
                                             @IsLocalFileDownload
                                             );", insertList, SyreBex.Service.SaveManager.Instance.DownloadTaskTrans);
-                });
 
                 if (addCount > 0)
                 {
@@ -764,6 +764,10 @@ namespace SyreBex.ViewModel
                             ShareData.LoginInPrompt.Text = string.Format(Application.Current.FindResource("LoginInPrompts") as string, ShareData.UserInfo.UserName, DownloadingCount + UploadingUncompleteCount);
                         }
                         LoginOrOutPrompt(ShareData.LoginInPrompt, ConfirmLoadModel, false);
+                    }
+                    else
+                    {
+                        ConfirmLoadModel(false);
                     }
                 }
                 catch (Exception ex)
