@@ -93,8 +93,7 @@ namespace SyreBex.ViewModel.Update
                 // Sorted ascending, so the first button always shows the shortest delay.
                 timeList = ShareData.PcclientProperties.UpdataLazyTimes.OrderBy(p => p).ToList();
             }
-            // With one or two values, ElementAtOrDefault yields 0 where a value is missing, but
-            // ElementAt below throws for it.
+            // With one value, the second option is left empty and hidden.
             if (timeList.Count <= 2)
             {
                 if (timeList.ElementAtOrDefault(0) >= 60)
@@ -130,16 +129,16 @@ namespace SyreBex.ViewModel.Update
                         _updateLazyModel.secondTime = string.Format(timeHours, timeList.ElementAt(1) / 60);
                     }
                 }
-                else if (timeList.ElementAt(1) > 1)
+                else if (timeList.ElementAtOrDefault(1) > 1)
                 {
                     _updateLazyModel.secondTime = string.Format(timeMinutes, timeList.ElementAt(1));
                 }
-                else
+                else if (timeList.Count > 1)
                 {
                     _updateLazyModel.secondTime = string.Format(timeMinute, timeList.ElementAt(1));
                 }
 
-                _updateLazyModel.secondTimeVisibility = Visibility.Visible;
+                _updateLazyModel.secondTimeVisibility = timeList.Count > 1 ? Visibility.Visible : Visibility.Hidden;
                 _updateLazyModel.thridTimeVisibility = Visibility.Hidden;
             }
 
