@@ -20,7 +20,9 @@ namespace SyreBex.WebBrowser.Handlers
                     System.Windows.Application.Current.MainWindow.FindResource("Prompt_ConfirmButton");
                     System.Windows.Application.Current.MainWindow.FindResource("Prompt_CancelButton");
                     // Returning true means this handler owns the dialog; the looked-up resources
-                    // are discarded and the callback is never called.
+                    // are discarded and the callback receives the user's choice.
+                    var confirmResult = MessageBox.Show(messageText, "系统提示", MessageBoxButton.OKCancel);
+                    callback.Continue(confirmResult == MessageBoxResult.OK);
                     return true;
                 case CefJsDialogType.Prompt:
                     MessageBox.Show("系统不支持prompt形式的提示框", "系统提示");
