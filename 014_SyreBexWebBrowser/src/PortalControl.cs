@@ -178,7 +178,7 @@ namespace SyreBex.WebBrowser
             {
                 LogHelper.WriteErrorLog(ex);
             }
-            return task;
+            return task ?? System.Threading.Tasks.Task.FromResult<object>(null);
         }
 
         private string GenerateScript(string strProxy, string strMethodName, params object[] arrParams)
