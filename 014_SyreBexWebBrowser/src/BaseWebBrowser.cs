@@ -119,6 +119,11 @@ namespace SyreBex.WebBrowser
 
         public bool IsLoading { get; set; }
 
+        /// <summary>
+        /// Given to LoginWithAt; runs once, after the next main-frame page has loaded.
+        /// </summary>
+        private Action _loginLoaded;
+
         protected virtual void WebBrowser_Initialized(object sender, EventArgs e)
         {
             _webBrowserChrome.FrameLoadStart += webBrowser_FrameLoading;
@@ -217,6 +222,9 @@ namespace SyreBex.WebBrowser
                 Uri uri;
                 Uri.TryCreate(url, UriKind.Absolute, out uri);
                 FrameLoadEnd(uri);
+                Action loginLoaded = _loginLoaded;
+                _loginLoaded = null;
+                loginLoaded?.Invoke();
                 if (statusCode >= 400)
                 {
                     RaiseEvent(new NavigateErrorEventArgs(ErrorRoutedEvent, this) { ErrorCode = statusCode, FailedUrl = url });
@@ -244,10 +252,11 @@ namespace SyreBex.WebBrowser
 
         /// <summary>
         /// Loads PortalUrl + path with the user's access token in the Authorization header; the
-        /// portal answers with the signed-in page.
+        /// portal answers with the signed-in page. loaded runs once that page has loaded.
         /// </summary>
-        protected void LoginWithAt(string path)
+        protected void LoginWithAt(string path, Action loaded = null)
         {
+            _loginLoaded = loaded;
             string url = InterfaceDescription.PortalUrl + path;
             LogHelper.WriteNetLog("[Chrome]:Login With AT " + url);
             IFrame frame = _webBrowserChrome.GetMainFrame();

@@ -59,7 +59,7 @@ namespace SyreBex.WebBrowser
 
         public void ReLogin(Action callBack)
         {
-            LoginWithAt("/others/login.action");
+            LoginWithAt("/others/login.action", callBack);
         }
 
         public void Stop()
