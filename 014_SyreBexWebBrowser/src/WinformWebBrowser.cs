@@ -37,7 +37,7 @@ namespace SyreBex.WebBrowser
                 CycleCheckLoad(browser, e);
             }
         }
-        private static void CycleCheckPortalLoad()
+        private static void CycleCheckPortalLoad(WinformWebBrowser browser)
         {
             try
             {
@@ -188,7 +188,7 @@ namespace SyreBex.WebBrowser
                     {
                         LogHelper.WriteNetLog("LogginPortalStart: false---" + uri.ToString());
                         ShareData.LoginPortalPageLoaded = false;
-                        CycleCheckPortalLoad();
+                        CycleCheckPortalLoad(this);
                     }
                     if ("/pcHome".Equals(uri.AbsolutePath))
                     {
