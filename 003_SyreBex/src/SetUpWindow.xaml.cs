@@ -743,9 +743,8 @@ namespace SyreBex
                 long cacheFolderSize = FileHelper.GetDirectoryLength(sourceFolder);
 
                 string rootDir = System.IO.Path.GetPathRoot(targetFolder);
-                // GetPathRoot already ends with ":\". Appending ":\\" gives a string like "D:\:\".
-                // DriveInfo may throw on it, and that exception ends up in the catch below.
-                DriveInfo driveInfo = new DriveInfo(rootDir + ":\\");
+                // GetPathRoot already ends with ":\", so it is passed to DriveInfo as is.
+                DriveInfo driveInfo = new DriveInfo(rootDir);
                 long freeSpace = driveInfo.TotalFreeSpace;
                 if (cacheFolderSize > freeSpace)
                 {
