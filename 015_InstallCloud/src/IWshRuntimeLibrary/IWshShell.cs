@@ -6,11 +6,12 @@ namespace IWshRuntimeLibrary {
     
     /// <summary>
     /// This is an embedded COM interop type whose identity comes from the GUID. It declares only
-    /// CreateShortcut, at DispId 1002.
+    /// CreateShortcut, at DispId 1002, and is IDispatch-only so the call goes by that DispId.
     /// </summary>
     [ComImport()]
     [Guid("F935DC21-1CF0-11D0-ADB9-00C04FD58A0B")]
     [TypeIdentifier]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface IWshShell {
         
         [MethodImpl(MethodImplOptions.InternalCall)]
