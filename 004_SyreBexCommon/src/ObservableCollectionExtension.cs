@@ -115,12 +115,17 @@ namespace SyreBex.Common
 
             _suppressNotification = true;
 
-            foreach (T item in list)
+            try
             {
-                Add(item);
+                foreach (T item in list)
+                {
+                    Add(item);
+                }
             }
-
-            _suppressNotification = false;
+            finally
+            {
+                _suppressNotification = false;
+            }
 
             // One Reset replaces the per-item Add events, so listeners must reread the whole list.
             // Count and Item[] PropertyChanged events are not suppressed and still fire once per
@@ -143,12 +148,17 @@ namespace SyreBex.Common
 
             _suppressNotification = true;
 
-            foreach (T item in list)
+            try
             {
-                Add(item);
+                foreach (T item in list)
+                {
+                    Add(item);
+                }
             }
-
-            _suppressNotification = false;
+            finally
+            {
+                _suppressNotification = false;
+            }
 
             this.OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
         }
@@ -195,12 +205,17 @@ namespace SyreBex.Common
 
             _suppressNotification = true;
 
-            foreach (T item in list)
+            try
             {
-                Remove(item);
+                foreach (T item in list)
+                {
+                    Remove(item);
+                }
             }
-
-            _suppressNotification = false;
+            finally
+            {
+                _suppressNotification = false;
+            }
             this.OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
         }
     }
