@@ -391,6 +391,7 @@ namespace SyreBex.Gallery.ViewModel
                 if (columnName == "AlbumTitle")
                 {
                     var validationMessage = string.Empty;
+                    IsValidated = true;
                     // This must stay in step with the characters that VertifyAlbumNameIllegal
                     // strips. Otherwise the message and the cleaned name will disagree.
                     var ordinaryChars = " \" . \\ / : * ? < > | [ ] { }";
@@ -405,8 +406,8 @@ namespace SyreBex.Gallery.ViewModel
                         {
                             validationMessage = Application.Current.FindResource("AddAlbum_Notice") as string +
                                                 " \" . \\ / : * ? < > | [ ] { }";
-                            // This only sets IsValidated to false; nothing in this indexer sets it
-                            // back to true when the title becomes valid again.
+                            // IsValidated is reset to true at the start of each check and only set
+                            // to false here.
                             IsValidated = false;
                             break;
                         }
