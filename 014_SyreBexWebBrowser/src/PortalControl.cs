@@ -218,7 +218,7 @@ namespace SyreBex.WebBrowser
 
         public void ReLogin(Action callBack)
         {
-            LoginWithAt("/others/login.action");
+            LoginWithAt("/others/login.action", callBack);
         }
 
         public void RefreshUrl(string url)
