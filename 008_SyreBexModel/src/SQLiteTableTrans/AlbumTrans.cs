@@ -93,9 +93,9 @@ namespace SyreBex.Model.SQLiteTableTrans
         /// </summary>
         public const string SelectAlbumSQL = @"SELECT AlbumId, AlbumName, CreateTime, Lpath, AlbumType FROM Album A WHERE A.AlbumId NOT IN(
                                     SELECT B.AlbumId FROM AlbumLocalOperation B) UNION SELECT * FROM(
-                                    SELECT AlbumId, AlbumName, CreateTime, Lpath, AlbumType FROM AlbumLocalOperation WHERE AlbumId
+                                    SELECT AlbumId, AlbumName, CreateTime, Lpath, AlbumType FROM AlbumLocalOperation C WHERE AlbumId
                                     NOT IN (SELECT DISTINCT AlbumId FROM AlbumLocalOperation WHERE Operation = '2')
-                                    GROUP BY AlbumId ORDER BY Operation DESC);";
+                                    AND C.rowid = (SELECT MAX(D.rowid) FROM AlbumLocalOperation D WHERE D.AlbumId = C.AlbumId) ORDER BY Operation DESC);";
         /// <summary>
         /// 改变相册的状态
         /// </summary>
