@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -468,6 +469,41 @@ namespace RalvaNia.Tests
             for (int i = 0; i < 100 && row("t1") != null; i++) Thread.Sleep(20);
             Assert.Null(row("t1"));
             Assert.Equal(0, row("t2").Position);
+        }
+
+        /// <summary>
+        /// The transfer lists save a task with UpdateObject, the UPDATE text of its table's trans;
+        /// where the decimal mark is a comma, RealTime still goes in as one number.
+        /// </summary>
+        [Fact]
+        public void TaskTrans_UpdateObject_WritesRealTimeInACommaDecimalCulture()
+        {
+            SQLiteDBHelper.Instance.InitialSQLite($"Data Source={Path.Combine(_folder, "tasks.dat")};Pooling=true;FailIfMissing=false;Password=pwd;Journal Mode=WAL");
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                SavesRealTime(new DownloadTaskTrans(), DownloadTaskTrans.CrteateSQL, DownloadTaskTrans.InsertSQL, DownloadTaskTrans.SelectALL);
+                SavesRealTime(new UploadTaskTrans(), UploadTaskTrans.CrteateSQL, UploadTaskTrans.InsertSQL, UploadTaskTrans.SelectALL);
+                SavesRealTime(new TransferCompleteCloudTaskTrans(), TransferCompleteCloudTaskTrans.CrteateSQL, TransferCompleteCloudTaskTrans.InsertSQL, TransferCompleteCloudTaskTrans.SelectALL);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        private static void SavesRealTime<T>(ITransObject<T> trans, string create, string insert, string selectAll) where T : CloudTask, new()
+        {
+            SQLiteDBHelper.Instance.ExecuteNonQuery(create);
+            SQLiteDBHelper.Instance.FastExecuteListSync(insert, new[] { new T { FileName = "t1.jpg", TransferId = "t1", TotalLength = 100 } }, trans);
+            T task = SQLiteDBHelper.Instance.ExecuteReaderList(selectAll, trans).Single();
+            task.Position = 60;
+            task.RealTime = 2.5;
+            SQLiteDBHelper.Instance.UpdateObject(task, trans);
+            T saved = SQLiteDBHelper.Instance.ExecuteReaderList(selectAll, trans).Single();
+            Assert.Equal(60, saved.Position);
+            Assert.Equal(2.5, saved.RealTime);
         }
 
         #endregion
