@@ -859,6 +859,53 @@ namespace RalvaNia.Tests
             Thread.Sleep(200);
             lock (_got) Assert.DoesNotContain(_got, p => p.Cmd == "101");
         }
+
+        /// <summary>
+        /// The push socket hands each chunk to OnReceive (TcpService.Receive) before it reads the
+        /// next, so chunks reach the frame buffer in the order they came, even when one is slow.
+        /// </summary>
+        [Fact]
+        public void SocketAsyncClient_HandsOnChunksInTheOrderTheyCame()
+        {
+            // the program's start has made the BI log that the push log reports to
+            Assert.NotNull(BiLogManager.Instance);
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var got = new List<byte>();
+            var firstArrived = new ManualResetEventSlim();
+            var client = new SocketAsyncClient
+            {
+                OnConnect = o => { }, OnSend = o => { }, OnErr = o => { }, OnClose = o => { },
+                OnReceive = o =>
+                {
+                    if (!firstArrived.IsSet)
+                    {
+                        firstArrived.Set();
+                        Thread.Sleep(500);
+                    }
+                    lock (got) got.AddRange((byte[])o);
+                },
+            };
+            client.Init("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port, 5000, 0);
+            try
+            {
+                Assert.True(client.ConnectSync());
+                using (Socket server = listener.AcceptSocket())
+                {
+                    client.Recieve();
+                    server.Send(new byte[] { 1 });
+                    Assert.True(firstArrived.Wait(5000));
+                    server.Send(new byte[] { 2 });
+                    Assert.True(JobSetup.Wait(() => { lock (got) return got.Count == 2; }));
+                }
+                lock (got) Assert.Equal(new byte[] { 1, 2 }, got);
+            }
+            finally
+            {
+                client.Close(false);
+                listener.Stop();
+            }
+        }
     }
 
     /// <summary>
