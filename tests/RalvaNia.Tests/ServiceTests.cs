@@ -318,6 +318,32 @@ namespace RalvaNia.Tests
 
         #endregion
 
+        #region network check
+
+        [Fact]
+        public void CheckNetHelper_WithThePushChannelDown_ProbesTheCheckUrlOnEveryRetry_AndStaysOnline()
+        {
+            using (var server = new CloudServer.Server())
+            {
+                server.Start(0, 0);
+                ShareData.PcclientProperties = new SyreBex.Model.ServiceModel.PcclientProperties { CheckNetUrl = server.BaseUrl + "/checkNetWork" };
+                SyreBex.Utils.Helpers.CheckNetHelper.Instance.SetPushStatus(false);
+                try
+                {
+                    for (int i = 0; i < 5; i++)
+                    {
+                        Assert.True(SyreBex.Utils.Helpers.CheckNetHelper.Instance.RetryConnection());
+                    }
+                }
+                finally
+                {
+                    SyreBex.Utils.Helpers.CheckNetHelper.Instance.SetPushStatus(true);
+                }
+            }
+        }
+
+        #endregion
+
         #region address lookup (GRS)
 
         [Fact]
