@@ -53,6 +53,13 @@ namespace RalvaNia.Tests
             Assert.Equal(plain, AESCBCUtils.AES_CBC_256_Decrypt(cipher, key256, iv));
         }
 
+        [Fact]
+        public void NetHelper_GetQueryString_KeepsTheLastValueBeforeATrailingAmpersand()
+        {
+            var query = NetHelper.GetQueryString("?code=abc&");
+            Assert.Equal("abc", query["code"]);
+        }
+
         private static byte[] Bytes(string hex)
         {
             return Enumerable.Range(0, hex.Length / 2).Select(i => Convert.ToByte(hex.Substring(i * 2, 2), 16)).ToArray();
