@@ -543,12 +543,16 @@ namespace SyreBex.ViewModel
                             int index = url.LastIndexOf('/');
 
                             int indexname = url.LastIndexOf('?');
+                            if (indexname <= index)
+                            {
+                                indexname = url.Length;
+                            }
 
                             downloadTask.TaskType = TaskType.GalleryDownload;
                             downloadTask.TransferId = transferId;
-                            // The segment between the last '/' and the last '?' becomes the file
-                            // name, so the URL must have a '?' after its last '/'. For example,
-                            // ".../p/a%20b.jpg?x=1" gives "a%20b.jpg", decoded to "a b.jpg",
+                            // The segment between the last '/' and the last '?' (or the end of the
+                            // URL when no '?' follows the last '/') becomes the file name. For
+                            // example, ".../p/a%20b.jpg?x=1" gives "a%20b.jpg", decoded to "a b.jpg",
                             // stored as "Gallery\a b.jpg".
                             downloadTask.FileName = $"{ModuleType.Gallery}{System.IO.Path.DirectorySeparatorChar}{ToFileNameSegment(EncoderHelper.UrlDecode(url.Substring(index + 1, indexname - index - 1)))}";
                             downloadTask.StartTime = DateTime.Now;
