@@ -205,7 +205,7 @@ namespace SyreBex.ViewModel
                     {
                         var errorCode = Application.Current.FindResource("ErrorCodeNotice").ToString() + e.ErrorCode;
                         if (Enum.TryParse(e.ErrorCode + string.Empty, out HttpStatusCode status) &&
-                            e.ErrorCode != 908)
+                            Enum.IsDefined(typeof(HttpStatusCode), status) && e.ErrorCode != 908)
                         {
                             Model.Error_Notice = Application.Current.FindResource("LoginSkipErrorNotice").ToString() + errorCode;
                         }
