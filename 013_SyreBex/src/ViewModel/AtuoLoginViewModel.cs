@@ -189,7 +189,7 @@ namespace SyreBex.ViewModel
                         // others get the network notice. Example: 404 parses, so
                         // "LoginSkipErrorNotice" plus the code. RemoteErrorCode is always treated
                         // as a network error.
-                        if (Enum.TryParse<System.Net.HttpStatusCode>(e.ErrorCode+ string.Empty, out code) && e.ErrorCode != (int)LoginErrorCode.RemoteErrorCode)
+                        if (Enum.TryParse<System.Net.HttpStatusCode>(e.ErrorCode+ string.Empty, out code) && Enum.IsDefined(typeof(System.Net.HttpStatusCode), code) && e.ErrorCode != (int)LoginErrorCode.RemoteErrorCode)
                         {
                             Model.Error_Notice = Application.Current.FindResource("LoginSkipErrorNotice").ToString() + ecode;
                         }
