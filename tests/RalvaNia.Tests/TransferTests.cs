@@ -136,6 +136,17 @@ namespace RalvaNia.Tests
                 Assert.True(JobSetup.Wait(() => download.Task.TaskStatus == TaskStatus.Successed || download.Task.TaskStatus == TaskStatus.Error),
                     download.Task.TaskStatus.ToString());
                 Assert.True(download.Task.TaskStatus == TaskStatus.Successed, download.TaskException + " " + download.TaskMessage);
+
+                // a slice the cloud no longer has: the download fails rather than write the next slice in its place
+                lock (_server.State.Sync) _server.State.Objects.Remove(second.ObjectKeys[1]);
+                var broken = new SyreBex.ViewModel.DownloadViewModel(new DownloadTask
+                {
+                    TaskType = TaskType.DriveCloudDiskDownload, TransferId = Guid.NewGuid().ToString(), FileName = "Galvorio Drive\\lost.bin",
+                    StartTime = DateTime.Now, TotalLength = second.Size, FileId = secondId, UniqueId = second.Md5,
+                }, true);
+                broken.StartToThreadPool();
+                Assert.True(JobSetup.Wait(() => broken.Task.TaskStatus == TaskStatus.Successed || broken.Task.TaskStatus == TaskStatus.Error, 60000));
+                Assert.Equal(TaskStatus.Error, broken.Task.TaskStatus);
             }
             finally
             {
