@@ -440,6 +440,12 @@ namespace RalvaNia.Tests
                     Assert.Equal("Gallery" + Path.DirectorySeparatorChar + "beach " + i + ".jpg", queued[i].FileName);
                     Assert.Equal(photos[i], File.ReadAllBytes(queued[i].LocalPath));
                 }
+
+                // a recording whose path has no extension is queued, without one, with the rest of its batch
+                new SyreBex.Portal.Business.SoundRecording().Download(
+                    "[{\"name\":\"call 2\",\"fullpath\":\"/Hicloud/devA/media/recording/r2\",\"size\":\"10\"},{\"name\":\"call 3\",\"fullpath\":\"/Hicloud/devA/media/recording/r3.amr\",\"size\":\"10\"}]");
+                Assert.Equal(new[] { "Sound" + Path.DirectorySeparatorChar + "call 2", "Sound" + Path.DirectorySeparatorChar + "call 3.amr" },
+                    transfers.Downloads.Skip(3).Cast<DownloadTask>().Select(t => t.FileName));
             }
             finally
             {
