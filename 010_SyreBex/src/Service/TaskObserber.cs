@@ -24,7 +24,7 @@ namespace SyreBex.Service
                 case UpLogType.START:
                     // Only the row of this task (its type and transfer id) is written.
                     SQLiteDBHelper.Instance.ExecuteUpdateAsync(
-                        string.Format(@"UPDATE {0}
+                        string.Format(System.Globalization.CultureInfo.InvariantCulture, @"UPDATE {0}
                                            SET FileName = '{1}',
                                                RelativePath = '{2}',
                                                AlbumId = '{3}',
