@@ -1,8 +1,8 @@
 // Stand-in replacement of the cloud services (CloudServer) for running and testing the client:
 // the push service: TRS lookup and push token apply/cancel over HTTP, and the TCP push channel.
 //
-// TCP frame layout (the one 009's TcpService speaks; field widths from 009 TcpMsgLen, command
-// bytes from CmdTypeFromServer, flag bits from Control, every integer big-endian as 009
+// TCP frame layout (the one PushProxy's TcpService speaks; field widths from PushProxy TcpMsgLen, command
+// bytes from CmdTypeFromServer, flag bits from Control, every integer big-endian as PushProxy
 // ConvertUtils writes it):
 //
 //   cmd(1) | total_len(2) | body            total_len = length of the whole frame, the 3 header

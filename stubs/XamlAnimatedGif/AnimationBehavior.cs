@@ -1,4 +1,4 @@
-// Stand-in for XamlAnimatedGif's AnimationBehavior, which the client's sync-disk guide windows (003
+// Stand-in for XamlAnimatedGif's AnimationBehavior, which the client's sync-disk guide windows (SyreBex
 // OpenSyncDisk, OpenRalvaNiaSyncWindow) use in XAML: the SourceUri attached property on an Image
 // and the attached Loaded and Error events. The GIF is played through ImageBehavior. Only the
 // members the callers use.

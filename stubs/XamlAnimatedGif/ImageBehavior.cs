@@ -1,4 +1,4 @@
-// Stand-in for the animated-GIF library (XamlAnimatedGif / WpfAnimatedGif) that 005's
+// Stand-in for the animated-GIF library (XamlAnimatedGif / WpfAnimatedGif) that SyreBex.Gallery's
 // GifImageViewer calls as ImageBehavior.SetAnimatedSource(Image, ImageSource). It plays the frames
 // of the GIF decoder in a loop on Image.Source, each for its own delay (the Graphic Control
 // Extension's /grctlext/Delay, in 1/100 s). Frames are shown as decoded: the library's composition

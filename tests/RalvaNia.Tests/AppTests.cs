@@ -24,7 +24,7 @@ using Xunit;
 namespace RalvaNia.Tests
 {
     /// <summary>
-    /// The client's start (003, RalvaNia.exe) below its windows: the embedded log4net
+    /// The client's start (SyreBex, RalvaNia.exe) below its windows: the embedded log4net
     /// configuration, the settings files the start reads, the sync folder checks of the sync-disk
     /// windows, and the recording player the portal drives. App and the windows are WPF and do not
     /// load here; the classes they hand the work to do.

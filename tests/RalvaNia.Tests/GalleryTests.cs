@@ -32,10 +32,10 @@ using CloudFileInfo = SyreBex.Model.ServiceModel.FileInfo;
 namespace RalvaNia.Tests
 {
     /// <summary>
-    /// Part 006, the gallery's cloud jobs (G1, G3-G7) and its zoom and preview (G2), against stubs/CloudServer in-process, through
-    /// the classes the gallery view models call: SyncHelper joined with 006's SyncLocalOperation and
-    /// SyncServiceOperation as 013's MainWindowViewModel joins them, BriefingHelper, and the photo
-    /// download task the transfer list builds (013's GalleryDownloadViewModel). The view models
+    /// SyreBex.Gallery.ViewModel, the gallery's cloud jobs (G1, G3-G7) and its zoom and preview (G2), against stubs/CloudServer in-process, through
+    /// the classes the gallery view models call: SyncHelper joined with SyreBex.Gallery.ViewModel's SyncLocalOperation and
+    /// SyncServiceOperation as SyreBex.ViewModel's MainWindowViewModel joins them, BriefingHelper, and the photo
+    /// download task the transfer list builds (SyreBex.ViewModel's GalleryDownloadViewModel). The view models
     /// themselves (GalleryUserControlViewModel, GalleryViewModel) hold WPF-typed fields that Mono
     /// cannot load, so GalleryView and AlbumList below take their IGallery/IGalleryAlbums places:
     /// they hold the photos and albums the sync reads from those view models and only record the

@@ -14,7 +14,7 @@ using Xunit;
 namespace RalvaNia.Tests
 {
     /// <summary>
-    /// The installer UI of part 015 (JOBS I1, I2) on the Burn engine stand-in: the host loads
+    /// The installer UI of InstallCloud (JOBS I1, I2) on the Burn engine stand-in: the host loads
     /// InstallCloud from this folder the way Burn does (an AppDomain configured by
     /// BootstrapperCore.config, BootstrapperCore's factory, the assembly's BootstrapperApplication
     /// attribute), so WixBA.Run, InstallationViewModel, the engine's callbacks and Quit all run.

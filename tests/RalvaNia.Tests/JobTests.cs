@@ -185,7 +185,7 @@ namespace RalvaNia.Tests
     }
 
     /// <summary>
-    /// The jobs of ../shared/JOBS.md whose work below the windows lies in parts 007-010, each
+    /// The jobs of ../shared/JOBS.md whose work below the windows lies in SyreBex.Global, PushProxy and SyreBex.Service, each
     /// through the client classes the program joins, against the replacement cloud
     /// (stubs/CloudServer) in-process. They set ShareData, InterfaceDescription and open the
     /// user database through SQLiteDBHelper, so they share the "SQLiteDBHelper" collection.

@@ -9,7 +9,7 @@ using Xunit;
 namespace RalvaNia.Tests
 {
     /// <summary>
-    /// The language dictionaries of part 017 (RalvaNia.Language, zh-CN.xaml and en-US.xaml) against
+    /// The language dictionaries of SyreBex.Language (RalvaNia.Language, zh-CN.xaml and en-US.xaml) against
     /// every resource key that the code and XAML of the repo look up. The dictionaries are read as
     /// XML text, not through WPF. A key defined in another XAML file of the repo (a window's own
     /// resources) is not required in them.
@@ -68,7 +68,7 @@ namespace RalvaNia.Tests
         public void EveryLookedUpKey_IsDefinedInBothLanguageDictionaries()
         {
             string root = FindRepoRoot();
-            string languageDir = Path.Combine(root, "017_SyreBexLanguage");
+            string languageDir = Path.Combine(root, "SyreBex.Language");
             var zh = ReadDictionary(Path.Combine(languageDir, "src", "zh-CN.xaml"));
             var en = ReadDictionary(Path.Combine(languageDir, "src", "en-US.xaml"));
 

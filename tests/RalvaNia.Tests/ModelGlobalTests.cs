@@ -8,7 +8,7 @@ using Xunit;
 namespace RalvaNia.Tests
 {
     /// <summary>
-    /// Part 007 (SyreBex.Global): the space check of the transfer queue TaskManager&lt;T&gt;.
+    /// SyreBex.Global: the space check of the transfer queue TaskManager&lt;T&gt;.
     /// </summary>
     [Collection("SQLiteDBHelper")]
     public class ModelGlobalTests

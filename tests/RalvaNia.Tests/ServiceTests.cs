@@ -41,7 +41,7 @@ using Xunit;
 namespace RalvaNia.Tests
 {
     /// <summary>
-    /// Part 010: the HTTP core (PCInterfaceFactory and the request classes), the address lookup,
+    /// SyreBex.Service: the HTTP core (PCInterfaceFactory and the request classes), the address lookup,
     /// the IPC channel with the Drive process and the task table observer. These
     /// tests set ShareData and InterfaceDescription, which the transfer tests set too, and open
     /// SQLiteDBHelper, so they share the "SQLiteDBHelper" collection.

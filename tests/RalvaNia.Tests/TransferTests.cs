@@ -18,7 +18,7 @@ using TaskStatus = SyreBex.Common.Enum.TaskStatus;
 namespace RalvaNia.Tests
 {
     /// <summary>
-    /// Part 010 transfers against the replacement cloud (stubs/CloudServer, in-process): the drive
+    /// SyreBex.Service transfers against the replacement cloud (stubs/CloudServer, in-process): the drive
     /// upload with its encrypted slices and the sliced download the transfer list runs (C12), the
     /// upload refused while the cloud migrates the data (C23), and the gallery photo upload of the
     /// sync (SyncUploadFiles).

@@ -10,7 +10,7 @@ using Xunit;
 namespace RalvaNia.Tests
 {
     /// <summary>
-    /// The helpers of part 012 (SyreBex.Utils): the ServerConfig reader and the hashes and ciphers.
+    /// The helpers of SyreBex.Utils: the ServerConfig reader and the hashes and ciphers.
     /// </summary>
     public class UtilsTests
     {

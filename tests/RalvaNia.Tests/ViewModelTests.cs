@@ -29,7 +29,7 @@ using TaskStatus = SyreBex.Common.Enum.TaskStatus;
 namespace RalvaNia.Tests
 {
     /// <summary>
-    /// Part 013 (RalvaNia.ViewModel) against the replacement cloud (stubs/CloudServer) in-process:
+    /// SyreBex.ViewModel (RalvaNia.ViewModel) against the replacement cloud (stubs/CloudServer) in-process:
     /// the transfer list's task view models (C11), the portal calls reaching Portal.Business (C8),
     /// the update check, "later" and package download (C17) and the space management's per-type
     /// space and delete (C15). View models holding WPF types (Visibility, RoutedEventArgs) can't

@@ -20,7 +20,7 @@ using Xunit;
 namespace RalvaNia.Tests
 {
     /// <summary>
-    /// Part 014 (SyreBex.WebBrowser) on the CefSharp stand-in: the request handler chain as a
+    /// SyreBex.WebBrowser on the CefSharp stand-in: the request handler chain as a
     /// navigation runs it against a loopback page server (client headers, domain white-list, the
     /// URLs it cancels and reports, the sign-in code), the download handler, the drag handler and
     /// the cookie visitor. The controls themselves are WPF and WinForms and can't load here.

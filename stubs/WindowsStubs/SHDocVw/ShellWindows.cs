@@ -1,4 +1,4 @@
-// Stand-in for the SHDocVw COM interop types (Microsoft Internet Controls, shdocvw.dll) that 012's
+// Stand-in for the SHDocVw COM interop types (Microsoft Internet Controls, shdocvw.dll) that SyreBex.Utils's
 // WindowOperaterHelper casts the Shell's ShellWindows object to. There is no Windows shell here:
 // Activator.CreateInstance of its CLSID fails and the caller logs that. Only the members called.
 using System.Collections;

@@ -1,6 +1,6 @@
 // Stand-in for the toast builder of Microsoft.Toolkit.Uwp.Notifications (Windows Community
 // Toolkit); its net48 package needs the Windows SDK contracts, which are not served here. Only the
-// members 012's SyncDriveToastNotificationProvider calls; GetContent writes the same toast XML.
+// members SyreBex.Utils's SyncDriveToastNotificationProvider calls; GetContent writes the same toast XML.
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;

@@ -1,6 +1,6 @@
 // Stand-in for the WinRT toast types (Windows.UI.Notifications, Windows.Data.Xml.Dom) that a
 // desktop app reaches through the Windows SDK contracts; no toast host exists here, so a shown
-// toast is written to the trace listeners. Only the members 012 calls.
+// toast is written to the trace listeners. Only the members SyreBex.Utils calls.
 using System.Diagnostics;
 
 namespace Windows.Data.Xml.Dom
