@@ -832,70 +832,70 @@ namespace SyreBex.ViewModel
                         RefreshMigrateStatus(true);
                         try
                         {
-                        if (userPropertiesShow.IsSyncSwitchOpen)
-                        {
-                            // The monitor starts only when the switch changes from off to on, not
-                            // on every save with sync on.
-                            if (wasSyncSwitchOpen != userPropertiesShow.IsSyncSwitchOpen)
+                            if (userPropertiesShow.IsSyncSwitchOpen)
                             {
-                                MonitorHelper.Instance.SetSyncRoot(SyncCloudFolder);
-                                MonitorHelper.Instance.InitTimer();
-                                MonitorHelper.Instance.MonitorReset(false);
-                                OperationLogManger.Instance.OperateBisicLog(OperateBisicEventType.SYNCDISK, OperateType.UNSELECT, new Dictionary<string, object>
+                                // The monitor starts only when the switch changes from off to on, not
+                                // on every save with sync on.
+                                if (wasSyncSwitchOpen != userPropertiesShow.IsSyncSwitchOpen)
                                 {
-                                { "Status",(int)SyncDiskSwitchLogStatus.CHECK },
-                                });
-                                LogHelper.WriteTraceLog(ModuleType.USERINFO, UpLogType.SettingLogType, "ConfirmSaveSetUpInfo", $"Open SyncDisk And Start Monitor");
-                            }
-                            // The move applies only when sync was already on before this save;
-                            // when it is first turned on, the folder chosen while opening is used
-                            // as it is.
-                            if (ShareData.OriginSyncFolder != SyncCloudFolder && wasSyncSwitchOpen)
-                            {
-                                LogHelper.WriteTraceLog(ModuleType.USERINFO, UpLogType.SettingLogType, "ConfirmSaveSetUpInfo", $"Modify SyncFolder Path");
-                                // Monitoring stops and the explorer windows are handled before the
-                                // files move, then the monitor starts again on the new root.
-                                MonitorHelper.Instance.MonitorReset(true);
-                                IPCClient.GetInstance().PushStatusCommand((int)SyncFolderOperateType.ResolverConflict, false);
-                                WindowOperaterHelper.OperaterFileExplorerBySyncRootChange();
-                                // When the folder was picked while opening the sync disk, the
-                                // content is not moved or copied.
-                                if (!SetSyncCloudFolderInOpenSyncDisk)
-                                {
-                                    KnownFolderHelper.MoveOrCopy(ShareData.OriginSyncFolder, SyncCloudFolder);
+                                    MonitorHelper.Instance.SetSyncRoot(SyncCloudFolder);
+                                    MonitorHelper.Instance.InitTimer();
+                                    MonitorHelper.Instance.MonitorReset(false);
+                                    OperationLogManger.Instance.OperateBisicLog(OperateBisicEventType.SYNCDISK, OperateType.UNSELECT, new Dictionary<string, object>
+                                    {
+                                    { "Status",(int)SyncDiskSwitchLogStatus.CHECK },
+                                    });
+                                    LogHelper.WriteTraceLog(ModuleType.USERINFO, UpLogType.SettingLogType, "ConfirmSaveSetUpInfo", $"Open SyncDisk And Start Monitor");
                                 }
-                                WindowOperaterHelper.OperaterFileExplorerBySyncRootChange();
-                                // write sync root to config file
-                                IniFileHelper syncSettingConfig = new IniFileHelper(FileHelper.SettingSyncPath);
-                                syncSettingConfig.IniWriteValue("SyncSetting", "SyncPath", SyncCloudFolder);
-                                ShareData.OriginSyncFolder = SyncCloudFolder;
-                                MonitorHelper.Instance.SetSyncRoot(SyncCloudFolder);
-                                MonitorHelper.Instance.InitTimer();
-                                MonitorHelper.Instance.MonitorReset(false);
-                                LogHelper.WriteTraceLog(ModuleType.MAIN, UpLogType.MainLogType, "ConfirmSaveSetUpInfo", $"Modify SyncFolder Success");
-                                BiLogManager.Instance.OperateLog(UpLogType.MainLogType,"New SyncFolder"+SyncCloudFolder);
-                                SQLiteDBHelper.Instance.ExecuteNonQueryAsync(
-                                    $"Update UserProperties Set Value='{SyncCloudFolder?.Replace("'", "''")}' where Key='SyncCloudFolder';"
-                                    );
-                            }
-                        }
-                        else
-                        {
-                            if (wasSyncSwitchOpen != userPropertiesShow.IsSyncSwitchOpen)
-                            {
-                                OperationLogManger.Instance.OperateBisicLog(OperateBisicEventType.SYNCDISK, OperateType.UNSELECT, new Dictionary<string, object>
+                                // The move applies only when sync was already on before this save;
+                                // when it is first turned on, the folder chosen while opening is used
+                                // as it is.
+                                if (ShareData.OriginSyncFolder != SyncCloudFolder && wasSyncSwitchOpen)
                                 {
-                                { "Status",(int)SyncDiskSwitchLogStatus.UN_CHECK },
-                                });
-                                ShareData.IsDriveTransfering = false;
-                                ShareData.IsDriveSyncing = false;
-                                // write sync status to sync process
-                                IPCClient.GetInstance().PushStatusCommand((int)SyncFolderOperateType.ResolverConflict, false);
-                                MonitorHelper.Instance.MonitorReset(true);
-                                LogHelper.WriteTraceLog(ModuleType.USERINFO, UpLogType.SettingLogType, this.GetType().Name, $"Stop SyncDisk Process Monitor");
-                                LogHelper.WriteTraceLog(ModuleType.MAIN, UpLogType.MainLogType, "ConfirmSaveSetUpInfo", $"Close SyncDisk");
+                                    LogHelper.WriteTraceLog(ModuleType.USERINFO, UpLogType.SettingLogType, "ConfirmSaveSetUpInfo", $"Modify SyncFolder Path");
+                                    // Monitoring stops and the explorer windows are handled before the
+                                    // files move, then the monitor starts again on the new root.
+                                    MonitorHelper.Instance.MonitorReset(true);
+                                    IPCClient.GetInstance().PushStatusCommand((int)SyncFolderOperateType.ResolverConflict, false);
+                                    WindowOperaterHelper.OperaterFileExplorerBySyncRootChange();
+                                    // When the folder was picked while opening the sync disk, the
+                                    // content is not moved or copied.
+                                    if (!SetSyncCloudFolderInOpenSyncDisk)
+                                    {
+                                        KnownFolderHelper.MoveOrCopy(ShareData.OriginSyncFolder, SyncCloudFolder);
+                                    }
+                                    WindowOperaterHelper.OperaterFileExplorerBySyncRootChange();
+                                    // write sync root to config file
+                                    IniFileHelper syncSettingConfig = new IniFileHelper(FileHelper.SettingSyncPath);
+                                    syncSettingConfig.IniWriteValue("SyncSetting", "SyncPath", SyncCloudFolder);
+                                    ShareData.OriginSyncFolder = SyncCloudFolder;
+                                    MonitorHelper.Instance.SetSyncRoot(SyncCloudFolder);
+                                    MonitorHelper.Instance.InitTimer();
+                                    MonitorHelper.Instance.MonitorReset(false);
+                                    LogHelper.WriteTraceLog(ModuleType.MAIN, UpLogType.MainLogType, "ConfirmSaveSetUpInfo", $"Modify SyncFolder Success");
+                                    BiLogManager.Instance.OperateLog(UpLogType.MainLogType,"New SyncFolder"+SyncCloudFolder);
+                                    SQLiteDBHelper.Instance.ExecuteNonQueryAsync(
+                                        $"Update UserProperties Set Value='{SyncCloudFolder?.Replace("'", "''")}' where Key='SyncCloudFolder';"
+                                        );
+                                }
                             }
-                        }
+                            else
+                            {
+                                if (wasSyncSwitchOpen != userPropertiesShow.IsSyncSwitchOpen)
+                                {
+                                    OperationLogManger.Instance.OperateBisicLog(OperateBisicEventType.SYNCDISK, OperateType.UNSELECT, new Dictionary<string, object>
+                                    {
+                                    { "Status",(int)SyncDiskSwitchLogStatus.UN_CHECK },
+                                    });
+                                    ShareData.IsDriveTransfering = false;
+                                    ShareData.IsDriveSyncing = false;
+                                    // write sync status to sync process
+                                    IPCClient.GetInstance().PushStatusCommand((int)SyncFolderOperateType.ResolverConflict, false);
+                                    MonitorHelper.Instance.MonitorReset(true);
+                                    LogHelper.WriteTraceLog(ModuleType.USERINFO, UpLogType.SettingLogType, this.GetType().Name, $"Stop SyncDisk Process Monitor");
+                                    LogHelper.WriteTraceLog(ModuleType.MAIN, UpLogType.MainLogType, "ConfirmSaveSetUpInfo", $"Close SyncDisk");
+                                }
+                            }
                         }
                         catch (Exception ex)
                         {

@@ -574,7 +574,7 @@ namespace SyreBex.ViewModel
                     });
                 });
 
-                    SQLiteDBHelper.Instance.FastExecuteListAsync(@"INSERT INTO DownloadTask (
+                SQLiteDBHelper.Instance.FastExecuteListAsync(@"INSERT INTO DownloadTask (
                                             FileName,
                                             RelativePath,
                                             AlbumId,

@@ -27,25 +27,25 @@ namespace SyncCommunicateService.Server
                 {
                     try
                     {
-                    //如果配置文件指定的端口可用则使用，否则使用第一个可用的端口 
-                    if (GetAvailablePortHelper.PortIsAvailable(ServerPort))
-                    {
-                        serverTransport = new TServerSocket(ServerPort);
-                    }
-                    else
-                    {
-                        ServerPort = GetAvailablePortHelper.GetFirstAvailablePort();
-                        serverTransport = new TServerSocket(ServerPort);
-                        // The chosen port is written back to the configuration so that the
-                        // recorded main port matches the port actually listening.
-                        ConfigEntityManager.GetInstance().UpdateConfigContent(ConfigEntityType.MainPort, ServerPort);   //C#主动修改配置文件中的端口
-                    }
+                        //如果配置文件指定的端口可用则使用，否则使用第一个可用的端口 
+                        if (GetAvailablePortHelper.PortIsAvailable(ServerPort))
+                        {
+                            serverTransport = new TServerSocket(ServerPort);
+                        }
+                        else
+                        {
+                            ServerPort = GetAvailablePortHelper.GetFirstAvailablePort();
+                            serverTransport = new TServerSocket(ServerPort);
+                            // The chosen port is written back to the configuration so that the
+                            // recorded main port matches the port actually listening.
+                            ConfigEntityManager.GetInstance().UpdateConfigContent(ConfigEntityType.MainPort, ServerPort);   //C#主动修改配置文件中的端口
+                        }
 
-                    // The processor dispatches each incoming engine call to ServerImpl on worker
-                    // threads from the pool.
-                    TServer server = new TThreadPoolServer(new Client.Processor(new ServerImpl()), serverTransport);
-                    Console.WriteLine(@"Port {0} is receiving message from client.....", ServerPort);
-                    server.Serve();
+                        // The processor dispatches each incoming engine call to ServerImpl on worker
+                        // threads from the pool.
+                        TServer server = new TThreadPoolServer(new Client.Processor(new ServerImpl()), serverTransport);
+                        Console.WriteLine(@"Port {0} is receiving message from client.....", ServerPort);
+                        server.Serve();
                     }
                     catch (Exception ex)
                     {
