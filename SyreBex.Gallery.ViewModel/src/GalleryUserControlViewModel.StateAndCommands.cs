@@ -657,11 +657,11 @@ namespace SyreBex.Gallery.ViewModel
         /// </summary>
         public RelayCommand<double> TimeLineSkipCommand { get; private set; }
 
-        private void TimeLineSkip(double positon)
+        private void TimeLineSkip(double position)
         {
             // The time-line slider runs in the opposite direction to the list, so the offset sent
             // is measured from the maximum. With a maximum of 100 and the thumb at 30, 70 is sent.
-            Messenger.Instance().Notify("TimeLineSkip", (TimeLineMaxValue - positon));
+            Messenger.Instance().Notify("TimeLineSkip", (TimeLineMaxValue - position));
         }
         #endregion
         #endregion

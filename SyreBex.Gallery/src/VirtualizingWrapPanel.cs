@@ -595,7 +595,7 @@ namespace SyreBex.Gallery
         public string GetDateByMouse(double scrollOffsetY)
         {
             int childrenPerRow = CalculateChildrenPerRow();
-            double tmepHeight = 0;
+            double tempHeight = 0;
             int rowIndex = 0;
             int beforeItemsCount = 0;
             int beforeMonthItemCount = 0;
@@ -615,11 +615,11 @@ namespace SyreBex.Gallery
 
                         var dateItemHeight = this.dateItemHeight;
                         // This adds the running height of all rows up to and including this group.
-                        tmepHeight = tmepHeight + GetRowCount(count, childrenPerRow) * ChildHeight;
+                        tempHeight = tempHeight + GetRowCount(count, childrenPerRow) * ChildHeight;
                         // This is the bottom of group index. For example, with 40-unit headers,
                         // 200-unit rows, 3 per row, and groups of 5 and 2 items, the first group
                         // ends at 40+2*200=440 and the second at 80+3*200=680.
-                        var div = (index + 1) * dateItemHeight + tmepHeight;
+                        var div = (index + 1) * dateItemHeight + tempHeight;
                         if (scrollOffsetY <= div)
                         {
                             return keysConInt[index].ToString();
@@ -1020,7 +1020,7 @@ namespace SyreBex.Gallery
         {
             bool isGetIndex = false;
             int childrenPerRow = CalculateChildrenPerRow();
-            double tmepHeight = 0;
+            double tempHeight = 0;
             double heightRecord = 0;
             int rowIndex = 0;
             int beforeItemsCount = 0;
@@ -1041,10 +1041,10 @@ namespace SyreBex.Gallery
                         }
 
                         // This is the top of the current group's header.
-                        heightRecord = tmepHeight + dateItemHeight * index;
+                        heightRecord = tempHeight + dateItemHeight * index;
                         beforeMonthItemCount = index;
-                        tmepHeight = tmepHeight + GetRowCount(count, childrenPerRow) * ChildHeight;
-                        var div = (index + 1) * dateItemHeight + tmepHeight;
+                        tempHeight = tempHeight + GetRowCount(count, childrenPerRow) * ChildHeight;
+                        var div = (index + 1) * dateItemHeight + tempHeight;
                         if (scrollOffsetY <= div)
                         {
                             isGetIndex = true;
