@@ -54,6 +54,22 @@ namespace RalvaNia.Tests
         }
 
         [Fact]
+        public void CRC32Helper_GetFileRemote_OfAnEmptyFile_HashesTwoEmptyBlocks()
+        {
+            string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "EmptyRemoteTest");
+            File.WriteAllBytes(file, new byte[0]);
+            try
+            {
+                string empty = EncryptHelper.MD5Encrypt(new byte[0]);
+                Assert.Equal("[\"" + empty + "\",\"" + empty + "\"]", CRC32Helper.GetFileRemote(file, empty));
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
         public void NetHelper_GetQueryString_KeepsTheLastValueBeforeATrailingAmpersand()
         {
             var query = NetHelper.GetQueryString("?code=abc&");

@@ -181,11 +181,10 @@ namespace SyreBex.Utils.Helpers
                 return inputdata;
             }
 
-            // The input must be valid Base64. The plaintext is decoded as UTF-8, while
-            // EncryptStringNoHead encodes with Default, so only ASCII text is sure to round-trip
-            // between the two.
+            // The input must be valid Base64. The plaintext is decoded with Default, the code
+            // page EncryptStringNoHead encodes with, so text round-trips between the two.
             byte[] outputdata = Decrypt(Convert.FromBase64String(inputdata), skey, iv);
-            return Encoding.UTF8.GetString(outputdata);
+            return Encoding.Default.GetString(outputdata);
         }
 
         /// <summary>

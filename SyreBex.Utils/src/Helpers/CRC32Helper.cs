@@ -99,8 +99,8 @@ namespace SyreBex.Utils.Helpers
 
                 for (int n = 0; n < strOutType.Count; n++)
                 {
-                    // Dividing by the file size means an empty file yields NaN here.
-                    double iStart = (double)GetCRC32Str(fileMd5 + strOutType[n]) % fileSize;
+                    // An empty file starts at 0 and gives an empty block.
+                    double iStart = fileSize == 0 ? 0 : (double)GetCRC32Str(fileMd5 + strOutType[n]) % fileSize;
                     double iEnd = iStart + 4096;
 
                     // Near the end of the file the window is clamped so the read stops at the last

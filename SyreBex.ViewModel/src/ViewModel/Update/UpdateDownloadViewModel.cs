@@ -354,10 +354,16 @@ namespace SyreBex.ViewModel.Update
                 // reported as a network failure.
                 StopTimer();
                 timer.Elapsed -= TimeMonitorNetWorkState;
-                // Errors and cancellation return with no UI change; the network monitor or
-                // CancleUpdate sets the error view.
+                // A failed download shows the error view; a cancelled one returns with no UI
+                // change, as the network monitor or the window that cancelled it sets the view.
                 if (e.Error != null)
                 {
+                    if (!e.Cancelled)
+                    {
+                        _updateDownloadInfo.UpdateDonloadTip = Application.Current.FindResource("Prompt_Title") as string;
+                        _updateDownloadInfo.UpdateDonloadTipContent = Application.Current.FindResource("UpdateDonloadWindow_FailNetwork") as string;
+                        SetFinishButton(isError: true);
+                    }
                     return;
                 }
 
